@@ -82,7 +82,7 @@ namespace EasyComBPI {
         
         public void Dispose() 
         {
-            this.Finalize();
+            this.Release();
             System.GC.SuppressFinalize(this);
         }
     }
