@@ -254,7 +254,9 @@ namespace privitix.classes
         {
             JustPrint = 0,
             JustMail = 1,
-            MailAndPrint = 2
+            MailAndPrint = 2,
+            // Mail not used: the same value as JustPrint
+            NotUsed = 0
         }
         public enum PaymentModes
         {
