@@ -43,7 +43,8 @@ namespace Kassa.Tests
             for (int i = 0; i < 100 && !(File.Exists(PortPath) && File.Exists(m_devicePath)); i++)
                 Thread.Sleep(50);
             Device = new SerialPort(m_devicePath) { ReadTimeout = 3000 };
-            Device.Open();
+            try { Device.Open(); }
+            catch { Dispose(); throw; }
         }
 
         /// <summary>Reads exactly <paramref name="count"/> bytes that the code wrote, as ASCII text.</summary>
