@@ -1,6 +1,5 @@
 using privitix.classes;
 using privitix.classes.entity;
-using privitix.classes.utils;
 using System;
 using System.Data;
 using System.Data.SqlClient;

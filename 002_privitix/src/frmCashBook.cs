@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Configuration;
 using privitix.classes;
-using privitix.classes.data;
 using System.Data.OleDb;
 
 using Infragistics.Win;

@@ -5,7 +5,6 @@ using Privitix.Languages;
 using privitix.classes;
 using System.Drawing;
 using Infragistics.Win.UltraWinGrid;
-using touchme.classes;
 
 namespace privitix
 {

@@ -2,7 +2,6 @@ using privitix.classes;
 using privitix.classes.entity;
 using privitix.classes.interop;
 using drawer;
-using fiskaltrust.ifPOS.v1;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;

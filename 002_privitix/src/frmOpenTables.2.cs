@@ -5,8 +5,7 @@ using privitix.classes;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Data.OleDb;
-using privitix.classes.Billing;
-using privitix.classes.Extensions;
+using static privitix.classes.Billing;
 using touchme;
 using Infragistics.Win.UltraWinGrid;
 

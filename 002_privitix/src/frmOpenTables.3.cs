@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using privitix.classes;
-using privitix.classes.Billing;
+using static privitix.classes.Billing;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win;
 

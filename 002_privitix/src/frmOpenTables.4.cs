@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
-using privitix.classes.Billing;
+using static privitix.classes.Billing;
 using privitix.classes;
 using Infragistics.Win;
 

@@ -9,16 +9,12 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 using privitix.classes;
 using privitix.classes.entity;
-using FrameworkHelper;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using System.Xml.Serialization;
 using touchme;
 using Privitix.Languages;
-using privitix.classes.Billing;
-using privitix.databaseController;
-using touchme.classes;
-using TouchMeQrCodeBuddy;
+using static privitix.classes.Billing;
 
 namespace privitix
 {

@@ -7,7 +7,6 @@ using DataSetHelper;
 using privitix.classes;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win;
-using privitix.classes.Utils;
 
 namespace privitix
 {

@@ -7,13 +7,11 @@ using Infragistics.Win.UltraWinGrid;
 using System.Data;
 using System.Drawing;
 using System.Timers;
-using fiskaltrust.ifPOS.v1;
 using Privitix.Languages;
 using privitix.classes;
 using log4net;
 using Infragistics.Win;
 using privitix.classes.entity;
-using privitix.classes.Filecleaner;
 using static privitix.classes.Utils;
 
 

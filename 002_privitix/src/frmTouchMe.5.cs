@@ -24,8 +24,7 @@ using Color = System.Drawing.Color;
 using FastMember;
 using Infragistics.Win.UltraWinTabControl;
 using Font = System.Drawing.Font;
-using privitix.classes.Messages;
-using privitix.classes.Constants;
+using static privitix.classes.Messages;
 
 namespace privitix
 {

@@ -1,12 +1,7 @@
 using privitix.classes;
-using privitix.classes.Buffet;
 using privitix.classes.entity;
-using privitix.classes.entity.Cart;
-using privitix.classes.localisation;
-using privitix.classes.Net;
+using static privitix.classes.entity.Cart;
 using Privitix.Languages;
-using privitix.TouchInterface.WebServices;
-using EasyCDLib;
 
 
 using Infragistics.Win;
@@ -27,10 +22,7 @@ using System.Threading.Tasks;
 using System.Web.Script.Serialization;
 using System.Diagnostics;
 using System.Windows.Forms;
-using privitix.classes.Objects;
-using privitix.classes.entity.Dispensing;
 using static privitix.classes.UtilSaleCalculation;
-using static privitix.frmCash;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Data.Common;

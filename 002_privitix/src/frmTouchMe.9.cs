@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using cardsandkeys;
 using privitix.classes;
-using privitix.Cashpayment;
 using drawer;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;

@@ -1,6 +1,5 @@
 using cardsandkeys;
 using privitix.classes.entity;
-using privitix.frmCompetition;
 using Privitix.Languages;
 using Microsoft.VisualBasic;
 using Newtonsoft.Json;

@@ -6,17 +6,15 @@ using System.Collections.Generic;
 using System.Linq;
 using privitix.classes.entity;
 using System.Text;
-using static privitix.GlobalVars;
+using static privitix.classes.GlobalVars;
 using System.Data;
 using System.Net.Sockets;
 using System.IO;
 using System.Threading;
 using System.Web;
-using privitix.classes.surpise;
 using System.Net;
 using System.Threading.Tasks;
 using PdfSharp;
-using privitix.classes.printing;
 
 namespace privitix.classes
 {

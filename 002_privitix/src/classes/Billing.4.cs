@@ -1,5 +1,3 @@
-using Privitix.Classes.CustomerIdRequest;
-using Privitix.Classes.MobileProperties;
 using privitix.classes.entity;
 using cardsandkeys.classes;
 using epsondisplay;

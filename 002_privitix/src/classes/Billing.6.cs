@@ -12,14 +12,10 @@ using PdfSharp.Pdf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.Threading.Tasks;
-using static privitix.classes.entity.SaleData;
 using System.Globalization;
-using EpsonDisplay;
 using cardsandkeys;
 using privitix.classes.entity;
 using System.Net.Http;
-using privitix.payment.vivapayment;
-using privitix.classes.paymentzettle;
 using Newtonsoft.Json.Serialization;
 using fiskaltrust;
 

@@ -1,6 +1,5 @@
 using privitix.classes.entity;
 using fiskaltrust.ifPOS.v0;
-using MSFramework;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -14,7 +14,6 @@ using System.Management;
 using System.Net.Http;
 using System.Drawing;
 using privitix.Properties;
-using Privitix.Languages.Properties;
 using System.Threading.Tasks;
 using privitix.classes.entity;
 

@@ -1,4 +1,3 @@
-using privitix.Setting;
 
 namespace privitix.classes
 {

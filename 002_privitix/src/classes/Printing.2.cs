@@ -1,6 +1,4 @@
-using privitix.cashdrawer;
 using privitix.classes;
-using privitix.pcsc;
 using log4net;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.DataContracts;

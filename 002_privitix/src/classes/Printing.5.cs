@@ -6,7 +6,6 @@ using System.Data;
 using System.Drawing.Printing;
 using System.Text;
 using System.Threading.Tasks;
-using touchme.classes;
 
 namespace privitix.classes
 {

@@ -7,8 +7,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.Security.Permissions;
 using privitix.classes.entity;
-using privitix.classes.manager;
-using privitix.windows;
 
 namespace privitix.classes
 {

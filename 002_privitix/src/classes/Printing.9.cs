@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Runtime.Remoting.Lifetime;
-using privitix.classes.entity.rksv;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Net.Http;

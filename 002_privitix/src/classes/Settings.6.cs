@@ -1,4 +1,3 @@
-using Privitix.Common;
 using privitix.classes.entity;
 using System;
 using System.Collections.Generic;

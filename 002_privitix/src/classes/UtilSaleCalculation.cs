@@ -1,4 +1,3 @@
-using Privitix.Printer;
 using vallania.api;
 using System;
 using System.Collections.Generic;

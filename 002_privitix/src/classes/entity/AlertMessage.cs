@@ -1,4 +1,3 @@
-using vallania.classes.dbModel;
 
 
 namespace privitix.classes.entity

@@ -1,4 +1,3 @@
-using vallania.classes.dbModel;
 using System.Data;
 
 namespace privitix.classes.entity

@@ -1,6 +1,5 @@
 using privitix.classes.mobile;
 using vallania.classes.cloudbed;
-using vallania.classes.dbModel;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using privitix.classes.enums;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using privitix.classes;
 using System.Linq;
-using Billing;
+using static privitix.classes.Billing;
 
 namespace privitix.classes.entity
 {

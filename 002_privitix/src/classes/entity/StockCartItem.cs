@@ -1,5 +1,5 @@
 using System.Windows;
-using static privitix.classes.entity.Billing;
+using static privitix.classes.Billing;
 
 namespace privitix.classes.entity
 {

@@ -1,4 +1,3 @@
-using privitix.lib.utils;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Data;

@@ -4,9 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Windows;
-using privitix.lib.utils;
-using static privitix.classes.entity.Billing;
-using vallania.dotnet.utils;
+using static privitix.classes.Billing;
 using System.Security.Cryptography;
 
 namespace privitix.classes.entity

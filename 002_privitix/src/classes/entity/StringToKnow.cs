@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using privitix.lib.utils;
-using static privitix.lib.utils.Time;
 
 using ZXing;
 using static FastMember.ObjectReader;

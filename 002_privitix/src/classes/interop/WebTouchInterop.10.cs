@@ -8,17 +8,13 @@ using System.Threading.Tasks;
 using System.Security.Cryptography;
 using System.Diagnostics;
 using privitix.classes;
-using privitix.classes.tablet;
 using privitix.classes.interop;
 using Microsoft.Win32;
-using touchlib;
 using System.Runtime.InteropServices;
-using privitix.classes.pager;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using Privitix.Languages;
 using System.Drawing.Printing;
-using VBDatabase;
 
 namespace privitix.classes.interop
 {
@@ -301,7 +297,7 @@ namespace privitix.classes.interop
             // gives 04:00 today.
             DateTime dayCloseDate = DateTime.Today.AddMinutes(GlobalVars.Setting.DayCloseDelay);
             // The open-table cleanup runs on every call, whether or not a day close follows.
-            GlobalVars.DataBase.ExecuteNonQuery(GlobalVars.SQLCommand.OpenTableCleanup, VBDatabase.DataBase.DatabaseType.LocaleDatabase, 30);
+            GlobalVars.DataBase.ExecuteNonQuery(GlobalVars.SQLCommand.OpenTableCleanup, DataBase.DatabaseType.LocaleDatabase, 30);
             // A full day close runs only after the close moment, if none has run since it, if
             // stock checking on close is off and if invoices exist for it. The return keeps the
             // payment-control close from also starting in the same call.
@@ -452,7 +448,7 @@ namespace privitix.classes.interop
                 string alertText = string.Empty;
                 string alertClass = WebTouchInterop.ALERT_INFO_CLASS;
                 // Reads the latest stored check of a zero bill from the local database.
-                DataTable dtCheck = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.LastZeroBillCheckResult, VBDatabase.DataBase.DatabaseType.LocaleDatabase);
+                DataTable dtCheck = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.LastZeroBillCheckResult, DataBase.DatabaseType.LocaleDatabase);
                 if (dtCheck.Rows.Count > 0) {
                     DataRow dr = dtCheck.Rows[0];
                     alertText = "Nullbeleg RechnungNr.: " + dr["ID_Invoice"].ToString();

@@ -7,17 +7,14 @@ using privitix.classes.entity;
 using privitix.classes;
 using privitix;
 using touchme;
-using Printing = privitix.Printing;
+using Printing = privitix.classes.Printing;
 using Newtonsoft.Json;
-using privitix.classes.webtransfer;
 using Privitix.Languages;
 using System.Data;
 using System.Net.Http;
-using privitix.classes.output;
 using drawer;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using privitix.classes.webinterface;
 using privitix.classes.webtouchinterop;
 
 namespace privitix.classes.interop

@@ -1,5 +1,4 @@
 using privitix.classes.entity;
-using privitix.classes.enums;
 using vallania.api;
 using vallania.classes;
 using Newtonsoft.Json;
@@ -15,7 +14,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows.Forms;
 using Privitix.Languages;
-using privitix.classes.c3pVoucher;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
 using touchme;

@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using cardsandkeys;
 using privitix.classes.entity;
 using Privitix.Languages;
-using ifPOS;
 using Microsoft.Web.WebView2.Core;
 using Newtonsoft.Json;
 using Z.Expressions;

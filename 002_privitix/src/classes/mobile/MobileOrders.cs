@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 using System.Security.Cryptography;
 using privitix.Enums;
 using privitix.classes.entity;
-using DataBase = vallaNia.Windows.Main.DataBase;
+using DataBase = privitix.classes.DataBase;
 using Newtonsoft.Json;
 using cardsandkeys.classes;
 
