@@ -1,4 +1,3 @@
-using completeConnect.Kassensystem.WindowsDesktop.dbxxTableAdapters;
 using Newtonsoft.Json;
 using cardsandkeys.classes;
 using System;

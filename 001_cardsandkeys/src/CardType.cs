@@ -46,6 +46,16 @@ namespace cardsandkeys
         evislegic5 = 0x25,
         hobexapi = 0x26,
         ecredit = 0x27,
+        magnetcard = 0x28,
+        DispoPrepaid = 0x29,
+        SYNOVIAResponsivePaymentProvider = 0x2A,
+        Simple = 0x2B,
+        Kunden = 0x2C,
+        EMPLOYEE = 0x2D,
+        Paybox = 0x2E,
+        CryptoPay = 0x2F,
+        yn29 = 0x30,
+        CoinwayPay = coinwaypay,
         /// <summary>
         /// test and unknown sit well apart from the consecutive range that ends at ecredit, leaving
         /// room for new kinds below them.
@@ -70,5 +80,8 @@ namespace cardsandkeys
         TimeOutJustBefore = 5,
         CancelByUser = 6,
         Succeed = 10,
+        TransactionStarted = 11,
+        StartTransactionCanceledByUser = 12,
+        Pay = 13,
     }
 }

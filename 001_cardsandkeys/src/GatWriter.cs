@@ -1,11 +1,7 @@
 using System;
 using System.Threading;
 using GAT.CardReaders;
-using GAT.Comms.LEGIC;
-using GAT.Comms.Mifare;
-using GAT.Cards.Segments;
 using GAT.Cards;
-using GAT.CardReadersHelper;
 
 namespace cardsandkeys
 {

@@ -436,7 +436,7 @@ namespace cardsandkeys
             m_currentInvoiceNr = InvoiceNumber;
 
             TransactionRequest trxRequest = new TransactionRequest();
-            trxRequest.Amount = new Amount(Convert.ToDecimal(Amount) / 100, EUR_CURRENCY);
+            trxRequest.Amount = new SIX.TimApi.Amount(Convert.ToDecimal(Amount) / 100, EUR_CURRENCY);
             trxRequest.TransactionData = new TransactionData();
             trxRequest.TransactionData.TransRef = InvoiceNumber.ToString();
 
@@ -474,7 +474,7 @@ namespace cardsandkeys
             m_currentInvoiceNr = InvoiceNumber;
 
             TransactionRequest trxRequest = new TransactionRequest();
-            trxRequest.Amount = new Amount(Convert.ToDecimal(Amount) / 100, EUR_CURRENCY);
+            trxRequest.Amount = new SIX.TimApi.Amount(Convert.ToDecimal(Amount) / 100, EUR_CURRENCY);
             trxRequest.TransactionData = new TransactionData();
             trxRequest.TransactionData.TransRef = InvoiceNumber.ToString();
             trxRequest.TransactionData.TrxOriginalDate = OriginalDate;

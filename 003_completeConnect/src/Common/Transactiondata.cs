@@ -416,7 +416,8 @@ namespace completeConnect.Common
     public enum ConnectionType
     {
         BT,
-        TCP
+        TCP,
+        Ip,
     }
 
     public enum PrintType
@@ -424,6 +425,8 @@ namespace completeConnect.Common
         physicalOnTerminal,
         physicalOnEcr,
         digitalOnEcr,
+        NoPrint,
+        BothMerchantAndConsumer,
     }
 
     public enum TransactionType
@@ -440,6 +443,10 @@ namespace completeConnect.Common
         /// </summary>
         RepeatReceipt = 0x20,
         ReadCard = 0x40,
+        Transaction = 7,
+        Credit = 8,
+        JournalPrint = 9,
+        ClearingIsPerformedNow = 10,
     };
 
     public enum TransactionResultCode
@@ -466,6 +473,13 @@ namespace completeConnect.Common
         /// Undefined is the initial ResultCode until a result is assigned.
         /// </summary>
         Undefined = 18,
+        Success = 19,
+        Error = 20,
+        Abort = 21,
+        SystemError = 22,
+        MoneyIsMissing = 23,
+        TimeoutTransaction = 24,
+        DeclinedClearingNeeded = 25,
     }
 }
 
