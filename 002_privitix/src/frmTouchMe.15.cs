@@ -407,7 +407,7 @@ namespace privitix
         }
       }
 
-      private void UcCashlessPayment_StateChange(object sender, StateChangeEventArgs e)
+      private void UcCashlessPayment_StateChange(object sender, cardsandkeys.StateChangeEventArgs e)
       {
         try
         {

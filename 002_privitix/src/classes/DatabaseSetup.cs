@@ -107,7 +107,7 @@ namespace privitix.classes
                     ConfigTable.Rows.Add(ConfigRow);
                     ConfigRow = ConfigTable.NewRow();
                     ConfigRow["Name"] = "WebServiceUrl";
-                    ConfigRow["Value"] = Settings.Default.privitix_WSDataExchange_dataexchange;
+                    ConfigRow["Value"] = Properties.Settings.Default.privitix_WSDataExchange_dataexchange;
                     ConfigTable.Rows.Add(ConfigRow);
 
                     dsSetting.Tables.Add(ConfigTable);
@@ -211,7 +211,7 @@ namespace privitix.classes
                     // The central version comes from the web service, the local one from
                     // tOfflinePOSSettings; a missing or empty local value counts as version 0, so
                     // a fresh database is always updated.
-                    DBVersion = m_dataexchange.Version(Settings.Default.dbUser, Settings.Default.dbPW);
+                    DBVersion = m_dataexchange.Version(Properties.Settings.Default.dbUser, Properties.Settings.Default.dbPW);
                     string tDBVersion = GetSettingFromDatabase("DBVersion");
                     if (tDBVersion == null || tDBVersion == string.Empty)
                         tDBVersion = "0";
@@ -283,7 +283,7 @@ namespace privitix.classes
 			{
 				if (IsConnected())
 				{	//Hole Setup von WebService
-                    m_databasesetup = m_dataexchange.DataBaseSetup(Settings.Default.dbUser, Settings.Default.dbPW);
+                    m_databasesetup = m_dataexchange.DataBaseSetup(Properties.Settings.Default.dbUser, Properties.Settings.Default.dbPW);
 					SqlConnection tConnection;
 					if (iType == GlobalDataBaseInfo.ConnType.Kassa)
 						tConnection = new SqlConnection(UserSettings.Connection);
@@ -437,7 +437,7 @@ namespace privitix.classes
 			{
 				if (IsConnected())
 				{
-                    m_databasesetup = m_dataexchange.DataBaseSetup(Settings.Default.dbUser, Settings.Default.dbPW);
+                    m_databasesetup = m_dataexchange.DataBaseSetup(Properties.Settings.Default.dbUser, Properties.Settings.Default.dbPW);
 					SqlConnection tConnectionSrv;
 					bool DbCreated = false;
 

@@ -256,7 +256,7 @@ namespace privitix.classes.interop
         /// Errors from sending the state to the web view are ignored here, so a state display
         /// failure never interrupts the terminal.
         /// </summary>
-        private void UcCashlessPayment_StateChange(object sender, StateChangeEventArgs e)
+        private void UcCashlessPayment_StateChange(object sender, cardsandkeys.StateChangeEventArgs e)
         {
             try
             {
