@@ -11,6 +11,7 @@ using System.Data.OleDb;
 
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 
 namespace privitix
 {

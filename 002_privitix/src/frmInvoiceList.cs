@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using privitix.classes;
 
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using Infragistics.Win;
 
 namespace privitix

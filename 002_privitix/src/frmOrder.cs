@@ -2,6 +2,7 @@ using Privitix.Languages;
 using privitix.classes;
 using privitix.classes.entity;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using System;
 using System.Drawing;
 using System.Data;

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Privitix.Languages;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using privitix.classes;
 using privitix.classes.entity;
 using touchme;

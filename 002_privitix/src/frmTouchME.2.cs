@@ -11,13 +11,11 @@ using privitix.forms;
 using Privitix.Languages;
 using drawer;
 using Infragistics.Win;
-using Infragistics.Win.Misc;
 using Microsoft.Win32;
 using System.Net.Http;
 using System.Threading.Tasks;
 using DataSetHelper;
 using epsondisplay;
-using Infragistics.Win.UltraWinScrollBar;
 using QRCoder;
 
 namespace privitix

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win;
-using Infragistics.Win.UltraWinEditors;
 using touchme;
 using System.Configuration;
 

@@ -22,7 +22,6 @@ using static privitix.classes.GlobalVars;
 using Action = System.Action;
 using Color = System.Drawing.Color;
 using FastMember;
-using Infragistics.Win.UltraWinTabControl;
 using Font = System.Drawing.Font;
 using static privitix.classes.Messages;
 

@@ -5,9 +5,8 @@ using Privitix.Languages;
 
 
 using Infragistics.Win;
-using Infragistics.Win.Misc;
-using Infragistics.Win.UltraWinEditors;
 using Infragistics.Win.UltraWinGrid;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
