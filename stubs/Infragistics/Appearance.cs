@@ -17,12 +17,12 @@ namespace Infragistics.Win
 {
     public enum DefaultableBoolean { Default, True, False }
     public enum HAlign { Default, Left, Center, Right }
-    public enum VAlign { Default, Top, Middle, Bottom }
-    public enum GradientStyle { Default, None, Vertical, Horizontal, Elliptical }
-    public enum GradientAlignment { Default, Element, Client, Form }
-    public enum TextTrimming { Default, None, Character, Word, EllipsisCharacter, EllipsisWord, EllipsisPath }
-    public enum UIElementBorderStyle { Default, None, Solid, Dotted, Dashed, Inset, Raised }
-    public enum HeaderStyle { Default, Standard, WindowsXPCommand }
+    public enum VAlign { Default, Middle }
+    public enum GradientStyle { Default, Vertical, Horizontal, Elliptical }
+    public enum GradientAlignment { Default, Element }
+    public enum TextTrimming { Default, EllipsisCharacter }
+    public enum UIElementBorderStyle { Default, None, Solid, Dotted }
+    public enum HeaderStyle { Default, WindowsXPCommand }
 
     /// <summary>Look of a grid part; null/Empty/Default values take the look of the part below.</summary>
     public abstract class AppearanceBase
@@ -115,11 +115,11 @@ namespace Infragistics.Win
     /// <summary>Choices of a grid column: the data value and the text shown for it.</summary>
     public class ValueList
     {
-        public ValueList(string key)
+        internal ValueList(string key)
         {
             Key = key;
         }
-        public string Key { get; }
+        internal string Key { get; }
         public ValueListItemsCollection ValueListItems { get; } = new ValueListItemsCollection();
     }
 

@@ -11,29 +11,27 @@ using Infragistics.Win;
 namespace Infragistics.Win.UltraWinGrid
 {
     public enum ViewStyle { Default, SingleBand, MultiBand }
-    public enum ViewStyleBand { Default, Vertical, Horizontal, OutlookGroupBy }
-    public enum ScrollStyle { Default, Deferred, Immediate }
-    public enum ScrollBounds { Default, ScrollToLastItem, ScrollToFill }
-    public enum Scrollbars { Default, None, Horizontal, Vertical, Both, Automatic }
-    public enum AutoFitStyle { None, ResizeAllColumns, ExtendLastColumn }
-    public enum AllowAddNew { Default, No, Yes, FixedAddRowOnTop, FixedAddRowOnBottom }
-    public enum HeaderClickAction { Default, Select, SortSingle, SortMulti }
-    public enum CellClickAction { Default, Edit, RowSelect, CellSelect, EditAndSelectText }
-    public enum SelectType { Default, None, Single, Extended }
-    public enum RowSizing { Default, Fixed, Free, AutoFixed, AutoFree }
+    public enum ViewStyleBand { Default, OutlookGroupBy }
+    public enum ScrollStyle { Default, Immediate }
+    public enum ScrollBounds { Default, ScrollToFill }
+    public enum Scrollbars { Default, None, Vertical, Both }
+    public enum AutoFitStyle { None, ResizeAllColumns }
+    public enum AllowAddNew { Default, No, Yes, FixedAddRowOnTop }
+    public enum HeaderClickAction { Default, Select, SortMulti }
+    public enum CellClickAction { Default, RowSelect, EditAndSelectText }
+    public enum SelectType { Default, None }
+    public enum RowSizing { Default, Fixed, AutoFree }
     public enum Activation { AllowEdit, ActivateOnly, NoEdit, Disabled }
-    public enum ColumnStyle { Default, Edit, CheckBox, DropDown, DropDownList, Button }
-    public enum ButtonDisplayStyle { OnMouseEnter, Always, OnCellActivate, OnRowActivate }
-    public enum SortIndicator { Default, None, Ascending, Descending, Disabled }
-    public enum SummaryType { Average, Count, Formula, Maximum, Minimum, Sum }
-    public enum SummaryPosition { Default, Left, Center, Right, UseSummaryPositionColumn }
-    [Flags]
-    public enum SummaryDisplayAreas { Default = 0, None = 1, Top = 2, TopFixed = 4, Bottom = 8, BottomFixed = 16 }
+    public enum ColumnStyle { Default, CheckBox, DropDownList, Button }
+    public enum ButtonDisplayStyle { Default, Always }
+    public enum SortIndicator { None, Ascending, Descending }
+    public enum SummaryType { Sum, Formula }
+    public enum SummaryPosition { Default, UseSummaryPositionColumn }
+    public enum SummaryDisplayAreas { Default, BottomFixed }
     public enum FilterUIType { Default, HeaderIcons, FilterRow }
-    public enum FilterComparisionOperator { Equals, NotEquals, Contains, StartsWith, EndsWith }
-    public enum PerformAutoSizeType { None, VisibleRows, AllRowsInBand }
-    [Flags]
-    public enum AutoResizeColumnWidthOptions { IncludeHeader = 1, IncludeCells = 2, IncludeSummaryRows = 4, All = 7 }
+    public enum FilterComparisionOperator { Equals, Contains, StartsWith }
+    public enum PerformAutoSizeType { None, VisibleRows }
+    public enum AutoResizeColumnWidthOptions { All }
 
     /// <summary>Layout of a grid: its bands and the settings that all bands share.</summary>
     public class UltraGridLayout
@@ -102,7 +100,6 @@ namespace Infragistics.Win.UltraWinGrid
         public DefaultableBoolean RowSelectors { get; set; }
         public DefaultableBoolean AllowUpdate { get; set; }
         public AllowAddNew AllowAddNew { get; set; }
-        public SelectType SelectTypeRow { get; set; }
         public SelectType SelectTypeCell { get; set; }
         public SelectType SelectTypeCol { get; set; }
         public RowSizing RowSizing { get; set; }
@@ -137,7 +134,7 @@ namespace Infragistics.Win.UltraWinGrid
             m_layout = layout;
         }
 
-        public UltraGridBand this[string key]
+        internal UltraGridBand this[string key]
         {
             get { return Find(b => b.Key == key); }
         }
@@ -161,8 +158,8 @@ namespace Infragistics.Win.UltraWinGrid
             SortedColumns = new SortedColumnsCollection(this);
         }
 
-        public UltraGridLayout Layout { get; internal set; }
-        public int Index { get { return Layout == null ? -1 : Layout.Bands.IndexOf(this); } }
+        internal UltraGridLayout Layout { get; set; }
+        internal int Index { get { return Layout == null ? -1 : Layout.Bands.IndexOf(this); } }
         public ColumnsCollection Columns { get; }
         public SummariesCollection Summaries { get; }
         public ColumnFiltersCollection ColumnFilters { get; }
@@ -171,7 +168,6 @@ namespace Infragistics.Win.UltraWinGrid
         public bool HeaderVisible { get; set; }
         public bool ColHeadersVisible { get; set; } = true;
         public bool GroupHeadersVisible { get; set; } = true;
-        public bool Hidden { get; set; }
         public string SummaryFooterCaption { get; set; }
         public UltraGridOverride Override { get; } = new UltraGridOverride();
     }
@@ -179,7 +175,6 @@ namespace Infragistics.Win.UltraWinGrid
     public class BandHeader
     {
         public AppearanceBase Appearance { get; set; } = new Appearance();
-        public string Caption { get; set; }
     }
 
     public class ColumnHeader
@@ -198,7 +193,6 @@ namespace Infragistics.Win.UltraWinGrid
             set { m_caption = value; }
         }
         public int VisiblePosition { get; set; } = -1;
-        public AppearanceBase Appearance { get; set; } = new Appearance();
     }
 
     public class ColumnsCollection : List<UltraGridColumn>
@@ -271,8 +265,8 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The field of the data behind the column; null for an unbound column.</summary>
         internal PropertyDescriptor Property { get; set; }
         public UltraGridBand Band { get; }
-        public int Index { get { return Band.Columns.IndexOf(this); } }
-        public bool IsBound { get { return Property != null; } }
+        internal int Index { get { return Band.Columns.IndexOf(this); } }
+        internal bool IsBound { get { return Property != null; } }
         public Type DataType { get { return Property == null ? typeof(string) : Property.PropertyType; } }
         public ColumnHeader Header { get; }
         public bool Hidden { get; set; }
@@ -326,12 +320,12 @@ namespace Infragistics.Win.UltraWinGrid
 
         public SummarySettings Add(string key, SummaryType type, UltraGridColumn sourceColumn)
         {
-            return Add(new SummarySettings(m_band, key) { SummaryType = type, SourceColumn = sourceColumn, SummaryPositionColumn = sourceColumn });
+            return Add(new SummarySettings(key) { SummaryType = type, SummaryPositionColumn = sourceColumn });
         }
 
         public SummarySettings Add(string key, string formula, SummaryPosition position, UltraGridColumn positionColumn)
         {
-            return Add(new SummarySettings(m_band, key) { SummaryType = SummaryType.Formula, Formula = formula, SummaryPosition = position, SummaryPositionColumn = positionColumn });
+            return Add(new SummarySettings(key) { SummaryType = SummaryType.Formula, Formula = formula, SummaryPositionColumn = positionColumn });
         }
 
         private new SummarySettings Add(SummarySettings summary)
@@ -346,18 +340,15 @@ namespace Infragistics.Win.UltraWinGrid
     /// <summary>A value computed over the rows of a band and shown below them.</summary>
     public class SummarySettings : KeyedSubObjectBase
     {
-        internal SummarySettings(UltraGridBand band, string key)
+        internal SummarySettings(string key)
         {
-            Band = band;
             Key = key;
         }
 
-        public UltraGridBand Band { get; }
-        public SummaryType SummaryType { get; set; }
+        internal SummaryType SummaryType { get; set; }
+        /// <summary>The column that the summary sums (SummaryType.Sum) and shows below.</summary>
+        internal UltraGridColumn SummaryPositionColumn { get; set; }
         public string Formula { get; set; }
-        public UltraGridColumn SourceColumn { get; set; }
-        public SummaryPosition SummaryPosition { get; set; }
-        public UltraGridColumn SummaryPositionColumn { get; set; }
         public string DisplayFormat { get; set; } = "{0}";
         public AppearanceBase Appearance { get; set; } = new Appearance();
         public SummaryDisplayAreas SummaryDisplayArea { get; set; }
@@ -366,27 +357,17 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The text that the summary shows for the given rows.</summary>
         internal string GetText(IList<UltraGridRow> rows)
         {
-            object value = SummaryType == SummaryType.Formula
-                ? new FormulaParser(Formula, rows).Evaluate()
-                : Aggregate(SummaryType, rows, SourceColumn.Key);
+            object value = SummaryType == SummaryType.Formula ? new FormulaParser(Formula, rows).Evaluate() : Sum(rows, SummaryPositionColumn.Key);
             return string.Format(DisplayFormat ?? "{0}", value);
         }
 
-        internal static object Aggregate(SummaryType type, IList<UltraGridRow> rows, string key)
+        internal static decimal Sum(IList<UltraGridRow> rows, string key)
         {
-            List<decimal> values = rows.Select(r => r.Cells[key].Value).Where(v => v != null && v != DBNull.Value).Select(v => Convert.ToDecimal(v)).ToList();
-            switch (type)
-            {
-                case SummaryType.Count: return values.Count;
-                case SummaryType.Average: return values.Count == 0 ? 0m : values.Average();
-                case SummaryType.Maximum: return values.Count == 0 ? 0m : values.Max();
-                case SummaryType.Minimum: return values.Count == 0 ? 0m : values.Min();
-                default: return values.Sum();
-            }
+            return rows.Select(r => r.Cells[key].Value).Where(v => v != null && v != DBNull.Value).Sum(v => Convert.ToDecimal(v));
         }
     }
 
-    /// <summary>Reads the summary formulas that the screens use: numbers, 'texts', + - * /, brackets and sum/avg/min/max/count( [column] ).</summary>
+    /// <summary>Reads the summary formulas that the screens use: numbers, 'texts', + - * /, brackets and sum( [column] ).</summary>
     internal class FormulaParser
     {
         private readonly string m_text;
@@ -459,24 +440,16 @@ namespace Infragistics.Win.UltraWinGrid
             }
             while (m_pos < m_text.Length && char.IsLetter(m_text[m_pos]))
                 m_pos++;
-            string name = m_text.Substring(start, m_pos - start).ToLowerInvariant();
+            string name = m_text.Substring(start, m_pos - start);
+            if (!name.Equals("sum", StringComparison.OrdinalIgnoreCase))
+                throw new FormatException("Unknown function '" + name + "' in formula " + m_text);
             Expect('(');
             Expect('[');
             int close = m_text.IndexOf(']', m_pos);
             string key = m_text.Substring(m_pos, close - m_pos).Trim();
             m_pos = close + 1;
             Expect(')');
-            SummaryType type;
-            switch (name)
-            {
-                case "sum": type = SummaryType.Sum; break;
-                case "avg": type = SummaryType.Average; break;
-                case "min": type = SummaryType.Minimum; break;
-                case "max": type = SummaryType.Maximum; break;
-                case "count": type = SummaryType.Count; break;
-                default: throw new FormatException("Unknown function " + name + " in formula " + m_text);
-            }
-            return Convert.ToDecimal(SummarySettings.Aggregate(type, m_rows, key));
+            return SummarySettings.Sum(m_rows, key);
         }
 
         private void Skip()
@@ -544,7 +517,7 @@ namespace Infragistics.Win.UltraWinGrid
             FilterConditions = new FilterConditionsCollection(this);
         }
 
-        public UltraGridColumn Column { get; }
+        internal UltraGridColumn Column { get; }
         public FilterConditionsCollection FilterConditions { get; }
 
         public void ClearFilterConditions()
@@ -569,25 +542,22 @@ namespace Infragistics.Win.UltraWinGrid
 
     public class FilterCondition
     {
-        public FilterCondition(FilterComparisionOperator comparisionOperator, object compareValue)
-        {
-            ComparisionOperator = comparisionOperator;
-            CompareValue = compareValue;
-        }
+        private readonly FilterComparisionOperator m_operator;
+        private readonly string m_value;
 
-        public FilterComparisionOperator ComparisionOperator { get; }
-        public object CompareValue { get; }
+        internal FilterCondition(FilterComparisionOperator comparisionOperator, object compareValue)
+        {
+            m_operator = comparisionOperator;
+            m_value = Convert.ToString(compareValue);
+        }
 
         internal bool Matches(string text)
         {
-            string value = Convert.ToString(CompareValue);
-            switch (ComparisionOperator)
+            switch (m_operator)
             {
-                case FilterComparisionOperator.Equals: return string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
-                case FilterComparisionOperator.NotEquals: return !string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
-                case FilterComparisionOperator.StartsWith: return text.StartsWith(value, StringComparison.OrdinalIgnoreCase);
-                case FilterComparisionOperator.EndsWith: return text.EndsWith(value, StringComparison.OrdinalIgnoreCase);
-                default: return text.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0;
+                case FilterComparisionOperator.Equals: return string.Equals(text, m_value, StringComparison.OrdinalIgnoreCase);
+                case FilterComparisionOperator.StartsWith: return text.StartsWith(m_value, StringComparison.OrdinalIgnoreCase);
+                default: return text.IndexOf(m_value, StringComparison.OrdinalIgnoreCase) >= 0;
             }
         }
     }

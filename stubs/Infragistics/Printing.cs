@@ -16,22 +16,16 @@ namespace Infragistics.Win.Printing
 
     public class PagePrintingEventArgs : CancelEventArgs
     {
-        public PagePrintingEventArgs(int pageNumber) { PageNumber = pageNumber; }
-        public int PageNumber { get; }
     }
 
     public class PageSetupDialogDisplayingEventArgs : CancelEventArgs
     {
-        public PageSetupDialogDisplayingEventArgs(PageSetupDialog dialog) { Dialog = dialog; }
-        public PageSetupDialog Dialog { get; }
     }
 
-    /// <summary>Text of a page section (header or footer of the print document).</summary>
+    /// <summary>Text of a page section (the footer of the print document).</summary>
     public class PageSection
     {
-        public string TextLeft { get; set; }
         public string TextCenter { get; set; }
-        public string TextRight { get; set; }
     }
 
     /// <summary>Shows the preview of a grid's print document; "Page setup" raises PageSetupDialogDisplaying.</summary>
@@ -62,7 +56,7 @@ namespace Infragistics.Win.Printing
         {
             using (PageSetupDialog dialog = new PageSetupDialog { Document = Document })
             {
-                PageSetupDialogDisplayingEventArgs e = new PageSetupDialogDisplayingEventArgs(dialog);
+                PageSetupDialogDisplayingEventArgs e = new PageSetupDialogDisplayingEventArgs();
                 PageSetupDialogDisplaying?.Invoke(this, e);
                 if (!e.Cancel && dialog.ShowDialog(preview) == DialogResult.OK)
                     preview.PrintPreviewControl.InvalidatePreview();
@@ -144,9 +138,8 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGrid Grid { get; set; }
         public int FitWidthToPages { get; set; }
-        public PageSection Header { get; } = new PageSection();
         public PageSection Footer { get; } = new PageSection();
-        public LogicalPageLayoutInfo DefaultLogicalPageLayoutInfo { get; } = new LogicalPageLayoutInfo();
+        internal LogicalPageLayoutInfo DefaultLogicalPageLayoutInfo { get; } = new LogicalPageLayoutInfo();
         public event PagePrintingEventHandler PagePrinting;
 
         protected override void OnBeginPrint(PrintEventArgs e)
@@ -160,7 +153,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             base.OnPrintPage(e);
             m_page++;
-            PagePrintingEventArgs printing = new PagePrintingEventArgs(m_page);
+            PagePrintingEventArgs printing = new PagePrintingEventArgs();
             PagePrinting?.Invoke(this, printing);
             if (printing.Cancel)
             {
@@ -170,7 +163,7 @@ namespace Infragistics.Win.UltraWinGrid
             Rectangle area = e.MarginBounds;
             LogicalPageLayoutInfo info = DefaultLogicalPageLayoutInfo;
             Font font = Grid.Font;
-            DrawSection(e.Graphics, info.PageHeader ?? Header.TextCenter, info.PageHeaderAppearance, font, new Rectangle(area.X, area.Y, area.Width, Math.Max(info.PageHeaderHeight, font.Height)));
+            DrawSection(e.Graphics, info.PageHeader, info.PageHeaderAppearance, font, new Rectangle(area.X, area.Y, area.Width, Math.Max(info.PageHeaderHeight, font.Height)));
             int footerHeight = Math.Max(info.PageFooterHeight, string.IsNullOrEmpty(info.PageFooter ?? Footer.TextCenter) ? 0 : font.Height);
             DrawSection(e.Graphics, info.PageFooter ?? Footer.TextCenter, info.PageFooterAppearance, font, new Rectangle(area.X, area.Bottom - footerHeight, area.Width, footerHeight));
 
@@ -203,9 +196,9 @@ namespace Infragistics.Win.UltraWinGrid
                 e.Graphics.DrawString(band.SummaryFooterCaption, font, Brushes.Black, area.X, y);
                 y += lineHeight;
             }
-            foreach (IGrouping<int, SummarySettings> line in band.Summaries.GroupBy(s => band.Summaries.Where(o => (o.SummaryPositionColumn ?? o.SourceColumn) == (s.SummaryPositionColumn ?? s.SourceColumn)).ToList().IndexOf(s)))
+            foreach (IGrouping<int, SummarySettings> line in band.Summaries.GroupBy(s => band.Summaries.Where(o => o.SummaryPositionColumn == s.SummaryPositionColumn).ToList().IndexOf(s)))
             {
-                List<string> texts = columns.Select(c => line.FirstOrDefault(s => (s.SummaryPositionColumn ?? s.SourceColumn) == c)?.GetText(rows) ?? "").ToList();
+                List<string> texts = columns.Select(c => line.FirstOrDefault(s => s.SummaryPositionColumn == c)?.GetText(rows) ?? "").ToList();
                 DrawLine(e.Graphics, texts, columns, widths, font, area.X, y);
                 y += lineHeight;
             }

@@ -57,7 +57,6 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private readonly UltraGrid m_grid;
         private readonly DataGridViewRow m_row;
-        private bool m_hidden;
 
         internal UltraGridRow(UltraGrid grid, DataGridViewRow row)
         {
@@ -66,8 +65,8 @@ namespace Infragistics.Win.UltraWinGrid
             Cells = new CellsCollection(this);
         }
 
-        public UltraGrid Grid { get { return m_grid; } }
-        public UltraGridBand Band { get { return m_grid.DisplayLayout.Bands[0]; } }
+        internal UltraGrid Grid { get { return m_grid; } }
+        internal UltraGridBand Band { get { return m_grid.DisplayLayout.Bands[0]; } }
         public CellsCollection Cells { get; }
         public int Index { get { return m_row.Index; } }
         public object ListObject { get { return m_row.DataBoundItem; } }
@@ -90,12 +89,6 @@ namespace Infragistics.Win.UltraWinGrid
             set { m_row.DividerHeight = value; }
         }
 
-        public bool Hidden
-        {
-            get { return m_hidden; }
-            set { m_hidden = value; m_grid.ApplyRowVisibility(); }
-        }
-
         public bool Selected
         {
             get { return m_row.Selected; }
@@ -113,13 +106,6 @@ namespace Infragistics.Win.UltraWinGrid
             m_grid.View.EndEdit();
             (ListObject as IEditableObject)?.EndEdit();
             m_grid.RowUpdated(Index);
-            return true;
-        }
-
-        /// <summary>Deletes the row from the data.</summary>
-        public bool Delete()
-        {
-            m_grid.View.Rows.RemoveAt(Index);
             return true;
         }
     }
@@ -148,7 +134,7 @@ namespace Infragistics.Win.UltraWinGrid
             return Exists(key);
         }
 
-        public UltraGridCell this[UltraGridColumn column]
+        internal UltraGridCell this[UltraGridColumn column]
         {
             get
             {

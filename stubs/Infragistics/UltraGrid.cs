@@ -200,7 +200,7 @@ namespace Infragistics.Win.UltraWinGrid
             return Rows.Where(r => m_view.Rows[r.Index].Visible).ToList();
         }
 
-        /// <summary>Shows the rows that are not hidden and pass the column filters of band 0.</summary>
+        /// <summary>Shows the rows that pass the column filters of band 0.</summary>
         internal void ApplyRowVisibility()
         {
             if (DisplayLayout.Bands.Count == 0)
@@ -209,7 +209,7 @@ namespace Infragistics.Win.UltraWinGrid
             foreach (UltraGridRow row in Rows)
             {
                 DataGridViewRow viewRow = m_view.Rows[row.Index];
-                bool visible = !row.Hidden && filters.Matches(row);
+                bool visible = filters.Matches(row);
                 if (viewRow.Visible == visible)
                     continue;
                 if (!visible && m_view.CurrentCell != null && m_view.CurrentCell.RowIndex == row.Index)
@@ -262,9 +262,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             if (column.Band.Index != 0 || !m_view.Columns.Contains(column.Key))
                 return column.Width;
-            DataGridViewAutoSizeColumnMode mode = (options & AutoResizeColumnWidthOptions.IncludeCells) == 0 || type == PerformAutoSizeType.None
-                ? DataGridViewAutoSizeColumnMode.ColumnHeader
-                : type == PerformAutoSizeType.VisibleRows ? DataGridViewAutoSizeColumnMode.DisplayedCells : DataGridViewAutoSizeColumnMode.AllCells;
+            DataGridViewAutoSizeColumnMode mode = type == PerformAutoSizeType.VisibleRows ? DataGridViewAutoSizeColumnMode.DisplayedCells : DataGridViewAutoSizeColumnMode.ColumnHeader;
             return m_view.Columns[column.Key].GetPreferredWidth(mode, true);
         }
         #endregion
@@ -411,7 +409,7 @@ namespace Infragistics.Win.UltraWinGrid
             bool rowSelectors = o.RowSelectors != DefaultableBoolean.False;
             if (m_view.RowHeadersVisible != rowSelectors)
                 m_view.RowHeadersVisible = rowSelectors;
-            bool addNew = o.AllowAddNew == AllowAddNew.Yes || o.AllowAddNew == AllowAddNew.FixedAddRowOnTop || o.AllowAddNew == AllowAddNew.FixedAddRowOnBottom;
+            bool addNew = o.AllowAddNew == AllowAddNew.Yes || o.AllowAddNew == AllowAddNew.FixedAddRowOnTop;
             if (m_view.AllowUserToAddRows != addNew)
                 m_view.AllowUserToAddRows = addNew;
             if (m_view.AllowUserToDeleteRows != (o.AllowDelete == DefaultableBoolean.True))
@@ -422,13 +420,13 @@ namespace Infragistics.Win.UltraWinGrid
             DataGridViewEditMode editMode = o.CellClickAction == CellClickAction.RowSelect ? DataGridViewEditMode.EditProgrammatically : DataGridViewEditMode.EditOnEnter;
             if (m_view.EditMode != editMode)
                 m_view.EditMode = editMode;
-            bool multiSelect = o.SelectTypeRow != SelectType.None && o.SelectTypeRow != SelectType.Single;
+            bool multiSelect = o.SelectTypeCell != SelectType.None;
             if (m_view.MultiSelect != multiSelect)
                 m_view.MultiSelect = multiSelect;
             DataGridViewAutoSizeColumnsMode fit = DisplayLayout.AutoFitStyle == AutoFitStyle.ResizeAllColumns ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
             if (m_view.AutoSizeColumnsMode != fit)
                 m_view.AutoSizeColumnsMode = fit;
-            ScrollBars scrollBars = DisplayLayout.Scrollbars == Scrollbars.None ? ScrollBars.None : DisplayLayout.Scrollbars == Scrollbars.Vertical ? ScrollBars.Vertical : DisplayLayout.Scrollbars == Scrollbars.Horizontal ? ScrollBars.Horizontal : ScrollBars.Both;
+            ScrollBars scrollBars = DisplayLayout.Scrollbars == Scrollbars.None ? ScrollBars.None : DisplayLayout.Scrollbars == Scrollbars.Vertical ? ScrollBars.Vertical : ScrollBars.Both;
             if (m_view.ScrollBars != scrollBars)
                 m_view.ScrollBars = scrollBars;
             if (DisplayLayout.Appearance.BackColor != Color.Empty && m_view.BackgroundColor != DisplayLayout.Appearance.BackColor)
@@ -466,7 +464,7 @@ namespace Infragistics.Win.UltraWinGrid
                 position++;
             }
 
-            int lines = band.Summaries.Count == 0 ? 0 : band.Summaries.GroupBy(s => s.SummaryPositionColumn ?? s.SourceColumn).Max(g => g.Count()) + (FooterCaption(band) == null ? 0 : 1);
+            int lines = band.Summaries.Count == 0 ? 0 : band.Summaries.GroupBy(s => s.SummaryPositionColumn).Max(g => g.Count()) + (FooterCaption(band) == null ? 0 : 1);
             int height = lines * (Font.Height + 4);
             if (m_footer.Visible != lines > 0)
                 m_footer.Visible = lines > 0;
@@ -557,7 +555,7 @@ namespace Infragistics.Win.UltraWinGrid
                 TextRenderer.DrawText(e.Graphics, FooterCaption(band), Font, new Point(2, 2), ForeColor);
                 top = lineHeight;
             }
-            foreach (IGrouping<UltraGridColumn, SummarySettings> group in band.Summaries.GroupBy(s => s.SummaryPositionColumn ?? s.SourceColumn))
+            foreach (IGrouping<UltraGridColumn, SummarySettings> group in band.Summaries.GroupBy(s => s.SummaryPositionColumn))
             {
                 if (group.Key == null || !m_view.Columns.Contains(group.Key.Key) || !m_view.Columns[group.Key.Key].Visible)
                     continue;
