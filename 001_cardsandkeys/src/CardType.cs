@@ -53,8 +53,8 @@ namespace cardsandkeys
         Kunden = 0x2C,
         EMPLOYEE = 0x2D,
         Paybox = 0x2E,
-        CryptoPay = 0x2F,
-        yn29 = 0x30,
+        CryptoPay = coinwaypay,
+        yn29 = 0x2F,
         CoinwayPay = coinwaypay,
         /// <summary>
         /// test and unknown sit well apart from the consecutive range that ends at ecredit, leaving
