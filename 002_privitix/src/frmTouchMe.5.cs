@@ -23,7 +23,7 @@ using Action = System.Action;
 using Color = System.Drawing.Color;
 using FastMember;
 using Font = System.Drawing.Font;
-using static privitix.classes.Messages;
+using TouchMe = privitix.classes.Messages.TouchMe;
 
 namespace privitix
 {

@@ -49,7 +49,7 @@ namespace privitix.classes
                         m_PDFPrintPaddingLeft = m_PDFPrintPaddingLeft - (int)XUnit.FromMillimeter(Convert.ToInt32((position[0].Replace("-", ""))));
                     else
                         m_PDFPrintPaddingLeft = (int)XUnit.FromMillimeter(Convert.ToInt32(position[0]));
-                    m_PDFPrintWidth = (int)PageSizeConverter.ToSize(PageSize.A4).ToSizeF().Width - m_PDFPrintPaddingLeft - m_PDFPrintPaddingRight;
+                    m_PDFPrintWidth = (int)PageSizeConverter.ToSize(PageSize.A4).Width - m_PDFPrintPaddingLeft - m_PDFPrintPaddingRight;
                     if (position[1].StartsWith("+"))
                         m_top = m_top + (double)XUnit.FromMillimeter(Convert.ToInt32((position[1].Replace("+", ""))));
                     else if (position[1].StartsWith("-"))
@@ -87,12 +87,12 @@ namespace privitix.classes
                     if ((printContentType == "<td/>" || printContentType == "<content/>") && !String.IsNullOrEmpty(printContent))
                     {
                         XPoint position = new XPoint(position_left, (int)m_top);
-                        XFont font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyle.Bold : XFontStyle.Regular);
+                        XFont font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                         XTextFormatterEx tf = new XTextFormatterEx(m_gfx);
                         int countparagraph;
                         double parawgraphheight;
                         XRect rect = new XRect(position.X, position.Y, printWidth, double.MaxValue);
-                        XBrush brush = new XSolidBrush(ColorTranslator.FromHtml(foreColor));
+                        XBrush brush = new XSolidBrush(XColor.FromArgb(ColorTranslator.FromHtml(foreColor).ToArgb()));
                         tf.PrepareDrawString(printContent, font, rect, out countparagraph, out parawgraphheight);
                         if (m_top + GlobalVars.Setting.PrintBottom + parawgraphheight > m_page.Height - GlobalVars.Setting.PDFPrintPaddingBottom)
                         {
@@ -119,13 +119,13 @@ namespace privitix.classes
                 m_previoustop = m_top;
                 if (backColor.ToLower() != "#ffffff")
                 {//draws a colored line with given width
-                    System.Drawing.Font font = new System.Drawing.Font(fontName, (float)fontSize,
-                        fontBold == 1 ? System.Drawing.FontStyle.Bold : System.Drawing.FontStyle.Regular);
+                    XFont font = new XFont(fontName, (float)fontSize,
+                        fontBold == 1 ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                     XSize fontsize = new XSize();
                     fontsize = m_gfx.MeasureString(printContent, font);
                     position_left = GetLeftPrintPosition(printWidth, printAlign);
-                    Pen p = new System.Drawing.Pen(System.Drawing.ColorTranslator.FromHtml(backColor), (int)fontsize.Height);
-                    m_gfx.DrawLine(p, new Point(position_left, (int)m_top), new Point(position_left + (int)System.Math.Floor(printWidth), (int)m_top));
+                    XPen p = new XPen(XColor.FromArgb(System.Drawing.ColorTranslator.FromHtml(backColor).ToArgb()), (int)fontsize.Height);
+                    m_gfx.DrawLine(p, new XPoint(position_left, (int)m_top), new XPoint(position_left + (int)System.Math.Floor(printWidth), (int)m_top));
                 }
                 if (printContentType == "<img/>")
                 {
@@ -135,7 +135,7 @@ namespace privitix.classes
                         Image image = Image.FromFile(printContent);
                         double imageWidthRel = printWidth / image.Width;
                         position_left = GetLeftPrintPosition(image.Width * imageWidthRel, printAlign);
-                        m_gfx.DrawImage(image, position_left, (int)m_top, (int)printWidth, (int)System.Math.Floor((image.Height * imageWidthRel)));
+                        m_gfx.DrawImage(ToXImage(image), position_left, (int)m_top, (int)printWidth, (int)System.Math.Floor((image.Height * imageWidthRel)));
                         if (m_maxlineheight < image.Height * imageWidthRel)
                             m_maxlineheight = (image.Height * imageWidthRel);
                     }
@@ -145,7 +145,7 @@ namespace privitix.classes
                     if ((printContentType == "<content/>" && (printContent == null || printContent.Length == 0)))
                     {
                         printContent = "X";
-                        var font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyle.Bold : XFontStyle.Regular);
+                        var font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                         XSize fontsize = new XSize();
                         fontsize = m_gfx.MeasureString("X", font);
                         if (m_maxlineheight < (int)fontsize.Height)
@@ -156,14 +156,14 @@ namespace privitix.classes
                         printContent = ReplacePrintTags(printContent);
                         if (printContent.Length > 0)
                         {
-                            XFont font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyle.Bold : XFontStyle.Regular);
+                            XFont font = new XFont(fontName, (float)fontSize, fontBold == 1 ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                             position_left = (int)GetLeftPrintPosition(printWidth, printAlign, (int)printWidth);
                             XPoint position = new XPoint(position_left, (int)m_top);
                             XTextFormatterEx tf = new XTextFormatterEx(m_gfx);
                             int countparagraph;
                             double parawgraphheight;
                             XRect rect = new XRect(position.X, position.Y, printWidth, double.MaxValue);
-                            XBrush brush = new XSolidBrush(ColorTranslator.FromHtml(foreColor));
+                            XBrush brush = new XSolidBrush(XColor.FromArgb(ColorTranslator.FromHtml(foreColor).ToArgb()));
                             tf.PrepareDrawString(printContent, font, rect, out countparagraph, out parawgraphheight);
                             if (parawgraphheight < 0)
                                 parawgraphheight = 100;
@@ -193,8 +193,8 @@ namespace privitix.classes
                     {//Draws a line
                         m_top = m_top + (int)(GlobalVars.Setting.PDFLineSpace / 2);
                         position_left = GetLeftPrintPosition(printWidth, printAlign);
-                        Pen p = new Pen(ColorTranslator.FromHtml(foreColor), (int)fontSize);
-                        m_gfx.DrawLine(p, new Point(position_left, (int)m_top), new Point(position_left + (int)System.Math.Floor(printWidth), (int)m_top));
+                        XPen p = new XPen(XColor.FromArgb(ColorTranslator.FromHtml(foreColor).ToArgb()), (int)fontSize);
+                        m_gfx.DrawLine(p, new XPoint(position_left, (int)m_top), new XPoint(position_left + (int)System.Math.Floor(printWidth), (int)m_top));
                         if (m_maxlineheight < (int)(GlobalVars.Setting.PDFLineSpace / 2) + (int)fontSize)
                             m_maxlineheight = (int)(GlobalVars.Setting.PDFLineSpace / 2) + (int)fontSize;
                     }
@@ -244,6 +244,17 @@ namespace privitix.classes
         {
             m_top = GlobalVars.Setting.PDFPrintPaddingTop;
         }
+        /// <summary>
+        /// PDFsharp 6 nimmt keine GDI-Bilder mehr an: das Bild wird als PNG übergeben.
+        /// </summary>
+        private static XImage ToXImage(Image image)
+        {
+            MemoryStream stream = new MemoryStream();
+            image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+            stream.Position = 0;
+            return XImage.FromStream(stream);
+        }
+
         private void DrawRKSVQRonPDF(int X, int Y, int Width)
         {
             if (GlobalVars.Setting.PrintQR && !Convert.IsDBNull(m_drheader["RKSVSignature"]))
@@ -252,8 +263,8 @@ namespace privitix.classes
                 QRcodewriter.Format = BarcodeFormat.QR_CODE;
                 QRcodewriter.Options.Height = Width;
                 QRcodewriter.Options.Width = Width;
-                XImage QRcode = XImage.FromGdiPlusImage(QRcodewriter.Write(m_drheader["RKSVSignature"].ToString()));
-                m_gfx.DrawImage(QRcode, new Point(X, Y));
+                XImage QRcode = ToXImage(QRcodewriter.Write(m_drheader["RKSVSignature"].ToString()));
+                m_gfx.DrawImage(QRcode, new XPoint(X, Y));
                 m_qrIsPrinted = true;
                 if (Width > 0)
                 {
@@ -261,7 +272,7 @@ namespace privitix.classes
                         + "\nFT-Nr:" + ReplaceValue("<FT_InvoiceNr/>")
                         + "\nFT-Datum:" + ReplaceValue("<FT_RecieptMoment/>");
 
-                    XFont font = new XFont(GlobalVars.Setting.PrintFontName, (float)GlobalVars.Setting.PrintFontSize, XFontStyle.Regular);
+                    XFont font = new XFont(GlobalVars.Setting.PrintFontName, (float)GlobalVars.Setting.PrintFontSize, XFontStyleEx.Regular);
 
                     int QRPosX = Width + m_PDFPrintPaddingLeft + 10;
                     XPoint position = new XPoint(QRPosX, (int)m_top + 20);
@@ -270,7 +281,7 @@ namespace privitix.classes
                     int countparagraph;
                     double parawgraphheight;
                     XRect rect = new XRect(position.X, position.Y, QRWidth, double.MaxValue);
-                    XBrush brush = new XSolidBrush(System.Drawing.Color.Black);
+                    XBrush brush = new XSolidBrush(XColors.Black);
                     tf.PrepareDrawString(kassenid, font, rect, out countparagraph, out parawgraphheight);
                     if (parawgraphheight < 0)
                         parawgraphheight = 100;

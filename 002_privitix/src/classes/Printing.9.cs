@@ -367,12 +367,15 @@ namespace privitix.classes
             m_PDFPrintPaddingLeft = GlobalVars.Setting.PDFPrintPaddingLeft;
             m_PDFPrintPaddingRight = GlobalVars.Setting.PDFPrintPaddingRight;
             // The usable width is the A4 width less the left and right padding from the settings.
-            m_PDFPrintWidth = (int)(PageSizeConverter.ToSize(PageSize.A4).ToSizeF().Width) - m_PDFPrintPaddingLeft - m_PDFPrintPaddingRight;
+            m_PDFPrintWidth = (int)(PageSizeConverter.ToSize(PageSize.A4).Width) - m_PDFPrintPaddingLeft - m_PDFPrintPaddingRight;
 
             m_PDFPrintPaddingTop = GlobalVars.Setting.PDFPrintPaddingTop;
             m_top = m_PDFPrintPaddingTop;
 
             m_PDFPrintPaddingBottom = GlobalVars.Setting.PDFPrintPaddingBottom;
+            // PDFsharp 6 findet Schriften nur über einen Font-Resolver; er wird einmal gesetzt.
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new PdfFontResolver();
             m_gfx = XGraphics.FromPdfPage(m_page);
 
             m_currentline = 0;
