@@ -39,7 +39,7 @@ namespace privitix.classes
                 }
                 catch (Exception ex)
                 {
-                    GlobalVars.Log.LogError(ex, "Billing.ClearCartDataBackup");
+                    Log.LogError(ex, "Billing.ClearCartDataBackup");
                 }
             });
         }
@@ -86,7 +86,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.RestoreTmpSaleData");
+                Log.LogError(ex, "Billing.RestoreTmpSaleData");
                 return false;
             }
         }
@@ -189,7 +189,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.SendZeroBillAsync");
+                Log.LogError(ex, "Billing.SendZeroBillAsync");
             }
         }
 
@@ -257,7 +257,7 @@ namespace privitix.classes
                 }
                 catch (Exception ex)
                 {
-                    GlobalVars.Log.LogError(ex, "Billing.CheckAndSetSignatureCardStateAsync");
+                    Log.LogError(ex, "Billing.CheckAndSetSignatureCardStateAsync");
                 }
             });
         }
@@ -445,7 +445,7 @@ namespace privitix.classes
                     if (sMsg.Length > 0)
                     {
                         ThrowBillingError("Fehler beim Senden an Schankanlage\n" + sMsg);
-                        GlobalVars.Log.LogError(sMsg, "Billing.SendToDispensingSystem", false);
+                        Log.LogError(sMsg, "Billing.SendToDispensingSystem", false);
                     }
                 }
 
@@ -453,7 +453,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.SendToDispensingSystem");
+                Log.LogError(ex, "Billing.SendToDispensingSystem");
                 // Connection and parse errors are logged but reported as success, so billing
                 // continues even when the dispensing system is unreachable.
                 return true;
@@ -559,7 +559,7 @@ namespace privitix.classes
                     if (sMsg.Length > 0)
                     {
                         ThrowBillingError(Resources.Error_SendingToDispensing + "\n" + sMsg);
-                        GlobalVars.Log.LogError(sMsg, "Billing.SendToDispensingSystemAsync", false);
+                        Log.LogError(sMsg, "Billing.SendToDispensingSystemAsync", false);
                     }
                 }
 
@@ -567,7 +567,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.SendToDispensingSystemAsync");
+                Log.LogError(ex, "Billing.SendToDispensingSystemAsync");
                 // Exceptions, such as connect failure or a bad IP, return true, so only a rejected
                 // command fails the sale. The socket is not disposed in this method.
                 return true;
@@ -695,7 +695,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.CreateBillFromStockCorrection");
+                Log.LogError(ex, "Billing.CreateBillFromStockCorrection");
                 MessageBox.Show(ex.Message, Resources.Error_Message + "Rechnung erstellen");
                 return ResultOk;
             }
@@ -726,7 +726,7 @@ namespace privitix.classes
             }
             catch (Exception ex)
             {
-                GlobalVars.Log.LogError(ex, "Billing.SaveAmountOnCard");
+                Log.LogError(ex, "Billing.SaveAmountOnCard");
             }
         }
 

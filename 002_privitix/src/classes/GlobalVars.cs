@@ -23,7 +23,7 @@ namespace privitix.classes
     /// Process-wide shared state for the till. Every member is static, so values set here are seen
     /// by all forms and threads without locking.
     /// </summary>
-    public static class GlobalVars
+    public static partial class GlobalVars
     {
         public const String SEND_LOCK_KEY = "TRANSFER_SEND_LOCK";
 
@@ -612,7 +612,44 @@ namespace privitix.classes
             RebateByCode = 1052,
             OpenDrawer = 1053,
 
-            Storno = 2002
+            Storno = 2002,
+
+            // Aktionen der alten Oberfläche (frmTouchMe)
+            Adjust = 3001,
+            BestellungAbbrechen = 3002,
+            Cancel = 3003,
+            CancelBill = 3004,
+            CardArtikel = 3005,
+            CardTest = 3006,
+            CardZuBuchen = 3007,
+            CashBook = 3008,
+            CashOut = 3009,
+            CompleteDataSync = 3010,
+            CyclUser = 3011,
+            EOD = 3012,
+            GoodsIn = 3013,
+            Gutschein = 3014,
+            Gutscheinkarte = 3015,
+            Lieferschein = 3016,
+            Logout = 3017,
+            Loss = 3018,
+            LossBruch = 3019,
+            LossChef = 3020,
+            LossEmployee = 3021,
+            LossInvite = 3022,
+            MyReport = 3023,
+            Pause = 3024,
+            PayImmediately = 3025,
+            PosExport = 3026,
+            PreOrder = 3027,
+            RebateVoucherCode = 3028,
+            RefreshData = 3029,
+            Report = 3030,
+            Serco = 3031,
+            StockTransport = 3032,
+            SyncData = 3033,
+            TischAbbuchen = 3034,
+            Trara = 3035
         }
 
         public enum TableButtonActions
@@ -715,6 +752,7 @@ namespace privitix.classes
 
         public enum DayCloseStatus 
         {
+            None = -30,
             NotStarted = -20,
             StockMustBeCorrected = -10,
             Started = 0,
@@ -1191,6 +1229,11 @@ namespace privitix.classes
         public static void ResetSettings()
         {
             m_setting = new Settings();
+        }
+
+        public static void NotifyMessage(String Message)
+        {
+            NotifyMessage(Message, 0, 3000);
         }
 
         /// <summary>

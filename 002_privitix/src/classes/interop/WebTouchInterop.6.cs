@@ -38,8 +38,8 @@ namespace privitix.classes.interop
                             GlobalVars.Billing.TableDescription = _tI.Description;
                         }
                     }
-                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("CloseModalDialog();changeScreen({0});", (int)vallania.classes.webtransfer.GlobalVars.GuiId.Selection)));
-                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("setButtonDescription('#billingButtons_{0}','Tisch {1}');", (int)vallania.classes.webtransfer.GlobalVars.BillingButtons.SelectionToPayed, GlobalVars.Billing.TableDescription)));
+                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("CloseModalDialog();changeScreen({0});", (int)GlobalVars.GuiId.Selection)));
+                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("setButtonDescription('#billingButtons_{0}','Tisch {1}');", (int)GlobalVars.BillingButtons.SelectionToPayed, GlobalVars.Billing.TableDescription)));
                     break;
                 case GlobalVars.TableButtonActions.WeiterMitTisch:
                     if (_currentAreaOnTableCustomerInfos != null) {
@@ -62,7 +62,7 @@ namespace privitix.classes.interop
                     }
 
                     SetCurrentCart();
-                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)vallania.classes.webtransfer.GlobalVars.GuiId.Billing)));
+                    RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)GlobalVars.GuiId.Billing)));
                     GetPaymentCategories();
                     break;
                 case GlobalVars.TableButtonActions.Liste:
@@ -145,7 +145,7 @@ namespace privitix.classes.interop
                                 SetCustomer();
                             }
 
-                            RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)vallania.classes.webtransfer.GlobalVars.GuiId.Billing)));
+                            RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)GlobalVars.GuiId.Billing)));
                             GetPaymentCategories();
 
                             break;
@@ -174,7 +174,7 @@ namespace privitix.classes.interop
                                 SetCustomer();
                             }
 
-                            RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)vallania.classes.webtransfer.GlobalVars.GuiId.Billing)));
+                            RunJavaScriptOnWebView.Invoke(this, new InteropEventArgs(string.Format("changeScreen({0});", (int)GlobalVars.GuiId.Billing)));
                             // Marks the bill as coming from a table booking.
                             GlobalVars.Billing.CurrentBillingMode = Billing.BillingMode.FromTableBooking;
                             GetPaymentCategories();
