@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace privitix
 {
-    public class SQLCommands
+    public partial class SQLCommands
     {
 
         /// <summary>

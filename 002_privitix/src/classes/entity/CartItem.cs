@@ -45,6 +45,13 @@ namespace privitix.classes.entity
 
         public List<CartItem> SideDishItems = new List<CartItem>();
 
+        /// <summary>
+        /// Hauptartikel einer Beilage; not serialized, the main item lists its side dishes itself
+        /// </summary>
+        [Grid(Hidden = true)]
+        [Newtonsoft.Json.JsonIgnore]
+        public CartItem ParentItem { get; set; }
+
         [Grid(Hidden = true)]
         [Newtonsoft.Json.JsonIgnore]
         public Billing.SoldCategory SoldCategory { get { return (Billing.SoldCategory)SoldCategoryId; } }
