@@ -93,7 +93,7 @@ namespace privitix.classes
 
         public bool CreateMonthlyZeroBill(bool ForceBill = false)
         {
-            if (!DataBase.ConnectionIsValid())
+            if (!GlobalVars.DataBase.ConnectionIsValid())
                 return false;
 
             // Without ForceBill, a monthly zero receipt is only made once the scheduled time has
@@ -126,7 +126,7 @@ namespace privitix.classes
                     sql = SQLCommand.CreateTryCatchBlock(sql);
                     // The result is converted only so that a non-numeric or null reply from the
                     // batch throws, which sends control to the catch block before signing.
-                    Convert.ToInt64(DataBase.ExecuteScalar(sql, DataBase.DatabaseType.LocaleDatabase));
+                    Convert.ToInt64(GlobalVars.DataBase.ExecuteScalar(sql, DataBase.DatabaseType.LocaleDatabase));
 
                     GlobalVars.Billing.LastSavedInvoiceNr = InvoiceNr;
 
@@ -161,7 +161,7 @@ namespace privitix.classes
                 }
                 finally
                 {
-                    DataBase.CloseConnections();
+                    GlobalVars.DataBase.CloseConnections();
                     Cursor.Current = Cursors.Default;
                     GlobalVars.Billing.RunningBill = false;
                     GlobalVars.Billing.CurrentBillingMode = Billing.BillingMode.Menu;
@@ -264,7 +264,7 @@ namespace privitix.classes
 
         public bool CreateZeroBill(ReceiptCase zeroType = ReceiptCase.Null)
         {
-            if (!DataBase.ConnectionIsValid())
+            if (!GlobalVars.DataBase.ConnectionIsValid())
             {
                 return false;
             }
@@ -315,7 +315,7 @@ namespace privitix.classes
                     sql += SQLCommand.InvoiceContactRequestNrs($"Nullbeleg { DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") }", DateTime.Now);
 
                     sql = SQLCommand.CreateTryCatchBlock(sql);
-                    Convert.ToInt64(DataBase.ExecuteScalar(sql, DataBase.DatabaseType.LocaleDatabase));
+                    Convert.ToInt64(GlobalVars.DataBase.ExecuteScalar(sql, DataBase.DatabaseType.LocaleDatabase));
 
                     GlobalVars.Billing.LastSavedInvoiceNr = InvoiceNr;
 
@@ -339,7 +339,7 @@ namespace privitix.classes
                 }
                 finally
                 {
-                    DataBase.CloseConnections();
+                    GlobalVars.DataBase.CloseConnections();
                     Cursor.Current = Cursors.Default;
                     GlobalVars.Billing.RunningBill = false;
                     GlobalVars.Billing.CurrentBillingMode = BillingMode.Menu;
@@ -674,7 +674,7 @@ namespace privitix.classes
                     sql.Append(SQLCommand.InvoiceContactRequestNrs(Resources.PrintInfo_DayClose, dbTime));
                     sql = new StringBuilder(SQLCommand.CreateTryCatchBlock(sql.ToString()));
 
-                    Convert.ToInt64(DataBase.ExecuteScalar(sql.ToString(), DataBase.DatabaseType.LocaleDatabase));
+                    Convert.ToInt64(GlobalVars.DataBase.ExecuteScalar(sql.ToString(), DataBase.DatabaseType.LocaleDatabase));
                     LastSavedInvoiceNr = InvoiceNr;
 
                     Sign(InvoiceNr, dbTime);

@@ -364,7 +364,7 @@ namespace privitix.classes
             // Local printing happens only when the print server did not accept the job. It also
             // requires either a mobile host, no production printer restriction, or this printer
             // being in the user's upper-case list.
-            if (!sentToPrintServer && (GlobalVars.Setting.IsMobileHost || !Printing.UserSettings.ProductionPrinters.Any() || Printing.UserSettings.ProductionPrinters.Contains(Printer.ToUpper())))
+            if (!sentToPrintServer && (GlobalVars.Setting.IsMobileHost || !UserSettings.ProductionPrinters.Any() || UserSettings.ProductionPrinters.Contains(Printer.ToUpper())))
             {
               m_printpos.DocumentName = "Produktion";
               m_top = GlobalVars.Setting.PrintTop;

@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Diagnostics;
-using System.Drawing;
 using System.Drawing.Text;
 using System.Globalization;
 using System.IO;
@@ -69,6 +68,11 @@ namespace privitix.classes
             return Value.ToString(CultureInfo.InvariantCulture);
         }
 
+        public static string SQLNumber(this double Value)
+        {
+            return Value.ToString(CultureInfo.InvariantCulture);
+        }
+
         /// <summary>
         /// Datum als SQL-Zeichenkette im ISO-Format, unabhängig von der Spracheinstellung des
         /// Servers, z.B. '2024-03-01T14:05:00'
@@ -91,16 +95,17 @@ namespace privitix.classes
 
         #region Meldungen
         /// <summary>
-        /// Zeigt eine Meldung im Meldungsfenster der Kasse. Fehler und Warnungen erscheinen rot,
-        /// sonst orange; die Knöpfe erscheinen erst nach minDisplaySeconds Sekunden.
+        /// Zeigt eine Meldung im Meldungsfenster der Kasse, mit a_bForceTop über allen Fenstern.
+        /// Die Knöpfe erscheinen erst nach minDisplaySeconds Sekunden; nach maxDisplaySeconds
+        /// Sekunden schließt die Meldung von selbst mit dem Ergebnis defaultResult.
         /// </summary>
-        public static DialogResult ShowMessage(string Message, string Title = "", MessageBoxButtons Buttons = MessageBoxButtons.OK, bool IsError = false, int minDisplaySeconds = 0)
+        public static DialogResult ShowMessage(string Message, string Title = "", MessageBoxButtons Buttons = MessageBoxButtons.OK, bool a_bForceTop = false, int minDisplaySeconds = 0, int maxDisplaySeconds = 0, DialogResult defaultResult = DialogResult.None)
         {
             // Aufrufe aus Hintergrund-Threads werden im UI-Thread des ersten Fensters gezeigt.
             Form mainForm = Application.OpenForms.Cast<Form>().FirstOrDefault();
             if (mainForm != null && mainForm.InvokeRequired)
             {
-                return (DialogResult)mainForm.Invoke(new Func<DialogResult>(() => ShowMessage(Message, Title, Buttons, IsError, minDisplaySeconds)));
+                return (DialogResult)mainForm.Invoke(new Func<DialogResult>(() => ShowMessage(Message, Title, Buttons, a_bForceTop, minDisplaySeconds, maxDisplaySeconds, defaultResult)));
             }
 
             using (frmMessageBox form = new frmMessageBox())
@@ -109,9 +114,9 @@ namespace privitix.classes
                 form.TitleText = Title ?? string.Empty;
                 form.Buttons = Buttons;
                 form.MinDuration = minDisplaySeconds;
-                if (IsError)
-                    form.BackgroundColor = Color.Maroon;
-                form.TopMost = true;
+                form.MaxDuration = maxDisplaySeconds;
+                form.Result = defaultResult;
+                form.TopMost = a_bForceTop;
                 form.ShowDialog();
                 return form.Result;
             }
