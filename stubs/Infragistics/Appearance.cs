@@ -138,7 +138,7 @@ namespace Infragistics.Win
         public ValueListItem Add(object dataValue, string displayText)
         {
             ValueListItem item = new ValueListItem { DataValue = dataValue, DisplayText = displayText };
-            Add(item);
+            base.Add(item);
             return item;
         }
     }

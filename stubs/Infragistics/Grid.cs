@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -93,6 +94,12 @@ namespace Infragistics.Win.UltraWinGrid
             set { m_dataMember = value ?? ""; DataBind(); }
         }
 
+        /// <summary>The member that the grid shows: a DataSet without a data member shows its first table.</summary>
+        internal string BoundMember
+        {
+            get { return m_dataMember.Length == 0 && m_dataSource is DataSet set && set.Tables.Count > 0 ? set.Tables[0].TableName : m_dataMember; }
+        }
+
         /// <summary>The list that the grid shows, or null while the source and member don't fit.</summary>
         internal IList List
         {
@@ -100,7 +107,7 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 try
                 {
-                    return m_dataSource == null ? null : ListBindingHelper.GetList(m_dataSource, m_dataMember) as IList;
+                    return m_dataSource == null ? null : ListBindingHelper.GetList(m_dataSource, BoundMember) as IList;
                 }
                 catch (ArgumentException)
                 {
@@ -118,7 +125,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (DisplayLayout.Bands.Count == 0)
                 DisplayLayout.Bands.Add(new UltraGridBand("", -1));
             UltraGridBand band = DisplayLayout.Bands[0];
-            band.Key = m_dataMember.Length > 0 ? m_dataMember : ListBindingHelper.GetListName(list, null);
+            band.Key = BoundMember.Length > 0 ? BoundMember : ListBindingHelper.GetListName(list, null);
             ReadBand(band, list, new List<PropertyDescriptor>());
             InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
         }
@@ -156,6 +163,21 @@ namespace Infragistics.Win.UltraWinGrid
         internal string DisplayMember
         {
             get { return DisplayLayout.Bands[0].Columns.FirstOrDefault(c => !c.Hidden)?.Key ?? ValueMember; }
+        }
+
+        /// <summary>The text of the list item with the given value, or null when no item has it.</summary>
+        internal string DisplayText(object value)
+        {
+            IList list = List;
+            if (list == null || DisplayLayout.Bands.Count == 0)
+                return null;
+            PropertyDescriptorCollection properties = ListBindingHelper.GetListItemProperties(list);
+            PropertyDescriptor valueProperty = properties[ValueMember];
+            PropertyDescriptor displayProperty = properties[DisplayMember];
+            foreach (object item in list)
+                if (Convert.ToString(valueProperty.GetValue(item)) == Convert.ToString(value))
+                    return Convert.ToString(displayProperty.GetValue(item));
+            return null;
         }
     }
 }

@@ -502,10 +502,15 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>True when the row meets the conditions of every column.</summary>
-        internal bool Matches(UltraGridRow row)
+        internal bool Active
         {
-            return m_filters.Values.All(f => f.Matches(row));
+            get { return m_filters.Values.Any(f => f.FilterConditions.Count > 0); }
+        }
+
+        /// <summary>True when the item of the data meets the conditions of every column.</summary>
+        internal bool Matches(object item)
+        {
+            return m_filters.Values.All(f => f.Matches(item));
         }
     }
 
@@ -525,18 +530,18 @@ namespace Infragistics.Win.UltraWinGrid
             FilterConditions.Clear();
         }
 
-        /// <summary>A row passes when any condition holds (texts compared without case).</summary>
-        internal bool Matches(UltraGridRow row)
+        /// <summary>An item passes when any condition holds for its value (texts compared without case).</summary>
+        internal bool Matches(object item)
         {
-            if (FilterConditions.Count == 0)
+            if (FilterConditions.Count == 0 || Column.Property == null)
                 return true;
-            string text = Convert.ToString(row.Cells[Column.Key].Value);
+            string text = Convert.ToString(Column.Property.GetValue(item));
             return FilterConditions.Any(c => c.Matches(text));
         }
 
         internal void Changed()
         {
-            (Column.Band.Layout?.Grid as UltraGrid)?.ApplyRowVisibility();
+            (Column.Band.Layout?.Grid as UltraGrid)?.ApplyFilters();
         }
     }
 

@@ -179,7 +179,7 @@ namespace Infragistics.Win.UltraWinGrid
             y += lineHeight;
             e.Graphics.DrawLine(Pens.Black, area.X, y - 2, area.Right, y - 2);
 
-            List<UltraGridRow> rows = Grid.VisibleRows();
+            List<UltraGridRow> rows = Grid.Rows.ToList();
             while (m_nextRow < rows.Count && y <= bottom)
             {
                 UltraGridRow row = rows[m_nextRow++];

@@ -38,7 +38,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The rows that the column filters let through.</summary>
         public UltraGridRow[] GetFilteredInNonGroupByRows()
         {
-            return this.Where(r => Band.ColumnFilters.Matches(r)).ToArray();
+            return this.Where(r => !r.IsFilteredOut).ToArray();
         }
 
         public IEnumerator<UltraGridRow> GetEnumerator()
@@ -74,7 +74,7 @@ namespace Infragistics.Win.UltraWinGrid
         public Activation Activation { get; set; }
         public bool Expanded { get; set; }
         public int RowSpacingBefore { get; set; }
-        public bool IsFilteredOut { get { return !Band.ColumnFilters.Matches(this); } }
+        public bool IsFilteredOut { get { return !Band.ColumnFilters.Matches(ListObject); } }
 
         public int Height
         {

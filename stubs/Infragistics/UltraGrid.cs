@@ -29,8 +29,9 @@ namespace Infragistics.Win.UltraWinGrid
             Controls.Add(m_footer);
             Rows = new RowsCollection(this);
 
-            m_view.DataBindingComplete += (s, e) => { InitializeRows(); ApplyRowVisibility(); };
+            m_view.DataBindingComplete += (s, e) => InitializeRows();
             m_view.RowsAdded += (s, e) => InitializeRows();
+            // a value that a drop-down list lacks shows as it is, with no message box for each cell
             m_view.DataError += (s, e) => e.ThrowException = false;
             m_view.CurrentCellChanged += View_CurrentCellChanged;
             m_view.CellClick += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex >= 0) ClickCell?.Invoke(this, new ClickCellEventArgs(GetCell(e.RowIndex, e.ColumnIndex))); };
@@ -76,7 +77,8 @@ namespace Infragistics.Win.UltraWinGrid
             get { return m_view.CurrentCell == null ? null : GetRow(m_view.CurrentCell.RowIndex); }
             set
             {
-                DataGridViewColumn first = m_view.Columns.GetFirstColumn(DataGridViewElementStates.Visible);
+                ApplyLayout();
+                DataGridViewColumn first = m_view.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).FirstOrDefault();
                 m_view.CurrentCell = value == null || first == null ? null : m_view.Rows[value.Index].Cells[first.Index];
             }
         }
@@ -99,11 +101,12 @@ namespace Infragistics.Win.UltraWinGrid
         {
             base.DataBind();
             IList list = List;
-            m_view.DataSource = null;
+            (m_view.DataSource as FilteredList)?.Detach();
+            Rebind(null, "");
             if (list != null)
             {
-                m_view.DataMember = DataMember;
-                m_view.DataSource = DataSource;
+                Rebind(DataSource, BoundMember);
+                ApplyFilters();
             }
             ApplyLayout();
         }
@@ -111,7 +114,8 @@ namespace Infragistics.Win.UltraWinGrid
         public override void ResetDisplayLayout()
         {
             base.ResetDisplayLayout();
-            m_view.DataSource = null;
+            (m_view.DataSource as FilteredList)?.Detach();
+            Rebind(null, "");
             m_view.Columns.Clear();
         }
 
@@ -195,34 +199,57 @@ namespace Infragistics.Win.UltraWinGrid
                 GetRow(i);
         }
 
-        internal List<UltraGridRow> VisibleRows()
+        /// <summary>Binds the view anew: the current cell goes first, as its column may go with the old binding; the member
+        /// follows the source (Mono's view makes no columns when the member comes first).</summary>
+        private void Rebind(object dataSource, string dataMember)
         {
-            return Rows.Where(r => m_view.Rows[r.Index].Visible).ToList();
+            m_view.CurrentCell = null;
+            m_view.DataSource = null;
+            m_view.DataMember = "";
+            m_view.DataSource = dataSource;
+            m_view.DataMember = dataMember;
         }
 
-        /// <summary>Shows the rows that pass the column filters of band 0.</summary>
-        internal void ApplyRowVisibility()
+        /// <summary>The list of the data as the view got it (before filtering).</summary>
+        private IList SourceList
         {
-            if (DisplayLayout.Bands.Count == 0)
+            get
+            {
+                if (m_view.DataSource is FilteredList filtered)
+                    return filtered.Source;
+                return m_view.BindingContext != null && m_view.DataSource != null ? ((CurrencyManager)m_view.BindingContext[m_view.DataSource, m_view.DataMember]).List : List;
+            }
+        }
+
+        /// <summary>
+        /// While column filters are set, the view shows a list of the items that pass them (a bound
+        /// view can't hide the row at its currency position); without filters it shows the data itself.
+        /// </summary>
+        internal void ApplyFilters()
+        {
+            if (DisplayLayout.Bands.Count == 0 || m_view.DataSource == null)
                 return;
             ColumnFiltersCollection filters = DisplayLayout.Bands[0].ColumnFilters;
-            foreach (UltraGridRow row in Rows)
+            FilteredList filtered = m_view.DataSource as FilteredList;
+            if (!filters.Active)
             {
-                DataGridViewRow viewRow = m_view.Rows[row.Index];
-                bool visible = filters.Matches(row);
-                if (viewRow.Visible == visible)
-                    continue;
-                if (!visible && m_view.CurrentCell != null && m_view.CurrentCell.RowIndex == row.Index)
-                    m_view.CurrentCell = null;
-                viewRow.Visible = visible;
+                if (filtered != null)
+                {
+                    filtered.Detach();
+                    Rebind(DataSource, BoundMember);
+                }
             }
+            else if (filtered != null)
+                filtered.Fill();
+            else
+                Rebind(new FilteredList(SourceList, filters.Matches), "");
             m_footer.Invalidate();
         }
 
         /// <summary>Sorts the list behind band 0 by its sorted columns, where the list can sort.</summary>
         internal void ApplySort(UltraGridBand band)
         {
-            IBindingList list = List as IBindingList;
+            IBindingList list = SourceList as IBindingList;
             if (band.Index != 0 || list == null || !list.SupportsSorting)
                 return;
             List<ListSortDescription> sorts = band.SortedColumns.Where(c => c.Property != null)
@@ -334,14 +361,12 @@ namespace Infragistics.Win.UltraWinGrid
             Apply(e.CellStyle, cell.Row.Appearance, false);
             Apply(e.CellStyle, cell.Appearance, false);
             Apply(e.CellStyle, o.ActiveRowAppearance, true);
-            if (cell.Column.ValueList != null)
+            string text = cell.Column.ValueList != null ? cell.Column.ValueList.ValueListItems.Find(i => Convert.ToString(i.DataValue) == Convert.ToString(e.Value))?.DisplayText
+                : cell.Column.EditorComponent?.DisplayText(e.Value);
+            if (text != null)
             {
-                ValueListItem item = cell.Column.ValueList.ValueListItems.Find(i => Equals(Convert.ToString(i.DataValue), Convert.ToString(e.Value)));
-                if (item != null)
-                {
-                    e.Value = item.DisplayText;
-                    e.FormattingApplied = true;
-                }
+                e.Value = text;
+                e.FormattingApplied = true;
             }
         }
 
@@ -547,7 +572,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (DisplayLayout.Bands.Count == 0)
                 return;
             UltraGridBand band = DisplayLayout.Bands[0];
-            List<UltraGridRow> rows = VisibleRows();
+            List<UltraGridRow> rows = Rows.ToList();
             int lineHeight = Font.Height + 4;
             int top = 0;
             if (FooterCaption(band) != null)
@@ -574,6 +599,57 @@ namespace Infragistics.Win.UltraWinGrid
         }
         #endregion
 
+        /// <summary>The items of a list that pass the column filters, in the list's order; refilled when items come or go.</summary>
+        private class FilteredList : BindingList<object>, ITypedList
+        {
+            private readonly Func<object, bool> m_passes;
+
+            public FilteredList(IList source, Func<object, bool> passes)
+            {
+                Source = source;
+                m_passes = passes;
+                AllowNew = false;
+                Fill();
+                if (source is IBindingList changing)
+                    changing.ListChanged += Source_ListChanged;
+            }
+
+            public IList Source { get; }
+
+            public void Fill()
+            {
+                RaiseListChangedEvents = false;
+                Clear();
+                foreach (object item in Source)
+                    if (m_passes(item))
+                        Add(item);
+                RaiseListChangedEvents = true;
+                ResetBindings();
+            }
+
+            public void Detach()
+            {
+                if (Source is IBindingList changing)
+                    changing.ListChanged -= Source_ListChanged;
+            }
+
+            private void Source_ListChanged(object sender, ListChangedEventArgs e)
+            {
+                if (e.ListChangedType != ListChangedType.ItemChanged)
+                    Fill();
+            }
+
+            public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+            {
+                return ListBindingHelper.GetListItemProperties(Source, listAccessors);
+            }
+
+            public string GetListName(PropertyDescriptor[] listAccessors)
+            {
+                return ListBindingHelper.GetListName(Source, listAccessors);
+            }
+        }
+
         /// <summary>The DataGridView that shows the grid; it brings itself in line with the layout before it paints.</summary>
         private class GridView : DataGridView
         {
@@ -589,6 +665,13 @@ namespace Infragistics.Win.UltraWinGrid
                 m_owner.ApplyLayout();
                 base.OnPaint(e);
                 m_owner.m_footer.Invalidate();
+            }
+
+            /// <summary>After its list is reset, Mono's view may leave a current cell without a column; leaving that cell has nothing to do.</summary>
+            protected override void OnCellLeave(DataGridViewCellEventArgs e)
+            {
+                if (e.ColumnIndex >= 0 && e.RowIndex >= 0 && e.RowIndex < Rows.Count)
+                    base.OnCellLeave(e);
             }
         }
     }
