@@ -840,6 +840,8 @@ namespace privitix.classes
                 actions.Add(GlobalVars.ButtonActions.Tisch);
                 actions.Add(GlobalVars.ButtonActions.OffeneTische);
             }
+            if (GlobalVars.Setting.DefaultTable != 0)
+                actions.Add(GlobalVars.ButtonActions.StandardTisch);
             if (GlobalVars.Setting.ShowButtonCustomers)
                 actions.Add(GlobalVars.ButtonActions.Kunden);
             if (GlobalVars.Setting.ShowButtonMessages)
@@ -850,6 +852,13 @@ namespace privitix.classes
                 actions.Add(GlobalVars.ButtonActions.PrintSeparatorLine);
             if (GlobalVars.Setting.RebateByCode)
                 actions.Add(GlobalVars.ButtonActions.RebateByCode);
+            if (GlobalVars.Setting.VoucherProductId != 0)
+            {
+                actions.Add(GlobalVars.ButtonActions.CreateVoucher);
+                actions.Add(GlobalVars.ButtonActions.GetVoucherInfo);
+            }
+            if (GlobalVars.Setting.Scaling)
+                actions.Add(GlobalVars.ButtonActions.Tara);
             actions.Add(GlobalVars.ButtonActions.Weiteres);
             actions.Add(GlobalVars.ButtonActions.Abbruch);
             if (GlobalVars.Setting.HasExpressPayment)
