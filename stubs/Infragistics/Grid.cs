@@ -116,18 +116,30 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>Reads the fields of the data into the bands (child relations become child bands) and raises InitializeLayout.</summary>
+        /// <summary>Reads the fields of the data into the bands and raises InitializeLayout.</summary>
         public virtual void DataBind()
+        {
+            if (ReadBands())
+                OnInitializeLayout();
+        }
+
+        protected void OnInitializeLayout()
+        {
+            InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
+        }
+
+        /// <summary>Reads the fields of the data into the bands (child relations become child bands); false while there is no data.</summary>
+        protected bool ReadBands()
         {
             IList list = List;
             if (list == null)
-                return;
+                return false;
             if (DisplayLayout.Bands.Count == 0)
                 DisplayLayout.Bands.Add(new UltraGridBand("", -1));
             UltraGridBand band = DisplayLayout.Bands[0];
             band.Key = BoundMember.Length > 0 ? BoundMember : ListBindingHelper.GetListName(list, null);
             ReadBand(band, list, new List<PropertyDescriptor>());
-            InitializeLayout?.Invoke(this, new InitializeLayoutEventArgs(DisplayLayout));
+            return true;
         }
 
         private void ReadBand(UltraGridBand band, IList list, List<PropertyDescriptor> path)

@@ -19,6 +19,7 @@ namespace Infragistics.Win.UltraWinGrid
         private int m_activeRowIndex = -1;
         private bool m_rowChanged;
         private bool m_initializingRow;
+        private bool m_binding;
 
         public UltraGrid()
         {
@@ -29,8 +30,8 @@ namespace Infragistics.Win.UltraWinGrid
             Controls.Add(m_footer);
             Rows = new RowsCollection(this);
 
-            m_view.DataBindingComplete += (s, e) => InitializeRows();
-            m_view.RowsAdded += (s, e) => InitializeRows();
+            m_view.DataBindingComplete += (s, e) => { if (!m_binding) InitializeRows(); };
+            m_view.RowsAdded += (s, e) => { if (!m_binding) InitializeRows(); };
             // a value that a drop-down list lacks shows as it is, with no message box for each cell
             m_view.DataError += (s, e) => e.ThrowException = false;
             m_view.CurrentCellChanged += View_CurrentCellChanged;
@@ -97,18 +98,28 @@ namespace Infragistics.Win.UltraWinGrid
                 m_view.EndEdit();
         }
 
+        /// <summary>Binds the view to the data, raises InitializeLayout (the rows are there, not yet initialized), then InitializeRow.</summary>
         public override void DataBind()
         {
-            base.DataBind();
-            IList list = List;
             (m_view.DataSource as FilteredList)?.Detach();
-            Rebind(null, "");
-            if (list != null)
+            bool bound = ReadBands();
+            m_binding = true;
+            try
             {
-                Rebind(DataSource, BoundMember);
-                ApplyFilters();
+                Rebind(null, "");
+                if (bound)
+                    Rebind(DataSource, BoundMember);
             }
+            finally
+            {
+                m_binding = false;
+            }
+            if (!bound)
+                return;
+            OnInitializeLayout();
             ApplyLayout();
+            ApplyFilters();
+            InitializeRows();
         }
 
         public override void ResetDisplayLayout()
@@ -138,6 +149,13 @@ namespace Infragistics.Win.UltraWinGrid
             return !e.Cancel;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                (m_view.DataSource as FilteredList)?.Detach();
+            base.Dispose(disposing);
+        }
+
         void ISupportInitialize.BeginInit()
         {
             ((ISupportInitialize)m_view).BeginInit();
@@ -149,13 +167,15 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         #region Rows and cells
-        /// <summary>The row object of a view row; made (and InitializeRow raised) on first use.</summary>
+        /// <summary>The row object of a view row; made (and InitializeRow raised) on first use after binding.</summary>
         internal UltraGridRow GetRow(int index)
         {
             DataGridViewRow viewRow = m_view.Rows[index];
             if (viewRow.Tag is UltraGridRow row)
                 return row;
             row = new UltraGridRow(this, viewRow);
+            if (m_binding)
+                return row;
             viewRow.Tag = row;
             RaiseInitializeRow(row, false);
             return row;
