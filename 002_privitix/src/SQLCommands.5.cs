@@ -452,7 +452,7 @@ AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;"
         public string DeleteTodoBoardTableItems(int TableId)
         {
             // Removes only zero-priced items of the to-do board status for the table.
-            return "DELETE dbo.tOpenTables WHERE  ID_Table=" + TableId + " AND ID_BookingStatus=" + (int)BookingStatus.Open_changable_from_TODO_board + " AND spprice=0;";
+            return "DELETE dbo.tOpenTables WHERE  ID_Table=" + TableId + " AND ID_BookingStatus=" + (int)Billing.BookingStatus.Open_changable_from_TODO_board + " AND spprice=0;";
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;"
         /// </summary>
         public string DeleteTodoBoardCustomerItems(int CustomerId)
         {
-            return "DELETE dbo.tOpenTables WHERE  ID_Contact=" + CustomerId + " AND ID_BookingStatus=" + (int)BookingStatus.Open_changable_from_TODO_board + " AND spprice=0;";
+            return "DELETE dbo.tOpenTables WHERE  ID_Contact=" + CustomerId + " AND ID_BookingStatus=" + (int)Billing.BookingStatus.Open_changable_from_TODO_board + " AND spprice=0;";
         }
 
         /// <summary>

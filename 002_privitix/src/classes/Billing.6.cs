@@ -35,7 +35,9 @@ namespace privitix.classes
         public enum BookingStatus
         {
             Classic = 0,
-            TodoBoardOnly = 91
+            TodoBoardOnly = 91,
+            CanceledPaid = 92,
+            Open_changable_from_TODO_board = 93
 
         }
 
@@ -59,6 +61,7 @@ namespace privitix.classes
             Bruch = 10,
             Mitarbeiter = 20,
             Einladung = 30,
+            Invitation = Einladung,
             Chef = 40,
             Storno = 90,
             Sofortstorno = 91,

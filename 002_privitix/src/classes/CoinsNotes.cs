@@ -101,6 +101,27 @@ namespace privitix.classes
             return m_dsusersetting.Tables[0];
         }
 
+        /// <summary>
+        /// The coin and note settings as a new table (CoinCategory, Description, Value,
+        /// BankTransfer), for the caller to add its counting columns to
+        /// </summary>
+        public DataTable CoinsNotesSettingData
+        {
+            get
+            {
+                DataTable coins = new DataTable("Coins");
+                coins.Columns.Add("CoinCategory", typeof(string));
+                coins.Columns.Add("Description", typeof(string));
+                coins.Columns.Add("Value", typeof(decimal));
+                coins.Columns.Add("BankTransfer", typeof(bool));
+                foreach (CoinNote coinNote in CoinsNotesData)
+                {
+                    coins.Rows.Add(coinNote.CoinCategory, coinNote.Description, coinNote.Value, coinNote.BankTransfer);
+                }
+                return coins;
+            }
+        }
+
         public string CoinsConfigPath
         {
             get

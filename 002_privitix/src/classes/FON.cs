@@ -25,6 +25,21 @@ namespace privitix.classes
 		// - Timeout Value for FON Request
 		public const Int32 FON_TIME_OUT = 30000;
 
+		/// <summary>
+		/// Zustand der Signatureinheit als Bits, wie Billing.ZeroBillRequired ihn hält (niedriges
+		/// Byte des fiskaltrust-Belegstatus); Ok ist kein Bit gesetzt.
+		/// </summary>
+		public enum FONStatus : long
+		{
+			Ok = 0,
+			TemporaererAusfall = 0x02,
+			Ausfall = 0x04,
+			NacherfassungAktiv = 0x08,
+			Monatsbericht = 0x10,
+			Jahresbericht = 0x20,
+			Nullbeleg = 0x40
+		}
+
 		// - Return Code FON request
 		private Int32 _resultCode;
 		// - ResultMessage from FON request

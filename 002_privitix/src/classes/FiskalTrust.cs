@@ -554,6 +554,7 @@ namespace privitix.classes
             OK = 0,
             NoReaderFound = 1,
             NoCardFound = 2,
+            TestsuccessFull = 3,
             ServiceNotRunning = 99
         }
 

@@ -31,7 +31,7 @@ namespace privitix.classes
         private static string VOUCHER_FILE_NAME = "Voucher_yyyyMMdd.log";
         private const int ERRORCATEGORY = 99;
 
-        public enum EventType { PrintTableInfo = 1, MobileTableInfo = 2, OpenDrawer = 3 };
+        public enum EventType { PrintTableInfo = 1, MobileTableInfo = 2, OpenDrawer = 3, PrintTable = 4 };
 
         public static void Setup()
         {

@@ -13,6 +13,7 @@ namespace privitix.classes.entity
         public enum TypeOfMessage
         {
             Info = 0,
+            Information = Info,
             Warning = 1,
             Error = 2,
             Task = 3,

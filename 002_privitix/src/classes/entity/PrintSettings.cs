@@ -73,6 +73,54 @@ public class PrintSettings
         Footer = 70
     }
 
+    /// <summary>
+    /// Sections of the table and production prints, on the ID_PrintSection numbers of PrintSection
+    /// </summary>
+    public enum Sections
+    {
+        Header = PrintSection.Header,
+        Course = PrintSection.Grouping,
+        ItemHeader = PrintSection.DetailDescription,
+        ProductHeader = PrintSection.DetailDescription,
+        Detail = PrintSection.Details,
+        Summary = PrintSection.Summary,
+        Footer = PrintSection.Footer
+    }
+
+    /// <summary>
+    /// Areas of the stock and delivery documents, on the ID_PrintSection numbers of PrintSection
+    /// </summary>
+    public enum PrintArea
+    {
+        Info = PrintSection.Header,
+        InfoExtend = PrintSection.Customer,
+        StockGroupText = PrintSection.Grouping,
+        PositionContent = PrintSection.Details,
+        InfoLeft = PrintSection.Summary,
+        Legend = PrintSection.Footer
+    }
+
+    /// <summary>
+    /// The PDF invoice
+    /// </summary>
+    public class Rechnung
+    {
+        /// <summary>
+        /// Sections of the PDF invoice, on the ID_PrintSection numbers of PrintSection
+        /// </summary>
+        public enum Section
+        {
+            HeaderTop = PrintSection.Header,
+            HeaderCustomer = PrintSection.Customer,
+            HeaderColumns = PrintSection.DetailDescription,
+            Details = PrintSection.Details,
+            Total = PrintSection.Summary,
+            Tax = PrintSection.Tax,
+            Payments = PrintSection.Payments,
+            FooterBottom = PrintSection.Footer
+        }
+    }
+
     private const string COL_PRINT_TYPE = "ID_PrintType";
 
     #region Contructors
