@@ -98,7 +98,11 @@ namespace Infragistics.Win
         public string Name { get; set; }
         public float SizeInPoints { get; set; }
 
-        /// <summary>The font that these settings make of the given font.</summary>
+        private Font m_from;
+        private Font m_made;
+        private string m_madeOf;
+
+        /// <summary>The font that these settings make of the given font (kept, as cells ask for it on every paint).</summary>
         internal Font Apply(Font font)
         {
             if (Bold == DefaultableBoolean.Default && Italic == DefaultableBoolean.Default && string.IsNullOrEmpty(Name) && SizeInPoints <= 0)
@@ -108,7 +112,16 @@ namespace Infragistics.Win
                 style = Bold == DefaultableBoolean.True ? style | FontStyle.Bold : style & ~FontStyle.Bold;
             if (Italic != DefaultableBoolean.Default)
                 style = Italic == DefaultableBoolean.True ? style | FontStyle.Italic : style & ~FontStyle.Italic;
-            return new Font(string.IsNullOrEmpty(Name) ? font.FontFamily.Name : Name, SizeInPoints > 0 ? SizeInPoints : font.SizeInPoints, style);
+            string name = string.IsNullOrEmpty(Name) ? font.FontFamily.Name : Name;
+            float size = SizeInPoints > 0 ? SizeInPoints : font.SizeInPoints;
+            string madeOf = name + "|" + size + "|" + style;
+            if (m_made == null || m_from != font || m_madeOf != madeOf)
+            {
+                m_from = font;
+                m_madeOf = madeOf;
+                m_made = new Font(name, size, style);
+            }
+            return m_made;
         }
     }
 

@@ -222,8 +222,6 @@ namespace Infragistics.Win.UltraWinGrid
             Font sectionFont = appearance.FontData.Apply(font);
             using (StringFormat format = new StringFormat { Alignment = appearance.TextHAlign == HAlign.Center ? StringAlignment.Center : appearance.TextHAlign == HAlign.Right ? StringAlignment.Far : StringAlignment.Near })
                 graphics.DrawString(text, sectionFont, Brushes.Black, bounds, format);
-            if (sectionFont != font)
-                sectionFont.Dispose();
         }
     }
 }

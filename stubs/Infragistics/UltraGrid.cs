@@ -177,7 +177,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (m_binding)
                 return row;
             viewRow.Tag = row;
-            RaiseInitializeRow(row, false);
+            RaiseInitializeRow(row);
             return row;
         }
 
@@ -198,14 +198,14 @@ namespace Infragistics.Win.UltraWinGrid
             return m_view.Rows[cell.Row.Index].Cells[cell.Column.Key];
         }
 
-        private void RaiseInitializeRow(UltraGridRow row, bool reInitialize)
+        private void RaiseInitializeRow(UltraGridRow row)
         {
             if (m_initializingRow)
                 return;
             m_initializingRow = true;
             try
             {
-                InitializeRow?.Invoke(this, new InitializeRowEventArgs(row, reInitialize));
+                InitializeRow?.Invoke(this, new InitializeRowEventArgs(row));
             }
             finally
             {
@@ -361,7 +361,7 @@ namespace Infragistics.Win.UltraWinGrid
             m_rowChanged = true;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
             AfterCellUpdate?.Invoke(this, new CellEventArgs(cell));
-            RaiseInitializeRow(cell.Row, true);
+            RaiseInitializeRow(cell.Row);
             if (UpdateMode == UpdateMode.OnCellChangeOrLostFocus)
                 RowUpdated(e.RowIndex);
             m_footer.Invalidate();
@@ -374,12 +374,13 @@ namespace Infragistics.Win.UltraWinGrid
                 return;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
             UltraGridOverride o = DisplayLayout.Override;
-            Apply(e.CellStyle, DisplayLayout.Appearance, false);
-            Apply(e.CellStyle, e.RowIndex % 2 == 1 && o.RowAlternateAppearance.BackColor != Color.Empty ? o.RowAlternateAppearance : o.RowAppearance, false);
-            Apply(e.CellStyle, o.CellAppearance, false);
-            Apply(e.CellStyle, cell.Column.CellAppearance, false);
-            Apply(e.CellStyle, cell.Row.Appearance, false);
-            Apply(e.CellStyle, cell.Appearance, false);
+            bool disabled = cell.Activation == Activation.Disabled || cell.Row.Activation == Activation.Disabled || cell.Column.CellActivation == Activation.Disabled;
+            Apply(e.CellStyle, DisplayLayout.Appearance, false, disabled);
+            Apply(e.CellStyle, e.RowIndex % 2 == 1 && o.RowAlternateAppearance.BackColor != Color.Empty ? o.RowAlternateAppearance : o.RowAppearance, false, disabled);
+            Apply(e.CellStyle, o.CellAppearance, false, disabled);
+            Apply(e.CellStyle, cell.Column.CellAppearance, false, disabled);
+            Apply(e.CellStyle, cell.Row.Appearance, false, disabled);
+            Apply(e.CellStyle, cell.Appearance, false, disabled);
             Apply(e.CellStyle, o.ActiveRowAppearance, true);
             string text = cell.Column.ValueList != null ? cell.Column.ValueList.ValueListItems.Find(i => Convert.ToString(i.DataValue) == Convert.ToString(e.Value))?.DisplayText
                 : cell.Column.EditorComponent?.DisplayText(e.Value);
@@ -390,23 +391,26 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        internal static void Apply(DataGridViewCellStyle style, AppearanceBase appearance, bool selection)
+        /// <summary>Lays an appearance over a cell style: colours (of a disabled cell, or of the selection), font, alignment.</summary>
+        internal static void Apply(DataGridViewCellStyle style, AppearanceBase appearance, bool selection, bool disabled = false)
         {
             if (appearance == null)
                 return;
-            if (appearance.BackColor != Color.Empty)
+            Color back = disabled && appearance.BackColorDisabled != Color.Empty ? appearance.BackColorDisabled : appearance.BackColor;
+            Color fore = disabled && appearance.ForeColorDisabled != Color.Empty ? appearance.ForeColorDisabled : appearance.ForeColor;
+            if (back != Color.Empty)
             {
                 if (selection)
-                    style.SelectionBackColor = appearance.BackColor;
+                    style.SelectionBackColor = back;
                 else
-                    style.BackColor = appearance.BackColor;
+                    style.BackColor = back;
             }
-            if (appearance.ForeColor != Color.Empty)
+            if (fore != Color.Empty)
             {
                 if (selection)
-                    style.SelectionForeColor = appearance.ForeColor;
+                    style.SelectionForeColor = fore;
                 else
-                    style.ForeColor = appearance.ForeColor;
+                    style.ForeColor = fore;
             }
             if (selection)
                 return;
