@@ -482,7 +482,7 @@ namespace privitix
             return "'" + Convert.ToString(value, CultureInfo.InvariantCulture).Replace("'", "''") + "'";
         }
 
-        public string CreateTryCatchBlock(string sQLCommandText, int numberOfRetriesOnDeadLock)
+        public string CreateTryCatchBlock(string sQLCommandText, int numberOfRetriesOnDeadLock = 0)
         {
             StringBuilder sb = new StringBuilder();
 

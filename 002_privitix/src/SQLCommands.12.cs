@@ -168,7 +168,7 @@ INSERT INTO dbo.tQueue (ID_CommandType,GUID,CommandText) VALUES (20,{Guid.SQLTex
         /// replaces it. ID_CommandType is set to CommandResult, which can move the row out of the
         /// types the queue reads select.
         /// </summary>
-        public string SetMobileCommandDone(string Guid, int CommandResult, string commandText) {
+        public string SetMobileCommandDone(string Guid, int CommandResult, string commandText = null) {
             if (string.IsNullOrEmpty(commandText)) {
                 return $"UPDATE dbo.tQueue SET ID_CommandType={CommandResult.ToString()} WHERE GUID={Guid.SQLText()};";
             }

@@ -178,7 +178,7 @@ namespace privitix
             }
         }
 
-        public string InvoiceContactRequestNrs(String requestNr, DateTime requestDate, String requestNote)
+        public string InvoiceContactRequestNrs(String requestNr, DateTime requestDate, String requestNote = null)
         {
             try
             {   string strSQLBld="\n\n--InvoiceContactRequestNrs\nINSERT INTO tInvoiceContactRequestNrs (ID_InvoiceContact,RequestNr,RequestDate,RequestNote)\n";
@@ -492,7 +492,7 @@ AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;"
         /// or customer. Rows from the current invoice range are always listed, and others only once
         /// they are more than 3 minutes old, so a booking still in progress is not shown.
         /// </summary>
-        public string TableBookingHistoryWithErrors(string sFilter)
+        public string TableBookingHistoryWithErrors(string sFilter = null)
         {
             string sRet =
                     @"SELECT  ISNULL(tTables.TableDesc,tContactEmployeeGroup.ContactCode) AS TableCustomerDesc, InvoiceDate,ID_Invoice,ErrorCode ,SUM(pieces) AS Pieces,SUM(spprice) AS GrossTotal

@@ -401,7 +401,7 @@ namespace privitix
                             GlobalVars.Billing.AddPayment(GlobalVars.Setting.CashPaymentCategory, GlobalVars.Billing.FinalTotal);
                             GlobalVars.Billing.CalculateTotal();
                             GlobalVars.Billing.CreateBill(0, true, false);
-                            GlobalVars.Billing.DeleteBill(printTotal: true);
+                            GlobalVars.Billing.DeleteBill(true);
 
                             necta.CreateExportFile();
                             necta.PostExportFiles();

@@ -424,11 +424,11 @@ namespace privitix
         /// <summary>
         /// Empty messages from billing are ignored.
         /// </summary>
-        private void Billing_BillingErrorOccurred(object sender, BillingErrorEventArgs e)
+        private void Billing_BillingErrorOccurred(object sender, MessageEventArgs e)
         {
-            if (!string.IsNullOrEmpty(e.ErrorMessage))
+            if (!string.IsNullOrEmpty(e.Message))
             {
-                Utils.ShowMessage(e.ErrorMessage, Resources.Error_Message);
+                Utils.ShowMessage(e.Message, Resources.Error_Message);
             }
         }
 

@@ -72,7 +72,7 @@ namespace privitix
             }
 			catch (Exception ex2)
 			{
-				Log.LogError(ex2, Name + ".InitPayment", blnMessage: true);
+				Log.LogError(ex2, Name + ".InitPayment", true);
             }
 		}
         private void getPreorder(bool bCheckTime)
@@ -137,7 +137,7 @@ namespace privitix
             }
             catch (Exception ex)
             {
-                Log.LogError(ex, "frmTouchMe.BillRepeater", blnMessage: true);
+                Log.LogError(ex, "frmTouchMe.BillRepeater", true);
             }
         }
         private void RepeatTerminalReceipt()
@@ -155,7 +155,7 @@ namespace privitix
             }
             catch (Exception ex)
             {
-                Log.LogError(ex, Name + ".RepeatTerminalReceipt", blnMessage: true);
+                Log.LogError(ex, Name + ".RepeatTerminalReceipt", true);
             }
         }
         private bool CreateBill()
@@ -215,7 +215,7 @@ namespace privitix
             }
             catch (Exception ex)
             {
-                Log.LogError(ex, "frmTouchme.CreateBill", blnMessage: true);
+                Log.LogError(ex, "frmTouchme.CreateBill", true);
                 return false;
             }
             finally
@@ -238,7 +238,7 @@ namespace privitix
             _ = GlobalVars.Billing.CurrentSoldCategory;
             // The card balance is passed to the bill; only after it was booked is the cart
             // cleared, otherwise the cart stays for another attempt.
-            if (GlobalVars.Billing.CreateBill(ucCardsAndKeys1.Amount, blnIsPayable: true, blnForcePrint: false, null, blnForceReceipt: false))
+            if (GlobalVars.Billing.CreateBill(ucCardsAndKeys1.Amount, true, false, null, false))
             {
                 DeleteBill();
                 ucCardsAndKeys1.ClearAll();
@@ -253,7 +253,7 @@ namespace privitix
             else
             {
                 privitix.classes.Utils.ShowMessage(GlobalVars.ControlSetting.MessageBillingError);
-                Log.LogError("Rechnung konnte nicht verbucht werden:XMLDATA:" + GlobalVars.Billing.CurrentCart.ToString(), "frmTouchme.CreateBill.First", blnMessage: true);
+                Log.LogError("Rechnung konnte nicht verbucht werden:XMLDATA:" + GlobalVars.Billing.CurrentCart.ToString(), "frmTouchme.CreateBill.First", true);
                 ugPayments.Enabled = true;
                 CreateBillFinished();
             }
@@ -266,7 +266,7 @@ namespace privitix
             {
                 Utils.ShowMessage(GlobalVars.ControlSetting.MessageBillingError);
             }
-            Log.LogError("Rechnung konnte nicht verbucht werden:XMLDATA:\n" + GlobalVars.Billing.CurrentCart.ToString() + "\n" + GlobalVars.Billing.Total.ToString() + "\nSaleCount:" + ugtSell.Rows.Count.ToString(), "frmTouchme.CreateBill.Second", blnMessage: true);
+            Log.LogError("Rechnung konnte nicht verbucht werden:XMLDATA:\n" + GlobalVars.Billing.CurrentCart.ToString() + "\n" + GlobalVars.Billing.Total.ToString() + "\nSaleCount:" + ugtSell.Rows.Count.ToString(), "frmTouchme.CreateBill.Second", true);
             ugPayments.Enabled = true;
             CreateBillFinished();
         }
@@ -316,7 +316,7 @@ namespace privitix
                 else
                 {
                     MessageBox.Show(GlobalVars.ControlSetting.MessageDeliveryError);
-                    Log.LogError("Lieferschein konnte nicht verbucht werden:\n============JSON============\n" + GlobalVars.Billing.CurrentCart.ToJson() + "\n============JSON END============\n", "frmTouchme.CreateDeliveryNote.First", blnMessage: true);
+                    Log.LogError("Lieferschein konnte nicht verbucht werden:\n============JSON============\n" + GlobalVars.Billing.CurrentCart.ToJson() + "\n============JSON END============\n", "frmTouchme.CreateDeliveryNote.First", true);
                     ugPayments.Enabled = true;
                     return false;
                 }
@@ -324,7 +324,7 @@ namespace privitix
             }
             catch (Exception ex)
             {
-                Log.LogError(ex, "frmTouchme.CreateBill", blnMessage: true);
+                Log.LogError(ex, "frmTouchme.CreateBill", true);
                 return false;
             }
             finally
@@ -368,14 +368,14 @@ namespace privitix
             }
             catch (Exception ex2)
             {
-                Log.LogError(ex2, "frmTouchme.CancelPreviousInvoice", blnMessage: true);
+                Log.LogError(ex2, "frmTouchme.CancelPreviousInvoice", true);
             }
         }
         public void DeleteBill()
         {
             Log.LogInfo("DeleteBill", Name);
             _paymentErrorMessageDisplayed = false;
-            GlobalVars.Billing.DeleteBill(blnDeleteCustomerAndCart: true);
+            GlobalVars.Billing.DeleteBill(true);
             // The menu counters are cleared on a worker thread without waiting for them.
             Task.Run(() => ClearCounterOnMenuControls());
             // With NFC cards the customer stays selected after the sale and the shown balance is

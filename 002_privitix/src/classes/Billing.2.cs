@@ -20,7 +20,7 @@ namespace privitix.classes
 {
     public partial class Billing
     {
-        public bool CreateBill(decimal AmountOnCard, bool ToInfoForm = true, bool CreateCollection = false, string PrinterName = null
+        public bool CreateBill(decimal AmountOnCard = 0, bool ToInfoForm = true, bool CreateCollection = false, string PrinterName = null
             , bool ForceBill = false)
         {
             Log.TrackEventStart("Billing.CreateBill");
@@ -164,7 +164,7 @@ namespace privitix.classes
                                     // and written into the line before the line SQL is built, so
                                     // the stored description carries the code.
                                     string code = GlobalVars.WebTransfer.CreateVoucher(invoiceNr, voucherValue);
-                                    _voucherHandOutList.Add(new Voucher(code, voucherValue));
+                                    _voucherHandOutList.Add(new Voucher(code, voucherValue, voucherValue));
                                     item.ProductionInfo = code;
                                     item.Description += " (" + code + ")";
                                 }

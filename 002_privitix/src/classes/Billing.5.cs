@@ -58,7 +58,7 @@ namespace privitix.classes
                     // For a customer bill, tableId holds the person id and the items are loaded by
                     // customer instead of by table.
                     GlobalVars.Customer.ID_Person = tableId;
-                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, tableId, isAccountBook: false);
+                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, tableId, false);
                     if (this.TableDescription == null || TableDescription.Length == 0)
                     {
                         this.TableDescription = GlobalVars.Billing.TableDescription;
@@ -220,7 +220,7 @@ namespace privitix.classes
                 if (isCustomer == true)
                 {
                     GlobalVars.Customer.ID_Person = fromId;
-                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, fromId, isAccountBook: false);
+                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, fromId, false);
                     if (this.TableDescription == null || TableDescription.Length == 0)
                     {
                         this.TableDescription = GlobalVars.Billing.TableDescription;
@@ -287,7 +287,7 @@ namespace privitix.classes
                 if (isCustomer == true)
                 {
                     GlobalVars.Customer.ID_Person = TableCustomerId;
-                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, TableCustomerId, isAccountBook: false);
+                    SQL = GlobalVars.SQLCommand.OpenTableItems(0, 0, TableCustomerId, false);
                     if (this.TableDescription == null || TableDescription.Length == 0)
                     {
                         this.TableDescription = GlobalVars.Billing.TableDescription;
@@ -441,7 +441,7 @@ namespace privitix.classes
             {
                 if (GlobalVars.Setting.TableOrder && m_tableid != 0)
                 {
-                    System.Data.DataTable dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.OpenTableMenuesSummary(m_tableid), DataBase.DatabaseType.LocaleDatabase);
+                    System.Data.DataTable dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.OpenTableMenuesSummary(m_tableid, 0), DataBase.DatabaseType.LocaleDatabase);
                     if (dt.Rows.Count == 0)
                     {
                         vallania.api.TableOrder.CloseTable(m_tableid);

@@ -223,11 +223,11 @@ namespace privitix.classes.entity
                     x.Append("</order>");
                     
 
-                    string SqlCommand = GlobalVars.SQLCommand.SaveOrder(ID_DeliveryContact: deliveryContactId,
-                                                                        InvoiceDate: DateTime.Now,
-                                                                        ID_OrderCategory: (int)this.OrderCategory,
-                                                                        Reference: "",
-                                                                        Bodytext: x.ToString());
+                    string SqlCommand = GlobalVars.SQLCommand.SaveOrder(deliveryContactId,
+                                                                        DateTime.Now,
+                                                                        (int)this.OrderCategory,
+                                                                        "",
+                                                                        x.ToString());
 
                     SqlCommand = GlobalVars.SQLCommand.CreateTryCatchBlock(SqlCommand, 3);
 

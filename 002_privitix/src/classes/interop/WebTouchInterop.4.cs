@@ -333,7 +333,7 @@ namespace privitix.classes.interop
                         // bill is settled by this one payment entry.
                         AddPaymentToCart(GlobalVars.Setting.CloudBedPaymentId, (double)GlobalVars.Billing.FinalTotal);
                         GlobalVars.Billing.CalculateTotal();
-                        if (GlobalVars.Billing.CreateBill(0, generateQrCode: true, autoPrint: false, autoPrinter: null, integratedPayment: true))
+                        if (GlobalVars.Billing.CreateBill(0, true, false, null, true))
                         {
                             DeleteBill();
                             ucCustomerCard.ClearAll();
@@ -626,7 +626,7 @@ namespace privitix.classes.interop
                     GlobalVars.Billing.ChairNr = 0;
                     _currentAreaOnTableCustomerInfos = new List<OnTableCustomerInfo>();
 
-                    var dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.SelectableTables(AreaId.ToString()));
+                    var dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.SelectableTables(AreaId.ToString(), false));
                     foreach (DataRow r in dt.Rows)
                     {
                         var _onTableCustomerInfo = new OnTableCustomerInfo(r);
