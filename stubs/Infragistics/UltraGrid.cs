@@ -35,9 +35,9 @@ namespace Infragistics.Win.UltraWinGrid
             // a value that a drop-down list lacks shows as it is, with no message box for each cell
             m_view.DataError += (s, e) => e.ThrowException = false;
             m_view.CurrentCellChanged += View_CurrentCellChanged;
-            m_view.CellClick += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex >= 0) ClickCell?.Invoke(this, new ClickCellEventArgs(GetCell(e.RowIndex, e.ColumnIndex))); };
+            m_view.CellClick += (s, e) => { if (IsDataRow(e.RowIndex) && e.ColumnIndex >= 0) ClickCell?.Invoke(this, new ClickCellEventArgs(GetCell(e.RowIndex, e.ColumnIndex))); };
             m_view.CellContentClick += View_CellContentClick;
-            m_view.CellDoubleClick += (s, e) => { if (e.RowIndex >= 0 && e.ColumnIndex >= 0) DoubleClickCell?.Invoke(this, new DoubleClickCellEventArgs(GetCell(e.RowIndex, e.ColumnIndex))); };
+            m_view.CellDoubleClick += (s, e) => { if (IsDataRow(e.RowIndex) && e.ColumnIndex >= 0) DoubleClickCell?.Invoke(this, new DoubleClickCellEventArgs(GetCell(e.RowIndex, e.ColumnIndex))); };
             m_view.CellBeginEdit += (s, e) => e.Cancel = !GetCell(e.RowIndex, e.ColumnIndex).CanEdit;
             m_view.CellValidating += View_CellValidating;
             m_view.CellValueChanged += View_CellValueChanged;
@@ -167,14 +167,15 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         #region Rows and cells
-        /// <summary>The row object of a view row; made (and InitializeRow raised) on first use after binding.</summary>
+        /// <summary>The row object of a view row; made (and InitializeRow raised) on first use after binding.
+        /// The view's row for a new entry gets a passing one, until it holds data.</summary>
         internal UltraGridRow GetRow(int index)
         {
             DataGridViewRow viewRow = m_view.Rows[index];
             if (viewRow.Tag is UltraGridRow row)
                 return row;
             row = new UltraGridRow(this, viewRow);
-            if (m_binding)
+            if (m_binding || !IsDataRow(index))
                 return row;
             viewRow.Tag = row;
             RaiseInitializeRow(row);
@@ -184,6 +185,12 @@ namespace Infragistics.Win.UltraWinGrid
         internal int RowCount
         {
             get { return m_view.AllowUserToAddRows ? m_view.Rows.Count - 1 : m_view.Rows.Count; }
+        }
+
+        /// <summary>False for headers and for the view's row for new entries, which has no data yet.</summary>
+        private bool IsDataRow(int index)
+        {
+            return index >= 0 && index < RowCount;
         }
 
         private UltraGridCell GetCell(int rowIndex, int columnIndex)
@@ -287,7 +294,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         internal void RowUpdated(int index)
         {
-            if (!m_rowChanged || index < 0 || index >= RowCount)
+            if (!m_rowChanged || !IsDataRow(index))
                 return;
             m_rowChanged = false;
             AfterRowUpdate?.Invoke(this, new RowEventArgs(GetRow(index)));
@@ -298,9 +305,9 @@ namespace Infragistics.Win.UltraWinGrid
             DataGridView.HitTestInfo hit = m_view.HitTest(point.X, point.Y);
             if (type == typeof(UltraGridColumn) && hit.ColumnIndex >= 0)
                 return DisplayLayout.Bands[0].Columns[m_view.Columns[hit.ColumnIndex].Name];
-            if (type == typeof(UltraGridRow) && hit.RowIndex >= 0 && hit.RowIndex < RowCount)
+            if (type == typeof(UltraGridRow) && IsDataRow(hit.RowIndex))
                 return GetRow(hit.RowIndex);
-            if (type == typeof(UltraGridCell) && hit.RowIndex >= 0 && hit.RowIndex < RowCount && hit.ColumnIndex >= 0)
+            if (type == typeof(UltraGridCell) && IsDataRow(hit.RowIndex) && hit.ColumnIndex >= 0)
                 return GetCell(hit.RowIndex, hit.ColumnIndex);
             return null;
         }
@@ -327,13 +334,13 @@ namespace Infragistics.Win.UltraWinGrid
 
         private void View_CellContentClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && m_view.Columns[e.ColumnIndex] is DataGridViewButtonColumn)
+            if (IsDataRow(e.RowIndex) && e.ColumnIndex >= 0 && m_view.Columns[e.ColumnIndex] is DataGridViewButtonColumn)
                 ClickCellButton?.Invoke(this, new CellEventArgs(GetCell(e.RowIndex, e.ColumnIndex)));
         }
 
         private void View_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
-            if (BeforeCellUpdate == null || !m_view.IsCurrentCellDirty || e.RowIndex < 0)
+            if (BeforeCellUpdate == null || !m_view.IsCurrentCellDirty || !IsDataRow(e.RowIndex))
                 return;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
             object newValue = e.FormattedValue;
@@ -356,7 +363,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         private void View_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex < 0 || e.RowIndex >= RowCount || e.ColumnIndex < 0)
+            if (!IsDataRow(e.RowIndex) || e.ColumnIndex < 0)
                 return;
             m_rowChanged = true;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
@@ -370,7 +377,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Applies the appearances (layout, override, alternate rows, column, row, cell), formats and value lists.</summary>
         private void View_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            if (e.RowIndex < 0 || e.RowIndex >= RowCount || e.ColumnIndex < 0)
+            if (!IsDataRow(e.RowIndex) || e.ColumnIndex < 0)
                 return;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
             UltraGridOverride o = DisplayLayout.Override;
@@ -431,7 +438,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Hidden cells stay empty; cell buttons show the image of their column's button appearance.</summary>
         private void View_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
-            if (e.RowIndex < 0 || e.RowIndex >= RowCount || e.ColumnIndex < 0)
+            if (!IsDataRow(e.RowIndex) || e.ColumnIndex < 0)
                 return;
             UltraGridCell cell = GetCell(e.RowIndex, e.ColumnIndex);
             if (cell.Hidden)
