@@ -25,10 +25,14 @@ namespace privitix.classes.interop
         {
             Cart = 0,
             Payment = 1,
+            // Der Rechnungsbildschirm ist der Zahlungsbildschirm.
+            Billing = Payment,
             Table = 2,
             Customer = 3,
             Login = 4,
+            Start = 5,
             OpenTables = 6,
+            Transfer = 7,
             Kiosk = 11,
             Messages = 51,
             Mobile=61
