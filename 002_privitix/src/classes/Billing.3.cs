@@ -178,7 +178,7 @@ namespace privitix.classes
                 {
                     // The portal is contacted only when checking is enabled, the device is online
                     // and the web connection test succeeds. Otherwise the method does nothing.
-                    if (Setting.FONCheck && !WebTransfer.RunOffline && WebTransfer.IsConnected(true))
+                    if (Setting.FONCheck && !GlobalVars.WebTransfer.RunOffline && GlobalVars.WebTransfer.IsConnected(true))
                     {
                         FON fon = new FON();
                         fon.Init();
@@ -199,7 +199,7 @@ namespace privitix.classes
             {
                 try
                 {
-                    if (Setting.RunFiskaltrust && Setting.FONCheck && !WebTransfer.RunOffline && WebTransfer.IsConnected(true))
+                    if (Setting.RunFiskaltrust && Setting.FONCheck && !GlobalVars.WebTransfer.RunOffline && GlobalVars.WebTransfer.IsConnected(true))
                     {
                         FON fon = new FON();
                         fon.Init();
@@ -217,12 +217,12 @@ namespace privitix.classes
                                     if (err.Code == "0")
                                     {
                                         OnErrorOccurred(this, new MessageEventArgs("Die Signatureinheit wurde auf FON wieder in Betrieb genommen!"));
-                                        WebTransfer.SendEvent("Wiederinbetriebnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 100, DateTime.Now).ConfigureAwait(false);
+                                        GlobalVars.WebTransfer.SendEvent("Wiederinbetriebnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 100, DateTime.Now).ConfigureAwait(false);
                                     }
                                     else
                                     {
                                         OnErrorOccurred(this, new MessageEventArgs("Die Signatureinheit ist auf FON außer Betrieb!"));
-                                        WebTransfer.SendEvent("Fehler: " + err.Code + "/" + err.Message + " bei Wiederinbetreibnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 101, DateTime.Now).ConfigureAwait(true);
+                                        GlobalVars.WebTransfer.SendEvent("Fehler: " + err.Code + "/" + err.Message + " bei Wiederinbetreibnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 101, DateTime.Now).ConfigureAwait(true);
                                     }
                                 }
                             }
@@ -238,12 +238,12 @@ namespace privitix.classes
                                     if (err.Code == "0")
                                     {
                                         OnErrorOccurred(this, new MessageEventArgs("Die Signatureinheit wurde auf FON außer Betrieb genommen!"));
-                                        WebTransfer.SendEvent("Außerbetriebnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 100, DateTime.Now).ConfigureAwait(true);
+                                        GlobalVars.WebTransfer.SendEvent("Außerbetriebnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 100, DateTime.Now).ConfigureAwait(true);
                                     }
                                     else
                                     {
                                         OnErrorOccurred(this, new MessageEventArgs("Die Signatureinheit muss auf FON außer Betrieb genommen werden.\r\nEin Versuch dies autom. zu durchzuführen ist gescheitert."));
-                                        WebTransfer.SendEvent("Fehler: " + err.Code + "/" + err.Message + " bei Außerbetreibnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 101, DateTime.Now).ConfigureAwait(true);
+                                        GlobalVars.WebTransfer.SendEvent("Fehler: " + err.Code + "/" + err.Message + " bei Außerbetreibnahme Signatureinheit: " + Setting.SerialNumberOfSignature, "", 101, DateTime.Now).ConfigureAwait(true);
                                     }
                                 }
                             }

@@ -70,7 +70,8 @@ namespace privitix.classes
             StornoRabatt = 94,
             StornoEinladung = 95,
             Gegenbuchen = 110,
-            Nachbuchen = 120
+            Nachbuchen = 120,
+            Booking = Nachbuchen
         }
 
         public enum ReceiptCase: long

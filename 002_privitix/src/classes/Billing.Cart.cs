@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using cardsandkeys.classes;
 using privitix.classes.entity;
-using static privitix.classes.GlobalVars;
 
 namespace privitix.classes
 {
@@ -667,7 +666,7 @@ namespace privitix.classes
         public bool CheckAndSetSignatureCardState()
         {
             // Same condition as in CheckAndSetSignatureCardStateAsync
-            if (!(Setting.RunFiskaltrust && Setting.FONCheck && !WebTransfer.RunOffline && WebTransfer.IsConnected(true)))
+            if (!(GlobalVars.Setting.RunFiskaltrust && GlobalVars.Setting.FONCheck && !GlobalVars.WebTransfer.RunOffline && GlobalVars.WebTransfer.IsConnected(true)))
             {
                 return false;
             }
