@@ -31,13 +31,13 @@ namespace privitix.classes
 		/// </summary>
 		public enum FONStatus : long
 		{
-			Ok = 0,
-			TemporaererAusfall = 0x02,
-			Ausfall = 0x04,
-			NacherfassungAktiv = 0x08,
-			Monatsbericht = 0x10,
-			Jahresbericht = 0x20,
-			Nullbeleg = 0x40
+			Ok = FiskalTrust.State.OK,
+			Ausfall = FiskalTrust.State.OutOfOrder,
+			TemporaererAusfall = FiskalTrust.State.TemporaryError,
+			NacherfassungAktiv = FiskalTrust.State.SubsequentEntryActive,
+			Monatsbericht = FiskalTrust.State.MonthlyReport,
+			Jahresbericht = FiskalTrust.State.YearlyReport,
+			Nullbeleg = ReceiptStates.Null
 		}
 
 		// - Return Code FON request
