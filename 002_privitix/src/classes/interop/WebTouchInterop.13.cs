@@ -393,7 +393,7 @@ namespace privitix.classes.interop
                     _timKioskBooking?.Start();
                     if (GlobalVars.Customer.Exists)
                     {
-                        SetBillingButtonText(WebTouchDataClass.WebTouchButtons.CustomerButton.ToInt(), GlobalVars.Customer.ContactCode);
+                        SetBillingButtonText((int)GlobalVars.ButtonActions.Kunden, GlobalVars.Customer.ContactCode);
                     }
                     ChangeScreen(MainScreens.Cart);
                 }

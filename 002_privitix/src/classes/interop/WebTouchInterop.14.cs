@@ -176,7 +176,7 @@ namespace privitix.classes.interop
                     Utils.ShowMessage(GlobalVars.ControlSetting.MessageNoBilling, GlobalVars.ControlSetting.MessageTitle);
                     return false;
                 }
-                SetBillingButtonVisibility(WebTouchDataClass.WebTouchButtons.InvoiceButton.ToInt(), false);
+                SetBillingButtonVisibility((int)GlobalVars.ButtonActions.Rechnung, false);
                 DoPayments();
                 return true;
             }
@@ -634,7 +634,7 @@ namespace privitix.classes.interop
             GlobalVars.Billing.RunningBill = false;
             if (GlobalVars.Billing.FinalTotal == 0m && GlobalVars.Billing.Total != 0)
             {
-                SetBillingButtonVisibility(WebTouchDataClass.WebTouchButtons.InvoiceButton.ToInt(), true);
+                SetBillingButtonVisibility((int)GlobalVars.ButtonActions.Rechnung, true);
             }
             GlobalVars.Locking.ResetLockTimer();
             SetButtonsVisibleState();
