@@ -435,13 +435,13 @@ namespace privitix
             }
             if (GlobalVars.Setting.LayoutID == 4)
             {
-                ToggleMenuePaymentsVisibility(blnButtonMenuVisible: true);
+                ToggleMenuePaymentsVisibility(true);
                 if (GlobalVars.Setting.HasFavorites)
                 {
                     ShowMenuControl(DefaultMenuControl);
                 }
             }
-            SetAllTimerState(blnEnabled: true);
+            SetAllTimerState(true);
             StartKioskMode();
         }
         public void SetDisplayText(string DisplayText)
@@ -560,7 +560,7 @@ namespace privitix
                                 frm2.Dispose();
                             }
                             GlobalVars.Billing.RunningBill = true;
-                            SetAllTimerState(blnEnabled: false);
+                            SetAllTimerState(false);
                             lblDescr.Text = "Transaktion am Terminal gestartet\nBitte warten...";
                             lblDescr.Refresh();
                             // Amounts are rounded to two decimals before the duplicate check, so
@@ -588,7 +588,7 @@ namespace privitix
                                 // and the loop pumps UI messages every 100 ms until
                                 // _cardPaymentIsRunning is cleared, so the payments stay in order
                                 // and the result can be read from pi.PaymentSucceed.
-                                DoCardPaymentAsync(_currentPaymentControl, pi, blnHasToBooked: false).ConfigureAwait(continueOnCapturedContext: true);
+                                DoCardPaymentAsync(_currentPaymentControl, pi, false).ConfigureAwait(continueOnCapturedContext: true);
                                 while (_cardPaymentIsRunning)
                                 {
                                     Application.DoEvents();
@@ -601,7 +601,7 @@ namespace privitix
                             // DoPayments returns false at once; payments later in the list are not
                             // handled in this call, and the bill result comes from whatever
                             // DoCardPaymentAsync runs when it finishes.
-                            DoCardPaymentAsync(_currentPaymentControl, pi, blnHasToBooked: true).ConfigureAwait(continueOnCapturedContext: true);
+                            DoCardPaymentAsync(_currentPaymentControl, pi, true).ConfigureAwait(continueOnCapturedContext: true);
                             res = false;
                             Log.TrackEventEnd("DoPayments", new Dictionary<string, string> { { "Payment", "by card" } });
                             return res;
