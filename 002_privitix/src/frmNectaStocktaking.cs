@@ -366,7 +366,7 @@ namespace privitix
                     {
                         necta.SaveStocktaking(stockId, nectaStockList.SaveStockListXML());
 
-                        NectaStockCorrectionList nectaStockChangeResult = necta.GetStockTakingCorrection(stockId);
+                        NectaStockCorrection nectaStockChangeResult = necta.GetStockTakingCorrection(stockId);
 
                         foreach (NectaCorrProduct nectaCorrProduct in nectaStockChangeResult.Product)
                         {

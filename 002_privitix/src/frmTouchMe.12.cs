@@ -514,7 +514,7 @@ namespace privitix
                 }
                 this.ucNumbers.Top = this.ugtSell.Top;
             }
-            else if (sFocusedControl == "ugPayments" && GlobalVars.Setting.PaymentMode == Setting.PaymentModes.standard)
+            else if (sFocusedControl == "ugPayments" && GlobalVars.Setting.PaymentMode == classes.Settings.PaymentModes.Quick)
             {
                 this.ucNumbers.Left = Math.Min(pnlPayments.Left - this.ucNumbers.Width, GlobalVars.MainFormWidth - this.ucNumbers.Width - GlobalVars.Setting.ButtonGap);
                 // The pad is positioned from the mouse Y on screen plus one row height. Rows[0]

@@ -63,7 +63,7 @@ namespace privitix
                     // In CreateBill mode, or for a loss booking, the bill is created directly.
                     // Otherwise the payment panel opens and first checks for other parked
                     // products.
-                    if (classes.GlobalVars.Setting.PaymentMode == classes.Setting.PaymentModeTypes.CreateBill || classes.GlobalVars.Billing.Loss)
+                    if (classes.GlobalVars.Setting.PaymentMode == classes.Settings.PaymentModes.Quick || classes.GlobalVars.Billing.Loss)
                         CreateBill();
                     else
                         PaymentBilling(true);

@@ -230,7 +230,7 @@ namespace privitix
                 pnlPayments.Top = ugtSell.Top + ugtSell.Height;
                 pnlPayments.Height = GlobalVars.MainFormHeight * GlobalVars.Setting.LayoutWorkSpaceSale[3] / 100;
 
-                if (GlobalVars.Setting.PaymentMode != PaymentMode.touchMe)
+                if (GlobalVars.Setting.PaymentMode != classes.Settings.PaymentModes.Quick)
                 {
                     uctmPayment.Height = 0;
                     ugPayments.Height = 0;
@@ -260,7 +260,7 @@ namespace privitix
 
                 CreateBillingButtons();
 
-                if (GlobalVars.Setting.PaymentMode != PaymentMode.touchMe)
+                if (GlobalVars.Setting.PaymentMode != classes.Settings.PaymentModes.Quick)
                 {
                     pnlBilling.Left = 0;
                     pnlBilling.Top = 0;

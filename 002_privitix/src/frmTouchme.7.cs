@@ -428,7 +428,7 @@ namespace privitix
             uctmBillingButtons.ButtonText(1002, GlobalVars.ControlSetting.ButtonDescription(GlobalVars.ButtonActions.Rechnung));
             SetButtonsVisibleState();
             ucDefaultPaymentAmounts.Visible = false;
-            if (GlobalVars.Setting.PaymentMode == Setting.PaymentModes.PaymentButtons)
+            if (GlobalVars.Setting.PaymentMode == classes.Settings.PaymentModes.Quick)
             {
                 ucNumbers.Visible = false;
                 uctmFilterButtons.Visible = false;

@@ -587,7 +587,7 @@ namespace privitix.classes.interop
             {
                 // tmpOrderData must already exist, for example after OpenOrder. The second
                 // argument is always passed as null here.
-                List<OrderProductInfo> orderProductInfos = tmpOrderData.GetProductList(ProductCategoryId, null, StockPlaceId, DeliveryContactId, ToStockPlaceId);
+                List<ProductToOrder> orderProductInfos = tmpOrderData.GetProductList(ProductCategoryId, null, StockPlaceId, DeliveryContactId, ToStockPlaceId);
                 string json = JsonConvert.SerializeObject(orderProductInfos, _jsonSerializerSettings);
                 RunJavaScriptOnWebView(this, new InteropEventArgs(@"setOrderProducts(" + json + ");"));
             }
