@@ -81,9 +81,13 @@ namespace privitix
         /// </summary>
         public string SetTableOpener(int TableId, int? CustomerId = null, int LockedByPos = 0, int? OpenedByUserId = null, DateTime? OpenedAt = null)
         {
-            if (CustomerId == null || CustomerId == 0)
+            if (CustomerId == 0)
             {
-                CustomerId = GlobalVars.Customer.Exists ? GlobalVars.Customer.ID_Person : null;
+                CustomerId = null;
+            }
+            if (TableId == 0 && CustomerId == null && GlobalVars.Customer.Exists)
+            {
+                CustomerId = GlobalVars.Customer.ID_Person;
             }
             if (TableId == 0 && CustomerId == null)
             {
@@ -173,15 +177,19 @@ WHERE tInvoiceContact.ID_Person=" + SQLId(CustomerId) + " AND ISNULL(tInvoiceCon
         }
 
         /// <summary>
-        /// One open-table line of a cart item. Lines taken from the table keep their order date.
+        /// One open-table line of a cart item. When the cart was taken from a table, its lines that
+        /// are still on the table are not booked a second time.
         /// </summary>
         public string TableBookLine(CartItem Item, DateTime OrderDate, int TableId, int ChairNr, int? CustomerId, Billing.BookingStatus BookingStatus, Billing.BillingMode BillingMode)
         {
-            DateTime orderDate = BillingMode == Billing.BillingMode.FromTableBooking ? Item.OrderDate : OrderDate;
+            if (BillingMode == Billing.BillingMode.FromTableBooking && Item.OpenTableId != null)
+            {
+                return "";
+            }
             StringBuilder sql = new StringBuilder();
             sql.Append("\nINSERT INTO dbo.tOpenTables ([ID_Area],[ID_Table],[ID_BuffetMenue],[orderdate],[pieces],[spprice],[SoldType],[GUID],[PrintCount],[CourseNr],[UserName],[SaleCounter],[IsSideDishFrom],[ChairNumber],[ID_SoldCategory],[ProductionInfo],[IsCancel],[ID_Contact],[Weight],[Tare],[TextEntered],[GivenRebatePercentage],[ID_Sale],[ID_TableOpened],[ID_PersonOpened],[ID_BookingStatus])");
             sql.Append("\nSELECT ISNULL((SELECT ID_Area FROM dbo.tTables WHERE ID_Table=" + SQLId(TableId) + "),0),");
-            sql.Append(SQLId(TableId) + "," + SQLId(Item.ID_Sell) + "," + Utils.SQLDate(orderDate) + ",");
+            sql.Append(SQLId(TableId) + "," + SQLId(Item.ID_Sell) + "," + Utils.SQLDate(OrderDate) + ",");
             sql.Append(Utils.SQLNumber(Item.Pieces) + "," + Utils.SQLNumber(Item.Total) + "," + SQLChars(Item.SellType) + "," + SQLChars(Item.Uid) + ",");
             sql.Append(SQLId(Item.IsPrinted) + "," + SQLId(Item.CourseNr) + "," + SQLChars(Item.UserName ?? GlobalVars.Setting.DatabaseUser) + ",");
             sql.Append(Utils.SQLNumber(Item.SaleCounter) + "," + (Item.IsSideDishFrom.HasValue ? Utils.SQLNumber(Item.IsSideDishFrom.Value) : "NULL") + ",");
