@@ -10,7 +10,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using touchme;
 
 namespace privitix.classes.interop
 {
@@ -97,31 +96,25 @@ namespace privitix.classes.interop
         }
 
         /// <summary>
-        /// Zeigt die Zahlungsarten als Buttons, solange nach Stützung und Zahlungen noch ein Betrag
-        /// offen ist; sonst bleibt die Liste leer. PayColumns Spalten, Zeilen aufgerundet.
+        /// Übergibt der Seite die Zahlungsarten, die für den offenen Betrag gelten
+        /// (PaymentCategory.IsValid: Betragsgrenzen, Kunde, Karte, Guthaben, Rechte des Benutzers).
+        /// Ist nichts mehr offen, ist die Liste leer.
         /// </summary>
         public void GetPaymentCategories()
         {
             try
             {
-                List<TouchButton> buttons = new List<TouchButton>();
-                if (GlobalVars.Billing.Total - GlobalVars.Billing.SupportTotal - GlobalVars.Billing.PaymentTotal != 0m)
+                List<PaymentCategory> paymentCategories = new List<PaymentCategory>();
+                if (GlobalVars.Billing.FinalTotal != 0m)
                 {
-                    buttons = GlobalVars.DataBase.GetPaymentButtons();
+                    // Bargeldlos zahlt nur ein Kunde, dessen Karte gelesen wurde.
+                    bool isCashless = !string.IsNullOrEmpty(_identityNr);
+                    paymentCategories = GlobalVars.DataBase.PaymentCategoryList
+                        .Where(p => p.IsValid(GlobalVars.Billing.FinalTotal, GlobalVars.Customer.Exists, isCashless, GlobalVars.Billing.AvailableAmountOnCard, null, GlobalVars.CurrentUser))
+                        .ToList();
                 }
-                int columns = Math.Max(1, Math.Min(GlobalVars.Setting.PayColumns, buttons.Count));
-                string jsonString = JsonConvert.SerializeObject(new TouchButtonContainer
-                {
-                    Id = "paymentButtons",
-                    Columns = columns,
-                    Rows = (int)Math.Ceiling((decimal)buttons.Count / columns),
-                    Triangle = GlobalVars.Setting.ButtonTriangle,
-                    Gap = GlobalVars.Setting.ButtonGap,
-                    OnClick = "paymentButtonClicked({id});",
-                    BackColor = GlobalVars.Setting.HTMLBackColor,
-                    Buttons = buttons
-                }, _jsonSerializerSettings);
-                RunJavaScriptOnWebView(this, new InteropEventArgs(string.Format("renderTouchButtonContainer({0});", jsonString)));
+                string jsonString = JsonConvert.SerializeObject(paymentCategories, _jsonSerializerSettings);
+                RunJavaScriptOnWebView(this, new InteropEventArgs("renderPaymentCategories(" + jsonString + ");"));
             }
             catch (Exception ex)
             {
