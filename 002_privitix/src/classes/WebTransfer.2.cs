@@ -292,7 +292,7 @@ ORDER BY ID_DayClose");
         private bool SendDeliveryNotes()
         {
             long lastDeliveryNote = 0;
-            long.TryParse(GlobalVars.Setting.GetSettingFromDatabase(LAST_DELIVERYNOTE_KEY), out lastDeliveryNote);
+            long.TryParse(GlobalVars.Setting.GetSettingFromDatabase(LAST_DELIVERYNOTE_KEY, "-"), out lastDeliveryNote);
             using (SqlConnection connection = OpenLocalConnection())
             {
                 DataTable keys = GetTable(connection, null, "SELECT ID_DeliveryNote FROM tDeliveryNote WHERE ID_DeliveryNote>@p0 ORDER BY ID_DeliveryNote", lastDeliveryNote);
@@ -303,7 +303,7 @@ ORDER BY ID_DayClose");
                 if (result == null || result.Rows.Count == 0)
                     return false;
                 long sent = result.Rows.Cast<DataRow>().Max(r => Convert.ToInt64(r["ID_DeliveryNote"]));
-                GlobalVars.Setting.UpdateSettingInDatabase(LAST_DELIVERYNOTE_KEY, sent.ToString(CultureInfo.InvariantCulture));
+                GlobalVars.Setting.UpdateSettingInDatabase(LAST_DELIVERYNOTE_KEY, sent.ToString(CultureInfo.InvariantCulture), "-");
                 return result.Rows.Count == keys.Rows.Count;
             }
         }

@@ -389,7 +389,7 @@ namespace privitix.classes
                 WriteDataSet(service.CustomerData(Location, PosNr, PosKey, TransferAll, minChangeDate, DBUser, DBPassword, GlobalVars.Setting.DBVersion), TransferAll);
                 WriteDataSet(service.ImageData(Location, PosNr, PosKey, TransferAll, minChangeDate, DBUser, DBPassword, GlobalVars.Setting.DBVersion), TransferAll);
 
-                GlobalVars.Setting.UpdateSettingInDatabase(LAST_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+                GlobalVars.Setting.UpdateSettingInDatabase(LAST_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture), "-");
                 if (TransferAll)
                     GlobalVars.Setting.LastFullTransfer = started;
             }
@@ -423,7 +423,7 @@ namespace privitix.classes
                 DateTime started = DateTime.Now;
                 WriteDataSet(CreateService().StockData(Location, PosNr, PosKey, TransferAll, LastTransfer(LAST_STOCK_TRANSFER_KEY), DBUser, DBPassword), TransferAll);
 
-                GlobalVars.Setting.UpdateSettingInDatabase(LAST_STOCK_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+                GlobalVars.Setting.UpdateSettingInDatabase(LAST_STOCK_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture), "-");
                 if (TransferAll)
                     GlobalVars.Setting.LastStockFullTransfer = started;
             }
@@ -457,7 +457,7 @@ namespace privitix.classes
                 DateTime started = DateTime.Now;
                 WriteDataSet(CreateService().SaleData(Location, PosNr, PosKey, TransferAll, LastTransfer(LAST_SALE_TRANSFER_KEY), DBUser, DBPassword, GlobalVars.Setting.DBVersion), TransferAll);
 
-                GlobalVars.Setting.UpdateSettingInDatabase(LAST_SALE_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
+                GlobalVars.Setting.UpdateSettingInDatabase(LAST_SALE_TRANSFER_KEY, started.ToString(DATE_FORMAT, CultureInfo.InvariantCulture), "-");
                 if (TransferAll)
                     GlobalVars.Setting.LastSaleFullTransfer = started;
             }
@@ -972,12 +972,13 @@ namespace privitix.classes
         }
 
         /// <summary>
-        /// Zeitpunkt des letzten erfolgreichen Abrufs; ohne Eintrag der 1.1.2000.
+        /// Zeitpunkt des letzten erfolgreichen Abrufs; ohne Eintrag der 1.1.2000. Gespeichert unter
+        /// "-", damit er immer aus der Datenbank und nicht aus dem Zwischenspeicher gelesen wird.
         /// </summary>
         private DateTime LastTransfer(string SettingKey)
         {
             DateTime lastTransfer;
-            if (DateTime.TryParseExact(GlobalVars.Setting.GetSettingFromDatabase(SettingKey), DATE_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out lastTransfer))
+            if (DateTime.TryParseExact(GlobalVars.Setting.GetSettingFromDatabase(SettingKey, "-"), DATE_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out lastTransfer))
                 return lastTransfer;
             return new DateTime(2000, 1, 1);
         }
@@ -1007,12 +1008,17 @@ namespace privitix.classes
         {
             string tableName = QuoteIdentifier(Table.TableName);
             List<string> localColumns = new List<string>();
+            string identityColumn = null;
             try
             {
                 using (SqlDataReader reader = CreateCommand(Connection, null, "SELECT TOP 0 * FROM " + tableName).ExecuteReader())
                 {
-                    for (int i = 0; i < reader.FieldCount; i++)
-                        localColumns.Add(reader.GetName(i));
+                    foreach (DataRow column in reader.GetSchemaTable().Rows)
+                    {
+                        localColumns.Add(column["ColumnName"].ToString());
+                        if (column["IsAutoIncrement"] is bool && (bool)column["IsAutoIncrement"])
+                            identityColumn = column["ColumnName"].ToString();
+                    }
                 }
             }
             catch (SqlException)
@@ -1026,16 +1032,10 @@ namespace privitix.classes
                 return;
             DataColumn[] keys = Table.PrimaryKey.Length > 0 ? Table.PrimaryKey : new DataColumn[] { columns[0] };
 
-            bool identityInsert = false;
-            try
-            {
+            // Die Identitätswerte des Webservice werden übernommen.
+            bool identityInsert = identityColumn != null && columns.Any(c => string.Equals(c.ColumnName, identityColumn, StringComparison.OrdinalIgnoreCase));
+            if (identityInsert)
                 CreateCommand(Connection, null, "SET IDENTITY_INSERT " + tableName + " ON").ExecuteNonQuery();
-                identityInsert = true;
-            }
-            catch (SqlException)
-            {
-                // Tabelle ohne Identitätsspalte
-            }
 
             try
             {
@@ -1054,7 +1054,14 @@ namespace privitix.classes
                             continue;
                         if (!ReplaceAll)
                             CreateCommand(Connection, transaction, delete, keys.Select(c => row[c]).ToArray()).ExecuteNonQuery();
-                        CreateCommand(Connection, transaction, insert, columns.Select(c => row[c]).ToArray()).ExecuteNonQuery();
+                        SqlCommand command = CreateCommand(Connection, transaction, insert, columns.Select(c => row[c]).ToArray());
+                        // NULL in Binärspalten braucht den Binärtyp, sonst lehnt der Server die Umwandlung ab.
+                        for (int i = 0; i < columns.Count; i++)
+                        {
+                            if (columns[i].DataType == typeof(byte[]))
+                                command.Parameters[i].SqlDbType = SqlDbType.VarBinary;
+                        }
+                        command.ExecuteNonQuery();
                     }
                     transaction.Commit();
                 }
