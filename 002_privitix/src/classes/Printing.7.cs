@@ -12,12 +12,6 @@ namespace privitix.classes
 {
     partial class Printing
     {
-        private System.Drawing.Printing.PrintDocument m_printmessage;
-        private System.Drawing.Printing.PrintDocument m_printloss;
-        private System.Drawing.Printing.PrintDocument m_printstock;
-        private System.Drawing.Printing.PrintDocument m_printOpenTable;
-
-        private string m_tabledesc;
 
         private void DrawRKSVQR(PrintPageEventArgs printDoc, double Left, double Width)
         {
