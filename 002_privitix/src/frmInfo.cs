@@ -261,7 +261,7 @@ namespace privitix
             }
         }
 
-        private void UpdateSaleInfo(Cart cart)
+        public void UpdateSaleInfo(Cart cart)
         {
             if (GlobalVars.Setting.InfoFormScreenNr == 0)
             {

@@ -6,6 +6,13 @@ namespace touchme;
 public class TouchButton
 {
     /// <summary>
+    /// Ids of the buttons that the screens show or hide by function (the bill button is 1002).
+    /// </summary>
+    public static class ImportantFunctions
+    {
+        public const int RECEIPT = 1002;
+    }
+    /// <summary>
     /// Colours are held as strings in "#RRGGBB" form, not as Color values. BackColor and LeaveColor
     /// start with the same grey.
     /// </summary>

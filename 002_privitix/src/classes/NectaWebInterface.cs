@@ -476,7 +476,7 @@ namespace privitix.classes
             webRequest = WebRequest.Create(uri);
             // The timeout is parsed from the settings string; a value that is not a number throws
             // before the request is sent.
-            webRequest.Timeout = Int32.Parse(Settings.Default.HttpTimeout);
+            webRequest.Timeout = Int32.Parse(Properties.Settings.Default.HttpTimeout);
             if (m_proxy != null)
             {
                 webRequest.Proxy = m_proxy;
