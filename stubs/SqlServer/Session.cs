@@ -1,0 +1,361 @@
+// Stands in for SQL Server (the till's local database): one login's session. It keeps each
+// database in an SQLite file (<data folder>/<name>.sqlite), runs the statements of a batch with
+// their @variables and parameters, keeps transactions, and answers what it can't run with an SQL error.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Data.Sqlite;
+using SQLitePCL;
+
+namespace SqlServerStub
+{
+    public partial class Session : IDisposable
+    {
+        private readonly Server m_server;
+        private SqliteConnection m_db;
+        private Dictionary<string, object> m_vars = new Dictionary<string, object>();
+        private readonly Dictionary<string, string> m_varTypes = new Dictionary<string, string>();
+        private TdsWriter m_w;
+        private byte m_doneToken;
+        private long m_tranId;
+        private Dictionary<string, string> m_columnTypes;   // column name -> declared type, over all tables
+        public string Database = "master";
+        public int TranCount;
+        public object LastIdentity;
+        public long RowCount;
+        public readonly int Spid;
+        public string User => m_server.User;
+
+        private class ReturnException : Exception { }
+        private class BreakException : Exception { }
+
+        public Session(Server server) { m_server = server; Spid = server.NextSpid(); }
+
+        private string FileOf(string db) => Path.Combine(m_server.DataDir, db.ToLowerInvariant() + ".sqlite");
+
+        public bool Use(string db)
+        {
+            if (!db.Equals("master", StringComparison.OrdinalIgnoreCase) && !File.Exists(FileOf(db))) return false;
+            m_db?.Dispose();
+            m_db = new SqliteConnection("Data Source=" + FileOf(db) + ";Pooling=False");
+            m_db.Open();
+            Functions.Register(m_db, this);
+            raw.sqlite3_busy_timeout(m_db.Handle, 30000);
+            Exec("PRAGMA journal_mode=WAL");
+            Exec("CREATE TABLE IF NOT EXISTS __tds_pk (name TEXT COLLATE NOCASE, tbl TEXT COLLATE NOCASE)");
+            foreach (string view in SystemViews) Exec(view.Replace("$DB", db.Replace("'", "''")));
+            Database = db;
+            m_columnTypes = null;
+            return true;
+        }
+
+        private static readonly string[] SystemViews =
+        {
+            "CREATE TEMP VIEW sysobjects AS SELECT name COLLATE NOCASE AS name, name COLLATE NOCASE AS id, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS xtype, CASE type WHEN 'table' THEN 'U' ELSE 'V' END AS type " +
+                "FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_tds%' ESCAPE '\\' " +
+                "UNION ALL SELECT name, name, 'PK', 'K' FROM main.__tds_pk",
+            "CREATE TEMP VIEW syscolumns AS SELECT p.name COLLATE NOCASE AS name, m.name COLLATE NOCASE AS id, p.cid + 1 AS colid, p.type AS type_name " +
+                "FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'",
+            "CREATE TEMP VIEW sysindexes AS SELECT name COLLATE NOCASE AS name, tbl_name COLLATE NOCASE AS id FROM main.sqlite_master WHERE type = 'index' AND name NOT LIKE 'sqlite%'",
+            "CREATE TEMP VIEW INFORMATION_SCHEMA_TABLES AS SELECT '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, CASE type WHEN 'table' THEN 'BASE TABLE' ELSE 'VIEW' END AS TABLE_TYPE " +
+                "FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_tds%' ESCAPE '\\'",
+            "CREATE TEMP VIEW INFORMATION_SCHEMA_COLUMNS AS SELECT '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE NOCASE AS TABLE_NAME, p.name COLLATE NOCASE AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, " +
+                "p.dflt_value AS COLUMN_DEFAULT, CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
+                "lower(trim(replace(upper(substr(p.type, 1, instr(p.type || '(', '(') - 1)), 'IDENTITY', ''))) AS DATA_TYPE, " +
+                "CASE WHEN instr(p.type, '(') > 0 AND upper(p.type) LIKE '%CHAR%' THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH " +
+                "FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' AND m.name NOT LIKE '\\_\\_tds%' ESCAPE '\\'",
+            "CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT '$DB' AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, name AS CONSTRAINT_NAME, '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, " +
+                "tbl AS TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE FROM main.__tds_pk",
+        };
+
+        public void Reset()
+        {
+            if (TranCount > 0) { Exec("ROLLBACK"); TranCount = 0; }
+        }
+
+        public void Dispose()
+        {
+            try { m_db?.Dispose(); } catch (Exception) { }
+        }
+
+        #region batches
+        public void ExecuteBatch(string sql, Dictionary<string, object> parameters, TdsWriter w, bool rpc)
+        {
+            m_w = w;
+            m_doneToken = rpc ? TdsWriter.TOKEN_DONEINPROC : TdsWriter.TOKEN_DONE;
+            m_vars = new Dictionary<string, object>();
+            m_varTypes.Clear();
+            if (parameters != null) foreach (var p in parameters) m_vars[p.Key.ToLowerInvariant()] = p.Value;
+            try
+            {
+                Run(TSql.Parse(TSql.Tokenize(sql)));
+            }
+            catch (ReturnException) { }
+            catch (SqlErrorException ex)
+            {
+                Server.Log(Spid + " ERROR " + ex.Number + " " + ex.Message);
+                w.Error(ex.Number, 16, ex.Message);
+            }
+            if (rpc) { w.ReturnStatus(0); w.Done(TranCount > 0 ? TdsWriter.DONE_INXACT : 0, 0, 0, TdsWriter.TOKEN_DONEPROC); }
+            else w.Done(TranCount > 0 ? TdsWriter.DONE_INXACT : 0, 0, 0, TdsWriter.TOKEN_DONE);
+        }
+
+        private void Run(List<Stmt> list)
+        {
+            foreach (var s in list) Run(s);
+        }
+
+        private void Run(Stmt s)
+        {
+            switch (s.Kind)
+            {
+                case "BLOCK": Run(s.Body); break;
+                case "IF":
+                    if (Condition(s.Toks)) Run(s.Body);
+                    else if (s.Else != null) Run(s.Else);
+                    break;
+                case "WHILE":
+                    try { while (Condition(s.Toks)) Run(s.Body); }
+                    catch (BreakException) { }
+                    break;
+                default:
+                    Server.Log(Spid + "   stmt " + TSql.Join(s.Toks));
+                    ExecSimple(s.Toks);
+                    break;
+            }
+        }
+
+        private bool Condition(List<Tok> cond)
+        {
+            var t = new List<Tok> { new Tok(TT.Raw, "SELECT CASE WHEN (") };
+            t.AddRange(TSql.Rewrite(cond));
+            t.Add(new Tok(TT.Raw, ") THEN 1 ELSE 0 END"));
+            return Values.ToLong(Query(TSql.Join(t)).rows.FirstOrDefault()?[0] ?? 0L) == 1;
+        }
+
+        private object Eval(List<Tok> expr)
+        {
+            var t = new List<Tok> { new Tok(TT.Word, "SELECT") };
+            t.AddRange(TSql.Rewrite(expr));
+            return Query(TSql.Join(t)).rows.FirstOrDefault()?[0] ?? DBNull.Value;
+        }
+
+        private void Done(int status, int curCmd, long count) => m_w.Done(TdsWriter.DONE_MORE | status | (TranCount > 0 ? TdsWriter.DONE_INXACT : 0), curCmd, count, m_doneToken);
+        #endregion
+
+        #region simple statements
+        private void ExecSimple(List<Tok> t)
+        {
+            string first = t[0].V.ToUpperInvariant();
+            switch (first)
+            {
+                case "DECLARE": Declare(t); return;
+                case "SET": Set(t); return;
+                case "BEGIN": BeginTransaction(m_w); return;
+                case "COMMIT": CommitTransaction(m_w); return;
+                case "ROLLBACK": RollbackTransaction(m_w); return;
+                case "SAVE": return;
+                case "RETURN": throw new ReturnException();
+                case "BREAK": throw new BreakException();
+                case "PRINT": m_w.Info(Values.ToText(Eval(t.Skip(1).ToList())) ?? ""); return;
+                case "USE":
+                    {
+                        string old = Database, db = t[1].V;
+                        if (TranCount > 0 || !Use(db)) throw new SqlErrorException(911, "Database '" + db + "' does not exist. Make sure that the name is entered correctly.");
+                        m_w.EnvChange(1, Database, old);
+                        return;
+                    }
+                case "CREATE": Create(t); return;
+                case "ALTER": Alter(t); return;
+                case "DROP": Drop(t); return;
+                case "TRUNCATE":
+                    RunStatement(TSql.Rewrite(new List<Tok> { new Tok(TT.Word, "DELETE"), new Tok(TT.Word, "FROM") }.Concat(t.Skip(2)).ToList()), true);
+                    return;
+                case "EXEC": case "EXECUTE": Execute(t); return;
+                case "SELECT":
+                    if (IsAssignSelect(t)) { AssignSelect(t); return; }
+                    break;
+                case "RAISERROR": case "THROW":
+                    {
+                        var args = t.Skip(1).SkipWhile(x => x.IsOp("(")).TakeWhile(x => !x.IsOp(",")).ToList();
+                        object msg = Eval(first == "THROW" ? t.Skip(1).SkipWhile(x => !x.IsOp(",")).Skip(1).TakeWhile(x => !x.IsOp(",")).ToList() : args);
+                        throw new SqlErrorException(50000, Values.ToText(msg));
+                    }
+            }
+            var sqlToks = TSql.Rewrite(t);
+            bool dml = first == "INSERT" || first == "UPDATE" || first == "DELETE" || first == "MERGE" || first == "WITH";
+            RunStatement(sqlToks, dml);
+            if (first == "INSERT") TrackIdentity(t);
+        }
+
+        /// <summary>Runs one rewritten statement and sends its rows or its row count.</summary>
+        private void RunStatement(List<Tok> toks, bool dml)
+        {
+            var r = Query(TSql.Join(toks));
+            if (r.columns.Length > 0)
+            {
+                var cols = ResolveColumns(r);
+                m_w.ColMetadata(cols);
+                foreach (var row in r.rows) m_w.Row(cols, row);
+                RowCount = r.rows.Count;
+                Done(TdsWriter.DONE_COUNT, 0xC1, r.rows.Count);
+            }
+            else
+            {
+                RowCount = dml ? r.changes : 0;
+                if (dml) Done(TdsWriter.DONE_COUNT, 0xC3, r.changes);
+            }
+        }
+
+        private void Declare(List<Tok> t)
+        {
+            foreach (var part in SplitTop(t, 1, t.Count))
+            {
+                string name = part[0].V;
+                int eq = part.FindIndex(x => x.IsOp("="));
+                var typeToks = part.Skip(1).Take((eq < 0 ? part.Count : eq) - 1).Where(x => !x.Is("AS")).ToList();
+                if (typeToks.Count > 0 && typeToks[0].Is("TABLE"))
+                    throw new SqlErrorException(102, "Table variables are not supported by this server.");
+                string type = TSql.Join(typeToks).Replace(" ", "");
+                m_varTypes[name] = type;
+                m_vars[name] = eq < 0 ? DBNull.Value : Typed(name, Eval(part.Skip(eq + 1).ToList()));
+            }
+        }
+
+        private object Typed(string name, object v)
+        {
+            if (Functions.IsNull(v) || !m_varTypes.TryGetValue(name, out string type)) return v ?? DBNull.Value;
+            try { return Functions.Convert(type, v, 0) ?? DBNull.Value; }
+            catch (Exception ex) { throw new SqlErrorException(245, ex.Message); }
+        }
+
+        private static readonly HashSet<string> Options = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "NOCOUNT", "IDENTITY_INSERT", "ANSI_NULLS", "ANSI_WARNINGS", "ANSI_PADDING", "ANSI_NULL_DFLT_ON", "QUOTED_IDENTIFIER", "ARITHABORT", "CONCAT_NULL_YIELDS_NULL",
+            "NUMERIC_ROUNDABORT", "DATEFORMAT", "DATEFIRST", "LANGUAGE", "TRANSACTION", "LOCK_TIMEOUT", "XACT_ABORT", "DEADLOCK_PRIORITY", "TEXTSIZE", "IMPLICIT_TRANSACTIONS", "CURSOR_CLOSE_ON_COMMIT"
+        };
+
+        private void Set(List<Tok> t)
+        {
+            if (t.Count > 1 && t[1].T == TT.Var)
+            {
+                string name = t[1].V;
+                if (!m_vars.ContainsKey(name)) throw new SqlErrorException(137, "Must declare the scalar variable \"" + name + "\".");
+                var expr = t.Skip(3).ToList();
+                if (t[2].V.Length == 2 && t[2].V[1] == '=')
+                {
+                    expr.Insert(0, new Tok(TT.Op, "(")); expr.Add(new Tok(TT.Op, ")"));
+                    expr.InsertRange(0, new[] { t[1], new Tok(TT.Op, t[2].V.Substring(0, 1)) });
+                }
+                m_vars[name] = Typed(name, Eval(expr));
+                return;
+            }
+            if (t.Count > 1 && Options.Contains(t[1].V)) return;
+            throw new SqlErrorException(195, "'" + (t.Count > 1 ? t[1].V : "") + "' is not a recognized SET option.");
+        }
+
+        private static bool IsAssignSelect(List<Tok> t)
+        {
+            int i = 1;
+            if (i < t.Count && t[i].Is("TOP")) i += t[i + 1].IsOp("(") ? TSql.Close(t, i + 1) - i + 1 : 2;
+            return i + 1 < t.Count && t[i].T == TT.Var && (t[i + 1].IsOp("=") || t[i + 1].IsOp("+="));
+        }
+
+        /// <summary>SELECT @a = x, @b = y FROM ...: the variables take the values of the last row.</summary>
+        private void AssignSelect(List<Tok> t)
+        {
+            int from = TSql.FindTop(t, 1, t.Count, "FROM");
+            var head = new List<Tok> { t[0] };
+            int i = 1;
+            if (t[i].Is("TOP")) { int end = t[i + 1].IsOp("(") ? TSql.Close(t, i + 1) : i + 1; head.AddRange(t.GetRange(i, end - i + 1)); i = end + 1; }
+            var names = new List<string>();
+            var items = SplitTop(t, i, from);
+            for (int k = 0; k < items.Count; k++)
+            {
+                var item = items[k];
+                names.Add(item[0].V);
+                if (k > 0) head.Add(new Tok(TT.Op, ","));
+                if (item[1].IsOp("+=")) { head.Add(new Tok(TT.Word, "tds_add")); head.Add(new Tok(TT.Op, "(")); head.Add(item[0]); head.Add(new Tok(TT.Op, ",")); head.AddRange(item.Skip(2)); head.Add(new Tok(TT.Op, ")")); }
+                else head.AddRange(item.Skip(2));
+            }
+            head.AddRange(t.Skip(from));
+            var r = Query(TSql.Join(TSql.Rewrite(head)));
+            if (r.rows.Count > 0)
+                for (int k = 0; k < names.Count; k++) m_vars[names[k]] = Typed(names[k], r.rows[r.rows.Count - 1][k]);
+            RowCount = r.rows.Count;
+        }
+
+        private static List<List<Tok>> SplitTop(List<Tok> t, int from, int to)
+        {
+            var parts = new List<List<Tok>>();
+            var cur = new List<Tok>();
+            int depth = 0;
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                if (t[i].IsOp(")")) depth--;
+                if (depth == 0 && t[i].IsOp(",")) { parts.Add(cur); cur = new List<Tok>(); continue; }
+                cur.Add(t[i]);
+            }
+            if (cur.Count > 0) parts.Add(cur);
+            return parts;
+        }
+
+        private void Execute(List<Tok> t)
+        {
+            if (t.Count > 1 && t[1].IsOp("("))
+            {
+                string sql = Values.ToText(Eval(t.GetRange(2, TSql.Close(t, 1) - 2)));
+                var saved = m_vars;
+                m_vars = new Dictionary<string, object>();
+                try { Run(TSql.Parse(TSql.Tokenize(sql))); }
+                finally { m_vars = saved; }
+                return;
+            }
+            throw new SqlErrorException(2812, "Could not find stored procedure '" + (t.Count > 1 ? t[1].V : "") + "'.");
+        }
+        #endregion
+
+        #region transactions
+        private void TranEnv(byte type, long id)
+        {
+            byte[] d = BitConverter.GetBytes(id);
+            if (type == 8) m_w.EnvChangeBytes(8, d, new byte[0]);
+            else m_w.EnvChangeBytes(type, new byte[0], d);
+        }
+
+        public void BeginTransaction(TdsWriter w)
+        {
+            m_w = w;
+            if (TranCount == 0)
+            {
+                Exec("BEGIN IMMEDIATE");
+                m_tranId++;
+                TranEnv(8, (long)Spid << 32 | m_tranId);
+            }
+            TranCount++;
+        }
+
+        public void CommitTransaction(TdsWriter w)
+        {
+            m_w = w;
+            if (TranCount == 0) { w.Error(3902, 16, "The COMMIT TRANSACTION request has no corresponding BEGIN TRANSACTION."); return; }
+            if (--TranCount == 0)
+            {
+                Exec("COMMIT");
+                TranEnv(9, (long)Spid << 32 | m_tranId);
+            }
+        }
+
+        public void RollbackTransaction(TdsWriter w)
+        {
+            m_w = w;
+            if (TranCount == 0) { w.Error(3903, 16, "The ROLLBACK TRANSACTION request has no corresponding BEGIN TRANSACTION."); return; }
+            TranCount = 0;
+            Exec("ROLLBACK");
+            TranEnv(10, (long)Spid << 32 | m_tranId);
+        }
+        #endregion
+    }
+}

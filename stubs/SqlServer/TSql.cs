@@ -1,0 +1,480 @@
+// Stands in for SQL Server (the till's local database): reads T-SQL into tokens, splits a batch
+// into statements (IF/ELSE/BEGIN..END blocks included) and rewrites the T-SQL forms that the till
+// sends into SQLite's.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace SqlServerStub
+{
+    public enum TT { Word, Name, Str, Num, Var, Op, Raw }
+
+    public class Tok
+    {
+        public TT T; public string V;
+        public Tok(TT t, string v) { T = t; V = v; }
+        public bool Is(string word) => T == TT.Word && string.Equals(V, word, StringComparison.OrdinalIgnoreCase);
+        public bool IsOp(string op) => T == TT.Op && V == op;
+        public bool IsName => T == TT.Word || T == TT.Name;
+        public override string ToString()
+        {
+            switch (T)
+            {
+                case TT.Name: return "\"" + V.Replace("\"", "\"\"") + "\"";
+                case TT.Str: return "'" + V.Replace("'", "''") + "'";
+                default: return V;
+            }
+        }
+    }
+
+    /// <summary>A statement of a batch: plain, IF (with THEN/ELSE parts), WHILE or a BEGIN..END block.</summary>
+    public class Stmt
+    {
+        public List<Tok> Toks;          // plain statement, or the condition of IF/WHILE
+        public string Kind = "";        // "", "IF", "WHILE", "BLOCK"
+        public List<Stmt> Body = new List<Stmt>();
+        public Stmt Else;
+    }
+
+    public class SqlErrorException : Exception
+    {
+        public int Number;
+        public SqlErrorException(int number, string message) : base(message) { Number = number; }
+    }
+
+    public static class TSql
+    {
+        public static List<Tok> Tokenize(string sql)
+        {
+            var list = new List<Tok>();
+            int i = 0, n = sql.Length;
+            while (i < n)
+            {
+                char c = sql[i];
+                if (char.IsWhiteSpace(c)) { i++; continue; }
+                if (c == '-' && i + 1 < n && sql[i + 1] == '-') { while (i < n && sql[i] != '\n') i++; continue; }
+                if (c == '/' && i + 1 < n && sql[i + 1] == '*')
+                {
+                    int end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? n : end + 2; continue;
+                }
+                if ((c == 'N' || c == 'n') && i + 1 < n && sql[i + 1] == '\'') { i++; c = '\''; }
+                if (c == '\'' || c == '[' || c == '"')
+                {
+                    char close = c == '[' ? ']' : c;
+                    var sb = new StringBuilder();
+                    i++;
+                    while (i < n)
+                    {
+                        if (sql[i] == close)
+                        {
+                            if (i + 1 < n && sql[i + 1] == close) { sb.Append(close); i += 2; continue; }
+                            break;
+                        }
+                        sb.Append(sql[i++]);
+                    }
+                    if (i >= n) throw new SqlErrorException(105, "Unclosed quotation mark after the character string '" + sb + "'.");
+                    i++;
+                    list.Add(new Tok(c == '\'' ? TT.Str : TT.Name, sb.ToString()));
+                    continue;
+                }
+                if (char.IsDigit(c) || (c == '.' && i + 1 < n && char.IsDigit(sql[i + 1])))
+                {
+                    int s = i;
+                    if (c == '0' && i + 1 < n && (sql[i + 1] == 'x' || sql[i + 1] == 'X'))
+                    {
+                        i += 2; while (i < n && Uri.IsHexDigit(sql[i])) i++;
+                        list.Add(new Tok(TT.Raw, "X'" + sql.Substring(s + 2, i - s - 2) + "'")); continue;
+                    }
+                    while (i < n && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
+                    if (i < n && (sql[i] == 'e' || sql[i] == 'E') && i + 1 < n && (char.IsDigit(sql[i + 1]) || sql[i + 1] == '-' || sql[i + 1] == '+'))
+                    { i += 2; while (i < n && char.IsDigit(sql[i])) i++; }
+                    list.Add(new Tok(TT.Num, sql.Substring(s, i - s))); continue;
+                }
+                if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
+                {
+                    int s = i; i++;
+                    while (i < n && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '@' || sql[i] == '#' || sql[i] == '$')) i++;
+                    string w = sql.Substring(s, i - s);
+                    list.Add(new Tok(c == '@' ? TT.Var : c == '#' ? TT.Name : TT.Word, c == '@' ? w.ToLowerInvariant() : w));
+                    continue;
+                }
+                if (c == '$' && i + 1 < n && char.IsDigit(sql[i + 1])) { i++; continue; } // money literal $1.50
+                string[] ops = { "<>", "!=", ">=", "<=", "!<", "!>", "+=", "-=", "*=", "/=", "::", "||" };
+                string op = ops.FirstOrDefault(o => string.CompareOrdinal(sql, i, o, 0, 2) == 0);
+                if (op != null) { list.Add(new Tok(TT.Op, op)); i += 2; continue; }
+                list.Add(new Tok(TT.Op, c.ToString())); i++;
+            }
+            return list;
+        }
+
+        public static string Join(IEnumerable<Tok> toks) => string.Join(" ", toks.Select(t => t.ToString()));
+
+        #region splitting
+        private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "ELSE", "BEGIN", "END", "WHILE", "CREATE", "ALTER", "DROP",
+            "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "USE", "WITH", "MERGE", "BREAK", "CONTINUE", "RAISERROR", "THROW"
+        };
+
+        public static List<Stmt> Parse(List<Tok> toks)
+        {
+            int i = 0;
+            var list = new List<Stmt>();
+            while (i < toks.Count)
+            {
+                var s = ParseOne(toks, ref i);
+                if (s != null) list.Add(s);
+            }
+            return list;
+        }
+
+        private static Stmt ParseOne(List<Tok> toks, ref int i)
+        {
+            while (i < toks.Count && toks[i].IsOp(";")) i++;
+            if (i >= toks.Count) return null;
+            Tok t = toks[i];
+            if (t.Is("BEGIN") && !(i + 1 < toks.Count && (toks[i + 1].Is("TRAN") || toks[i + 1].Is("TRANSACTION") || toks[i + 1].Is("TRY") || toks[i + 1].Is("CATCH"))))
+            {
+                i++;
+                var block = new Stmt { Kind = "BLOCK" };
+                while (i < toks.Count && !toks[i].Is("END"))
+                {
+                    var s = ParseOne(toks, ref i);
+                    if (s != null) block.Body.Add(s);
+                }
+                i++;
+                return block;
+            }
+            if (t.Is("IF") || t.Is("WHILE"))
+            {
+                i++;
+                var cond = new List<Tok>();
+                int depth = 0;
+                while (i < toks.Count && !(depth == 0 && toks[i].T == TT.Word && Starters.Contains(toks[i].V) && !(toks[i].Is("SELECT") && cond.Count > 0 && cond[cond.Count - 1].IsOp("("))))
+                {
+                    if (toks[i].IsOp("(")) depth++;
+                    if (toks[i].IsOp(")")) depth--;
+                    cond.Add(toks[i++]);
+                }
+                var st = new Stmt { Kind = t.V.ToUpperInvariant(), Toks = cond };
+                var body = ParseOne(toks, ref i);
+                if (body != null) st.Body.Add(body);
+                while (i < toks.Count && toks[i].IsOp(";")) i++;
+                if (st.Kind == "IF" && i < toks.Count && toks[i].Is("ELSE")) { i++; st.Else = ParseOne(toks, ref i); }
+                return st;
+            }
+            return new Stmt { Toks = ReadSimple(toks, ref i) };
+        }
+
+        private static List<Tok> ReadSimple(List<Tok> toks, ref int i)
+        {
+            var stmt = new List<Tok> { toks[i] };
+            string first = toks[i].V.ToUpperInvariant();
+            i++;
+            int depth = 0, caseDepth = 0;
+            bool seenSet = false, seenSelect = false, seenValues = false;
+            if (first == "BEGIN" || first == "COMMIT" || first == "ROLLBACK" || first == "SAVE")
+            {
+                // BEGIN TRAN [name] / COMMIT [TRAN [name]]: only the transaction words and a name follow.
+                while (i < toks.Count && (toks[i].Is("TRAN") || toks[i].Is("TRANSACTION") || toks[i].Is("WORK") || ((toks[i].T == TT.Name || toks[i].T == TT.Var || (toks[i].T == TT.Word && !Starters.Contains(toks[i].V))) && stmt.Count > 1 && (stmt[stmt.Count - 1].Is("TRAN") || stmt[stmt.Count - 1].Is("TRANSACTION")))))
+                    stmt.Add(toks[i++]);
+                return stmt;
+            }
+            while (i < toks.Count)
+            {
+                Tok t = toks[i];
+                if (t.IsOp("(")) depth++;
+                else if (t.IsOp(")")) depth--;
+                else if (depth == 0 && t.IsOp(";")) { i++; break; }
+                else if (t.Is("CASE")) caseDepth++;
+                else if (t.Is("END") && caseDepth > 0) { caseDepth--; stmt.Add(t); i++; continue; }
+                else if (depth == 0 && caseDepth == 0 && t.T == TT.Word && Starters.Contains(t.V))
+                {
+                    Tok prev = stmt[stmt.Count - 1];
+                    string w = t.V.ToUpperInvariant();
+                    bool boundary = true;
+                    if (w == "SELECT" && (prev.Is("UNION") || prev.Is("ALL") || prev.Is("EXCEPT") || prev.Is("INTERSECT") || (first == "INSERT" && !seenSelect && !seenValues) || (first == "WITH" && !seenSelect) || (first == "DECLARE" && prev.Is("AS"))))
+                        boundary = false;
+                    if (w == "SET" && ((first == "UPDATE" && !seenSet) || first == "MERGE")) { boundary = false; seenSet = true; }
+                    if (w == "WITH" && i + 1 < toks.Count && toks[i + 1].IsOp("(")) boundary = false;
+                    if ((w == "INSERT" || w == "UPDATE" || w == "DELETE") && (first == "MERGE" || first == "WITH" || prev.Is("ON"))) boundary = false;
+                    if (w == "DROP" && first == "ALTER") boundary = false;
+                    if ((w == "DROP" || w == "CREATE") && first == "WITH") boundary = true;
+                    if (boundary) break;
+                    if (w == "SELECT") seenSelect = true;
+                }
+                else if (t.Is("VALUES")) seenValues = true;
+                stmt.Add(t); i++;
+            }
+            return stmt;
+        }
+        #endregion
+
+        #region rewriting
+        private static readonly HashSet<string> Hints = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        { "NOLOCK", "ROWLOCK", "UPDLOCK", "READPAST", "HOLDLOCK", "TABLOCK", "TABLOCKX", "PAGLOCK", "READUNCOMMITTED", "READCOMMITTED", "SERIALIZABLE", "XLOCK", "NOWAIT", "INDEX" };
+
+        public static readonly string Now = "strftime('%Y-%m-%d %H:%M:%f','now','localtime')";
+
+        /// <summary>Rewrites one statement's tokens into SQLite's forms.</summary>
+        public static List<Tok> Rewrite(List<Tok> src)
+        {
+            var t = new List<Tok>(src);
+            // table hints: WITH (NOLOCK), (NOLOCK)
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].IsOp("(") && i + 2 < t.Count && t[i + 1].T == TT.Word && Hints.Contains(t[i + 1].V) && i > 0 && (t[i - 1].IsName || t[i - 1].Is("WITH")))
+                {
+                    int close = Close(t, i);
+                    int from = t[i - 1].Is("WITH") ? i - 1 : i;
+                    t.RemoveRange(from, close - from + 1);
+                    i = from - 1;
+                }
+            }
+            // qualified names: db.dbo.x, dbo.x, db..x, INFORMATION_SCHEMA.x, sys.x
+            for (int i = 0; i < t.Count; i++)
+            {
+                if (t[i].IsName && t[i].V.Equals("dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < t.Count && t[i + 1].IsOp("."))
+                {
+                    int from = i;
+                    if (i >= 2 && t[i - 1].IsOp(".") && t[i - 2].IsName) from = i - 2;
+                    t.RemoveRange(from, i + 2 - from); i = from - 1; continue;
+                }
+                if (t[i].IsName && i + 2 < t.Count && t[i + 1].IsOp(".") && t[i + 2].IsOp("."))
+                { t.RemoveRange(i, 3); i--; continue; }
+                if (t[i].IsName && (t[i].V.Equals("INFORMATION_SCHEMA", StringComparison.OrdinalIgnoreCase) || t[i].V.Equals("sys", StringComparison.OrdinalIgnoreCase))
+                    && i + 2 < t.Count && t[i + 1].IsOp(".") && t[i + 2].IsName)
+                {
+                    t[i] = new Tok(TT.Name, t[i].V.ToUpperInvariant() + "_" + t[i + 2].V.ToUpperInvariant());
+                    t.RemoveRange(i + 1, 2);
+                }
+            }
+            RewriteFunctions(t);
+            RewriteTop(t);
+            RewritePlus(t, 0, t.Count);
+            return t;
+        }
+
+        public static int Close(List<Tok> t, int open)
+        {
+            int depth = 0;
+            for (int i = open; i < t.Count; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                else if (t[i].IsOp(")") && --depth == 0) return i;
+            }
+            throw new SqlErrorException(102, "Incorrect syntax near '('.");
+        }
+
+        private static readonly Dictionary<string, string> Renames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "ISNULL", "IFNULL" }, { "LEN", "tds_len" }, { "LEFT", "tds_left" }, { "RIGHT", "tds_right" }, { "CHARINDEX", "tds_charindex" },
+            { "NEWID", "tds_newid" }, { "FORMAT", "tds_format" }, { "NCHAR", "char" }, { "CHAR", "char" }, { "UNICODE", "unicode" }, { "ASCII", "unicode" },
+            { "CEILING", "tds_ceiling" }, { "FLOOR", "tds_floor" }, { "ROUND", "tds_round" }, { "REPLICATE", "tds_replicate" }, { "SPACE", "tds_space" },
+            { "ISNUMERIC", "tds_isnumeric" }, { "STR", "tds_str" }, { "DATALENGTH", "tds_datalength" }, { "COUNT_BIG", "COUNT" }, { "STRING_AGG", "group_concat" },
+            { "DB_NAME", "tds_db_name" }, { "HOST_NAME", "tds_host_name" }, { "SCOPE_IDENTITY", "tds_identity" }, { "IDENT_CURRENT", "tds_ident_current" },
+            { "POWER", "tds_power" }, { "SQRT", "tds_sqrt" }, { "EOMONTH", "tds_eomonth" }, { "REVERSE", "tds_reverse" }, { "OBJECT_ID", "tds_object_id" },
+            { "SUSER_SNAME", "tds_user" }, { "USER_NAME", "tds_user" }, { "SYSTEM_USER", "tds_user" }, { "PATINDEX", "tds_patindex" },
+        };
+
+        private static void RewriteFunctions(List<Tok> t)
+        {
+            for (int i = 0; i < t.Count; i++)
+            {
+                Tok k = t[i];
+                bool call = i + 1 < t.Count && t[i + 1].IsOp("(") && k.T == TT.Word && !(i > 0 && t[i - 1].IsOp("."));
+                if (k.T == TT.Var && k.V.StartsWith("@@"))
+                {
+                    string f = k.V == "@@identity" ? "tds_identity()" : k.V == "@@rowcount" ? "tds_rowcount()" : k.V == "@@trancount" ? "tds_trancount()"
+                        : k.V == "@@error" ? "0" : k.V == "@@spid" ? "tds_spid()" : k.V == "@@version" ? "'Microsoft SQL Server (stand-in)'" : k.V == "@@datefirst" ? "7" : null;
+                    if (f == null) throw new SqlErrorException(137, "Must declare the scalar variable \"" + k.V + "\".");
+                    t[i] = new Tok(TT.Raw, f);
+                    continue;
+                }
+                if (k.T == TT.Word && (k.Is("CURRENT_TIMESTAMP") || ((k.Is("GETDATE") || k.Is("SYSDATETIME") || k.Is("GETUTCDATE")) && call)))
+                {
+                    string now = k.Is("GETUTCDATE") ? Now.Replace(",'localtime'", "") : Now;
+                    if (call) t.RemoveRange(i + 1, 2);
+                    t[i] = new Tok(TT.Raw, "(" + now + ")");
+                    continue;
+                }
+                if (!call) continue;
+                if (k.Is("CONVERT") || k.Is("TRY_CONVERT"))
+                {
+                    int close = Close(t, i + 1);
+                    int comma = FindTop(t, i + 2, close, ",");
+                    string type = Join(t.GetRange(i + 2, comma - i - 2)).Replace(" ", "");
+                    t.RemoveRange(i + 2, comma - i - 1);
+                    t.Insert(i + 2, new Tok(TT.Str, type)); t.Insert(i + 3, new Tok(TT.Op, ","));
+                    t[i] = new Tok(TT.Word, "tds_convert");
+                }
+                else if (k.Is("CAST") || k.Is("TRY_CAST"))
+                {
+                    int close = Close(t, i + 1);
+                    int asAt = FindTop(t, i + 2, close, "AS");
+                    string type = Join(t.GetRange(asAt + 1, close - asAt - 1)).Replace(" ", "");
+                    t.RemoveRange(asAt, close - asAt);
+                    t.Insert(asAt, new Tok(TT.Op, ",")); t.Insert(asAt + 1, new Tok(TT.Str, type));
+                    // tds_convert(type, value): move the type to the front
+                    var typeTok = t[asAt + 1]; t.RemoveRange(asAt, 2);
+                    t.Insert(i + 2, typeTok); t.Insert(i + 3, new Tok(TT.Op, ","));
+                    t[i] = new Tok(TT.Word, "tds_convert");
+                }
+                else if (k.Is("DATEADD") || k.Is("DATEDIFF") || k.Is("DATEPART") || k.Is("DATENAME"))
+                {
+                    t[i] = new Tok(TT.Word, "tds_" + k.V.ToLowerInvariant());
+                    if (t[i + 2].T == TT.Word) t[i + 2] = new Tok(TT.Str, t[i + 2].V.ToLowerInvariant());
+                }
+                else if (k.Is("YEAR") || k.Is("MONTH") || k.Is("DAY"))
+                {
+                    t[i] = new Tok(TT.Word, "tds_datepart");
+                    t.Insert(i + 2, new Tok(TT.Str, k.V.ToLowerInvariant())); t.Insert(i + 3, new Tok(TT.Op, ","));
+                }
+                else if (k.Is("IIF"))
+                {
+                    int close = Close(t, i + 1);
+                    int c1 = FindTop(t, i + 2, close, ","), c2 = FindTop(t, c1 + 1, close, ",");
+                    t[close] = new Tok(TT.Word, "END");
+                    t[c2] = new Tok(TT.Word, "ELSE"); t[c1] = new Tok(TT.Word, "THEN");
+                    t[i] = new Tok(TT.Word, "CASE"); t[i + 1] = new Tok(TT.Word, "WHEN");
+                }
+                else if (Renames.TryGetValue(k.V, out string to)) t[i] = new Tok(TT.Word, to);
+            }
+        }
+
+        /// <summary>Index of a top-level token (comma or word) between from and to, or to.</summary>
+        public static int FindTop(List<Tok> t, int from, int to, string what)
+        {
+            int depth = 0;
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("(")) depth++;
+                else if (t[i].IsOp(")")) depth--;
+                else if (depth == 0 && (t[i].IsOp(what) || t[i].Is(what))) return i;
+            }
+            return to;
+        }
+
+        /// <summary>SELECT [DISTINCT] TOP n / TOP (n) [PERCENT] → LIMIT n at the end of that SELECT.</summary>
+        private static void RewriteTop(List<Tok> t)
+        {
+            for (int i = t.Count - 1; i >= 0; i--)
+            {
+                if (!t[i].Is("TOP")) continue;
+                int sel = i - 1;
+                if (sel >= 0 && (t[sel].Is("DISTINCT") || t[sel].Is("ALL"))) sel--;
+                if (sel < 0 || !(t[sel].Is("SELECT") || t[sel].Is("UPDATE") || t[sel].Is("DELETE"))) continue;
+                List<Tok> count;
+                int end;
+                if (t[i + 1].IsOp("(")) { end = Close(t, i + 1); count = t.GetRange(i + 2, end - i - 2); }
+                else { end = i + 1; count = new List<Tok> { t[i + 1] }; }
+                int removeTo = end;
+                if (removeTo + 1 < t.Count && t[removeTo + 1].Is("PERCENT")) removeTo++;
+                if (removeTo + 2 < t.Count && t[removeTo + 1].Is("WITH") && t[removeTo + 2].Is("TIES")) removeTo += 2;
+                bool percent = t.Skip(end + 1).Take(removeTo - end).Any(x => x.Is("PERCENT"));
+                t.RemoveRange(i, removeTo - i + 1);
+                if (percent) continue; // TOP 100 PERCENT: all rows
+                // end of this SELECT: the closing parenthesis of its level, or the statement's end
+                int depth = 0, j = i;
+                for (; j < t.Count; j++)
+                {
+                    if (t[j].IsOp("(")) depth++;
+                    else if (t[j].IsOp(")")) { if (depth == 0) break; depth--; }
+                    else if (depth == 0 && (t[j].Is("UNION") || t[j].Is("EXCEPT") || t[j].Is("INTERSECT"))) break;
+                }
+                var limit = new List<Tok> { new Tok(TT.Word, "LIMIT"), new Tok(TT.Op, "(") };
+                limit.AddRange(count); limit.Add(new Tok(TT.Op, ")"));
+                t.InsertRange(j, limit);
+            }
+        }
+
+        private static readonly HashSet<string> ExprStops = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "SELECT", "FROM", "WHERE", "AND", "OR", "NOT", "ON", "WHEN", "THEN", "ELSE", "END", "CASE", "AS", "IS", "IN", "LIKE", "BETWEEN",
+            "GROUP", "ORDER", "BY", "HAVING", "SET", "VALUES", "INTO", "JOIN", "LEFT", "INNER", "OUTER", "CROSS", "UNION", "ALL", "DISTINCT", "LIMIT",
+            "ASC", "DESC", "EXISTS", "RETURN", "PRINT", "DECLARE", "UPDATE", "INSERT", "DELETE", "ESCAPE", "OVER", "PARTITION", "COLLATE"
+        };
+
+        /// <summary>a + b → tds_add(a, b): T-SQL's + adds numbers and joins strings.</summary>
+        private static void RewritePlus(List<Tok> t, int from, int to)
+        {
+            // inner groups first
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("("))
+                {
+                    int close = Close(t, i);
+                    int before = t.Count;
+                    RewritePlus(t, i + 1, close);
+                    int grown = t.Count - before;
+                    to += grown;
+                    i = close + grown;
+                }
+            }
+            // segments between stops at this level
+            int segStart = from, j = from;
+            while (true)
+            {
+                if (j < to && t[j].IsOp("(")) { j = Close(t, j) + 1; continue; }
+                if (j >= to || IsStop(t[j]))
+                {
+                    int grown = RewritePlusSegment(t, segStart, j);
+                    j += grown; to += grown;
+                    if (j >= to) break;
+                    segStart = j + 1;
+                }
+                j++;
+            }
+        }
+
+        private static bool IsStop(Tok k)
+        {
+            if (k.T == TT.Op) return k.V == "," || k.V == "=" || k.V == "<" || k.V == ">" || k.V == "<>" || k.V == "!=" || k.V == ">=" || k.V == "<=" || k.V == ";" || k.V == "+=" || k.V == "-=";
+            return k.T == TT.Word && ExprStops.Contains(k.V);
+        }
+
+        private static int RewritePlusSegment(List<Tok> t, int from, int to)
+        {
+            // operand boundaries: binary + and - at this level
+            var parts = new List<(string op, List<Tok> toks)>();
+            var cur = new List<Tok>();
+            string op = null;
+            bool hasPlus = false;
+            for (int i = from; i < to; i++)
+            {
+                if (t[i].IsOp("("))
+                {
+                    int close = Close(t, i);
+                    cur.AddRange(t.GetRange(i, close - i + 1)); i = close; continue;
+                }
+                bool binary = cur.Count > 0 && !(cur[cur.Count - 1].T == TT.Op && cur[cur.Count - 1].V != ")");
+                if ((t[i].IsOp("+") || t[i].IsOp("-")) && binary)
+                {
+                    parts.Add((op, cur)); cur = new List<Tok>(); op = t[i].V;
+                    if (op == "+") hasPlus = true;
+                    continue;
+                }
+                cur.Add(t[i]);
+            }
+            parts.Add((op, cur));
+            if (!hasPlus) return 0;
+            var expr = new List<Tok>(parts[0].toks);
+            for (int p = 1; p < parts.Count; p++)
+            {
+                var next = new List<Tok>();
+                next.Add(new Tok(TT.Word, parts[p].op == "+" ? "tds_add" : "tds_sub"));
+                next.Add(new Tok(TT.Op, "("));
+                next.AddRange(expr); next.Add(new Tok(TT.Op, ","));
+                next.AddRange(parts[p].toks); next.Add(new Tok(TT.Op, ")"));
+                expr = next;
+            }
+            t.RemoveRange(from, to - from);
+            t.InsertRange(from, expr);
+            return expr.Count - (to - from);
+        }
+        #endregion
+    }
+}
