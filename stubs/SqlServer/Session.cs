@@ -30,7 +30,7 @@ namespace SqlServerStub
         private class ReturnException : Exception { }
         private class BreakException : Exception { }
 
-        public Session(Server server) { m_server = server; Spid = server.NextSpid(); }
+        public Session(Server server, int spid) { m_server = server; Spid = spid; }
 
         private string FileOf(string db) => Path.Combine(m_server.DataDir, db.ToLowerInvariant() + ".sqlite");
 

@@ -180,7 +180,7 @@ namespace SqlServerStub
                 w.Done(TdsWriter.DONE_ERROR, 0, 0, TdsWriter.TOKEN_DONE);
                 return false;
             }
-            var session = new Session(m_server);
+            var session = new Session(m_server, m_spid);
             if (database.Length == 0) database = "master";
             if (!session.Use(database))
             {
