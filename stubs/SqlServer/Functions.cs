@@ -71,6 +71,47 @@ namespace SqlServerStub
             F("tds_rowcount", a => s.RowCount, false);
             F("tds_trancount", a => (long)s.TranCount, false);
             F("tds_object_id", a => s.ObjectId(Values.ToText(a[0])), false);
+            F("tds_error_message", a => s.LastError?.Message, false);
+            F("tds_error_number", a => (object)(long?)s.LastError?.Number, false);
+            F("tds_error_severity", a => s.LastError == null ? null : (object)16L, false);
+            F("tds_error_state", a => s.LastError == null ? null : (object)1L, false);
+            F("tds_error_procedure", a => null, false);
+            // hierarchyid, kept as its path text '/1/2/'
+            F("tds_hid_getlevel", a => IsNull(a[0]) ? null : (object)(long)Segments(Values.ToText(a[0])).Length);
+            F("tds_hid_tostring", a => IsNull(a[0]) ? null : Values.ToText(a[0]));
+            F("tds_hid_parse", a => IsNull(a[0]) ? null : Values.ToText(a[0]));
+            F("tds_hid_getroot", a => "/");
+            F("tds_hid_getancestor", a =>
+            {
+                if (IsNull(a[0])) return null;
+                var seg = Segments(Values.ToText(a[0]));
+                int n = (int)Values.ToLong(a[1]);
+                return n > seg.Length ? null : "/" + string.Concat(seg.Take(seg.Length - n).Select(x => x + "/"));
+            });
+            F("tds_hid_isdescendantof", a => IsNull(a[0]) || IsNull(a[1]) ? null : (object)(Values.ToText(a[0]).StartsWith(Values.ToText(a[1]), StringComparison.Ordinal) ? 1L : 0L));
+            F("tds_hid_getdescendant", a =>
+            {
+                // child after a[1] (or the first child when both are NULL)
+                string p = Values.ToText(a[0]);
+                if (!IsNull(a[1])) { var seg = Segments(Values.ToText(a[1])); return p + (long.Parse(seg[seg.Length - 1], Inv) + 1) + "/"; }
+                if (!IsNull(a[2])) { var seg = Segments(Values.ToText(a[2])); return p + (long.Parse(seg[seg.Length - 1], Inv) - 1) + "/"; }
+                return p + "1/";
+            });
+            c.CreateCollation("HIER", CompareHierarchy);
+        }
+
+        private static string[] Segments(string path) => path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+
+        /// <summary>hierarchyid order: depth first, by the numbers of the path.</summary>
+        public static int CompareHierarchy(string x, string y)
+        {
+            string[] a = Segments(x), b = Segments(y);
+            for (int i = 0; i < Math.Min(a.Length, b.Length); i++)
+            {
+                int c = double.TryParse(a[i], NumberStyles.Float, Inv, out double da) && double.TryParse(b[i], NumberStyles.Float, Inv, out double db) ? da.CompareTo(db) : string.CompareOrdinal(a[i], b[i]);
+                if (c != 0) return c;
+            }
+            return a.Length.CompareTo(b.Length);
         }
 
         private static object Num(double d, object like) => like is long ? (object)(long)d : d;

@@ -57,7 +57,7 @@ namespace SqlServerStub
         {
             var rw = TSql.Rewrite(t.Skip(2).ToList());
             string table = rw[0].V;
-            bool temp = table.StartsWith("#");
+            bool temp = table.StartsWith("#") || table.StartsWith("@");
             int close = TSql.Close(rw, 1);
             var defs = new List<string>();
             var identity = new List<string>();
@@ -115,7 +115,7 @@ namespace SqlServerStub
                 i = close + 1;
             }
             bool identity = false, notNull = false, pk = false, unique = false;
-            string def = null, collate = type.Contains("CHAR") || type.Contains("TEXT") || type == "SYSNAME" ? "NOCASE" : null;
+            string def = null, collate = type.Contains("CHAR") || type.Contains("TEXT") || type == "SYSNAME" ? "NOCASE" : type == "HIERARCHYID" ? "HIER" : null;
             while (i < item.Count)
             {
                 Tok k = item[i];

@@ -110,15 +110,43 @@ namespace SqlServerStub
         }
 
         #region result column types
-        private ColumnInfo[] ResolveColumns(Result r)
+        private static readonly HashSet<string> NotColumns = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        { "CASE", "WHEN", "THEN", "ELSE", "END", "NULL", "AND", "OR", "NOT", "IS", "IN", "LIKE", "AS", "DISTINCT", "SELECT", "FROM", "WHERE", "OVER", "PARTITION", "BY", "ORDER", "ASC", "DESC", "EXISTS", "BETWEEN" };
+
+        /// <summary>The expressions of a SELECT's list, one per result column (null when the list has a *).</summary>
+        private static List<List<Tok>> SelectItems(List<Tok> t)
         {
+            if (t.Count == 0 || !t[0].Is("SELECT")) return null;
+            int start = 1;
+            if (start < t.Count && (t[start].Is("DISTINCT") || t[start].Is("ALL"))) start++;
+            var items = SplitTop(t, start, TSql.FindTop(t, start, t.Count, "FROM"));
+            return items.Any(i => i.Any(x => x.IsOp("*") && i.Count <= 3)) ? null : items;
+        }
+
+        /// <summary>The declared type of the first table column that an expression reads (SUM(Price) → MONEY).</summary>
+        private string ExpressionType(List<Tok> item)
+        {
+            for (int i = 0; i < item.Count; i++)
+            {
+                Tok k = item[i];
+                if (!k.IsName || NotColumns.Contains(k.V) || (i + 1 < item.Count && (item[i + 1].IsOp("(") || item[i + 1].IsOp(".")))) continue;
+                if (i > 0 && item[i - 1].Is("AS")) continue;
+                if (ColumnTypes.TryGetValue(k.V, out string decl)) return decl;
+            }
+            return null;
+        }
+
+        private ColumnInfo[] ResolveColumns(Result r, List<List<Tok>> items)
+        {
+            if (items != null && items.Count != r.columns.Length) items = null;
             var cols = new ColumnInfo[r.columns.Length];
             for (int i = 0; i < cols.Length; i++)
             {
                 var values = r.rows.Select(row => row[i]);
                 ColumnInfo c = null;
                 if (r.decl[i] != null) c = TypeInfo.Parse(r.decl[i]);
-                else if (ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = TypeInfo.Parse(decl);
+                if ((c == null || !values.All(v => TypeInfo.Fits(c, v))) && items != null && ExpressionType(items[i]) is string exprType) c = TypeInfo.Parse(exprType);
+                if ((c == null || !values.All(v => TypeInfo.Fits(c, v))) && ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = TypeInfo.Parse(decl);
                 if (c == null || !values.All(v => TypeInfo.Fits(c, v))) c = Infer(values);
                 string name = r.columns[i] ?? "";
                 c.Name = r.origin[i] == null && !Regex.IsMatch(name, @"^[\w#@$]+$") ? "" : name;

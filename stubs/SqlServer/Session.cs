@@ -25,6 +25,8 @@ namespace SqlServerStub
         public object LastIdentity;
         public long RowCount;
         public readonly int Spid;
+        public SqlErrorException LastError;
+        private readonly List<string> m_tableVars = new List<string>();
         public string User => m_server.User;
 
         private class ReturnException : Exception { }
@@ -89,7 +91,12 @@ namespace SqlServerStub
             if (parameters != null) foreach (var p in parameters) m_vars[p.Key.ToLowerInvariant()] = p.Value;
             try
             {
-                Run(TSql.Parse(TSql.Tokenize(sql)));
+                try { Run(TSql.Parse(TSql.Tokenize(sql))); }
+                finally
+                {
+                    foreach (string name in m_tableVars) Exec("DROP TABLE IF EXISTS temp." + Q(name));
+                    m_tableVars.Clear();
+                }
             }
             catch (ReturnException) { }
             catch (SqlErrorException ex)
@@ -111,6 +118,14 @@ namespace SqlServerStub
             switch (s.Kind)
             {
                 case "BLOCK": Run(s.Body); break;
+                case "TRY":
+                    try { Run(s.Body); }
+                    catch (SqlErrorException ex)
+                    {
+                        LastError = ex;
+                        if (s.Else != null) Run(s.Else);
+                    }
+                    break;
                 case "IF":
                     if (Condition(s.Toks)) Run(s.Body);
                     else if (s.Else != null) Run(s.Else);
@@ -126,10 +141,20 @@ namespace SqlServerStub
             }
         }
 
+        /// <summary>TSql.Rewrite, with the batch's table variables named as their temporary tables.</summary>
+        private List<Tok> Rw(List<Tok> t)
+        {
+            var r = TSql.Rewrite(t);
+            if (m_tableVars.Count > 0)
+                for (int i = 0; i < r.Count; i++)
+                    if (r[i].T == TT.Var && m_tableVars.Contains(r[i].V)) r[i] = new Tok(TT.Name, r[i].V);
+            return r;
+        }
+
         private bool Condition(List<Tok> cond)
         {
             var t = new List<Tok> { new Tok(TT.Raw, "SELECT CASE WHEN (") };
-            t.AddRange(TSql.Rewrite(cond));
+            t.AddRange(Rw(cond));
             t.Add(new Tok(TT.Raw, ") THEN 1 ELSE 0 END"));
             return Values.ToLong(Query(TSql.Join(t)).rows.FirstOrDefault()?[0] ?? 0L) == 1;
         }
@@ -137,7 +162,7 @@ namespace SqlServerStub
         private object Eval(List<Tok> expr)
         {
             var t = new List<Tok> { new Tok(TT.Word, "SELECT") };
-            t.AddRange(TSql.Rewrite(expr));
+            t.AddRange(Rw(expr));
             return Query(TSql.Join(t)).rows.FirstOrDefault()?[0] ?? DBNull.Value;
         }
 
@@ -183,7 +208,7 @@ namespace SqlServerStub
                         throw new SqlErrorException(50000, Values.ToText(msg));
                     }
             }
-            var sqlToks = TSql.Rewrite(t);
+            var sqlToks = Rw(t);
             bool dml = first == "INSERT" || first == "UPDATE" || first == "DELETE" || first == "MERGE" || first == "WITH";
             RunStatement(sqlToks, dml);
             if (first == "INSERT") TrackIdentity(t);
@@ -195,7 +220,7 @@ namespace SqlServerStub
             var r = Query(TSql.Join(toks));
             if (r.columns.Length > 0)
             {
-                var cols = ResolveColumns(r);
+                var cols = ResolveColumns(r, SelectItems(toks));
                 m_w.ColMetadata(cols);
                 foreach (var row in r.rows) m_w.Row(cols, row);
                 RowCount = r.rows.Count;
@@ -216,7 +241,13 @@ namespace SqlServerStub
                 int eq = part.FindIndex(x => x.IsOp("="));
                 var typeToks = part.Skip(1).Take((eq < 0 ? part.Count : eq) - 1).Where(x => !x.Is("AS")).ToList();
                 if (typeToks.Count > 0 && typeToks[0].Is("TABLE"))
-                    throw new SqlErrorException(102, "Table variables are not supported by this server.");
+                {
+                    // a table variable lives as a temporary table "@name" until the batch ends
+                    Exec("DROP TABLE IF EXISTS temp." + Q(name));
+                    CreateTable(new List<Tok> { new Tok(TT.Word, "CREATE"), new Tok(TT.Word, "TABLE"), new Tok(TT.Name, name) }.Concat(part.Skip(2)).ToList());
+                    m_tableVars.Add(name);
+                    continue;
+                }
                 string type = TSql.Join(typeToks).Replace(" ", "");
                 m_varTypes[name] = type;
                 m_vars[name] = eq < 0 ? DBNull.Value : Typed(name, Eval(part.Skip(eq + 1).ToList()));
@@ -280,7 +311,7 @@ namespace SqlServerStub
                 else head.AddRange(item.Skip(2));
             }
             head.AddRange(t.Skip(from));
-            var r = Query(TSql.Join(TSql.Rewrite(head)));
+            var r = Query(TSql.Join(Rw(head)));
             if (r.rows.Count > 0)
                 for (int k = 0; k < names.Count; k++) m_vars[names[k]] = Typed(names[k], r.rows[r.rows.Count - 1][k]);
             RowCount = r.rows.Count;

@@ -136,16 +136,20 @@ namespace SqlServerStub
             while (i < toks.Count && toks[i].IsOp(";")) i++;
             if (i >= toks.Count) return null;
             Tok t = toks[i];
-            if (t.Is("BEGIN") && !(i + 1 < toks.Count && (toks[i + 1].Is("TRAN") || toks[i + 1].Is("TRANSACTION") || toks[i + 1].Is("TRY") || toks[i + 1].Is("CATCH"))))
+            bool tryBlock = t.Is("BEGIN") && i + 1 < toks.Count && toks[i + 1].Is("TRY");
+            if (t.Is("BEGIN") && !(i + 1 < toks.Count && (toks[i + 1].Is("TRAN") || toks[i + 1].Is("TRANSACTION") || toks[i + 1].Is("CATCH"))))
             {
-                i++;
-                var block = new Stmt { Kind = "BLOCK" };
-                while (i < toks.Count && !toks[i].Is("END"))
+                i += tryBlock ? 2 : 1;
+                var block = new Stmt { Kind = tryBlock ? "TRY" : "BLOCK", Body = ParseBlock(toks, ref i) };
+                if (tryBlock)
                 {
-                    var s = ParseOne(toks, ref i);
-                    if (s != null) block.Body.Add(s);
+                    while (i < toks.Count && toks[i].IsOp(";")) i++;
+                    if (i + 1 < toks.Count && toks[i].Is("BEGIN") && toks[i + 1].Is("CATCH"))
+                    {
+                        i += 2;
+                        block.Else = new Stmt { Kind = "BLOCK", Body = ParseBlock(toks, ref i) };
+                    }
                 }
-                i++;
                 return block;
             }
             if (t.Is("IF") || t.Is("WHILE"))
@@ -167,6 +171,20 @@ namespace SqlServerStub
                 return st;
             }
             return new Stmt { Toks = ReadSimple(toks, ref i) };
+        }
+
+        /// <summary>Statements up to END (and END TRY / END CATCH).</summary>
+        private static List<Stmt> ParseBlock(List<Tok> toks, ref int i)
+        {
+            var list = new List<Stmt>();
+            while (i < toks.Count && !toks[i].Is("END"))
+            {
+                var s = ParseOne(toks, ref i);
+                if (s != null) list.Add(s);
+            }
+            i++;
+            if (i < toks.Count && (toks[i].Is("TRY") || toks[i].Is("CATCH"))) i++;
+            return list;
         }
 
         private static List<Tok> ReadSimple(List<Tok> toks, ref int i)
@@ -252,10 +270,108 @@ namespace SqlServerStub
                     t.RemoveRange(i + 1, 2);
                 }
             }
+            RewriteMethods(t);
             RewriteFunctions(t);
+            for (int i = 0; i < t.Count; i++)
+                if (t[i].T == TT.Str && DateLiteral(t[i].V) is string date) t[i] = new Tok(TT.Str, date);
+            if (t.Count > 0 && t[0].Is("DELETE")) RewriteDelete(t);
             RewriteTop(t);
             RewritePlus(t, 0, t.Count);
             return t;
+        }
+
+        private static readonly HashSet<string> Methods = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        { "GetLevel", "ToString", "GetAncestor", "IsDescendantOf", "GetDescendant", "GetRoot", "Parse" };
+
+        /// <summary>hierarchyid methods: x.GetLevel() → tds_hid_getlevel(x), hierarchyid::GetRoot() → tds_hid_getroot().</summary>
+        private static void RewriteMethods(List<Tok> t)
+        {
+            for (int i = 1; i + 1 < t.Count; i++)
+            {
+                if (!(t[i].T == TT.Word && Methods.Contains(t[i].V) && t[i + 1].IsOp("(") && (t[i - 1].IsOp(".") || t[i - 1].IsOp("::")))) continue;
+                string fn = "tds_hid_" + t[i].V.ToLowerInvariant();
+                int dot = i - 1, start;
+                if (t[dot].IsOp("::")) start = dot - 1; // hierarchyid::GetRoot()
+                else if (t[dot - 1].IsOp(")"))
+                {
+                    int depth = 0; start = dot - 1;
+                    for (; start >= 0; start--) { if (t[start].IsOp(")")) depth++; else if (t[start].IsOp("(") && --depth == 0) break; }
+                    if (start > 0 && t[start - 1].T == TT.Word) start--;
+                }
+                else
+                {
+                    start = dot - 1;
+                    while (start >= 2 && t[start - 1].IsOp(".") && t[start - 2].IsName) start -= 2;
+                }
+                int close = Close(t, i + 1);
+                var call = new List<Tok> { new Tok(TT.Word, fn), new Tok(TT.Op, "(") };
+                if (!t[dot].IsOp("::"))
+                {
+                    call.AddRange(t.GetRange(start, dot - start));
+                    if (close > i + 2) call.Add(new Tok(TT.Op, ","));
+                }
+                call.AddRange(t.GetRange(i + 2, close - i - 2));
+                call.Add(new Tok(TT.Op, ")"));
+                t.RemoveRange(start, close - start + 1);
+                t.InsertRange(start, call);
+                i = start;
+            }
+        }
+
+        /// <summary>DELETE t WHERE, DELETE TOP (n) FROM t, DELETE a FROM t a JOIN ...: SQLite's DELETE FROM t WHERE rowid IN (...).</summary>
+        private static void RewriteDelete(List<Tok> t)
+        {
+            int i = 1;
+            List<Tok> top = null;
+            if (t[i].Is("TOP"))
+            {
+                int end = t[i + 1].IsOp("(") ? Close(t, i + 1) : i + 1;
+                top = t.GetRange(i, end - i + 1);
+                t.RemoveRange(i, end - i + 1);
+            }
+            if (!t[i].Is("FROM"))
+            {
+                int from = FindTop(t, i + 1, t.Count, "FROM");
+                if (from == t.Count) { t.Insert(i, new Tok(TT.Word, "FROM")); }
+                else
+                {
+                    // DELETE alias FROM tbl alias JOIN ... WHERE ...
+                    var target = t[i];
+                    var rest = t.GetRange(from + 1, t.Count - from - 1);
+                    string table = rest[0].V;
+                    var sub = new List<Tok> { new Tok(TT.Word, "SELECT"), target, new Tok(TT.Op, "."), new Tok(TT.Word, "rowid"), new Tok(TT.Word, "FROM") };
+                    sub.AddRange(rest);
+                    t.RemoveRange(1, t.Count - 1);
+                    t.AddRange(new[] { new Tok(TT.Word, "FROM"), new Tok(TT.Name, table), new Tok(TT.Word, "WHERE"), new Tok(TT.Word, "rowid"), new Tok(TT.Word, "IN"), new Tok(TT.Op, "(") });
+                    t.AddRange(sub);
+                    t.Add(new Tok(TT.Op, ")"));
+                }
+            }
+            if (top != null)
+            {
+                // DELETE FROM t WHERE rowid IN (SELECT TOP (n) rowid FROM t WHERE ...)
+                var rest = t.GetRange(2, t.Count - 2);
+                var sub = new List<Tok> { new Tok(TT.Word, "SELECT") };
+                sub.AddRange(top);
+                sub.Add(new Tok(TT.Word, "rowid")); sub.Add(new Tok(TT.Word, "FROM"));
+                sub.AddRange(rest);
+                t.RemoveRange(3, t.Count - 3);
+                t.AddRange(new[] { new Tok(TT.Word, "WHERE"), new Tok(TT.Word, "rowid"), new Tok(TT.Word, "IN"), new Tok(TT.Op, "(") });
+                t.AddRange(sub);
+                t.Add(new Tok(TT.Op, ")"));
+            }
+        }
+
+        private static readonly string[] DateFormats = { "yyyyMMdd", "yyyyMMdd HH:mm:ss", "yyyyMMdd HH:mm", "yyyyMMdd HH:mm:ss.fff", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ss.fff",
+            "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd HH:mm", "yyyy-MM-dd HH:mm:ss.f", "yyyy-MM-dd HH:mm:ss.ff", "yyyy-MM-dd HH:mm:ss.fffffff" };
+
+        /// <summary>A date literal in a form SQL Server reads the same in every language, as the stored text (yyyy-MM-dd HH:mm:ss.fff).</summary>
+        private static string DateLiteral(string s)
+        {
+            if (s.Length < 8 || s.Length > 27 || !char.IsDigit(s[0]) || !char.IsDigit(s[s.Length - 1])) return null;
+            if (DateTime.TryParseExact(s, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) && d.Year >= 1753 && d.Year <= 9999)
+                return Values.DateText(d);
+            return null;
         }
 
         public static int Close(List<Tok> t, int open)
@@ -278,6 +394,8 @@ namespace SqlServerStub
             { "DB_NAME", "tds_db_name" }, { "HOST_NAME", "tds_host_name" }, { "SCOPE_IDENTITY", "tds_identity" }, { "IDENT_CURRENT", "tds_ident_current" },
             { "POWER", "tds_power" }, { "SQRT", "tds_sqrt" }, { "EOMONTH", "tds_eomonth" }, { "REVERSE", "tds_reverse" }, { "OBJECT_ID", "tds_object_id" },
             { "SUSER_SNAME", "tds_user" }, { "USER_NAME", "tds_user" }, { "SYSTEM_USER", "tds_user" }, { "PATINDEX", "tds_patindex" },
+            { "ERROR_MESSAGE", "tds_error_message" }, { "ERROR_NUMBER", "tds_error_number" }, { "ERROR_SEVERITY", "tds_error_severity" }, { "ERROR_STATE", "tds_error_state" },
+            { "ERROR_LINE", "tds_error_state" }, { "ERROR_PROCEDURE", "tds_error_procedure" },
         };
 
         private static void RewriteFunctions(List<Tok> t)
@@ -395,10 +513,10 @@ namespace SqlServerStub
         {
             "SELECT", "FROM", "WHERE", "AND", "OR", "NOT", "ON", "WHEN", "THEN", "ELSE", "END", "CASE", "AS", "IS", "IN", "LIKE", "BETWEEN",
             "GROUP", "ORDER", "BY", "HAVING", "SET", "VALUES", "INTO", "JOIN", "LEFT", "INNER", "OUTER", "CROSS", "UNION", "ALL", "DISTINCT", "LIMIT",
-            "ASC", "DESC", "EXISTS", "RETURN", "PRINT", "DECLARE", "UPDATE", "INSERT", "DELETE", "ESCAPE", "OVER", "PARTITION", "COLLATE"
+            "ASC", "DESC", "EXISTS", "RETURN", "PRINT", "DECLARE", "UPDATE", "INSERT", "DELETE", "ESCAPE", "PARTITION", "COLLATE", "LIMIT"
         };
 
-        /// <summary>a + b → tds_add(a, b): T-SQL's + adds numbers and joins strings.</summary>
+        /// <summary>a + b → tds_add(a, b), a - b → tds_sub(a, b): T-SQL's + adds numbers and joins strings, both count days on dates.</summary>
         private static void RewritePlus(List<Tok> t, int from, int to)
         {
             // inner groups first
@@ -454,7 +572,7 @@ namespace SqlServerStub
                 if ((t[i].IsOp("+") || t[i].IsOp("-")) && binary)
                 {
                     parts.Add((op, cur)); cur = new List<Tok>(); op = t[i].V;
-                    if (op == "+") hasPlus = true;
+                    hasPlus = true;
                     continue;
                 }
                 cur.Add(t[i]);
