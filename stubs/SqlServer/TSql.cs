@@ -275,6 +275,7 @@ namespace SqlServerStub
             for (int i = 0; i < t.Count; i++)
                 if (t[i].T == TT.Str && DateLiteral(t[i].V) is string date) t[i] = new Tok(TT.Str, date);
             if (t.Count > 0 && t[0].Is("DELETE")) RewriteDelete(t);
+            if (t.Count > 0 && t[0].Is("UPDATE")) RewriteUpdate(t);
             RewriteTop(t);
             RewritePlus(t, 0, t.Count);
             return t;
@@ -372,6 +373,60 @@ namespace SqlServerStub
             if (DateTime.TryParseExact(s, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) && d.Year >= 1753 && d.Year <= 9999)
                 return Values.DateText(d);
             return null;
+        }
+
+        private static bool IsJoinWord(Tok k) => k.Is("INNER") || k.Is("LEFT") || k.Is("RIGHT") || k.Is("FULL") || k.Is("CROSS") || k.Is("JOIN") || k.Is("OUTER");
+
+        /// <summary>UPDATE x SET a = y.b FROM t [AS] x INNER JOIN y ON c WHERE w → UPDATE t AS x SET a = y.b FROM y WHERE (c) AND (w).</summary>
+        private static void RewriteUpdate(List<Tok> t)
+        {
+            int set = FindTop(t, 1, t.Count, "SET");
+            if (set >= t.Count) return;
+            // SET x.a = ...: SQLite names the target's columns bare
+            for (int i = set + 1; i + 3 < t.Count; i++)
+                if ((t[i - 1].IsOp(",") || i == set + 1) && t[i].IsName && t[i + 1].IsOp(".") && t[i + 2].IsName && t[i + 3].IsOp("=")) t.RemoveRange(i, 2);
+            int from = FindTop(t, set + 1, t.Count, "FROM");
+            if (from >= t.Count) return;
+            int where = FindTop(t, from + 1, t.Count, "WHERE");
+            var f = t.GetRange(from + 1, where - from - 1);
+            var w = t.GetRange(where, t.Count - where);
+            string target = t[1].V;
+            string table = f[0].V, alias = null;
+            int k = 1;
+            if (k < f.Count && f[k].Is("AS")) k++;
+            if (k < f.Count && f[k].IsName && !IsJoinWord(f[k]) && !f[k].Is("ON")) alias = f[k++].V;
+            if (!table.Equals(target, StringComparison.OrdinalIgnoreCase) && !(alias ?? "").Equals(target, StringComparison.OrdinalIgnoreCase)) return;
+            var cond = new List<Tok>();
+            var rest = new List<Tok>();
+            if (k < f.Count && f[k].IsOp(",")) rest = f.GetRange(k + 1, f.Count - k - 1);
+            else if (k < f.Count)
+            {
+                while (k < f.Count && IsJoinWord(f[k])) k++;
+                int on = FindTop(f, k, f.Count, "ON");
+                rest = f.GetRange(k, on - k);
+                int end = on + 1;
+                for (int depth = 0; end < f.Count; end++)
+                {
+                    if (f[end].IsOp("(")) depth++;
+                    else if (f[end].IsOp(")")) depth--;
+                    else if (depth == 0 && IsJoinWord(f[end])) break;
+                }
+                if (on < f.Count) cond = f.GetRange(on + 1, end - on - 1);
+                rest.AddRange(f.Skip(end));
+            }
+            var head = new List<Tok> { t[0], new Tok(TT.Name, table) };
+            if (alias != null) { head.Add(new Tok(TT.Word, "AS")); head.Add(new Tok(TT.Name, alias)); }
+            head.AddRange(t.GetRange(set, from - set));
+            if (rest.Count > 0) { head.Add(new Tok(TT.Word, "FROM")); head.AddRange(rest); }
+            if (cond.Count > 0 || w.Count > 0)
+            {
+                head.Add(new Tok(TT.Word, "WHERE"));
+                if (cond.Count > 0) { head.Add(new Tok(TT.Op, "(")); head.AddRange(cond); head.Add(new Tok(TT.Op, ")")); }
+                if (cond.Count > 0 && w.Count > 0) head.Add(new Tok(TT.Word, "AND"));
+                if (w.Count > 0) { head.Add(new Tok(TT.Op, "(")); head.AddRange(w.Skip(1)); head.Add(new Tok(TT.Op, ")")); }
+            }
+            t.Clear();
+            t.AddRange(head);
         }
 
         public static int Close(List<Tok> t, int open)
