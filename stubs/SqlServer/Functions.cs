@@ -26,7 +26,8 @@ namespace SqlServerStub
             F("tds_convert", a => Convert((string)a[0], a[1], a.Length > 2 && !IsNull(a[2]) ? (int)Values.ToLong(a[2]) : 0));
             F("tds_dateadd", a => IsNull(a[1]) || IsNull(a[2]) ? null : Values.DateText(DateAdd((string)a[0], Values.ToDouble(a[1]), Values.ToDateTime(a[2]))));
             F("tds_datediff", a => IsNull(a[1]) || IsNull(a[2]) ? null : (object)DateDiff((string)a[0], Values.ToDateTime(a[1]), Values.ToDateTime(a[2])));
-            F("tds_datepart", a => IsNull(a[1]) ? null : (object)DatePart((string)a[0], Values.ToDateTime(a[1])));
+            F("tds_datepart", a => IsNull(a[1]) ? null : (object)(Part((string)a[0]) == "weekday" ? ((int)Values.ToDateTime(a[1]).DayOfWeek + 7 - s.DateFirst % 7) % 7 + 1 : DatePart((string)a[0], Values.ToDateTime(a[1]))), false);
+            F("tds_datefirst", a => (long)s.DateFirst, false);
             F("tds_datename", a => IsNull(a[1]) ? null : DateName((string)a[0], Values.ToDateTime(a[1])));
             F("tds_len", a => IsNull(a[0]) ? null : (object)(long)Values.ToText(a[0]).TrimEnd(' ').Length);
             F("tds_datalength", a => IsNull(a[0]) ? null : (object)(long)(a[0] is byte[] b ? b.Length : a[0] is string t ? t.Length * 2 : 8));
@@ -61,6 +62,18 @@ namespace SqlServerStub
             F("tds_isnumeric", a => !IsNull(a[0]) && (a[0] is long || a[0] is double || double.TryParse(Values.ToText(a[0]), NumberStyles.Float, Inv, out _)) ? 1L : 0L);
             F("tds_str", a => IsNull(a[0]) ? null : Math.Round(Values.ToDouble(a[0]), a.Length > 2 ? (int)Values.ToLong(a[2]) : 0, MidpointRounding.AwayFromZero)
                 .ToString("F" + (a.Length > 2 ? Values.ToLong(a[2]) : 0), Inv).PadLeft(a.Length > 1 ? (int)Values.ToLong(a[1]) : 10));
+            F("tds_hashbytes", a =>
+            {
+                if (IsNull(a[1])) return null;
+                byte[] data = a[1] is byte[] b ? b : Encoding.Unicode.GetBytes(Values.ToText(a[1]));
+                switch (Values.ToText(a[0]).ToUpperInvariant())
+                {
+                    case "MD5": return System.Security.Cryptography.MD5.HashData(data);
+                    case "SHA1": return System.Security.Cryptography.SHA1.HashData(data);
+                    case "SHA2_512": return System.Security.Cryptography.SHA512.HashData(data);
+                    default: return System.Security.Cryptography.SHA256.HashData(data);
+                }
+            });
             F("tds_eomonth", a => { if (IsNull(a[0])) return null; var d = Values.ToDateTime(a[0]); return Values.DateText(new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month))); });
             F("tds_db_name", a => s.Database, false);
             F("tds_host_name", a => Environment.MachineName, false);

@@ -25,7 +25,6 @@ namespace SqlServerStub
                 using (var c = new SqliteConnection("Data Source=" + FileOf(db) + ";Pooling=False")) { c.Open(); var cmd = c.CreateCommand(); cmd.CommandText = "PRAGMA user_version = 1"; cmd.ExecuteNonQuery(); }
                 return;
             }
-            m_columnTypes = null;
             if (t[i].Is("TABLE")) { CreateTable(t); return; }
             bool unique = false;
             for (; i < t.Count && !t[i].Is("INDEX") && !t[i].Is("VIEW"); i++) if (t[i].Is("UNIQUE")) unique = true;
@@ -150,7 +149,6 @@ namespace SqlServerStub
         private void Alter(List<Tok> t)
         {
             if (!t[1].Is("TABLE")) throw new SqlErrorException(102, "Incorrect syntax near '" + t[1].V + "'.");
-            m_columnTypes = null;
             var rw = TSql.Rewrite(t.Skip(2).ToList());
             string table = rw[0].V;
             if (Query("SELECT 1 FROM sqlite_master WHERE type = 'table' AND name = '" + table.Replace("'", "''") + "' COLLATE NOCASE").rows.Count == 0)
@@ -225,7 +223,6 @@ namespace SqlServerStub
 
         private void Drop(List<Tok> t)
         {
-            m_columnTypes = null;
             var rw = TSql.Rewrite(t.Skip(2).ToList());
             bool ifExists = rw.Count > 1 && rw[0].Is("IF") && rw[1].Is("EXISTS");
             if (ifExists) rw = rw.Skip(2).ToList();

@@ -10,6 +10,20 @@ namespace SqlServerStub
 {
     public partial class Session
     {
+        private long m_schemaVersion = -1;
+
+        /// <summary>Forgets the cached column types when any connection changed the schema.</summary>
+        private void CheckSchema()
+        {
+            long v = (long)Query("PRAGMA main.schema_version").rows[0][0];
+            if (v == m_schemaVersion) return;
+            m_schemaVersion = v;
+            m_columnTypes = null;
+            m_identity.Clear();
+        }
+
+        private readonly Dictionary<string, string> m_identity = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
         public class Result
         {
             public string[] columns = new string[0], decl, origin;
@@ -172,6 +186,7 @@ namespace SqlServerStub
         {
             get
             {
+                CheckSchema();
                 if (m_columnTypes != null) return m_columnTypes;
                 var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 foreach (var row in Query("SELECT p.name, p.type FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'").rows)
@@ -186,6 +201,13 @@ namespace SqlServerStub
 
         #region identity
         private string IdentityColumn(string table)
+        {
+            CheckSchema();
+            if (m_identity.TryGetValue(table, out string known)) return known;
+            return m_identity[table] = FindIdentityColumn(table);
+        }
+
+        private string FindIdentityColumn(string table)
         {
             foreach (var row in Query("SELECT name, type FROM pragma_table_info('" + table.Replace("'", "''") + "')").rows)
                 if (Values.ToText(row[1]).IndexOf("IDENTITY", StringComparison.OrdinalIgnoreCase) >= 0) return (string)row[0];

@@ -26,6 +26,7 @@ namespace SqlServerStub
         public long RowCount;
         public readonly int Spid;
         public SqlErrorException LastError;
+        public int DateFirst = 7;
         private readonly List<string> m_tableVars = new List<string>();
         public string User => m_server.User;
 
@@ -48,7 +49,7 @@ namespace SqlServerStub
             Exec("CREATE TABLE IF NOT EXISTS __tds_pk (name TEXT COLLATE NOCASE, tbl TEXT COLLATE NOCASE)");
             foreach (string view in SystemViews) Exec(view.Replace("$DB", db.Replace("'", "''")));
             Database = db;
-            m_columnTypes = null;
+            m_schemaVersion = -1;
             return true;
         }
 
@@ -282,6 +283,7 @@ namespace SqlServerStub
                 m_vars[name] = Typed(name, Eval(expr));
                 return;
             }
+            if (t.Count > 2 && t[1].Is("DATEFIRST")) { DateFirst = (int)Values.ToLong(Eval(t.Skip(2).ToList())); return; }
             if (t.Count > 1 && Options.Contains(t[1].V)) return;
             throw new SqlErrorException(195, "'" + (t.Count > 1 ? t[1].V : "") + "' is not a recognized SET option.");
         }

@@ -450,7 +450,7 @@ namespace SqlServerStub
             { "POWER", "tds_power" }, { "SQRT", "tds_sqrt" }, { "EOMONTH", "tds_eomonth" }, { "REVERSE", "tds_reverse" }, { "OBJECT_ID", "tds_object_id" },
             { "SUSER_SNAME", "tds_user" }, { "USER_NAME", "tds_user" }, { "SYSTEM_USER", "tds_user" }, { "PATINDEX", "tds_patindex" },
             { "ERROR_MESSAGE", "tds_error_message" }, { "ERROR_NUMBER", "tds_error_number" }, { "ERROR_SEVERITY", "tds_error_severity" }, { "ERROR_STATE", "tds_error_state" },
-            { "ERROR_LINE", "tds_error_state" }, { "ERROR_PROCEDURE", "tds_error_procedure" },
+            { "ERROR_LINE", "tds_error_state" }, { "HASHBYTES", "tds_hashbytes" }, { "ERROR_PROCEDURE", "tds_error_procedure" },
         };
 
         private static void RewriteFunctions(List<Tok> t)
@@ -462,7 +462,7 @@ namespace SqlServerStub
                 if (k.T == TT.Var && k.V.StartsWith("@@"))
                 {
                     string f = k.V == "@@identity" ? "tds_identity()" : k.V == "@@rowcount" ? "tds_rowcount()" : k.V == "@@trancount" ? "tds_trancount()"
-                        : k.V == "@@error" ? "0" : k.V == "@@spid" ? "tds_spid()" : k.V == "@@version" ? "'Microsoft SQL Server (stand-in)'" : k.V == "@@datefirst" ? "7" : null;
+                        : k.V == "@@error" ? "0" : k.V == "@@spid" ? "tds_spid()" : k.V == "@@version" ? "'Microsoft SQL Server (stand-in)'" : k.V == "@@datefirst" ? "tds_datefirst()" : null;
                     if (f == null) throw new SqlErrorException(137, "Must declare the scalar variable \"" + k.V + "\".");
                     t[i] = new Tok(TT.Raw, f);
                     continue;
