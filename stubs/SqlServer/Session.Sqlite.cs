@@ -159,15 +159,22 @@ namespace SqlServerStub
                 var values = r.rows.Select(row => row[i]);
                 ColumnInfo c = null;
                 if (r.decl[i] != null) c = TypeInfo.Parse(r.decl[i]);
-                if ((c == null || !values.All(v => TypeInfo.Fits(c, v))) && items != null && ExpressionType(items[i]) is string exprType) c = TypeInfo.Parse(exprType);
-                if ((c == null || !values.All(v => TypeInfo.Fits(c, v))) && ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = TypeInfo.Parse(decl);
-                if (c == null || !values.All(v => TypeInfo.Fits(c, v))) c = Infer(values);
+                if (c != null && !values.All(v => TypeInfo.Fits(c, v))) c = null;
+                if (c == null && items != null && ExpressionType(items[i]) is string exprType) c = Hint(exprType, values);
+                if (c == null && ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = Hint(decl, values);
+                if (c == null) c = Infer(values);
                 string name = r.columns[i] ?? "";
                 c.Name = r.origin[i] == null && !Regex.IsMatch(name, @"^[\w#@$]+$") ? "" : name;
                 if (r.origin[i] == null) c.Identity = false;
                 cols[i] = c;
             }
             return cols;
+        }
+
+        private static ColumnInfo Hint(string decl, IEnumerable<object> values)
+        {
+            var c = TypeInfo.Parse(decl);
+            return values.All(v => TypeInfo.Fits(c, v, true)) ? c : null;
         }
 
         private static ColumnInfo Infer(IEnumerable<object> values)

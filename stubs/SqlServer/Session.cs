@@ -89,6 +89,7 @@ namespace SqlServerStub
             m_doneToken = rpc ? TdsWriter.TOKEN_DONEINPROC : TdsWriter.TOKEN_DONE;
             m_vars = new Dictionary<string, object>();
             m_varTypes.Clear();
+            m_tryDepth = 0;
             if (parameters != null) foreach (var p in parameters) m_vars[p.Key.ToLowerInvariant()] = p.Value;
             try
             {
@@ -105,13 +106,32 @@ namespace SqlServerStub
                 Server.Log(Spid + " ERROR " + ex.Number + " " + ex.Message);
                 w.Error(ex.Number, 16, ex.Message);
             }
+            catch (Exception ex) when (!(ex is IOException))
+            {
+                // what this stand-in can't run is answered as an error, as a server would
+                Console.Error.WriteLine(Spid + " cannot run: " + sql + "\n" + ex);
+                w.Error(50000, 16, "The SQL Server stand-in cannot run this statement: " + ex.Message);
+            }
             if (rpc) { w.ReturnStatus(0); w.Done(TranCount > 0 ? TdsWriter.DONE_INXACT : 0, 0, 0, TdsWriter.TOKEN_DONEPROC); }
             else w.Done(TranCount > 0 ? TdsWriter.DONE_INXACT : 0, 0, 0, TdsWriter.TOKEN_DONE);
         }
 
+        /// <summary>Errors after which SQL Server ends only the statement, not the batch (duplicate key, NULL, check, truncation).</summary>
+        private static readonly HashSet<int> StatementErrors = new HashSet<int> { 2601, 2627, 515, 547, 8152, 3902, 3903 };
+        private int m_tryDepth;
+
         private void Run(List<Stmt> list)
         {
-            foreach (var s in list) Run(s);
+            foreach (var s in list)
+            {
+                try { Run(s); }
+                catch (SqlErrorException ex) when (m_tryDepth == 0 && StatementErrors.Contains(ex.Number))
+                {
+                    Server.Log(Spid + " ERROR " + ex.Number + " " + ex.Message);
+                    m_w.Error(ex.Number, 16, ex.Message);
+                    m_w.Done(TdsWriter.DONE_MORE | (TranCount > 0 ? TdsWriter.DONE_INXACT : 0), 0, 0, m_doneToken);
+                }
+            }
         }
 
         private void Run(Stmt s)
@@ -120,12 +140,15 @@ namespace SqlServerStub
             {
                 case "BLOCK": Run(s.Body); break;
                 case "TRY":
-                    try { Run(s.Body); }
+                    try { m_tryDepth++; Run(s.Body); }
                     catch (SqlErrorException ex)
                     {
+                        m_tryDepth--;
                         LastError = ex;
                         if (s.Else != null) Run(s.Else);
+                        break;
                     }
+                    m_tryDepth--;
                     break;
                 case "IF":
                     if (Condition(s.Toks)) Run(s.Body);

@@ -276,6 +276,7 @@ namespace SqlServerStub
                 if (t[i].T == TT.Str && DateLiteral(t[i].V) is string date) t[i] = new Tok(TT.Str, date);
             if (t.Count > 0 && t[0].Is("DELETE")) RewriteDelete(t);
             if (t.Count > 0 && t[0].Is("UPDATE")) RewriteUpdate(t);
+            if (t.Count > 1 && t[0].Is("INSERT") && !t[1].Is("INTO")) t.Insert(1, new Tok(TT.Word, "INTO"));
             RewriteTop(t);
             RewritePlus(t, 0, t.Count);
             return t;

@@ -43,8 +43,9 @@ namespace SqlServerStub
         }
 
         /// <summary>SQLite affinity-compatible check: may a value of this storage class be sent as this type?</summary>
-        public static bool Fits(ColumnInfo c, object v)
+        public static bool Fits(ColumnInfo c, object v, bool strict = false)
         {
+            if (strict && c.Kind == Kind.NVarChar && v != null && !(v is DBNull)) return v is string;
             if (v == null || v is DBNull) return true;
             switch (c.Kind)
             {
