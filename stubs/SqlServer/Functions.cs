@@ -111,6 +111,15 @@ namespace SqlServerStub
                 return p + "1/";
             });
             c.CreateCollation("HIER", CompareHierarchy);
+            // xml: node.value('path', 'type') on a node kept as its XML text
+            F("tds_xml_value", a =>
+            {
+                if (IsNull(a[0])) return null;
+                var found = ((System.Collections.IEnumerable)System.Xml.XPath.Extensions.XPathEvaluate(System.Xml.Linq.XElement.Parse(Values.ToText(a[0])), Values.ToText(a[1])))
+                    .Cast<System.Xml.Linq.XObject>().FirstOrDefault();
+                string text = found is System.Xml.Linq.XElement e ? e.Value : found is System.Xml.Linq.XAttribute at ? at.Value : null;
+                return text == null ? null : Convert(Values.ToText(a[2]), text, 0);
+            });
         }
 
         private static string[] Segments(string path) => path.Split('/', StringSplitOptions.RemoveEmptyEntries);

@@ -28,6 +28,7 @@ namespace SqlServerStub
         public SqlErrorException LastError;
         public int DateFirst = 7;
         private readonly List<string> m_tableVars = new List<string>();
+        private readonly List<string> m_xmlTables = new List<string>();
         public string User => m_server.User;
 
         private class ReturnException : Exception { }
@@ -96,8 +97,9 @@ namespace SqlServerStub
                 try { Run(TSql.Parse(TSql.Tokenize(sql))); }
                 finally
                 {
-                    foreach (string name in m_tableVars) Exec("DROP TABLE IF EXISTS temp." + Q(name));
+                    foreach (string name in m_tableVars.Concat(m_xmlTables)) Exec("DROP TABLE IF EXISTS temp." + Q(name));
                     m_tableVars.Clear();
+                    m_xmlTables.Clear();
                 }
             }
             catch (ReturnException) { }
@@ -169,10 +171,36 @@ namespace SqlServerStub
         private List<Tok> Rw(List<Tok> t)
         {
             var r = TSql.Rewrite(t);
+            XmlNodes(r);
             if (m_tableVars.Count > 0)
                 for (int i = 0; i < r.Count; i++)
                     if (r[i].T == TT.Var && m_tableVars.Contains(r[i].V)) r[i] = new Tok(TT.Name, r[i].V);
             return r;
+        }
+
+        /// <summary>@x.nodes('/a/b') alias(col): the nodes become the rows of a temporary table (col = each node's XML).</summary>
+        private void XmlNodes(List<Tok> r)
+        {
+            for (int i = 0; i + 6 < r.Count; i++)
+            {
+                if (!(r[i].T == TT.Var && r[i + 1].IsOp(".") && r[i + 2].Is("nodes") && r[i + 3].IsOp("(") && r[i + 4].T == TT.Str && r[i + 5].IsOp(")"))) continue;
+                int a = i + 6;
+                if (r[a].Is("AS")) a++;
+                string alias = r[a].V, col = r[a + 2].V;
+                string table = "__xml_" + alias;
+                Exec("DROP TABLE IF EXISTS temp." + Q(table));
+                Exec("CREATE TEMP TABLE " + Q(table) + " (" + Q(col) + " TEXT)");
+                m_xmlTables.Add(table);
+                if (m_vars.TryGetValue(r[i].V, out object xml) && !Functions.IsNull(xml))
+                {
+                    var doc = System.Xml.Linq.XDocument.Parse(Values.ToText(xml));
+                    foreach (var node in System.Xml.XPath.Extensions.XPathSelectElements(doc, r[i + 4].V))
+                        Exec("INSERT INTO " + Q(table) + " VALUES ('" + node.ToString().Replace("'", "''") + "')");
+                }
+                int end = r[a + 1].IsOp("(") ? TSql.Close(r, a + 1) : a;
+                r.RemoveRange(i, end - i + 1);
+                r.InsertRange(i, new[] { new Tok(TT.Name, table), new Tok(TT.Word, "AS"), new Tok(TT.Name, alias) });
+            }
         }
 
         private bool Condition(List<Tok> cond)

@@ -283,7 +283,7 @@ namespace SqlServerStub
         }
 
         private static readonly HashSet<string> Methods = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        { "GetLevel", "ToString", "GetAncestor", "IsDescendantOf", "GetDescendant", "GetRoot", "Parse" };
+        { "GetLevel", "ToString", "GetAncestor", "IsDescendantOf", "GetDescendant", "GetRoot", "Parse", "value" };
 
         /// <summary>hierarchyid methods: x.GetLevel() → tds_hid_getlevel(x), hierarchyid::GetRoot() → tds_hid_getroot().</summary>
         private static void RewriteMethods(List<Tok> t)
@@ -291,7 +291,7 @@ namespace SqlServerStub
             for (int i = 1; i + 1 < t.Count; i++)
             {
                 if (!(t[i].T == TT.Word && Methods.Contains(t[i].V) && t[i + 1].IsOp("(") && (t[i - 1].IsOp(".") || t[i - 1].IsOp("::")))) continue;
-                string fn = "tds_hid_" + t[i].V.ToLowerInvariant();
+                string fn = (t[i].V == "value" ? "tds_xml_" : "tds_hid_") + t[i].V.ToLowerInvariant();
                 int dot = i - 1, start;
                 if (t[dot].IsOp("::")) start = dot - 1; // hierarchyid::GetRoot()
                 else if (t[dot - 1].IsOp(")"))
