@@ -33,6 +33,7 @@ namespace SqlServerStub
 
         private class ReturnException : Exception { }
         private class BreakException : Exception { }
+        private class ContinueException : Exception { }
 
         public Session(Server server, int spid) { m_server = server; Spid = spid; }
 
@@ -142,7 +143,8 @@ namespace SqlServerStub
             {
                 case "BLOCK": Run(s.Body); break;
                 case "TRY":
-                    try { m_tryDepth++; Run(s.Body); }
+                    m_tryDepth++;
+                    try { Run(s.Body); }
                     catch (SqlErrorException ex)
                     {
                         m_tryDepth--;
@@ -150,6 +152,7 @@ namespace SqlServerStub
                         if (s.Else != null) Run(s.Else);
                         break;
                     }
+                    catch { m_tryDepth--; throw; }
                     m_tryDepth--;
                     break;
                 case "IF":
@@ -157,7 +160,14 @@ namespace SqlServerStub
                     else if (s.Else != null) Run(s.Else);
                     break;
                 case "WHILE":
-                    try { while (Condition(s.Toks)) Run(s.Body); }
+                    try
+                    {
+                        while (Condition(s.Toks))
+                        {
+                            try { Run(s.Body); }
+                            catch (ContinueException) { }
+                        }
+                    }
                     catch (BreakException) { }
                     break;
                 default:
@@ -235,6 +245,10 @@ namespace SqlServerStub
                 case "SAVE": return;
                 case "RETURN": throw new ReturnException();
                 case "BREAK": throw new BreakException();
+                case "CONTINUE": throw new ContinueException();
+                case "WAITFOR":
+                    if (t.Count > 2 && t[1].Is("DELAY")) System.Threading.Thread.Sleep(TimeSpan.Parse(Values.ToText(Eval(t.Skip(2).ToList())), Values.Inv));
+                    return;
                 case "PRINT": m_w.Info(Values.ToText(Eval(t.Skip(1).ToList())) ?? ""); return;
                 case "USE":
                     {

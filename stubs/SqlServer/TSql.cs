@@ -116,7 +116,7 @@ namespace SqlServerStub
         private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "ELSE", "BEGIN", "END", "WHILE", "CREATE", "ALTER", "DROP",
-            "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "USE", "WITH", "MERGE", "BREAK", "CONTINUE", "RAISERROR", "THROW"
+            "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "USE", "WITH", "MERGE", "BREAK", "CONTINUE", "RAISERROR", "THROW", "WAITFOR"
         };
 
         public static List<Stmt> Parse(List<Tok> toks)
