@@ -74,9 +74,12 @@ namespace SqlServerStub
                 "tbl AS TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE FROM main.__tds_pk",
         };
 
+        /// <summary>sp_reset_connection, as the client's pool asks before it hands a connection out again.</summary>
         public void Reset()
         {
             if (TranCount > 0) { Exec("ROLLBACK"); TranCount = 0; }
+            DateFirst = 7;
+            foreach (var row in Query("SELECT name FROM sqlite_temp_master WHERE type = 'table'").rows) Exec("DROP TABLE temp." + Q((string)row[0]));
         }
 
         public void Dispose()
