@@ -140,6 +140,8 @@ namespace SqlServerStub
         /// <summary>The declared type of the first table column that an expression reads (SUM(Price) → MONEY).</summary>
         private string ExpressionType(List<Tok> item)
         {
+            if (item.Count > 3 && item[0].Is("tds_convert") && item[2].T == TT.Str) return item[2].V; // CONVERT(bit, ...) AS x
+            if (item.Count > 2 && item[0].Is("COUNT")) return "INT";
             for (int i = 0; i < item.Count; i++)
             {
                 Tok k = item[i];

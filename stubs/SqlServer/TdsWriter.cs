@@ -101,7 +101,7 @@ namespace SqlServerStub
                     case Kind.Bit: m_w.Write((byte)0x68); m_w.Write((byte)1); break;
                     case Kind.Decimal: m_w.Write((byte)0x6A); m_w.Write((byte)17); m_w.Write(c.Precision); m_w.Write(c.Scale); break;
                     case Kind.Money: m_w.Write((byte)0x6E); m_w.Write((byte)8); break;
-                    case Kind.Float: m_w.Write((byte)0x6D); m_w.Write((byte)8); break;
+                    case Kind.Float: m_w.Write((byte)0x6D); m_w.Write((byte)(c.Size == 4 ? 4 : 8)); break;
                     case Kind.DateTime: m_w.Write((byte)0x6F); m_w.Write((byte)8); break;
                     case Kind.Date: m_w.Write((byte)0x28); break;
                     case Kind.Time: m_w.Write((byte)0x29); m_w.Write((byte)7); break;
@@ -142,7 +142,10 @@ namespace SqlServerStub
                         break;
                     }
                 case Kind.Bit: m_w.Write((byte)1); m_w.Write((byte)(Values.ToDouble(v) != 0 ? 1 : 0)); break;
-                case Kind.Float: m_w.Write((byte)8); m_w.Write(Values.ToDouble(v)); break;
+                case Kind.Float:
+                    if (c.Size == 4) { m_w.Write((byte)4); m_w.Write((float)Values.ToDouble(v)); }
+                    else { m_w.Write((byte)8); m_w.Write(Values.ToDouble(v)); }
+                    break;
                 case Kind.Money:
                     {
                         long l = (long)Math.Round(Values.ToDecimal(v) * 10000m);

@@ -27,7 +27,8 @@ namespace SqlServerStub
                 case "DECIMAL": case "NUMERIC": case "DEC":
                     c.Kind = Kind.Decimal; c.Precision = (byte)(n > 0 ? n : 18); c.Scale = (byte)(a2.Length > 0 ? int.Parse(a2) : 0); break;
                 case "MONEY": case "SMALLMONEY": c.Kind = Kind.Money; break;
-                case "FLOAT": case "REAL": case "DOUBLE": c.Kind = Kind.Float; break;
+                case "FLOAT": case "DOUBLE": c.Kind = Kind.Float; c.Size = 8; break;
+                case "REAL": c.Kind = Kind.Float; c.Size = 4; break;
                 case "DATETIME": case "SMALLDATETIME": case "DATETIME2": case "DATETIMEOFFSET": c.Kind = Kind.DateTime; break;
                 case "DATE": c.Kind = Kind.Date; break;
                 case "TIME": c.Kind = Kind.Time; break;
