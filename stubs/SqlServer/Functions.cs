@@ -194,6 +194,8 @@ namespace SqlServerStub
         {
             if (!(v is string s)) return Values.ToDateTime(v);
             s = s.Trim();
+            // a time of day alone is that time on 1900-01-01
+            if (Regex.IsMatch(s, @"^\d{1,2}:\d{2}(:\d{2}(\.\d+)?)?$") && TimeSpan.TryParse(s, Inv, out TimeSpan time)) return new DateTime(1900, 1, 1) + time;
             string[] formats = style == 104 || style == 4 ? new[] { "dd.MM.yyyy", "dd.MM.yyyy HH:mm:ss", "dd.MM.yyyy HH:mm", "d.M.yyyy" }
                 : style == 103 ? new[] { "dd/MM/yyyy", "dd/MM/yyyy HH:mm:ss" }
                 : style == 112 ? new[] { "yyyyMMdd" } : new string[0];
