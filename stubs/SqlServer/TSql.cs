@@ -279,6 +279,7 @@ namespace SqlServerStub
             if (t.Count > 1 && t[0].Is("INSERT") && !t[1].Is("INTO")) t.Insert(1, new Tok(TT.Word, "INTO"));
             RewriteTop(t);
             RewritePlus(t, 0, t.Count);
+            if (t.Count > 0 && t[0].Is("SELECT")) QualifyOrderBy(t);
             return t;
         }
 
@@ -374,6 +375,31 @@ namespace SqlServerStub
             if (DateTime.TryParseExact(s, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) && d.Year >= 1753 && d.Year <= 9999)
                 return Values.DateText(d);
             return null;
+        }
+
+        /// <summary>ORDER BY name, where the list has x.name: SQL Server takes the list's column, SQLite would find the name ambiguous.</summary>
+        private static void QualifyOrderBy(List<Tok> t)
+        {
+            int order = FindTop(t, 0, t.Count, "ORDER");
+            if (order >= t.Count - 1 || !t[order + 1].Is("BY") || FindTop(t, 0, t.Count, "UNION") < t.Count) return;
+            int start = t[1].Is("DISTINCT") ? 2 : 1;
+            var map = new Dictionary<string, List<Tok>>(StringComparer.OrdinalIgnoreCase);
+            var items = new List<List<Tok>>();
+            int from = FindTop(t, start, t.Count, "FROM"), s0 = start, depth = 0;
+            for (int i = start; i <= from; i++)
+            {
+                if (i < from && t[i].IsOp("(")) depth++;
+                else if (i < from && t[i].IsOp(")")) depth--;
+                else if (i == from || (depth == 0 && t[i].IsOp(","))) { items.Add(t.GetRange(s0, i - s0)); s0 = i + 1; }
+            }
+            foreach (var item in items)
+                if (item.Count == 3 && item[0].IsName && item[1].IsOp(".") && item[2].IsName && !map.ContainsKey(item[2].V)) map[item[2].V] = item;
+            for (int i = order + 2; i < t.Count; i++)
+            {
+                if (t[i].Is("LIMIT")) break;
+                bool bare = t[i].IsName && (t[i - 1].IsOp(",") || i == order + 2) && !(i + 1 < t.Count && (t[i + 1].IsOp(".") || t[i + 1].IsOp("(")));
+                if (bare && map.TryGetValue(t[i].V, out List<Tok> q)) { t.RemoveAt(i); t.InsertRange(i, q); i += 2; }
+            }
         }
 
         private static bool IsJoinWord(Tok k) => k.Is("INNER") || k.Is("LEFT") || k.Is("RIGHT") || k.Is("FULL") || k.Is("CROSS") || k.Is("JOIN") || k.Is("OUTER");
