@@ -76,7 +76,7 @@ namespace DataExchangeStub
                 { "TableBookings", c => Delivered(c, "Location") },
                 { "TableBookingOrderItems", c => Delivered(c, "Location") },
                 { "TourData", c => Delivered(c, "Location") },
-                { "GetAmountAllEmployee", c => CurrentAmounts() },
+                { "GetAmountAllEmployee", GetAmountAllEmployee },
                 { "GetCustomerBalance", GetCustomerBalance },
                 { "SaleDataById", c => Sale(c.I("SaleId")) },
                 { "SaleDataByCode", c => Sale(m_saleCodes.TryGetValue(c.S("Code") ?? string.Empty, out int saleId) ? saleId : 0) },
@@ -207,6 +207,14 @@ namespace DataExchangeStub
             }
             amounts.AcceptChanges();
             return amounts;
+        }
+
+        private object GetAmountAllEmployee(Call Call)
+        {
+            DataSet data = new DataSet("GetAmountAllEmployee");
+            if (IsHere(Call, "Location"))
+                data.Tables.Add(CurrentAmounts());
+            return data;
         }
 
         private object GetCustomerBalance(Call Call)
