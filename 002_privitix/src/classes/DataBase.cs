@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using privitix.classes.entity;
 using privitix.WSDataExchange;
@@ -40,8 +41,10 @@ namespace privitix.classes
         #endregion
 
         #region Variablen
-        private SqlConnection m_wbvsqlconnection;
-        private SqlConnection m_wbvsqlsendconnection;
+        // Je Thread eine eigene Verbindung: ein SqlConnection-Objekt darf nicht von mehreren
+        // Threads zugleich benutzt werden (Timer, Tasks und UI lesen gleichzeitig).
+        private ThreadLocal<SqlConnection> m_wbvsqlconnection = new ThreadLocal<SqlConnection>(true);
+        private ThreadLocal<SqlConnection> m_wbvsqlsendconnection = new ThreadLocal<SqlConnection>(true);
         private OleDbConnection m_connection;
         private OleDbConnection m_sendconnection;
         private OleDbConnection m_centraldbconnection;
@@ -67,17 +70,15 @@ namespace privitix.classes
 
         #region Verbindungen
         /// <summary>
-        /// Geöffnete Verbindung zur lokalen SQL-Datenbank; eine geschlossene wird neu geöffnet.
+        /// Geöffnete Verbindung des aufrufenden Threads zur lokalen SQL-Datenbank; eine
+        /// geschlossene wird neu geöffnet.
         /// </summary>
         public SqlConnection WBVSQLConnection
         {
             get
             {
-                lock (m_lock)
-                {
-                    m_wbvsqlconnection = OpenSqlConnection(m_wbvsqlconnection, GlobalVars.Setting.ConnectionString);
-                    return m_wbvsqlconnection;
-                }
+                m_wbvsqlconnection.Value = OpenSqlConnection(m_wbvsqlconnection.Value, GlobalVars.Setting.ConnectionString);
+                return m_wbvsqlconnection.Value;
             }
         }
 
@@ -88,11 +89,8 @@ namespace privitix.classes
         {
             get
             {
-                lock (m_lock)
-                {
-                    m_wbvsqlsendconnection = OpenSqlConnection(m_wbvsqlsendconnection, GlobalVars.Setting.ConnectionString);
-                    return m_wbvsqlsendconnection;
-                }
+                m_wbvsqlsendconnection.Value = OpenSqlConnection(m_wbvsqlsendconnection.Value, GlobalVars.Setting.ConnectionString);
+                return m_wbvsqlsendconnection.Value;
             }
         }
 
@@ -190,13 +188,15 @@ namespace privitix.classes
                 {
                     if (ConnectionType == 0 || ConnectionType == 1)
                     {
-                        m_wbvsqlconnection?.Close();
+                        foreach (SqlConnection connection in m_wbvsqlconnection.Values)
+                            connection?.Close();
                         m_connection?.Close();
                         m_centraldbconnection?.Close();
                     }
                     if (ConnectionType == 0 || ConnectionType == 2)
                     {
-                        m_wbvsqlsendconnection?.Close();
+                        foreach (SqlConnection connection in m_wbvsqlsendconnection.Values)
+                            connection?.Close();
                         m_sendconnection?.Close();
                     }
                 }
@@ -247,8 +247,8 @@ namespace privitix.classes
             using (SqlCommand command = new SqlCommand(SQLCommandText, connection))
             {
                 command.CommandTimeout = Timeout;
-                await connection.OpenAsync();
-                return await command.ExecuteNonQueryAsync();
+                await connection.OpenAsync().ConfigureAwait(false);
+                return await command.ExecuteNonQueryAsync().ConfigureAwait(false);
             }
         }
 
