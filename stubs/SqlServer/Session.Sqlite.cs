@@ -163,7 +163,8 @@ namespace SqlServerStub
                 if (r.decl[i] != null) c = TypeInfo.Parse(r.decl[i]);
                 if (c != null && !values.All(v => TypeInfo.Fits(c, v))) c = null;
                 if (c == null && items != null && ExpressionType(items[i]) is string exprType) c = Hint(exprType, values);
-                if (c == null && ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = Hint(decl, values);
+                bool constant = items != null && items[i].TakeWhile(x => !x.Is("AS")).All(x => !x.IsName);
+                if (c == null && !constant && ColumnTypes.TryGetValue(r.columns[i] ?? "", out string decl)) c = Hint(decl, values);
                 if (c == null) c = Infer(values);
                 string name = r.columns[i] ?? "";
                 c.Name = r.origin[i] == null && !Regex.IsMatch(name, @"^[\w#@$]+$") ? "" : name;
