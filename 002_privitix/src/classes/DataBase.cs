@@ -852,7 +852,7 @@ namespace privitix.classes
                 actions.Add(GlobalVars.ButtonActions.PrintSeparatorLine);
             if (GlobalVars.Setting.RebateByCode)
                 actions.Add(GlobalVars.ButtonActions.RebateByCode);
-            if (GlobalVars.Setting.VoucherProductId != 0)
+            if (GlobalVars.Setting.VoucherProductId > 0)
             {
                 actions.Add(GlobalVars.ButtonActions.CreateVoucher);
                 actions.Add(GlobalVars.ButtonActions.GetVoucherInfo);
