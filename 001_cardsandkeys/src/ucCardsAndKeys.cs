@@ -194,7 +194,8 @@ namespace cardsandkeys
         public ushort PepperTerminalType { get; set; }
 
         /// <summary>
-        /// Prüft bei increase und decrease, dass das neue Guthaben (Cent) zwischen minAmount und maxAmount liegt.
+        /// Prüft bei increase und decrease von Guthabenkarten, dass das neue Guthaben (Cent) zwischen minAmount und
+        /// maxAmount liegt.
         /// </summary>
         public bool CheckAmount { get; set; } = true;
         public int maxAmount { get; set; } = 10000;
@@ -537,8 +538,7 @@ namespace cardsandkeys
                     id = m_idnr;
                     break;
                 default:
-                    id = m_idnr;
-                    break;
+                    return;
             }
             IDNR = TransformIdnr(id);
             if (cents >= 0)
@@ -865,11 +865,34 @@ namespace cardsandkeys
         }
 
         /// <summary>
+        /// Karten, die ihr Guthaben selbst tragen (bzw. deren Guthaben der Dienst führt).
+        /// </summary>
+        private bool HoldsBalance
+        {
+            get
+            {
+                switch (m_type)
+                {
+                    case CardType.kaufmann:
+                    case CardType.mprotocol:
+                    case CardType.gatwriter:
+                    case CardType.kt2:
+                    case CardType.evislegic:
+                    case CardType.evislegic5:
+                    case CardType.unitedaccess:
+                    case CardType.ventopay:
+                        return true;
+                }
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Mit CheckAmount muss das Guthaben nach der Buchung zwischen minAmount und maxAmount (Cent) liegen.
         /// </summary>
         private void CheckNewBalance(int change)
         {
-            if (!CheckAmount)
+            if (!CheckAmount || !HoldsBalance)
                 return;
             decimal balance = m_amount * 100 + change;
             if (balance > maxAmount)

@@ -92,6 +92,8 @@ namespace bkeps42
                     success = !string.IsNullOrEmpty(StandIn.CardId);
                     display = success ? "Karte gelesen" : "Keine Karte";
                     origResponse = success ? StandIn.CardId : string.Empty;
+                    // the card data is there a moment before the state says so
+                    Thread.Sleep(250);
                 }
                 else
                 {

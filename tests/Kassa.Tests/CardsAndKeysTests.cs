@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
 using System.Threading;
 using cardsandkeys;
+using completeConnect.Common;
 using Xunit;
 
 namespace Kassa.Tests
@@ -9,18 +14,20 @@ namespace Kassa.Tests
     /// <summary>
     /// 001 through ucCardsAndKeys, set up as 002 sets it up (type from the setting's name, then Running or ReadCard).
     /// Serial readers answer on pseudo-terminals; the drivers open "COM" + ComPort, a path relative to the
-    /// current directory under Mono, where a symlink leads to the pseudo-terminal.
+    /// current directory under Mono, where a symlink leads to the pseudo-terminal. Vendor libraries are the
+    /// stand-ins in stubs/, whose card or approval a test sets; the card terminal connector is played by
+    /// CardsAndKeysConnector and the Ventopay service by a local HTTP endpoint.
     /// </summary>
     public class CardsAndKeysTests
     {
         public CardsAndKeysTests()
         {
-            CardsAndKeysSerialEvents.Install();
+            CardsAndKeysSerialPort.Install();
         }
 
-        private static ucCardsAndKeys Control(string type, short comPort = 0)
+        private static ucCardsAndKeys Control(string type, short comPort = 1)
         {
-            var uc = new ucCardsAndKeys { ComPort = comPort, Setting = "9600,n,8,1", LogPath = "" };
+            var uc = new ucCardsAndKeys { ComPort = comPort, Setting = "9600,n,8,1", LogPath = Path.Combine(Path.GetTempPath(), "cardsandkeys-log"), TerminalIP = "127.0.0.1", TerminalPort = 40001, InvoiceNr = 4711 };
             uc.type = uc.TypeFromString(type);
             return uc;
         }
@@ -30,6 +37,8 @@ namespace Kassa.Tests
             for (int i = 0; i < 100 && !condition(); i++)
                 Thread.Sleep(50);
         }
+
+        #region Customer card number
 
         [Fact]
         public void Gmmc_ReadsCustomerCardNumberFromReader()
@@ -50,5 +59,507 @@ namespace Kassa.Tests
                 Assert.Equal(uc.IDNR, changed);
             }
         }
+
+        [Fact]
+        public void File_ReadsCardNumberFromFreshFile()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "XX12345678YY\r\n");
+            using (var uc = Control("file"))
+            {
+                uc.Setting = path;
+                uc.StartString = 2;
+                uc.LengthString = 8;
+
+                uc.ReadCard();
+
+                Assert.Equal("12345678", uc.IDNR);
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void MicrosensysLegic_ReadsSegmentAsCardNumber()
+        {
+            RFIDClassLegic.CardInField = new byte[] { (byte)'A', (byte)'7', 3, 4 };
+            using (var uc = Control("microsensyslegic"))
+            {
+                uc.Header = "ttnn";
+                uc.LengthString = 4;
+                uc.Section = "01,0A";
+
+                uc.ReadCard();
+
+                Assert.Equal("A734", uc.IDNR);
+            }
+        }
+
+        #endregion
+
+        #region Stored-value cards
+
+        [Fact]
+        public void Kaufmann_ReadsAndChangesBalance()
+        {
+            var card = new MR1Tools.Card { Uid = new byte[] { 1, 2, 3, 4 }, Value = 2000 };
+            MR1Tools.StandIn.Card = card;
+            using (var uc = Control("kaufmann"))
+            {
+                uc.ReadCard();
+                Assert.Equal("16909060", uc.IDNR);
+                Assert.Equal(20.00m, uc.Amount);
+
+                uc.decrease(750);
+                Assert.Equal(12.50m, uc.Amount);
+                uc.increase(250);
+
+                Assert.Equal(15.00m, uc.Amount);
+                Assert.Equal(1500, card.Value);
+            }
+        }
+
+        [Fact]
+        public void MProtocol_ReadsAndChangesBalance()
+        {
+            var tag = new MProtocol.Tag { Uid = 0x04030201, CardNumber = 815, Value = 2000, Company = 7 };
+            MProtocol.StandIn.Card = tag;
+            using (var uc = Control("mprotocol"))
+            {
+                uc.Section = "2";
+                uc.PassWord = "1,2,3";
+                uc.Running = true;
+
+                uc.ReadCard();
+                Assert.Equal("815", uc.IDNR);
+                Assert.Equal(20.00m, uc.Amount);
+                uc.decrease(1999);
+                uc.increase(500);
+
+                Assert.Equal(5.01m, uc.Amount);
+                Assert.Equal(501u, tag.Value);
+                Assert.Equal(7u, tag.Company);
+            }
+        }
+
+        [Fact]
+        public void GatWriter_ReadsAndWritesBalance()
+        {
+            var card = new GAT.CardReaders.Card { MemberNumber = "4711" };
+            card.Cash[0] = 12.34m;
+            GAT.CardReaders.StandIn.Card = card;
+            using (var uc = Control("gatwriter"))
+            {
+                uc.Setting = "GAT WRITER 5300";
+                uc.Section = "1";
+
+                uc.ReadCard();
+                Assert.Equal("4711", uc.IDNR);
+                Assert.Equal(12.34m, uc.Amount);
+                uc.writevalue(0);
+
+                Assert.Equal(0m, card.Cash[0]);
+                Assert.Equal(0m, uc.Amount);
+            }
+        }
+
+        [Fact]
+        public void Ventopay_ReadsAndBooksBudgetAtService()
+        {
+            var requests = new List<string>();
+            int port = 40000 + new Random().Next(1000);
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                listener.Start();
+                new Thread(() => VentopayService(listener, requests)) { IsBackground = true }.Start();
+                SetVentopayUrl("http://127.0.0.1:" + port + "/IUniflowService");
+                using (var uc = Control("ventopay"))
+                {
+                    uc.CheckAmount = false;
+                    uc.IDNR = "CARD-1";
+
+                    uc.ReadCard();
+                    Assert.Equal(25.00m, uc.Amount);
+                    uc.decrease(500);
+
+                    Assert.Equal(20.00m, uc.Amount);
+                    Assert.Contains("TX-9", uc.CustomerReceipt);
+                    Assert.Contains("<CustomerCode>CARD-1</CustomerCode>", requests[1]);
+                    Assert.Contains("<Amount>500</Amount>", requests[1]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Answers GetBudget with a budget of 2500 and SetTransaction with the budget less the amount.
+        /// </summary>
+        private static void VentopayService(HttpListener listener, List<string> requests)
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (HttpListenerException) { return; }
+                string request = new StreamReader(context.Request.InputStream).ReadToEnd();
+                requests.Add(request);
+                string body;
+                if (request.Contains("GetBudget"))
+                    body = "<GetBudgetResponse xmlns=\"http://MomBudgetService.org/\"><GetBudgetResult><BudgetRequestData xmlns=\"\"><Budget>2500</Budget><Status>0</Status></BudgetRequestData></GetBudgetResult></GetBudgetResponse>";
+                else
+                {
+                    int amount = int.Parse(request.Split(new[] { "<Amount>" }, StringSplitOptions.None)[1].Split('<')[0]);
+                    body = "<SetTransactionResponse xmlns=\"http://MomBudgetService.org/\"><SetTransactionResult><TransactionRequestData xmlns=\"\"><Budget>" + (2500 - amount) + "</Budget><TransactionID>TX-9</TransactionID><Status>0</Status></TransactionRequestData></SetTransactionResult></SetTransactionResponse>";
+                }
+                byte[] answer = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + body + "</soap:Body></soap:Envelope>");
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(answer, 0, answer.Length);
+                context.Response.Close();
+            }
+        }
+
+        /// <summary>
+        /// The service address is the application setting cardsandkeys_VentopayMocca_UniflowService (the program's
+        /// config file); here it is set in the loaded settings.
+        /// </summary>
+        private static void SetVentopayUrl(string url)
+        {
+            var settings = (System.Configuration.ApplicationSettingsBase)typeof(ucCardsAndKeys).Assembly
+                .GetType("cardsandkeys.Properties.Settings").GetProperty("Default").GetValue(null);
+            settings["cardsandkeys_VentopayMocca_UniflowService"] = url;
+        }
+
+        #endregion
+
+        #region Payment terminals
+
+        [Fact]
+        public void TimApi_PaysRefundsReversesAndClosesDay()
+        {
+            SIX.TimApi.StandIn.Approve = true;
+            try
+            {
+                using (var uc = Control("tim"))
+                {
+                    uc.CheckAmount = false;
+                    uc.PepperShop = "T1";
+                    var display = new List<string>();
+                    uc.Display += (s, e) => display.Add(e.Text);
+                    uc.Running = true;
+
+                    Assert.Equal(1250, uc.decrease(1250));
+                    Assert.Contains("DEBIT EUR 12.50 Ref 4711", uc.CustomerReceipt);
+                    Assert.Equal("4711", uc.TransactionId);
+                    Assert.True(uc.PaymentResult.IsOk && uc.PaymentResult.Finished);
+                    uc.increase(500);
+                    Assert.Contains("CREDIT EUR 5.00", uc.MerchantReceipt);
+                    uc.ReferencingInvoiceNumber = "4711";
+                    uc.increase(1250);
+                    Assert.Contains("REVERSAL", uc.CustomerReceipt);
+                    uc.DayClose();
+
+                    Assert.Equal("TAGESABSCHLUSS Terminal T1 Transaktionen 3", uc.EndOfDayText);
+                    Assert.Contains("Karte bitte", display);
+                }
+            }
+            finally
+            {
+                SIX.TimApi.StandIn.Approve = false;
+            }
+        }
+
+        [Fact]
+        public void Hobex_PaysRefundsReversesAndClosesDay()
+        {
+            Hobex.ECR.Terminal.StandIn.Approve = true;
+            try
+            {
+                using (var uc = Control("hobexapi"))
+                {
+                    uc.CheckAmount = false;
+                    uc.PepperTerminalType = 1; // ZVT
+                    uc.Running = true;
+
+                    Assert.Equal(1250, uc.decrease(1250));
+                    Assert.Contains("KAUF EUR 12.50", uc.CustomerReceipt);
+                    uc.increase(500);
+                    uc.ReferencingInvoiceNumber = uc.TransactionId;
+                    uc.increase(1250);
+                    uc.DayClose();
+
+                    Assert.Equal("ABSCHLUSS Anzahl 3 Summe EUR 7.50", uc.EndOfDayText);
+                }
+            }
+            finally
+            {
+                Hobex.ECR.Terminal.StandIn.Approve = false;
+            }
+        }
+
+        [Theory]
+        [InlineData("tim")]
+        [InlineData("hobexapi")]
+        [InlineData("eps42")]
+        public void Terminal_DeclinedPaymentThrowsAndKeepsNoReceipt(string type)
+        {
+            using (var uc = Control(type))
+            {
+                uc.CheckAmount = false;
+                uc.PepperTerminalType = 1;
+                uc.Display += (s, e) => { };
+                uc.Running = true;
+
+                Assert.ThrowsAny<Exception>(() => uc.decrease(1250));
+
+                Assert.True(string.IsNullOrEmpty(uc.CustomerReceipt));
+                Assert.True(uc.PaymentResult == null || !uc.PaymentResult.IsOk);
+                uc.Close(true);
+            }
+        }
+
+        [Fact]
+        public void Eps42_ReadsCardPaysAndClosesDay()
+        {
+            bkeps42.StandIn.Approve = true;
+            bkeps42.StandIn.CardId = "6012345";
+            try
+            {
+                using (var uc = Control("eps42"))
+                {
+                    uc.WaitMS = 3000; // the terminal is busy a moment after each answer
+                    uc.Display += (s, e) => { };
+                    uc.Running = true;
+
+                    uc.ReadCard();
+                    Assert.Equal("6012345", uc.IDNR);
+                    Assert.Equal(990, uc.decrease(990));
+                    Assert.Contains("ZAHLUNG EUR 9.90 Ref 4711", uc.CustomerReceipt);
+                    uc.DayClose();
+
+                    Assert.Matches("^ABSCHLUSS KREDIT \\d+\r\n\r\n\r\nABSCHLUSS DEBIT \\d+$", uc.EndOfDayText);
+                    uc.Close(true);
+                }
+            }
+            finally
+            {
+                bkeps42.StandIn.Approve = false;
+                bkeps42.StandIn.CardId = null;
+            }
+        }
+
+        [Fact]
+        public void CardComplete_PaysRefundsRepeatsReceiptAndClosesDay()
+        {
+            using (var connector = new CardsAndKeysConnector(2345))
+            using (var uc = Control("cardcomplete"))
+            {
+                TransactionData refund = null;
+                connector.Answer = (type, data) =>
+                {
+                    if (type == TransactionType.Refund)
+                        refund = data;
+                    return new TransactionResult { ResultCode = TransactionResultCode.Success, ReceiptNumber = 17, Amount = data.Amount ?? 0, CustomerReceipt = "KUNDE " + type + " " + data.Amount, MerchantReceipt = "HAENDLER " + type, ClearingReceipt = "ABSCHLUSS 17" };
+                };
+                uc.CheckAmount = false;
+                var display = new List<string>();
+                uc.Display += (s, e) => display.Add(e.Text);
+                uc.Running = true;
+
+                Assert.Equal(1250, uc.decrease(1250));
+                Assert.Contains("KUNDE Transaction 12.5", uc.CustomerReceipt);
+                Assert.Equal("17", uc.TransactionId);
+                uc.ReferencingInvoiceNumber = uc.TransactionId;
+                uc.increase(1250);
+                Assert.Equal(17, refund.ReceiptNumber);
+                Assert.True(uc.RepeatSupported);
+                uc.RepeatReceipt();
+                Assert.Contains("HAENDLER JournalPrint", uc.MerchantReceipt);
+                uc.DayClose();
+
+                Assert.Contains("ABSCHLUSS 17", uc.EndOfDayText);
+                Assert.Contains("Karte einstecken", display);
+                Assert.Equal(new[] { TransactionType.Transaction, TransactionType.Refund, TransactionType.JournalPrint, TransactionType.ClearingIsPerformedNow }.Select(t => (int)t), connector.Requests);
+            }
+        }
+
+        [Fact]
+        public void CardComplete_AbortedPaymentThrowsTerminalMessage()
+        {
+            using (var connector = new CardsAndKeysConnector(2345))
+            using (var uc = Control("cardcomplete"))
+            {
+                connector.Answer = (type, data) => new TransactionResult { ResultCode = TransactionResultCode.Abort, Message = "Abbruch durch Kunde" };
+                uc.CheckAmount = false;
+                uc.Display += (s, e) => { };
+
+                var ex = Assert.ThrowsAny<Exception>(() => uc.decrease(1250));
+
+                Assert.Contains("Abbruch durch Kunde", ex.Message);
+                Assert.False(uc.PaymentResult.IsOk);
+            }
+        }
+
+        [Fact]
+        public void Nfc_PaysCancelsAndClosesDayAtReader()
+        {
+            using (var pty = new PtyPair(Path.GetFullPath("COM72")))
+            using (var uc = Control("nfc", 72))
+            {
+                var frames = new List<string>();
+                bool run = true;
+                var reader = new Thread(() => NfcReader(pty, frames, () => run, payment: "\u000256OK\u0003"));
+                reader.Start();
+                try
+                {
+                    uc.Setting = "115200,N,8,1";
+                    uc.WaitMS = 20;
+                    uc.Running = true;
+
+                    Assert.Equal(1250, uc.decrease(1250));
+                    Assert.StartsWith("\u000256", uc.LastReturnMessage);
+                    uc.CancelPayment();
+                    uc.DayClose();
+
+                    Assert.Equal(new[] { "01", "02", "06", "07", "08" }, frames.Select(f => f.Substring(0, 2)));
+                    Assert.Contains("0022000000125000000047112", frames[2]);
+                }
+                finally
+                {
+                    run = false;
+                    reader.Join();
+                }
+            }
+        }
+
+        [Fact]
+        public void Nfc_ReaderErrorDeclinesPayment()
+        {
+            using (var pty = new PtyPair(Path.GetFullPath("COM73")))
+            using (var uc = Control("nfc", 73))
+            {
+                bool run = true;
+                var reader = new Thread(() => NfcReader(pty, new List<string>(), () => run, payment: "\u000299" + new string('0', 16) + "305\u0003"));
+                reader.Start();
+                try
+                {
+                    uc.Setting = "115200,N,8,1";
+                    uc.WaitMS = 20;
+                    uc.Running = true;
+
+                    var ex = Assert.ThrowsAny<Exception>(() => uc.decrease(1250));
+
+                    Assert.Equal("305:Nicht genug Limit", ex.Message);
+                }
+                finally
+                {
+                    run = false;
+                    reader.Join();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Plays the NFC reader: takes each frame (SOT, body, EOT, 4 CRC digits), keeps its body and answers
+        /// command N with N+50, a payment (06) with the given answer.
+        /// </summary>
+        private static void NfcReader(PtyPair pty, List<string> frames, Func<bool> run, string payment)
+        {
+            string buffer = "";
+            while (run())
+            {
+                buffer += pty.Device.ReadExisting();
+                int end = buffer.IndexOf('\u0003');
+                if (end >= 0 && buffer.Length >= end + 5)
+                {
+                    string body = buffer.Substring(buffer.IndexOf('\u0002') + 1, end - buffer.IndexOf('\u0002') - 1);
+                    buffer = buffer.Substring(end + 5);
+                    frames.Add(body);
+                    int command = int.Parse(body.Substring(0, 2));
+                    pty.Device.Write(command == 6 ? payment : "\u0002" + (command + 50).ToString("00") + "\u0003");
+                }
+                Thread.Sleep(10);
+            }
+        }
+
+        #endregion
+
+        #region Rules: card type names, card number transforms, amount limits
+
+        [Theory]
+        [InlineData("TIM", CardType.tim)]
+        [InlineData(" cardcomplete ", CardType.cardcomplete)]
+        [InlineData("CryptoPay", CardType.coinwaypay)]
+        [InlineData("", CardType.unknown)]
+        [InlineData("nosuchreader", CardType.unknown)]
+        public void TypeFromString_NamesCardTypeIgnoringCase(string name, CardType expected)
+        {
+            using (var uc = new ucCardsAndKeys())
+                Assert.Equal(expected, uc.TypeFromString(name));
+        }
+
+        [Theory]
+        [InlineData("49685423", "26", "8065495")]        // Wiegand 26: facility 123, number 4567, both parity bits set
+        [InlineData("49685423", "2637", "8065495")]
+        [InlineData("110663116737", "2637", "20971820000")] // Wiegand 37: facility 40000, number 300000
+        [InlineData("04A1B2C3", "hex", "77705923")]
+        [InlineData("255", "dec", "FF")]
+        public void ReadCard_TransformsCardNumber(string raw, string transform, string expected)
+        {
+            RFIDClassLegic.CardInField = Encoding.ASCII.GetBytes(raw);
+            using (var uc = Control("microsensyslegic"))
+            {
+                uc.Header = new string('t', raw.Length);
+                uc.LengthString = (short)raw.Length;
+                uc.Section = "01";
+                uc.TransformFrom26Bit = transform == "26";
+                uc.TransformFrom2637Bit = transform == "2637";
+                uc.ConvertHexToDecimal = transform == "hex";
+                uc.ConvertDecimalToHex = transform == "dec";
+
+                uc.ReadCard();
+
+                Assert.Equal(expected, uc.IDNR);
+            }
+        }
+
+        [Fact]
+        public void ReadCard_RejectsValueLongerThanWiegand26()
+        {
+            RFIDClassLegic.CardInField = Encoding.ASCII.GetBytes("110663116737");
+            using (var uc = Control("microsensyslegic"))
+            {
+                uc.Header = "tttttttttttt";
+                uc.LengthString = 12;
+                uc.Section = "01";
+                uc.TransformFrom26Bit = true;
+
+                Assert.Throws<FormatException>(() => uc.ReadCard());
+            }
+        }
+
+        [Theory]
+        [InlineData(true, 2001, "Betrag zu hoch")]                // balance 2000 + 2001 > maxAmount 4000
+        [InlineData(true, -2001, "Guthaben nicht ausreichend")]    // balance 2000 - 2001 < minAmount 0
+        [InlineData(false, -2001, "Betrag konnte nicht abgebucht werden, da jener zu hoch ist.")]
+        public void StoredValue_AmountLimitsRefuseBookingAndKeepCard(bool checkAmount, int change, string message)
+        {
+            var tag = new MProtocol.Tag { CardNumber = 1, Value = 2000 };
+            MProtocol.StandIn.Card = tag;
+            using (var uc = Control("mprotocol"))
+            {
+                uc.Section = "2";
+                uc.PassWord = "1";
+                uc.CheckAmount = checkAmount;
+                uc.maxAmount = 4000;
+                uc.minAmount = 0;
+                uc.ReadCard();
+
+                var ex = Assert.ThrowsAny<Exception>(() => { if (change > 0) uc.increase(change); else uc.decrease(-change); });
+
+                Assert.StartsWith(message, ex.Message);
+                Assert.Equal(2000u, tag.Value);
+            }
+        }
+
+        #endregion
     }
 }

@@ -7,11 +7,13 @@ using HarmonyLib;
 namespace Kassa.Tests
 {
     /// <summary>
-    /// Test helper for 001's serial readers: Mono 6.8's SerialPort never raises DataReceived (later Mono versions
-    /// and .NET do), and the readers take their card numbers in that event. Once installed, every SerialPort that
-    /// is opened gets a thread that raises DataReceived while bytes wait to be read, as .NET does.
+    /// Test helper for 001's serial readers, which count on two things that .NET's SerialPort does and Mono 6.8's
+    /// does not: raising DataReceived (the readers take their card numbers in that event), and ReadExisting
+    /// answering "" at once when nothing waits (Mono waits for ReadTimeout and throws). Once installed, every
+    /// SerialPort that is opened gets a thread that raises DataReceived while bytes wait to be read, and
+    /// ReadExisting returns "" when nothing waits.
     /// </summary>
-    internal static class CardsAndKeysSerialEvents
+    internal static class CardsAndKeysSerialPort
     {
         private static readonly MethodInfo s_onDataReceived = AccessTools.Method(typeof(SerialPort), "OnDataReceived", new[] { typeof(SerialDataReceivedEventArgs) });
         private static readonly ConstructorInfo s_args = AccessTools.Constructor(typeof(SerialDataReceivedEventArgs), new[] { typeof(SerialData) });
@@ -21,8 +23,19 @@ namespace Kassa.Tests
         public static void Install()
         {
             if (Interlocked.Exchange(ref s_installed, 1) == 0)
-                new Harmony("Kassa.Tests.CardsAndKeysSerialEvents").Patch(AccessTools.Method(typeof(SerialPort), "Open"),
-                postfix: new HarmonyMethod(typeof(CardsAndKeysSerialEvents), nameof(StartEvents)));
+                {
+                var harmony = new Harmony("Kassa.Tests.CardsAndKeysSerialPort");
+                harmony.Patch(AccessTools.Method(typeof(SerialPort), "Open"), postfix: new HarmonyMethod(typeof(CardsAndKeysSerialPort), nameof(StartEvents)));
+                harmony.Patch(AccessTools.Method(typeof(SerialPort), "ReadExisting"), prefix: new HarmonyMethod(typeof(CardsAndKeysSerialPort), nameof(NothingWaiting)));
+            }
+        }
+
+        private static bool NothingWaiting(SerialPort __instance, ref string __result)
+        {
+            if (!__instance.IsOpen || __instance.BytesToRead > 0)
+                return true;
+            __result = "";
+            return false;
         }
 
         private static void StartEvents(SerialPort __instance)
