@@ -74,6 +74,17 @@ namespace SqlServerStub
                     default: return System.Security.Cryptography.SHA256.HashData(data);
                 }
             });
+            F("tds_normdate", a =>
+            {
+                object v = a[0];
+                if (IsNull(v) || (v is string t && DateRx.IsMatch(t) && t.Length == 23)) return v;
+                try
+                {
+                    if (v is long l && l >= 17530101 && l <= 99991231 && DateTime.TryParseExact(l.ToString(Inv), "yyyyMMdd", Inv, DateTimeStyles.None, out DateTime ymd)) return Values.DateText(ymd);
+                    return Values.DateText(ParseDate(v, 0));
+                }
+                catch (Exception) { return v; }
+            });
             F("tds_eomonth", a => { if (IsNull(a[0])) return null; var d = Values.ToDateTime(a[0]); return Values.DateText(new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month))); });
             F("tds_db_name", a => s.Database, false);
             F("tds_host_name", a => Environment.MachineName, false);
@@ -182,8 +193,10 @@ namespace SqlServerStub
                 case Kind.VarBinary: return v is byte[] ? v : Encoding.Unicode.GetBytes(Values.ToText(v));
                 default:
                     string text;
-                    if (v is string ds && IsDateText(ds) && style != 0) text = DateStyle(Values.ToDateTime(ds), style);
-                    else if (v is string ds2 && IsDateText(ds2)) text = Values.ToDateTime(ds2).ToString("MMM d yyyy h:mmtt", Inv);
+                    // only the stored form of a datetime (yyyy-MM-dd HH:mm:ss.fff) is taken as one; other text stays text
+                    bool date = v is string ds && ds.Length == 23 && IsDateText(ds);
+                    if (date && style != 0) text = DateStyle(Values.ToDateTime(v), style);
+                    else if (date) text = Values.ToDateTime(v).ToString("MMM d yyyy h:mmtt", Inv);
                     else text = Values.ToText(v);
                     if (info.Size > 0 && text.Length > info.Size) text = text.Substring(0, info.Size);
                     return text;

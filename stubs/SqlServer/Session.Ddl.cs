@@ -80,6 +80,7 @@ namespace SqlServerStub
             }
             Exec("CREATE " + (temp ? "TEMP " : "") + "TABLE " + Q(table) + " (" + string.Join(", ", defs) + ")");
             foreach (string col in identity) Exec(IdentityTrigger(table, col));
+            DateTrigger(table);
             foreach (var key in keys) AddKey(table, key.name, key.cols, key.pk);
         }
 
@@ -87,6 +88,20 @@ namespace SqlServerStub
         {
             return "CREATE TRIGGER " + Q("__tds_identity_" + table) + " AFTER INSERT ON " + Q(table) + " FOR EACH ROW WHEN NEW." + Q(col) + " IS NULL BEGIN UPDATE " + Q(table) +
                 " SET " + Q(col) + " = (SELECT IFNULL(MAX(" + Q(col) + "), 0) + 1 FROM " + Q(table) + ") WHERE rowid = NEW.rowid; END";
+        }
+
+        /// <summary>Date columns keep one text form (yyyy-MM-dd HH:mm:ss.fff), as SQL Server keeps one binary form, so they compare and sort alike.</summary>
+        private void DateTrigger(string table)
+        {
+            var cols = Query("SELECT name FROM pragma_table_info('" + table.Replace("'", "''") + "') WHERE upper(type) IN ('DATETIME', 'SMALLDATETIME', 'DATETIME2', 'DATE')").rows.Select(r => Q((string)r[0])).ToList();
+            foreach (string when in new[] { "insert", "update" })
+            {
+                string name = Q("__tds_dates_" + when + "_" + table);
+                Exec("DROP TRIGGER IF EXISTS " + name);
+                if (cols.Count == 0) continue;
+                Exec("CREATE TRIGGER " + name + " AFTER " + (when == "insert" ? "INSERT" : "UPDATE OF " + string.Join(", ", cols)) + " ON " + Q(table) + " FOR EACH ROW BEGIN UPDATE " + Q(table) + " SET "
+                    + string.Join(", ", cols.Select(c => c + " = tds_normdate(" + c + ")")) + " WHERE rowid = NEW.rowid; END");
+            }
         }
 
         private void AddKey(string table, string name, string cols, bool pk)
@@ -169,6 +184,7 @@ namespace SqlServerStub
                 var cols = SplitTop(rw, 2, rw.Count).Select(ColumnDef).ToList();
                 Rebuild(table, defs => defs.AddRange(cols.Select(c => c.sql)));
                 foreach (var c in cols.Where(c => c.identity)) Exec(IdentityTrigger(table, c.name));
+                DateTrigger(table);
                 return;
             }
             if (verb.Is("ALTER") && rw[2].Is("COLUMN"))
@@ -180,6 +196,7 @@ namespace SqlServerStub
                     if (at < 0) throw new SqlErrorException(4924, "ALTER TABLE ALTER COLUMN failed because column '" + col.name + "' does not exist in table '" + table + "'.");
                     defs[at] = col.sql;
                 });
+                DateTrigger(table);
                 return;
             }
             if (verb.Is("DROP") && rw[2].Is("COLUMN")) { Exec("ALTER TABLE " + Q(table) + " DROP COLUMN " + Q(rw[3].V)); return; }
