@@ -61,6 +61,21 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void Addimat_ReadsCustomerCardNumberFromReader()
+        {
+            using (var pty = new PtyPair(Path.GetFullPath("COM74")))
+            using (var uc = Control("addimat", 74))
+            {
+                uc.Running = true;
+
+                pty.Device.Write("ABCDEF123456\r\n");
+                WaitFor(() => { uc.ReadCard(); return uc.IDNR != ""; });
+
+                Assert.Equal("ABCDEF123456", uc.IDNR);
+            }
+        }
+
+        [Fact]
         public void File_ReadsCardNumberFromFreshFile()
         {
             string path = Path.GetTempFileName();
@@ -115,6 +130,55 @@ namespace Kassa.Tests
 
                 Assert.Equal(15.00m, uc.Amount);
                 Assert.Equal(1500, card.Value);
+            }
+        }
+
+        [Fact]
+        public void UnitedAccess_ReadsAndChangesBalanceAtReader()
+        {
+            using (var pty = new PtyPair(Path.GetFullPath("COM75")))
+            using (var uc = Control("unitedaccess", 75))
+            {
+                var commands = new List<string>();
+                bool run = true;
+                var reader = new Thread(() =>
+                {
+                    int balance = 1500;
+                    while (run)
+                    {
+                        Thread.Sleep(30);
+                        string command = pty.Device.ReadExisting();
+                        if (command == "")
+                            continue;
+                        commands.Add(command);
+                        if (command == "r")
+                            pty.Device.Write("000123456789;" + balance);
+                        else
+                        {
+                            balance += (command[0] == 'c' ? 1 : -1) * int.Parse(command.Substring(2));
+                            pty.Device.Write("P");
+                        }
+                    }
+                });
+                reader.Start();
+                try
+                {
+                    uc.LengthString = 6;
+                    uc.Running = true;
+
+                    uc.ReadCard();
+                    Assert.Equal("456789", uc.IDNR);
+                    Assert.Equal(15.00m, uc.Amount);
+                    uc.decrease(120);
+
+                    Assert.Equal(13.80m, uc.Amount);
+                    Assert.Equal(new[] { "r", "r", "d 120" }, commands);
+                }
+                finally
+                {
+                    run = false;
+                    reader.Join();
+                }
             }
         }
 
