@@ -122,6 +122,10 @@ namespace SqlServerStub
                 return p + "1/";
             });
             c.CreateCollation("HIER", CompareHierarchy);
+            // SQL_Latin1_General_CP1_CI_AS: case-insensitive beyond ASCII (Ä = ä), trailing blanks not counted
+            c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
+            F("upper", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToUpperInvariant());
+            F("lower", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToLowerInvariant());
             // xml: node.value('path', 'type') on a node kept as its XML text
             F("tds_xml_value", a =>
             {
