@@ -183,6 +183,27 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void Kt2_ReadsAndChangesBalanceThroughNativeLibrary()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("KT2_DIR", dir);
+            File.WriteAllText(Path.Combine(dir, "COM3"), "4711 2500\n");
+            using (var uc = Control("kt2", 3))
+            {
+                uc.ReadCard();
+                Assert.Equal("4711", uc.IDNR);
+                Assert.Equal(25.00m, uc.Amount);
+                uc.decrease(700);
+                uc.increase(200);
+
+                Assert.Equal(20.00m, uc.Amount);
+                Assert.Equal("4711 2000", File.ReadAllText(Path.Combine(dir, "COM3")).Trim());
+            }
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
         public void MProtocol_ReadsAndChangesBalance()
         {
             var tag = new MProtocol.Tag { Uid = 0x04030201, CardNumber = 815, Value = 2000, Company = 7 };
