@@ -181,7 +181,10 @@ namespace privitix.classes
             {
                 DataSet ds = new DataSet("PriviTixSettings");
                 if (fileTime != DateTime.MinValue)
-                    ds.ReadXml(UserConfigFile);
+                {
+                    using (FileStream stream = File.OpenRead(UserConfigFile))
+                        ds.ReadXml(stream);
+                }
                 if (!ds.Tables.Contains(SETTINGS_TABLE))
                     ds.Tables.Add(SETTINGS_TABLE);
                 DataTable table = ds.Tables[SETTINGS_TABLE];
