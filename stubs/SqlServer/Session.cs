@@ -46,7 +46,7 @@ namespace SqlServerStub
             m_db = new SqliteConnection("Data Source=" + FileOf(db) + ";Pooling=False");
             m_db.Open();
             Functions.Register(m_db, this);
-            raw.sqlite3_busy_timeout(m_db.Handle, 30000);
+            raw.sqlite3_busy_timeout(m_db.Handle, 20000); // below the client's 30 s command timeout: a lock wait ends as error 1222
             Exec("PRAGMA journal_mode=WAL");
             Exec("CREATE TABLE IF NOT EXISTS __tds_pk (name TEXT COLLATE NOCASE, tbl TEXT COLLATE NOCASE)");
             foreach (string view in SystemViews) Exec(view.Replace("$DB", db.Replace("'", "''")));

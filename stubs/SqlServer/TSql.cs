@@ -341,7 +341,15 @@ namespace SqlServerStub
                     // DELETE alias FROM tbl alias JOIN ... WHERE ...
                     var target = t[i];
                     var rest = t.GetRange(from + 1, t.Count - from - 1);
+                    // the table that the target names, by its own name or by its alias
                     string table = rest[0].V;
+                    for (int k = 0; k < rest.Count; k++)
+                    {
+                        if (!rest[k].IsName || (k > 0 && rest[k - 1].IsOp("."))) continue;
+                        int a = k + 1 < rest.Count && rest[k + 1].Is("AS") ? k + 2 : k + 1;
+                        if (rest[k].V.Equals(target.V, StringComparison.OrdinalIgnoreCase) || (a < rest.Count && rest[a].IsName && rest[a].V.Equals(target.V, StringComparison.OrdinalIgnoreCase) && (k == 0 || rest[k - 1].Is("JOIN") || rest[k - 1].IsOp(","))))
+                        { table = rest[k].V; break; }
+                    }
                     var sub = new List<Tok> { new Tok(TT.Word, "SELECT"), target, new Tok(TT.Op, "."), new Tok(TT.Word, "rowid"), new Tok(TT.Word, "FROM") };
                     sub.AddRange(rest);
                     t.RemoveRange(1, t.Count - 1);
