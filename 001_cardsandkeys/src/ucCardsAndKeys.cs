@@ -676,6 +676,7 @@ namespace cardsandkeys
                     int.TryParse(reference, out receipt);
                     return Pay(() => Task.Run(() => m_cardComplete.SendCreditAsync(value, InvoiceNr, OriginalTrxDate, receipt)).GetAwaiter().GetResult(), value);
                 case CardType.bluecode:
+                    m_blueCode.Barcode = BarCode;
                     return Pay(() => Task.Run(() => m_blueCode.SendRefundAsync(value, InvoiceNr)).GetAwaiter().GetResult(), value);
                 default:
                     throw new InvalidOperationException("Kartentyp " + m_type + " kann nicht aufbuchen");

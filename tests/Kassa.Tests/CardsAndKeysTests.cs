@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Text;
 using System.Threading;
 using cardsandkeys;
@@ -250,56 +249,37 @@ namespace Kassa.Tests
         [Fact]
         public void Ventopay_ReadsAndBooksBudgetAtService()
         {
-            var requests = new List<string>();
-            int port = 40000 + new Random().Next(1000);
-            using (var listener = new HttpListener())
+            using (var service = new CardsAndKeysHttp(VentopayService))
+            using (var uc = Control("ventopay"))
             {
-                listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-                listener.Start();
-                new Thread(() => VentopayService(listener, requests)) { IsBackground = true }.Start();
-                SetVentopayUrl("http://127.0.0.1:" + port + "/IUniflowService");
-                using (var uc = Control("ventopay"))
-                {
-                    uc.CheckAmount = false;
-                    uc.IDNR = "CARD-1";
+                SetVentopayUrl(service.Url + "IUniflowService");
+                uc.IDNR = "CARD-1";
 
-                    uc.ReadCard();
-                    Assert.Equal(25.00m, uc.Amount);
-                    uc.decrease(500);
+                uc.ReadCard();
+                Assert.Equal(25.00m, uc.Amount);
+                uc.decrease(500);
 
-                    Assert.Equal(20.00m, uc.Amount);
-                    Assert.Contains("TX-9", uc.CustomerReceipt);
-                    Assert.Contains("<CustomerCode>CARD-1</CustomerCode>", requests[1]);
-                    Assert.Contains("<Amount>500</Amount>", requests[1]);
-                }
+                Assert.Equal(20.00m, uc.Amount);
+                Assert.Contains("TX-9", uc.CustomerReceipt);
+                Assert.Contains("<CustomerCode>CARD-1</CustomerCode>", service.Requests[1]);
+                Assert.Contains("<Amount>500</Amount>", service.Requests[1]);
             }
         }
 
         /// <summary>
         /// Answers GetBudget with a budget of 2500 and SetTransaction with the budget less the amount.
         /// </summary>
-        private static void VentopayService(HttpListener listener, List<string> requests)
+        private static Tuple<int, string> VentopayService(string path, string request)
         {
-            while (listener.IsListening)
+            string body;
+            if (request.Contains("GetBudget"))
+                body = "<GetBudgetResponse xmlns=\"http://MomBudgetService.org/\"><GetBudgetResult><BudgetRequestData xmlns=\"\"><Budget>2500</Budget><Status>0</Status></BudgetRequestData></GetBudgetResult></GetBudgetResponse>";
+            else
             {
-                HttpListenerContext context;
-                try { context = listener.GetContext(); }
-                catch (HttpListenerException) { return; }
-                string request = new StreamReader(context.Request.InputStream).ReadToEnd();
-                requests.Add(request);
-                string body;
-                if (request.Contains("GetBudget"))
-                    body = "<GetBudgetResponse xmlns=\"http://MomBudgetService.org/\"><GetBudgetResult><BudgetRequestData xmlns=\"\"><Budget>2500</Budget><Status>0</Status></BudgetRequestData></GetBudgetResult></GetBudgetResponse>";
-                else
-                {
-                    int amount = int.Parse(request.Split(new[] { "<Amount>" }, StringSplitOptions.None)[1].Split('<')[0]);
-                    body = "<SetTransactionResponse xmlns=\"http://MomBudgetService.org/\"><SetTransactionResult><TransactionRequestData xmlns=\"\"><Budget>" + (2500 - amount) + "</Budget><TransactionID>TX-9</TransactionID><Status>0</Status></TransactionRequestData></SetTransactionResult></SetTransactionResponse>";
-                }
-                byte[] answer = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + body + "</soap:Body></soap:Envelope>");
-                context.Response.ContentType = "text/xml; charset=utf-8";
-                context.Response.OutputStream.Write(answer, 0, answer.Length);
-                context.Response.Close();
+                int amount = int.Parse(request.Split(new[] { "<Amount>" }, StringSplitOptions.None)[1].Split('<')[0]);
+                body = "<SetTransactionResponse xmlns=\"http://MomBudgetService.org/\"><SetTransactionResult><TransactionRequestData xmlns=\"\"><Budget>" + (2500 - amount) + "</Budget><TransactionID>TX-9</TransactionID><Status>0</Status></TransactionRequestData></SetTransactionResult></SetTransactionResponse>";
             }
+            return Tuple.Create(200, "<?xml version=\"1.0\" encoding=\"utf-8\"?><soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body>" + body + "</soap:Body></soap:Envelope>");
         }
 
         /// <summary>
@@ -428,6 +408,41 @@ namespace Kassa.Tests
             {
                 bkeps42.StandIn.Approve = false;
                 bkeps42.StandIn.CardId = null;
+            }
+        }
+
+        [Fact]
+        public void BlueCode_PaysRefundsAndPassesDeclineOnAtProvider()
+        {
+            using (var provider = new CardsAndKeysHttp((path, body) =>
+                path.EndsWith("/payment") && body.Contains("\"barcode\": \"98765\"")
+                    ? Tuple.Create(200, "{\"result\":\"OK\",\"payment\":{\"state\":\"APPROVED\",\"acquirer_tx_id\":\"BC-77\",\"requested_amount\":1250}}")
+                    : path.EndsWith("/payment")
+                        ? Tuple.Create(200, "{\"result\":\"OK\",\"payment\":{\"state\":\"DECLINED\",\"code\":\"INSUFFICIENT_FUNDS\"}}")
+                        : Tuple.Create(200, "{\"result\":\"OK\"}")))
+            using (var uc = Control("bluecode"))
+            {
+                uc.TerminalIP = provider.Url + "v4/";
+                uc.Header = "kasse";
+                uc.PassWord = "geheim";
+                uc.PepperShop = "FILIALE-1";
+                var states = new List<TransactionState>();
+                uc.TransactionStateChanged += (s, e) => states.Add(e.TransactionState);
+                uc.Display += (s, e) => { };
+                uc.Running = true;
+
+                uc.BarCode = "98765";
+                Assert.Equal(1250, uc.decrease(1250));
+                Assert.Equal("BC-77", uc.TransactionId);
+                uc.BarCode = "BC-77";
+                uc.increase(1250);
+                uc.BarCode = "11111";
+                var ex = Assert.ThrowsAny<Exception>(() => uc.decrease(500));
+
+                Assert.Equal("Zahlung wurde abgelehnt. Bitte anderes Zahlungsmittel benutzen.", ex.Message);
+                Assert.Equal(new[] { TransactionState.Running, TransactionState.Requested, TransactionState.Committed, TransactionState.Succeed, TransactionState.Idle }, states.Take(5).ToArray());
+                Assert.Contains(provider.Requests, r => r.StartsWith("/v4/refund ") && r.Contains("\"acquirer_tx_id\":\"BC-77\",\"amount\":1250"));
+                Assert.Contains(provider.Requests, r => r.StartsWith("/v4/payment ") && r.Contains("\"branch_ext_id\": \"FILIALE-1\""));
             }
         }
 
