@@ -1,0 +1,65 @@
+// The till's database access (002 DataBase) on the SQL Server stand-in; runs under xvfb-run (GlobalVars builds
+// WinForms controls).
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using privitix.classes;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    /// <summary>One SQL Server stand-in with the till's user.config pointing at it, shared by the tests
+    /// of the class (GlobalVars keeps its connections for the whole run).</summary>
+    public sealed class TillDatabaseFixture : IDisposable
+    {
+        private readonly SqlServerFixture m_sql = new SqlServerFixture();
+
+        public TillDatabaseFixture()
+        {
+            // the till's user.config, as DatabaseSetup writes it, in a private config folder
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_sql.DataDir, "config"));
+            Directory.CreateDirectory(UserSettings.PriviTixAppPath);
+            var ds = new DataSet("PriviTixSettings");
+            var t = ds.Tables.Add("Settings"); t.Columns.Add("Name"); t.Columns.Add("Value");
+            t.Rows.Add("Connection", m_sql.ConnectionString("WBVKASSA"));
+            ds.WriteXml(UserSettings.PriviTixAppPath + "\\user.config");
+            using (var c = new SqlConnection(m_sql.ConnectionString("master")))
+            {
+                c.Open();
+                new SqlCommand("CREATE DATABASE WBVKASSA", c).ExecuteNonQuery();
+            }
+            GlobalVars.DataBase.ExecuteNonQuery("CREATE TABLE tOfflinePOSSettings (OfflineSettingKey nvarchar(100), SettingValue nvarchar(max), ComputerName nvarchar(100))");
+        }
+
+        public void Dispose() => m_sql.Dispose();
+    }
+
+    public class DataBaseTests : IClassFixture<TillDatabaseFixture>
+    {
+        [Fact]
+        public void Values_formatted_for_sql_come_back_unchanged()
+        {
+            var db = GlobalVars.DataBase;
+            db.ExecuteNonQuery("CREATE TABLE tX (ID int, Amount decimal(18,2), D datetime, T nvarchar(50))");
+            db.ExecuteNonQuery("INSERT INTO tX VALUES (1, " + 12.5m.SQLNumber() + ", " + new DateTime(2024, 3, 1, 14, 5, 9).SQLDate() + ", " + "O'Brien".SQLText() + ")");
+            db.ExecuteNonQueryAsync("INSERT INTO tX VALUES (2, 3.75, GETDATE(), NULL)", DataBase.DatabaseType.LocaleDatabase).Wait();
+
+            Assert.Equal(16.25m, Convert.ToDecimal(db.ExecuteScalar("SELECT SUM(Amount) FROM tX")));
+            Assert.Equal(new DateTime(2024, 3, 1, 14, 5, 9), Convert.ToDateTime(db.ExecuteScalar("SELECT D FROM tX WHERE ID=1")));
+            Assert.Equal("O'Brien", db.ExecuteScalar("SELECT T FROM tX WHERE ID=1"));
+            Assert.Equal("", db.ExecuteScalar("SELECT T FROM tX WHERE ID=2"));
+            Assert.Equal(2, db.ExecuteGetDataSet("SELECT * FROM tX; SELECT 1").Tables.Count);
+        }
+
+        [Fact]
+        public void Rebates_of_the_setting_become_buttons_in_ten_thousandths()
+        {
+            GlobalVars.Setting.UpdateSettingInDatabase("EmployeeRebates", "5;3:10;2.5");
+            GlobalVars.DataBase.LoadCustomerRebateList();
+            // no customer: the 0 % button and the rebates for all customer groups
+            Assert.Equal(new[] { 0, 250, 500 }, GlobalVars.DataBase.RebateButtons().Select(b => b.ID).ToArray());
+        }
+    }
+}

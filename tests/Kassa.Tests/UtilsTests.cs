@@ -1,0 +1,38 @@
+using System;
+using privitix.classes;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    public class UtilsTests
+    {
+        [Theory]
+        [InlineData("O'Brien", "'O''Brien'")]
+        [InlineData(null, "NULL")]
+        public void SQLText_quotes_for_the_given_sql(string value, string expected)
+        {
+            Assert.Equal(expected, value.SQLText());
+        }
+
+        [Fact]
+        public void SQLNumber_and_SQLDate_do_not_follow_the_culture()
+        {
+            var old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-AT");
+            try
+            {
+                Assert.Equal("12.5", 12.5m.SQLNumber());
+                Assert.Equal("'2024-03-01T14:05:09'", new DateTime(2024, 3, 1, 14, 5, 9).SQLDate());
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
+        }
+
+        [Fact]
+        public void Encrypted_setting_needs_its_passphrase()
+        {
+            string cipher = UtilCrypt.Encrypt("geheim", "pass");
+            Assert.Equal("geheim", UtilCrypt.Decrypt(cipher, "pass"));
+            Assert.ThrowsAny<Exception>(() => UtilCrypt.Decrypt(cipher, "other"));
+        }
+    }
+}
