@@ -311,6 +311,7 @@ namespace cardsandkeys
                 case CardType.gantner:
                     m_funcom = new funcomdll32 { ComPort = ComPort };
                     m_funcom.Setting(Setting);
+                    m_funcom.HeaderData(Header);
                     break;
                 case CardType.braincon:
                     m_braincon = new Braincon { ComPort = ComPort };

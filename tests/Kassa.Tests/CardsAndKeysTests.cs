@@ -74,6 +74,27 @@ namespace Kassa.Tests
             }
         }
 
+        [Theory]
+        [InlineData("interflex", "IFREADER_DIR")]
+        [InlineData("braincon", "LEGICDLL_DIR")]
+        public void NativeReader_ReadsCustomerCardNumber(string type, string folderVariable)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), type + "." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable(folderVariable, dir);
+            File.WriteAllText(Path.Combine(dir, "COM5"), "1234567\n");
+            using (var uc = Control(type, 5))
+            {
+                uc.ReadCard();
+                Assert.Equal("1234567", uc.IDNR);
+
+                File.Delete(Path.Combine(dir, "COM5"));
+                uc.ReadCard();
+                Assert.True(uc.IDNR == "" || uc.IDNR == "0");
+            }
+            Directory.Delete(dir, true);
+        }
+
         [Fact]
         public void File_ReadsCardNumberFromFreshFile()
         {
