@@ -1,6 +1,6 @@
 // Stands in for SQL Server (the till's local database): the T-SQL functions that SQLite lacks
-// (CONVERT/CAST, DATEADD/DATEDIFF/DATEPART, + on strings and dates, LEN, LEFT, CHARINDEX, FORMAT,
-// NEWID, @@IDENTITY ...), registered on each SQLite connection as tds_* functions.
+// (CONVERT, DATEADD/DATEDIFF/DATEPART, + on strings and dates, LEN, RIGHT, CHARINDEX, FORMAT, NEWID,
+// @@IDENTITY ...), registered on each SQLite connection as tds_* functions.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -27,11 +27,7 @@ namespace SqlServerStub
             F("tds_dateadd", a => IsNull(a[1]) || IsNull(a[2]) ? null : Values.DateText(DateAdd((string)a[0], Values.ToDouble(a[1]), Values.ToDateTime(a[2]))));
             F("tds_datediff", a => IsNull(a[1]) || IsNull(a[2]) ? null : (object)DateDiff((string)a[0], Values.ToDateTime(a[1]), Values.ToDateTime(a[2])));
             F("tds_datepart", a => IsNull(a[1]) ? null : (object)(Part((string)a[0]) == "weekday" ? ((int)Values.ToDateTime(a[1]).DayOfWeek + 7 - s.DateFirst % 7) % 7 + 1 : DatePart((string)a[0], Values.ToDateTime(a[1]))), false);
-            F("tds_datefirst", a => (long)s.DateFirst, false);
-            F("tds_datename", a => IsNull(a[1]) ? null : DateName((string)a[0], Values.ToDateTime(a[1])));
             F("tds_len", a => IsNull(a[0]) ? null : (object)(long)Values.ToText(a[0]).TrimEnd(' ').Length);
-            F("tds_datalength", a => IsNull(a[0]) ? null : (object)(long)(a[0] is byte[] b ? b.Length : a[0] is string t ? t.Length * 2 : 8));
-            F("tds_left", a => IsNull(a[0]) || IsNull(a[1]) ? null : Left(Values.ToText(a[0]), (int)Values.ToLong(a[1])));
             F("tds_right", a => { if (IsNull(a[0]) || IsNull(a[1])) return null; string t = Values.ToText(a[0]); int n = Math.Min(t.Length, Math.Max(0, (int)Values.ToLong(a[1]))); return t.Substring(t.Length - n); });
             F("tds_charindex", a =>
             {
@@ -41,7 +37,6 @@ namespace SqlServerStub
                 if (start > hay.Length) return 0L;
                 return (long)(hay.IndexOf(Values.ToText(a[0]), start - 1, StringComparison.OrdinalIgnoreCase) + 1);
             });
-            F("tds_patindex", a => IsNull(a[0]) || IsNull(a[1]) ? null : (object)PatIndex(Values.ToText(a[0]), Values.ToText(a[1])));
             F("tds_newid", a => Guid.NewGuid().ToString().ToUpperInvariant(), false);
             F("tds_format", a => IsNull(a[0]) ? null : Format(a[0], Values.ToText(a[1]), a.Length > 2 ? Values.ToText(a[2]) : null));
             F("tds_ceiling", a => IsNull(a[0]) ? null : Num(Math.Ceiling(Values.ToDouble(a[0])), a[0]));
@@ -55,13 +50,6 @@ namespace SqlServerStub
                 return Num((double)r, a[0]);
             });
             F("tds_power", a => IsNull(a[0]) || IsNull(a[1]) ? null : Num(Math.Pow(Values.ToDouble(a[0]), Values.ToDouble(a[1])), a[0]));
-            F("tds_sqrt", a => IsNull(a[0]) ? null : (object)Math.Sqrt(Values.ToDouble(a[0])));
-            F("tds_replicate", a => IsNull(a[0]) || IsNull(a[1]) ? null : string.Concat(Enumerable.Repeat(Values.ToText(a[0]), Math.Max(0, (int)Values.ToLong(a[1])))));
-            F("tds_space", a => IsNull(a[0]) ? null : new string(' ', Math.Max(0, (int)Values.ToLong(a[0]))));
-            F("tds_reverse", a => IsNull(a[0]) ? null : new string(Values.ToText(a[0]).Reverse().ToArray()));
-            F("tds_isnumeric", a => !IsNull(a[0]) && (a[0] is long || a[0] is double || double.TryParse(Values.ToText(a[0]), NumberStyles.Float, Inv, out _)) ? 1L : 0L);
-            F("tds_str", a => IsNull(a[0]) ? null : Math.Round(Values.ToDouble(a[0]), a.Length > 2 ? (int)Values.ToLong(a[2]) : 0, MidpointRounding.AwayFromZero)
-                .ToString("F" + (a.Length > 2 ? Values.ToLong(a[2]) : 0), Inv).PadLeft(a.Length > 1 ? (int)Values.ToLong(a[1]) : 10));
             F("tds_hashbytes", a =>
             {
                 if (IsNull(a[1])) return null;
@@ -85,26 +73,16 @@ namespace SqlServerStub
                 }
                 catch (Exception) { return v; }
             });
-            F("tds_eomonth", a => { if (IsNull(a[0])) return null; var d = Values.ToDateTime(a[0]); return Values.DateText(new DateTime(d.Year, d.Month, DateTime.DaysInMonth(d.Year, d.Month))); });
-            F("tds_db_name", a => s.Database, false);
-            F("tds_host_name", a => Environment.MachineName, false);
-            F("tds_user", a => s.User, false);
-            F("tds_spid", a => (long)s.Spid, false);
             F("tds_identity", a => s.LastIdentity, false);
-            F("tds_ident_current", a => s.IdentCurrent(Values.ToText(a[0])), false);
             F("tds_rowcount", a => s.RowCount, false);
             F("tds_trancount", a => (long)s.TranCount, false);
-            F("tds_object_id", a => s.ObjectId(Values.ToText(a[0])), false);
             F("tds_error_message", a => s.LastError?.Message, false);
             F("tds_error_number", a => (object)(long?)s.LastError?.Number, false);
             F("tds_error_severity", a => s.LastError == null ? null : (object)16L, false);
             F("tds_error_state", a => s.LastError == null ? null : (object)1L, false);
-            F("tds_error_procedure", a => null, false);
             // hierarchyid, kept as its path text '/1/2/'
             F("tds_hid_getlevel", a => IsNull(a[0]) ? null : (object)(long)Segments(Values.ToText(a[0])).Length);
             F("tds_hid_tostring", a => IsNull(a[0]) ? null : Values.ToText(a[0]));
-            F("tds_hid_parse", a => IsNull(a[0]) ? null : Values.ToText(a[0]));
-            F("tds_hid_getroot", a => "/");
             F("tds_hid_getancestor", a =>
             {
                 if (IsNull(a[0])) return null;
@@ -113,18 +91,9 @@ namespace SqlServerStub
                 return n > seg.Length ? null : "/" + string.Concat(seg.Take(seg.Length - n).Select(x => x + "/"));
             });
             F("tds_hid_isdescendantof", a => IsNull(a[0]) || IsNull(a[1]) ? null : (object)(Values.ToText(a[0]).StartsWith(Values.ToText(a[1]), StringComparison.Ordinal) ? 1L : 0L));
-            F("tds_hid_getdescendant", a =>
-            {
-                // child after a[1] (or the first child when both are NULL)
-                string p = Values.ToText(a[0]);
-                if (!IsNull(a[1])) { var seg = Segments(Values.ToText(a[1])); return p + (long.Parse(seg[seg.Length - 1], Inv) + 1) + "/"; }
-                if (!IsNull(a[2])) { var seg = Segments(Values.ToText(a[2])); return p + (long.Parse(seg[seg.Length - 1], Inv) - 1) + "/"; }
-                return p + "1/";
-            });
             c.CreateCollation("HIER", CompareHierarchy);
-            // SQL_Latin1_General_CP1_CI_AS: case-insensitive beyond ASCII (Ä = ä), trailing blanks not counted
+            // SQL_Latin1_General_CP1_CI_AS: case-insensitive beyond ASCII (Ä = ä), trailing blanks not counted; LOWER beyond ASCII too
             c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
-            F("upper", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToUpperInvariant());
             F("lower", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToLowerInvariant());
             // xml: node.value('path', 'type') on a node kept as its XML text
             F("tds_xml_value", a =>
@@ -316,23 +285,6 @@ namespace SqlServerStub
                 case "iso_week": return ISOWeek.GetWeekOfYear(d);
                 default: throw new SqliteException("'" + part + "' is not a recognized datepart option.", 155);
             }
-        }
-
-        private static string DateName(string part, DateTime d)
-        {
-            switch (Part(part))
-            {
-                case "month": return d.ToString("MMMM", Inv);
-                case "weekday": return d.ToString("dddd", Inv);
-                default: return DatePart(part, d).ToString(Inv);
-            }
-        }
-
-        private static long PatIndex(string pattern, string text)
-        {
-            string rx = Regex.Escape(pattern.Trim('%')).Replace("_", ".").Replace(@"\[", "[");
-            var m = Regex.Match(text, rx, RegexOptions.IgnoreCase);
-            return m.Success ? m.Index + 1 : 0;
         }
 
         private static object Format(object v, string format, string culture)

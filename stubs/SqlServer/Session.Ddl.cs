@@ -1,5 +1,5 @@
-// Stands in for SQL Server (the till's local database): CREATE/ALTER/DROP of databases, tables and
-// indexes in SQLite's forms. Column types keep their T-SQL names (so results get the right types);
+// Stands in for SQL Server (the till's local database): CREATE DATABASE, CREATE/ALTER TABLE and
+// CREATE INDEX in SQLite's forms. Column types keep their T-SQL names (so results get the right types);
 // IDENTITY columns are filled by a trigger; primary keys are unique indexes listed in __tds_pk.
 using System;
 using System.Collections.Generic;
@@ -27,19 +27,13 @@ namespace SqlServerStub
             }
             if (t[i].Is("TABLE")) { CreateTable(t); return; }
             bool unique = false;
-            for (; i < t.Count && !t[i].Is("INDEX") && !t[i].Is("VIEW"); i++) if (t[i].Is("UNIQUE")) unique = true;
+            for (; i < t.Count && !t[i].Is("INDEX"); i++) if (t[i].Is("UNIQUE")) unique = true;
             if (i < t.Count && t[i].Is("INDEX"))
             {
                 var rw = TSql.Rewrite(t.Skip(i + 1).ToList());
                 string name = rw[0].V, table = rw[2].V;
                 int open = 3, close = TSql.Close(rw, open);
                 Exec("CREATE " + (unique ? "UNIQUE " : "") + "INDEX " + Q(name) + " ON " + Q(table) + " (" + IndexColumns(rw.GetRange(open + 1, close - open - 1)) + ")");
-                return;
-            }
-            if (i < t.Count && t[i].Is("VIEW"))
-            {
-                int asAt = TSql.FindTop(t, i, t.Count, "AS");
-                Exec("CREATE VIEW " + Q(t[i + 1].V) + " AS " + TSql.Join(TSql.Rewrite(t.Skip(asAt + 1).ToList())));
                 return;
             }
             throw new SqlErrorException(102, "Incorrect syntax near '" + t[1].V + "'.");
@@ -56,7 +50,7 @@ namespace SqlServerStub
         {
             var rw = TSql.Rewrite(t.Skip(2).ToList());
             string table = rw[0].V;
-            bool temp = table.StartsWith("#") || table.StartsWith("@");
+            bool temp = table.StartsWith("@");
             int close = TSql.Close(rw, 1);
             var defs = new List<string>();
             var identity = new List<string>();
@@ -182,44 +176,24 @@ namespace SqlServerStub
             if (verb.Is("ADD"))
             {
                 var cols = SplitTop(rw, 2, rw.Count).Select(ColumnDef).ToList();
-                Rebuild(table, defs => defs.AddRange(cols.Select(c => c.sql)));
+                Rebuild(table, cols.Select(c => c.sql).ToList());
                 foreach (var c in cols.Where(c => c.identity)) Exec(IdentityTrigger(table, c.name));
                 DateTrigger(table);
                 return;
             }
-            if (verb.Is("ALTER") && rw[2].Is("COLUMN"))
-            {
-                var col = ColumnDef(rw.Skip(3).ToList());
-                Rebuild(table, defs =>
-                {
-                    int at = defs.FindIndex(d => TSql.Tokenize(d)[0].V.Equals(col.name, StringComparison.OrdinalIgnoreCase));
-                    if (at < 0) throw new SqlErrorException(4924, "ALTER TABLE ALTER COLUMN failed because column '" + col.name + "' does not exist in table '" + table + "'.");
-                    defs[at] = col.sql;
-                });
-                DateTrigger(table);
-                return;
-            }
             if (verb.Is("DROP") && rw[2].Is("COLUMN")) { Exec("ALTER TABLE " + Q(table) + " DROP COLUMN " + Q(rw[3].V)); return; }
-            if (verb.Is("DROP") && rw[2].Is("CONSTRAINT"))
-            {
-                Exec("DROP INDEX IF EXISTS " + Q(rw[3].V));
-                Exec("DELETE FROM main.__tds_pk WHERE name = '" + rw[3].V.Replace("'", "''") + "'");
-                return;
-            }
             throw new SqlErrorException(102, "Incorrect syntax near '" + verb.V + "'.");
         }
 
-        /// <summary>Makes the table anew with changed column definitions and copies its rows over.</summary>
-        private void Rebuild(string table, Action<List<string>> change)
+        /// <summary>Makes the table anew with added column definitions and copies its rows over (SQLite's ADD COLUMN takes no NOT NULL or expression default).</summary>
+        private void Rebuild(string table, List<string> added)
         {
             string sql = (string)Query("SELECT sql FROM sqlite_master WHERE type = 'table' AND name = '" + table.Replace("'", "''") + "' COLLATE NOCASE").rows[0][0];
             var toks = TSql.Tokenize(sql);
             int open = toks.FindIndex(x => x.IsOp("("));
             var defs = SplitTop(toks, open + 1, TSql.Close(toks, open)).Select(d => TSql.Join(d)).ToList();
-            var oldCols = defs.Select(d => TSql.Tokenize(d)[0].V).ToList();
-            change(defs);
-            var newCols = defs.Select(d => TSql.Tokenize(d)[0].V).ToList();
-            string copy = string.Join(", ", oldCols.Where(c => newCols.Contains(c, StringComparer.OrdinalIgnoreCase)).Select(Q));
+            string copy = string.Join(", ", defs.Select(d => Q(TSql.Tokenize(d)[0].V)));
+            defs.AddRange(added);
             var others = Query("SELECT sql FROM sqlite_master WHERE tbl_name = '" + table.Replace("'", "''") + "' COLLATE NOCASE AND type IN ('index', 'trigger') AND sql IS NOT NULL").rows.Select(r => (string)r[0]).ToList();
             Exec("SAVEPOINT tds_rebuild");
             try
@@ -236,43 +210,6 @@ namespace SqlServerStub
                 Exec("ROLLBACK TO tds_rebuild"); Exec("RELEASE tds_rebuild");
                 throw;
             }
-        }
-
-        private void Drop(List<Tok> t)
-        {
-            var rw = TSql.Rewrite(t.Skip(2).ToList());
-            bool ifExists = rw.Count > 1 && rw[0].Is("IF") && rw[1].Is("EXISTS");
-            if (ifExists) rw = rw.Skip(2).ToList();
-            if (t[1].Is("DATABASE"))
-            {
-                string db = rw[0].V;
-                if (!File.Exists(FileOf(db))) { if (ifExists) return; throw new SqlErrorException(3701, "Cannot drop the database '" + db + "', because it does not exist or you do not have permission."); }
-                SqliteConnection.ClearAllPools();
-                foreach (string f in new[] { "", "-wal", "-shm" }) File.Delete(FileOf(db) + f);
-                return;
-            }
-            if (t[1].Is("TABLE") || t[1].Is("VIEW"))
-            {
-                foreach (var part in SplitTop(rw, 0, rw.Count))
-                {
-                    string name = part[0].V;
-                    try { Exec("DROP " + t[1].V.ToUpperInvariant() + (ifExists ? " IF EXISTS " : " ") + Q(name)); }
-                    catch (SqlErrorException ex) when (ex.Number == 50000 && ex.Message.StartsWith("no such"))
-                    {
-                        throw new SqlErrorException(3701, "Cannot drop the table '" + name + "', because it does not exist or you do not have permission.");
-                    }
-                    Exec("DELETE FROM main.__tds_pk WHERE tbl = '" + name.Replace("'", "''") + "'");
-                }
-                return;
-            }
-            if (t[1].Is("INDEX"))
-            {
-                // DROP INDEX name ON table / DROP INDEX table.name
-                string name = rw.Count > 2 && rw[1].IsOp(".") ? rw[2].V : rw[0].V;
-                Exec("DROP INDEX " + (ifExists ? "IF EXISTS " : "") + Q(name));
-                return;
-            }
-            throw new SqlErrorException(102, "Incorrect syntax near '" + t[1].V + "'.");
         }
     }
 }

@@ -238,21 +238,6 @@ namespace SqlServerStub
             if (r.rows.Count > 0) LastIdentity = r.rows[0][0];
         }
 
-        public object IdentCurrent(string table)
-        {
-            table = table?.Replace("dbo.", "").Trim('[', ']');
-            string col = table == null ? null : IdentityColumn(table);
-            if (col == null) return null;
-            return Query("SELECT MAX(\"" + col + "\") FROM \"" + table.Replace("\"", "\"\"") + "\"").rows[0][0];
-        }
-
-        public object ObjectId(string name)
-        {
-            if (name == null) return null;
-            name = Regex.Replace(name, @"^(\[?\w+\]?\.)?\[?dbo\]?\.", "", RegexOptions.IgnoreCase).Trim('[', ']');
-            var r = Query("SELECT rowid FROM main.sqlite_master WHERE name = '" + name.Replace("'", "''") + "' COLLATE NOCASE");
-            return r.rows.Count > 0 ? r.rows[0][0] : null;
-        }
         #endregion
     }
 }

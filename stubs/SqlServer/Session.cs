@@ -29,7 +29,6 @@ namespace SqlServerStub
         public int DateFirst = 7;
         private readonly List<string> m_tableVars = new List<string>();
         private readonly List<string> m_xmlTables = new List<string>();
-        public string User => m_server.User;
 
         private class ReturnException : Exception { }
         private class BreakException : Exception { }
@@ -63,13 +62,6 @@ namespace SqlServerStub
             "CREATE TEMP VIEW syscolumns AS SELECT p.name COLLATE NOCASE AS name, m.name COLLATE NOCASE AS id, p.cid + 1 AS colid, p.type AS type_name " +
                 "FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%'",
             "CREATE TEMP VIEW sysindexes AS SELECT name COLLATE NOCASE AS name, tbl_name COLLATE NOCASE AS id FROM main.sqlite_master WHERE type = 'index' AND name NOT LIKE 'sqlite%'",
-            "CREATE TEMP VIEW INFORMATION_SCHEMA_TABLES AS SELECT '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, name COLLATE NOCASE AS TABLE_NAME, CASE type WHEN 'table' THEN 'BASE TABLE' ELSE 'VIEW' END AS TABLE_TYPE " +
-                "FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\\_\\_tds%' ESCAPE '\\'",
-            "CREATE TEMP VIEW INFORMATION_SCHEMA_COLUMNS AS SELECT '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, m.name COLLATE NOCASE AS TABLE_NAME, p.name COLLATE NOCASE AS COLUMN_NAME, p.cid + 1 AS ORDINAL_POSITION, " +
-                "p.dflt_value AS COLUMN_DEFAULT, CASE WHEN p.\"notnull\" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE, " +
-                "lower(trim(replace(upper(substr(p.type, 1, instr(p.type || '(', '(') - 1)), 'IDENTITY', ''))) AS DATA_TYPE, " +
-                "CASE WHEN instr(p.type, '(') > 0 AND upper(p.type) LIKE '%CHAR%' THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) END AS CHARACTER_MAXIMUM_LENGTH " +
-                "FROM main.sqlite_master m JOIN pragma_table_info(m.name, 'main') p WHERE m.type = 'table' AND m.name NOT LIKE 'sqlite%' AND m.name NOT LIKE '\\_\\_tds%' ESCAPE '\\'",
             "CREATE TEMP VIEW INFORMATION_SCHEMA_TABLE_CONSTRAINTS AS SELECT '$DB' AS CONSTRAINT_CATALOG, 'dbo' AS CONSTRAINT_SCHEMA, name AS CONSTRAINT_NAME, '$DB' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, " +
                 "tbl AS TABLE_NAME, 'PRIMARY KEY' AS CONSTRAINT_TYPE FROM main.__tds_pk",
         };
@@ -79,7 +71,6 @@ namespace SqlServerStub
         {
             if (TranCount > 0) { Exec("ROLLBACK"); TranCount = 0; }
             DateFirst = 7;
-            foreach (var row in Query("SELECT name FROM sqlite_temp_master WHERE type = 'table'").rows) Exec("DROP TABLE temp." + Q((string)row[0]));
         }
 
         public void Dispose()
@@ -245,14 +236,12 @@ namespace SqlServerStub
                 case "BEGIN": BeginTransaction(m_w); return;
                 case "COMMIT": CommitTransaction(m_w); return;
                 case "ROLLBACK": RollbackTransaction(m_w); return;
-                case "SAVE": return;
                 case "RETURN": throw new ReturnException();
                 case "BREAK": throw new BreakException();
                 case "CONTINUE": throw new ContinueException();
                 case "WAITFOR":
                     if (t.Count > 2 && t[1].Is("DELAY")) System.Threading.Thread.Sleep(TimeSpan.Parse(Values.ToText(Eval(t.Skip(2).ToList())), Values.Inv));
                     return;
-                case "PRINT": m_w.Info(Values.ToText(Eval(t.Skip(1).ToList())) ?? ""); return;
                 case "USE":
                     {
                         string old = Database, db = t[1].V;
@@ -262,19 +251,13 @@ namespace SqlServerStub
                     }
                 case "CREATE": Create(t); return;
                 case "ALTER": Alter(t); return;
-                case "DROP": Drop(t); return;
-                case "TRUNCATE":
-                    RunStatement(TSql.Rewrite(new List<Tok> { new Tok(TT.Word, "DELETE"), new Tok(TT.Word, "FROM") }.Concat(t.Skip(2)).ToList()), true);
-                    return;
-                case "EXEC": case "EXECUTE": Execute(t); return;
                 case "SELECT":
                     if (IsAssignSelect(t)) { AssignSelect(t); return; }
                     break;
-                case "RAISERROR": case "THROW":
+                case "RAISERROR":
                     {
                         var args = t.Skip(1).SkipWhile(x => x.IsOp("(")).TakeWhile(x => !x.IsOp(",")).ToList();
-                        object msg = Eval(first == "THROW" ? t.Skip(1).SkipWhile(x => !x.IsOp(",")).Skip(1).TakeWhile(x => !x.IsOp(",")).ToList() : args);
-                        throw new SqlErrorException(50000, Values.ToText(msg));
+                        throw new SqlErrorException(50000, Values.ToText(Eval(args)));
                     }
             }
             var sqlToks = Rw(t);
@@ -332,8 +315,7 @@ namespace SqlServerStub
 
         private static readonly HashSet<string> Options = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "NOCOUNT", "IDENTITY_INSERT", "ANSI_NULLS", "ANSI_WARNINGS", "ANSI_PADDING", "ANSI_NULL_DFLT_ON", "QUOTED_IDENTIFIER", "ARITHABORT", "CONCAT_NULL_YIELDS_NULL",
-            "NUMERIC_ROUNDABORT", "DATEFORMAT", "DATEFIRST", "LANGUAGE", "TRANSACTION", "LOCK_TIMEOUT", "XACT_ABORT", "DEADLOCK_PRIORITY", "TEXTSIZE", "IMPLICIT_TRANSACTIONS", "CURSOR_CLOSE_ON_COMMIT"
+            "NOCOUNT", "IDENTITY_INSERT"
         };
 
         private void Set(List<Tok> t)
@@ -401,20 +383,6 @@ namespace SqlServerStub
             }
             if (cur.Count > 0) parts.Add(cur);
             return parts;
-        }
-
-        private void Execute(List<Tok> t)
-        {
-            if (t.Count > 1 && t[1].IsOp("("))
-            {
-                string sql = Values.ToText(Eval(t.GetRange(2, TSql.Close(t, 1) - 2)));
-                var saved = m_vars;
-                m_vars = new Dictionary<string, object>();
-                try { Run(TSql.Parse(TSql.Tokenize(sql))); }
-                finally { m_vars = saved; }
-                return;
-            }
-            throw new SqlErrorException(2812, "Could not find stored procedure '" + (t.Count > 1 ? t[1].V : "") + "'.");
         }
         #endregion
 

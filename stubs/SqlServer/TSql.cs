@@ -116,7 +116,7 @@ namespace SqlServerStub
         private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
             "SELECT", "INSERT", "UPDATE", "DELETE", "DECLARE", "SET", "IF", "ELSE", "BEGIN", "END", "WHILE", "CREATE", "ALTER", "DROP",
-            "TRUNCATE", "EXEC", "EXECUTE", "PRINT", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "USE", "WITH", "MERGE", "BREAK", "CONTINUE", "RAISERROR", "THROW", "WAITFOR"
+            "EXEC", "EXECUTE", "PRINT", "COMMIT", "ROLLBACK", "SAVE", "RETURN", "USE", "WITH", "MERGE", "BREAK", "CONTINUE", "RAISERROR", "THROW", "WAITFOR", "TRUNCATE"
         };
 
         public static List<Stmt> Parse(List<Tok> toks)
@@ -284,18 +284,17 @@ namespace SqlServerStub
         }
 
         private static readonly HashSet<string> Methods = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        { "GetLevel", "ToString", "GetAncestor", "IsDescendantOf", "GetDescendant", "GetRoot", "Parse", "value" };
+        { "GetLevel", "ToString", "GetAncestor", "IsDescendantOf", "value" };
 
-        /// <summary>hierarchyid methods: x.GetLevel() → tds_hid_getlevel(x), hierarchyid::GetRoot() → tds_hid_getroot().</summary>
+        /// <summary>hierarchyid and xml methods: x.GetLevel() → tds_hid_getlevel(x), n.value('a[1]', 'INT') → tds_xml_value(n, 'a[1]', 'INT').</summary>
         private static void RewriteMethods(List<Tok> t)
         {
             for (int i = 1; i + 1 < t.Count; i++)
             {
-                if (!(t[i].T == TT.Word && Methods.Contains(t[i].V) && t[i + 1].IsOp("(") && (t[i - 1].IsOp(".") || t[i - 1].IsOp("::")))) continue;
+                if (!(t[i].T == TT.Word && Methods.Contains(t[i].V) && t[i + 1].IsOp("(") && t[i - 1].IsOp("."))) continue;
                 string fn = (t[i].V == "value" ? "tds_xml_" : "tds_hid_") + t[i].V.ToLowerInvariant();
                 int dot = i - 1, start;
-                if (t[dot].IsOp("::")) start = dot - 1; // hierarchyid::GetRoot()
-                else if (t[dot - 1].IsOp(")"))
+                if (t[dot - 1].IsOp(")"))
                 {
                     int depth = 0; start = dot - 1;
                     for (; start >= 0; start--) { if (t[start].IsOp(")")) depth++; else if (t[start].IsOp("(") && --depth == 0) break; }
@@ -308,11 +307,8 @@ namespace SqlServerStub
                 }
                 int close = Close(t, i + 1);
                 var call = new List<Tok> { new Tok(TT.Word, fn), new Tok(TT.Op, "(") };
-                if (!t[dot].IsOp("::"))
-                {
-                    call.AddRange(t.GetRange(start, dot - start));
-                    if (close > i + 2) call.Add(new Tok(TT.Op, ","));
-                }
+                call.AddRange(t.GetRange(start, dot - start));
+                if (close > i + 2) call.Add(new Tok(TT.Op, ","));
                 call.AddRange(t.GetRange(i + 2, close - i - 2));
                 call.Add(new Tok(TT.Op, ")"));
                 t.RemoveRange(start, close - start + 1);
@@ -477,15 +473,10 @@ namespace SqlServerStub
 
         private static readonly Dictionary<string, string> Renames = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "ISNULL", "IFNULL" }, { "LEN", "tds_len" }, { "LEFT", "tds_left" }, { "RIGHT", "tds_right" }, { "CHARINDEX", "tds_charindex" },
-            { "NEWID", "tds_newid" }, { "FORMAT", "tds_format" }, { "NCHAR", "char" }, { "CHAR", "char" }, { "UNICODE", "unicode" }, { "ASCII", "unicode" },
-            { "CEILING", "tds_ceiling" }, { "FLOOR", "tds_floor" }, { "ROUND", "tds_round" }, { "REPLICATE", "tds_replicate" }, { "SPACE", "tds_space" },
-            { "ISNUMERIC", "tds_isnumeric" }, { "STR", "tds_str" }, { "DATALENGTH", "tds_datalength" }, { "COUNT_BIG", "COUNT" }, { "STRING_AGG", "group_concat" },
-            { "DB_NAME", "tds_db_name" }, { "HOST_NAME", "tds_host_name" }, { "SCOPE_IDENTITY", "tds_identity" }, { "IDENT_CURRENT", "tds_ident_current" },
-            { "POWER", "tds_power" }, { "SQRT", "tds_sqrt" }, { "EOMONTH", "tds_eomonth" }, { "REVERSE", "tds_reverse" }, { "OBJECT_ID", "tds_object_id" },
-            { "SUSER_SNAME", "tds_user" }, { "USER_NAME", "tds_user" }, { "SYSTEM_USER", "tds_user" }, { "PATINDEX", "tds_patindex" },
+            { "ISNULL", "IFNULL" }, { "LEN", "tds_len" }, { "RIGHT", "tds_right" }, { "CHARINDEX", "tds_charindex" }, { "NEWID", "tds_newid" },
+            { "FORMAT", "tds_format" }, { "NCHAR", "char" }, { "CEILING", "tds_ceiling" }, { "FLOOR", "tds_floor" }, { "ROUND", "tds_round" },
+            { "POWER", "tds_power" }, { "STRING_AGG", "group_concat" }, { "HASHBYTES", "tds_hashbytes" },
             { "ERROR_MESSAGE", "tds_error_message" }, { "ERROR_NUMBER", "tds_error_number" }, { "ERROR_SEVERITY", "tds_error_severity" }, { "ERROR_STATE", "tds_error_state" },
-            { "ERROR_LINE", "tds_error_state" }, { "HASHBYTES", "tds_hashbytes" }, { "ERROR_PROCEDURE", "tds_error_procedure" },
         };
 
         private static void RewriteFunctions(List<Tok> t)
@@ -496,21 +487,19 @@ namespace SqlServerStub
                 bool call = i + 1 < t.Count && t[i + 1].IsOp("(") && k.T == TT.Word && !(i > 0 && t[i - 1].IsOp("."));
                 if (k.T == TT.Var && k.V.StartsWith("@@"))
                 {
-                    string f = k.V == "@@identity" ? "tds_identity()" : k.V == "@@rowcount" ? "tds_rowcount()" : k.V == "@@trancount" ? "tds_trancount()"
-                        : k.V == "@@error" ? "0" : k.V == "@@spid" ? "tds_spid()" : k.V == "@@version" ? "'Microsoft SQL Server (stand-in)'" : k.V == "@@datefirst" ? "tds_datefirst()" : null;
+                    string f = k.V == "@@identity" ? "tds_identity()" : k.V == "@@rowcount" ? "tds_rowcount()" : k.V == "@@trancount" ? "tds_trancount()" : null;
                     if (f == null) throw new SqlErrorException(137, "Must declare the scalar variable \"" + k.V + "\".");
                     t[i] = new Tok(TT.Raw, f);
                     continue;
                 }
-                if (k.T == TT.Word && (k.Is("CURRENT_TIMESTAMP") || ((k.Is("GETDATE") || k.Is("SYSDATETIME") || k.Is("GETUTCDATE")) && call)))
+                if (k.Is("GETDATE") && call)
                 {
-                    string now = k.Is("GETUTCDATE") ? Now.Replace(",'localtime'", "") : Now;
-                    if (call) t.RemoveRange(i + 1, 2);
-                    t[i] = new Tok(TT.Raw, "(" + now + ")");
+                    t.RemoveRange(i + 1, 2);
+                    t[i] = new Tok(TT.Raw, "(" + Now + ")");
                     continue;
                 }
                 if (!call) continue;
-                if (k.Is("CONVERT") || k.Is("TRY_CONVERT"))
+                if (k.Is("CONVERT"))
                 {
                     int close = Close(t, i + 1);
                     int comma = FindTop(t, i + 2, close, ",");
@@ -519,19 +508,7 @@ namespace SqlServerStub
                     t.Insert(i + 2, new Tok(TT.Str, type)); t.Insert(i + 3, new Tok(TT.Op, ","));
                     t[i] = new Tok(TT.Word, "tds_convert");
                 }
-                else if (k.Is("CAST") || k.Is("TRY_CAST"))
-                {
-                    int close = Close(t, i + 1);
-                    int asAt = FindTop(t, i + 2, close, "AS");
-                    string type = Join(t.GetRange(asAt + 1, close - asAt - 1)).Replace(" ", "");
-                    t.RemoveRange(asAt, close - asAt);
-                    t.Insert(asAt, new Tok(TT.Op, ",")); t.Insert(asAt + 1, new Tok(TT.Str, type));
-                    // tds_convert(type, value): move the type to the front
-                    var typeTok = t[asAt + 1]; t.RemoveRange(asAt, 2);
-                    t.Insert(i + 2, typeTok); t.Insert(i + 3, new Tok(TT.Op, ","));
-                    t[i] = new Tok(TT.Word, "tds_convert");
-                }
-                else if (k.Is("DATEADD") || k.Is("DATEDIFF") || k.Is("DATEPART") || k.Is("DATENAME"))
+                else if (k.Is("DATEADD") || k.Is("DATEDIFF") || k.Is("DATEPART"))
                 {
                     t[i] = new Tok(TT.Word, "tds_" + k.V.ToLowerInvariant());
                     if (t[i + 2].T == TT.Word) t[i + 2] = new Tok(TT.Str, t[i + 2].V.ToLowerInvariant());
@@ -540,14 +517,6 @@ namespace SqlServerStub
                 {
                     t[i] = new Tok(TT.Word, "tds_datepart");
                     t.Insert(i + 2, new Tok(TT.Str, k.V.ToLowerInvariant())); t.Insert(i + 3, new Tok(TT.Op, ","));
-                }
-                else if (k.Is("IIF"))
-                {
-                    int close = Close(t, i + 1);
-                    int c1 = FindTop(t, i + 2, close, ","), c2 = FindTop(t, c1 + 1, close, ",");
-                    t[close] = new Tok(TT.Word, "END");
-                    t[c2] = new Tok(TT.Word, "ELSE"); t[c1] = new Tok(TT.Word, "THEN");
-                    t[i] = new Tok(TT.Word, "CASE"); t[i + 1] = new Tok(TT.Word, "WHEN");
                 }
                 else if (Renames.TryGetValue(k.V, out string to)) t[i] = new Tok(TT.Word, to);
             }

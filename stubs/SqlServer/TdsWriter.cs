@@ -64,10 +64,10 @@ namespace SqlServerStub
             });
         }
 
-        public void Error(int number, byte severity, string message, byte state = 1, byte token = 0xAA)
+        public void Error(int number, byte severity, string message, byte state = 1)
         {
-            if (token == 0xAA) m_error = true;
-            Token(token, b =>
+            m_error = true;
+            Token(0xAA, b =>
             {
                 b.Write(number); b.Write(state); b.Write(severity);
                 b.Write((ushort)message.Length); b.Write(Encoding.Unicode.GetBytes(message));
@@ -76,8 +76,6 @@ namespace SqlServerStub
                 b.Write(1);
             });
         }
-
-        public void Info(string message) => Error(0, 0, message, 1, 0xAB);
 
         public void Done(int status, int curCmd, long count, byte token)
         {
