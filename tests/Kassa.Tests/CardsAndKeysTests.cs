@@ -223,6 +223,34 @@ namespace Kassa.Tests
             Directory.Delete(dir, true);
         }
 
+        [Theory]
+        [InlineData("evislegic")]
+        [InlineData("evislegic5")]
+        public void EvisLegic_ReadsAndChangesBalanceThroughNativeLibrary(string type)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "evis." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("EVIS_DIR", dir);
+            File.WriteAllText(Path.Combine(dir, "COM6"), "815 3000\n");
+            using (var uc = Control(type, 6))
+            {
+                uc.Running = true;
+
+                uc.ReadCard();
+                Assert.Equal("815", uc.IDNR);
+                Assert.Equal(30.00m, uc.Amount);
+                uc.decrease(1250);
+                uc.increase(250);
+                Assert.Equal(20.00m, uc.Amount);
+                uc.writevalue(0);
+
+                Assert.Equal(0m, uc.Amount);
+                Assert.Equal("815 0", File.ReadAllText(Path.Combine(dir, "COM6")).Trim());
+                uc.Close(true);
+            }
+            Directory.Delete(dir, true);
+        }
+
         [Fact]
         public void MProtocol_ReadsAndChangesBalance()
         {
