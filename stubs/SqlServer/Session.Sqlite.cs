@@ -142,6 +142,7 @@ namespace SqlServerStub
         {
             if (item.Count > 3 && item[0].Is("tds_convert") && item[2].T == TT.Str) return item[2].V; // CONVERT(bit, ...) AS x
             if (item.Count > 2 && item[0].Is("COUNT")) return "INT";
+            if (item[0].T == TT.Var && (item.Count == 1 || item[1].Is("AS")) && m_varTypes.TryGetValue(item[0].V, out string varType)) return varType; // SELECT @x AS y
             for (int i = 0; i < item.Count; i++)
             {
                 Tok k = item[i];
