@@ -301,6 +301,7 @@ namespace cardsandkeys
                 case CardType.mifare:
                 case CardType.mifaresection:
                     m_mifare = new mifare { ComPort = ComPort, Setting = Setting, PassWord = PassWord, WaitMS = WaitMS, Section = Section, SectionID = m_type == CardType.mifaresection ? Section : "00" };
+                    m_mifare.SerialPort = new System.IO.Ports.SerialPort();
                     break;
                 case CardType.kaufmann:
                     m_kaufmann = new kaufmann { ComPort = ComPort, Setting = Setting };

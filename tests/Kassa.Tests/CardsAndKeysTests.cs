@@ -95,6 +95,49 @@ namespace Kassa.Tests
             Directory.Delete(dir, true);
         }
 
+        [Theory]
+        [InlineData("mifare", "s", "04A1B2C3\r\n", "77705923")]
+        [InlineData("mifaresection", "s|l02FF\r|r08", "|L\r\n|0012345678901234567890123456789A\r\n", "00123")]
+        public void Mifare_ReadsCustomerCardNumberFromReader(string type, string commands, string answers, string idnr)
+        {
+            using (var pty = new PtyPair(Path.GetFullPath("COM76")))
+            using (var uc = Control(type, 76))
+            {
+                var received = new List<string>();
+                var reply = commands.Split('|').Zip(answers.Split('|'), (c, a) => new { c, a }).ToDictionary(x => x.c, x => x.a);
+                bool run = true;
+                var reader = new Thread(() =>
+                {
+                    while (run)
+                    {
+                        Thread.Sleep(20);
+                        string command = pty.Device.ReadExisting();
+                        if (command == "")
+                            continue;
+                        received.Add(command);
+                        pty.Device.Write(reply.ContainsKey(command) ? reply[command] : "");
+                    }
+                });
+                reader.Start();
+                try
+                {
+                    uc.Section = "02";
+                    uc.PassWord = "FF";
+                    uc.WaitMS = 300;
+
+                    uc.ReadCard();
+
+                    Assert.Equal(idnr, uc.IDNR);
+                    Assert.Equal(commands.Split('|')[type == "mifare" ? 0 : 2], received.Last());
+                }
+                finally
+                {
+                    run = false;
+                    reader.Join();
+                }
+            }
+        }
+
         [Fact]
         public void File_ReadsCardNumberFromFreshFile()
         {
@@ -413,6 +456,7 @@ namespace Kassa.Tests
         [InlineData("tim")]
         [InlineData("hobexapi")]
         [InlineData("eps42")]
+        [InlineData("test")] // the test terminal declines amounts above 10.00
         public void Terminal_DeclinedPaymentThrowsAndKeepsNoReceipt(string type)
         {
             using (var uc = Control(type))
