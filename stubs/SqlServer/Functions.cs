@@ -80,18 +80,19 @@ namespace SqlServerStub
             F("tds_error_number", a => (object)(long?)s.LastError?.Number, false);
             F("tds_error_severity", a => s.LastError == null ? null : (object)16L, false);
             F("tds_error_state", a => s.LastError == null ? null : (object)1L, false);
-            // hierarchyid, kept as its path text '/1/2/'
+            // hierarchyid, kept as its path with each number led by a letter for its length ('/1/10/' as '/a1/b10/'), so that text order is hierarchyid order
+            F("tds_hid_encode", a => IsNull(a[0]) ? null : HierarchyEncode(Values.ToText(a[0])));
             F("tds_hid_getlevel", a => IsNull(a[0]) ? null : (object)(long)Segments(Values.ToText(a[0])).Length);
-            F("tds_hid_tostring", a => IsNull(a[0]) ? null : Values.ToText(a[0]));
+            F("tds_hid_tostring", a => IsNull(a[0]) ? null : HierarchyDecode(Values.ToText(a[0])));
             F("tds_hid_getancestor", a =>
             {
                 if (IsNull(a[0])) return null;
-                var seg = Segments(Values.ToText(a[0]));
+                var seg = Segments(HierarchyEncode(Values.ToText(a[0])));
                 int n = (int)Values.ToLong(a[1]);
                 return n > seg.Length ? null : "/" + string.Concat(seg.Take(seg.Length - n).Select(x => x + "/"));
             });
-            F("tds_hid_isdescendantof", a => IsNull(a[0]) || IsNull(a[1]) ? null : (object)(Values.ToText(a[0]).StartsWith(Values.ToText(a[1]), StringComparison.Ordinal) ? 1L : 0L));
-            c.CreateCollation("HIER", CompareHierarchy);
+            F("tds_hid_isdescendantof", a => IsNull(a[0]) || IsNull(a[1]) ? null
+                : (object)(HierarchyEncode(Values.ToText(a[0])).StartsWith(HierarchyEncode(Values.ToText(a[1])), StringComparison.Ordinal) ? 1L : 0L));
             // SQL_Latin1_General_CP1_CI_AS: case-insensitive beyond ASCII (Ä = ä), trailing blanks not counted; LOWER beyond ASCII too
             c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
             F("lower", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToLowerInvariant());
@@ -108,20 +109,12 @@ namespace SqlServerStub
 
         private static string[] Segments(string path) => path.Split('/', StringSplitOptions.RemoveEmptyEntries);
 
-        /// <summary>hierarchyid order: depth first, by the numbers of the path.</summary>
-        public static int CompareHierarchy(string x, string y)
-        {
-            string[] a = Segments(x), b = Segments(y);
-            for (int i = 0; i < Math.Min(a.Length, b.Length); i++)
-            {
-                int c = double.TryParse(a[i], NumberStyles.Float, Inv, out double da) && double.TryParse(b[i], NumberStyles.Float, Inv, out double db) ? da.CompareTo(db) : string.CompareOrdinal(a[i], b[i]);
-                if (c != 0) return c;
-            }
-            return a.Length.CompareTo(b.Length);
-        }
+        public static string HierarchyEncode(string path) =>
+            "/" + string.Concat(Segments(path).Select(x => (char.IsLetter(x[0]) ? x : (char)('a' + x.Split('.')[0].Length - 1) + x) + "/"));
+
+        public static string HierarchyDecode(string path) => "/" + string.Concat(Segments(path).Select(x => (char.IsLetter(x[0]) ? x.Substring(1) : x) + "/"));
 
         private static object Num(double d, object like) => like is long ? (object)(long)d : d;
-        private static string Left(string t, int n) => t.Substring(0, Math.Min(t.Length, Math.Max(0, n)));
 
         private static object Add(object a, object b, int sign)
         {
@@ -148,6 +141,7 @@ namespace SqlServerStub
         {
             if (IsNull(v)) return null;
             var info = TypeInfo.Parse(type);
+            if (info.Hierarchy) return HierarchyEncode(Values.ToText(v));
             string t = type.ToUpperInvariant();
             switch (info.Kind)
             {

@@ -84,17 +84,21 @@ namespace SqlServerStub
                 " SET " + Q(col) + " = (SELECT IFNULL(MAX(" + Q(col) + "), 0) + 1 FROM " + Q(table) + ") WHERE rowid = NEW.rowid; END";
         }
 
-        /// <summary>Date columns keep one text form (yyyy-MM-dd HH:mm:ss.fff), as SQL Server keeps one binary form, so they compare and sort alike.</summary>
+        /// <summary>
+        /// Date columns keep one text form (yyyy-MM-dd HH:mm:ss.fff), as SQL Server keeps one binary form, so they compare
+        /// and sort alike; hierarchyid columns keep the form that sorts as hierarchyid does.
+        /// </summary>
         private void DateTrigger(string table)
         {
-            var cols = Query("SELECT name FROM pragma_table_info('" + table.Replace("'", "''") + "') WHERE upper(type) IN ('DATETIME', 'SMALLDATETIME', 'DATETIME2', 'DATE')").rows.Select(r => Q((string)r[0])).ToList();
+            var cols = Query("SELECT name, upper(type) = 'HIERARCHYID' FROM pragma_table_info('" + table.Replace("'", "''") + "') WHERE upper(type) IN ('DATETIME', 'SMALLDATETIME', 'DATETIME2', 'DATE', 'HIERARCHYID')").rows
+                .Select(r => (name: Q((string)r[0]), hid: (long)r[1] == 1)).ToList();
             foreach (string when in new[] { "insert", "update" })
             {
                 string name = Q("__tds_dates_" + when + "_" + table);
                 Exec("DROP TRIGGER IF EXISTS " + name);
                 if (cols.Count == 0) continue;
-                Exec("CREATE TRIGGER " + name + " AFTER " + (when == "insert" ? "INSERT" : "UPDATE OF " + string.Join(", ", cols)) + " ON " + Q(table) + " FOR EACH ROW BEGIN UPDATE " + Q(table) + " SET "
-                    + string.Join(", ", cols.Select(c => c + " = tds_normdate(" + c + ")")) + " WHERE rowid = NEW.rowid; END");
+                Exec("CREATE TRIGGER " + name + " AFTER " + (when == "insert" ? "INSERT" : "UPDATE OF " + string.Join(", ", cols.Select(c => c.name))) + " ON " + Q(table) + " FOR EACH ROW BEGIN UPDATE " + Q(table) + " SET "
+                    + string.Join(", ", cols.Select(c => c.name + " = " + (c.hid ? "tds_hid_encode(" : "tds_normdate(") + c.name + ")")) + " WHERE rowid = NEW.rowid; END");
             }
         }
 
@@ -123,7 +127,7 @@ namespace SqlServerStub
                 i = close + 1;
             }
             bool identity = false, notNull = false, pk = false, unique = false;
-            string def = null, collate = type.Contains("CHAR") || type.Contains("TEXT") || type == "SYSNAME" ? "NOCASE" : type == "HIERARCHYID" ? "HIER" : null;
+            string def = null, collate = type.Contains("CHAR") || type.Contains("TEXT") || type == "SYSNAME" ? "NOCASE" : null;
             while (i < item.Count)
             {
                 Tok k = item[i];

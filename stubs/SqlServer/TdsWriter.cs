@@ -17,6 +17,7 @@ namespace SqlServerStub
         public int Size = -1;            // bytes for Int/Float/Money, characters (-1 = max) for NVarChar/VarBinary
         public byte Precision = 18, Scale;
         public bool Identity;
+        public bool Hierarchy;          // hierarchyid: sent as its path text
     }
 
     public class TdsWriter
@@ -187,7 +188,7 @@ namespace SqlServerStub
                 case Kind.NVarChar:
                 case Kind.VarBinary:
                     {
-                        byte[] b = c.Kind == Kind.VarBinary ? (v as byte[] ?? Encoding.UTF8.GetBytes(Values.ToText(v))) : Encoding.Unicode.GetBytes(Values.ToText(v));
+                        byte[] b = c.Kind == Kind.VarBinary ? (v as byte[] ?? Encoding.UTF8.GetBytes(Values.ToText(v))) : Encoding.Unicode.GetBytes(c.Hierarchy ? Functions.HierarchyDecode(Values.ToText(v)) : Values.ToText(v));
                         if (plp)
                         {
                             m_w.Write((ulong)b.Length);

@@ -38,7 +38,7 @@ namespace SqlServerStub
                 case "NVARCHAR": case "VARCHAR": case "NCHAR": case "CHAR": case "CHARACTER":
                     c.Kind = Kind.NVarChar; c.Size = a1.Length == 0 ? 1 : n; break;
                 case "SYSNAME": c.Kind = Kind.NVarChar; c.Size = 128; break;
-                default: c.Kind = Kind.NVarChar; c.Size = -1; break; // NTEXT, TEXT, XML, HIERARCHYID
+                default: c.Kind = Kind.NVarChar; c.Size = -1; c.Hierarchy = b == "HIERARCHYID"; break; // NTEXT, TEXT, XML, HIERARCHYID
             }
             return c;
         }
