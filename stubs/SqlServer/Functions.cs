@@ -94,7 +94,7 @@ namespace SqlServerStub
             F("tds_hid_isdescendantof", a => IsNull(a[0]) || IsNull(a[1]) ? null
                 : (object)(HierarchyEncode(Values.ToText(a[0])).StartsWith(HierarchyEncode(Values.ToText(a[1])), StringComparison.Ordinal) ? 1L : 0L));
             // SQL_Latin1_General_CP1_CI_AS: case-insensitive beyond ASCII (Ä = ä), trailing blanks not counted; LOWER beyond ASCII too
-            c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), StringComparison.OrdinalIgnoreCase));
+            c.CreateCollation("NOCASE", (x, y) => string.Compare(x.TrimEnd(' '), y.TrimEnd(' '), CultureInfo.InvariantCulture, CompareOptions.IgnoreCase));
             F("lower", a => IsNull(a[0]) ? null : Values.ToText(a[0]).ToLowerInvariant());
             // xml: node.value('path', 'type') on a node kept as its XML text
             F("tds_xml_value", a =>
