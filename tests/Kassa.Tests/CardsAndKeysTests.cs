@@ -77,6 +77,7 @@ namespace Kassa.Tests
         [Theory]
         [InlineData("interflex", "IFREADER_DIR")]
         [InlineData("braincon", "LEGICDLL_DIR")]
+        [InlineData("gantner", "FUNCOM_DIR")]
         public void NativeReader_ReadsCustomerCardNumber(string type, string folderVariable)
         {
             string dir = Path.Combine(Path.GetTempPath(), type + "." + Guid.NewGuid().ToString("N"));
@@ -85,6 +86,7 @@ namespace Kassa.Tests
             File.WriteAllText(Path.Combine(dir, "COM5"), "1234567\n");
             using (var uc = Control(type, 5))
             {
+                uc.Header = "26§§33§§0§§1§§121§§129§§-1§§";
                 uc.ReadCard();
                 Assert.Equal("1234567", uc.IDNR);
 
