@@ -140,6 +140,27 @@ namespace Kassa.Tests
             }
         }
 
+        [Theory]
+        [InlineData(true, "77705923")]   // 04 A1 B2 C3, first byte highest
+        [InlineData(false, "3283263748")] // first byte lowest
+        public void Omnikey_ReadsCardUidThroughPcsc(bool reverseSerial, string idnr)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "pcsc." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("PCSC_DIR", dir);
+            File.WriteAllText(Path.Combine(dir, "OMNIKEY CardMan 5x21 0"), "04A1B2C3\n");
+            using (var uc = Control("omnikey"))
+            {
+                uc.Setting = "OMNIKEY CardMan 5x21 0";
+                uc.ReverseSerial = reverseSerial;
+
+                uc.ReadCard();
+
+                Assert.Equal(idnr, uc.IDNR);
+            }
+            Directory.Delete(dir, true);
+        }
+
         [Fact]
         public void File_ReadsCardNumberFromFreshFile()
         {
