@@ -59,15 +59,18 @@ namespace Kassa.Tests
             }
         }
 
-        [Fact]
-        public void Addimat_ReadsCustomerCardNumberFromReader()
+        [Theory]
+        [InlineData("addimat", "ABCDEF123456\r\n")]
+        [InlineData("addimatcom", "\u0002MABCDEF12345600000\r\n")] // 21-byte frame, the number in bytes 2..13
+        public void Addimat_ReadsCustomerCardNumberFromReader(string type, string frame)
         {
             using (var pty = new PtyPair(Path.GetFullPath("COM74")))
-            using (var uc = Control("addimat", 74))
+            using (var uc = Control(type, 74))
             {
                 uc.Running = true;
+                uc.ReadCard();
 
-                pty.Device.Write("ABCDEF123456\r\n");
+                pty.Device.Write(frame);
                 WaitFor(() => { uc.ReadCard(); return uc.IDNR != ""; });
 
                 Assert.Equal("ABCDEF123456", uc.IDNR);
