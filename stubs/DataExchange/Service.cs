@@ -137,7 +137,7 @@ namespace DataExchangeStub
                 if (m_kept.Contains(Call.Operation))
                 {
                     m_calls++;
-                    File.WriteAllText(Path.Combine(m_folder, m_calls.ToString("000000", CultureInfo.InvariantCulture) + "_" + Call.Operation + ".xml"), Call.Element.OuterXml, Encoding.UTF8);
+                    File.WriteAllText(Path.Combine(m_folder, m_calls.ToString("000000", CultureInfo.InvariantCulture) + "_" + Call.Operation + ".xml"), Call.Element.OuterXml, new UTF8Encoding(false));
                 }
                 return Call.Response(result, m_void.Contains(Call.Operation));
             }
