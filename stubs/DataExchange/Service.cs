@@ -412,7 +412,8 @@ namespace DataExchangeStub
                     continue;
                 DataRow invoice = header.Rows[0];
                 DateTime date = Convert.ToDateTime(invoice["InvoiceDate"]);
-                if (Convert.ToInt32(invoice["ID_Contact"]) != Call.I("CustomerId") || date < start || date >= end
+                // ID_Contact of an invoice is the restaurant, ID_Person the customer.
+                if (Convert.IsDBNull(invoice["ID_Person"]) || Convert.ToInt32(invoice["ID_Person"]) != Call.I("CustomerId") || date < start || date >= end
                     || !paid.Rows.Cast<DataRow>().Any(p => Convert.ToInt32(p["ID_ContactPaymentCategory"]) == Call.I("PaymentCategoryId")))
                     continue;
 
@@ -433,7 +434,7 @@ namespace DataExchangeStub
                         items.Rows.Add(id, menu?["MenueDesc"], menu?["Tax"], item["spprice"], item["pieces"], item.Table.Columns.Contains("weight") ? item["weight"] : DBNull.Value);
                     }
                 }
-                DataRow customer = customers.Rows.Find(invoice["ID_Contact"]);
+                DataRow customer = customers.Rows.Find(invoice["ID_Person"]);
                 DataRow table = Convert.IsDBNull(invoice["ID_Table"]) ? null : tables.Rows.Find(invoice["ID_Table"]);
                 invoices.Rows.Add(id, date, customer?["ContactCode"], table?["TableDesc"], invoice["cUser"],
                     paid.Rows.Cast<DataRow>().Sum(p => Convert.ToDecimal(p["Amount"])), string.Join(", ", names.Where(n => n != null)));
