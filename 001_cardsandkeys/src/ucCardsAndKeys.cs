@@ -288,7 +288,8 @@ namespace cardsandkeys
         }
 
         /// <summary>
-        /// Legt den Treiber des Kartentyps an, übergibt ihm die Einstellungen und startet ihn.
+        /// Legt den Treiber des Kartentyps an, übergibt ihm die Einstellungen und startet ihn. Ein leerer LogPath
+        /// schaltet das Protokoll ab (Treiber, die keinen leeren Pfad annehmen, bekommen ihn dann nicht).
         /// </summary>
         public void Init()
         {
@@ -375,19 +376,25 @@ namespace cardsandkeys
                     m_ventopay.Init();
                     break;
                 case CardType.tim:
-                    m_timApi = new TimApi { ComPort = ComPort, TerminalIp = TerminalIP, TerminalPort = TerminalPort, TerminalId = PepperShop ?? "", Language = PepperLanguage, CashRegisterNumber = (ushort)PepperCashRegisterNumber, LogPath = m_logPath };
+                    m_timApi = new TimApi { ComPort = ComPort, TerminalIp = TerminalIP, TerminalPort = TerminalPort, TerminalId = PepperShop ?? "", Language = PepperLanguage, CashRegisterNumber = (ushort)PepperCashRegisterNumber };
+                    if (m_logPath.Length > 0)
+                        m_timApi.LogPath = m_logPath;
                     m_timApi.Display += (s, e) => OnDisplay(e);
                     m_timApi.PaymentFinished += (s, e) => OnPaymentFinished(e.CardPaymentResult);
                     m_timApi.Init();
                     break;
                 case CardType.hobexapi:
-                    m_hobex = new HobexApi { ComPort = ComPort, TerminalIp = TerminalIP, TerminalPort = TerminalPort, TerminalId = PepperShop ?? "", Password = PassWord, SelectedProtocol = PepperTerminalType, LogPath = m_logPath };
+                    m_hobex = new HobexApi { ComPort = ComPort, TerminalIp = TerminalIP, TerminalPort = TerminalPort, TerminalId = PepperShop ?? "", Password = PassWord, SelectedProtocol = PepperTerminalType };
+                    if (m_logPath.Length > 0)
+                        m_hobex.LogPath = m_logPath;
                     m_hobex.Display += (s, e) => OnDisplay(e);
                     m_hobex.PaymentFinished += (s, e) => OnPaymentFinished(e.CardPaymentResult);
                     m_hobex.Init();
                     break;
                 case CardType.cardcomplete:
-                    m_cardComplete = new CardCompleteApi { TerminalIp = TerminalIP, TerminalPort = TerminalPort, PosId = PepperCashRegisterNumber.ToString(), LogPath = m_logPath };
+                    m_cardComplete = new CardCompleteApi { TerminalIp = TerminalIP, TerminalPort = TerminalPort, PosId = PepperCashRegisterNumber.ToString() };
+                    if (m_logPath.Length > 0)
+                        m_cardComplete.LogPath = m_logPath;
                     m_cardComplete.Display += (s, e) => OnDisplay(e);
                     m_cardComplete.PaymentFinished += (s, e) => OnPaymentFinished(e.CardPaymentResult);
                     m_cardComplete.Init();
@@ -400,7 +407,9 @@ namespace cardsandkeys
                     m_testTerminal.Init();
                     break;
                 case CardType.bluecode:
-                    m_blueCode = new BlueCode { User = Header, Password = PassWord, Branch = PepperShop, Terminal = PepperCashRegisterNumber, LogPath = m_logPath };
+                    m_blueCode = new BlueCode { User = Header, Password = PassWord, Branch = PepperShop, Terminal = PepperCashRegisterNumber };
+                    if (m_logPath.Length > 0)
+                        m_blueCode.LogPath = m_logPath;
                     if (!string.IsNullOrEmpty(PepperCompany))
                         m_blueCode.Company = PepperCompany;
                     if (TerminalIP != null && TerminalIP.StartsWith("http"))
@@ -411,7 +420,9 @@ namespace cardsandkeys
                     m_blueCode.Init();
                     break;
                 case CardType.coinwaypay:
-                    m_coinwayPay = new CoinwayPay { WalletId = PepperShop, User = Header, Password = PassWord, ReferencePrefix = Prefix, LogPath = m_logPath };
+                    m_coinwayPay = new CoinwayPay { WalletId = PepperShop, User = Header, Password = PassWord, ReferencePrefix = Prefix };
+                    if (m_logPath.Length > 0)
+                        m_coinwayPay.LogPath = m_logPath;
                     m_coinwayPay.Display += (s, e) => OnDisplay(e);
                     m_coinwayPay.TransactionStateChanged += (s, e) => TransactionStateChanged?.Invoke(this, e);
                     m_coinwayPay.Init();

@@ -487,7 +487,7 @@ namespace Kassa.Tests
         {
             using (var uc = Control(type))
             {
-                uc.CheckAmount = false;
+                uc.LogPath = ""; // no protocol
                 uc.PepperTerminalType = 1;
                 uc.Display += (s, e) => { };
                 uc.Running = true;
