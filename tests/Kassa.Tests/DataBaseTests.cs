@@ -2,42 +2,17 @@
 // WinForms controls).
 using System;
 using System.Data;
-using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
 using privitix.classes;
 using Xunit;
 
 namespace Kassa.Tests
 {
-    /// <summary>One SQL Server stand-in with the till's user.config pointing at it, shared by the tests
-    /// of the class (GlobalVars keeps its connections for the whole run).</summary>
-    public sealed class TillDatabaseFixture : IDisposable
+    [Collection("Till")]
+    public class DataBaseTests
     {
-        private readonly SqlServerFixture m_sql = new SqlServerFixture();
+        public DataBaseTests(TillFixture till) => till.Start();
 
-        public TillDatabaseFixture()
-        {
-            // the till's user.config, as DatabaseSetup writes it, in a private config folder
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_sql.DataDir, "config"));
-            Directory.CreateDirectory(UserSettings.PriviTixAppPath);
-            var ds = new DataSet("PriviTixSettings");
-            var t = ds.Tables.Add("Settings"); t.Columns.Add("Name"); t.Columns.Add("Value");
-            t.Rows.Add("Connection", m_sql.ConnectionString("WBVKASSA"));
-            ds.WriteXml(UserSettings.PriviTixAppPath + "\\user.config");
-            using (var c = new SqlConnection(m_sql.ConnectionString("master")))
-            {
-                c.Open();
-                new SqlCommand("CREATE DATABASE WBVKASSA", c).ExecuteNonQuery();
-            }
-            GlobalVars.DataBase.ExecuteNonQuery("CREATE TABLE tOfflinePOSSettings (OfflineSettingKey nvarchar(100), SettingValue nvarchar(max), ComputerName nvarchar(100))");
-        }
-
-        public void Dispose() => m_sql.Dispose();
-    }
-
-    public class DataBaseTests : IClassFixture<TillDatabaseFixture>
-    {
         [Fact]
         public void Values_formatted_for_sql_come_back_unchanged()
         {

@@ -21,10 +21,34 @@ namespace Kassa.Tests
 
         public SqlServerFixture()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "Kassa.sln"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-            string project = Path.Combine(root, "stubs", "SqlServer");
-            string dll = Path.Combine(project, "bin", "Debug", "SqlServer.dll");
+            DataDir = Path.Combine(Path.GetTempPath(), "kassa-sql-" + Guid.NewGuid().ToString("N"));
+            string line;
+            m_process = StartStandIn("SqlServer", "0 \"" + DataDir + "\" " + User + " " + Password, out line);
+            if (line == null || !line.StartsWith("LISTENING "))
+            {
+                Dispose();
+                throw new InvalidOperationException("SQL Server stand-in did not start: " + (line ?? "no answer"));
+            }
+            Port = int.Parse(line.Substring("LISTENING ".Length));
+        }
+
+        /// <summary>The folder of Kassa.sln.</summary>
+        internal static string Root
+        {
+            get
+            {
+                string root = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(root, "Kassa.sln"))) root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+                return root;
+            }
+        }
+
+        /// <summary>Starts the stand-in stubs/NAME (built first when its build is missing) with dotnet and
+        /// gives its first line of output (null when none came within a minute).</summary>
+        internal static Process StartStandIn(string name, string arguments, out string firstLine)
+        {
+            string project = Path.Combine(Root, "stubs", name);
+            string dll = Path.Combine(project, "bin", "Debug", name + ".dll");
             if (!File.Exists(dll))
                 using (var build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + project + "\" -c Debug") { UseShellExecute = false, RedirectStandardOutput = true }))
                 {
@@ -32,19 +56,15 @@ namespace Kassa.Tests
                     build.WaitForExit();
                 }
 
-            DataDir = Path.Combine(Path.GetTempPath(), "kassa-sql-" + Guid.NewGuid().ToString("N"));
-            m_process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" 0 \"" + DataDir + "\" " + User + " " + Password)
+            Process process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" " + arguments)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
-            Task<string> line = m_process.StandardOutput.ReadLineAsync();
-            if (!line.Wait(TimeSpan.FromSeconds(60)) || line.Result == null || !line.Result.StartsWith("LISTENING "))
-            {
-                Dispose();
-                throw new InvalidOperationException("SQL Server stand-in did not start: " + (line.IsCompleted ? line.Result : "no answer"));
-            }
-            Port = int.Parse(line.Result.Substring("LISTENING ".Length));
+            Task<string> line = process.StandardOutput.ReadLineAsync();
+            firstLine = line.Wait(TimeSpan.FromSeconds(60)) ? line.Result : null;
+            process.StandardOutput.ReadToEndAsync(); // keeps its output from filling the pipe
+            return process;
         }
 
         /// <summary>A connection string for the stand-in, as the till's user settings hold one.</summary>

@@ -1,0 +1,79 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using privitix.classes;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    /// <summary>
+    /// The till's servers for the tests of 002 (GlobalVars holds its settings and connections for the whole run, so they
+    /// share one): the SQL Server stand-in and the central web service's stand-in (stubs/DataExchange, its restaurant.txt)
+    /// on free ports with fresh data folders, and the till's user.config, where UserSettings reads it, pointing at both.
+    /// </summary>
+    public sealed class TillFixture : IDisposable
+    {
+        private readonly SqlServerFixture m_sql = new SqlServerFixture();
+        private readonly Process m_web;
+        private DatabaseSetup m_setup;
+
+        public TillFixture()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string url = "http://127.0.0.1:" + port + "/dataexchange/dataexchange.asmx", line;
+            m_web = SqlServerFixture.StartStandIn("DataExchange", url + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "received") + "\"", out line);
+            if (line == null)
+            {
+                Dispose();
+                throw new InvalidOperationException("dataexchange stand-in did not start");
+            }
+
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(m_sql.DataDir, "config"));
+            Directory.CreateDirectory(UserSettings.PriviTixAppPath);
+            var ds = new DataSet("PriviTixSettings");
+            var t = ds.Tables.Add("Settings"); t.Columns.Add("Name"); t.Columns.Add("Value");
+            t.Rows.Add("Connection", m_sql.ConnectionString("WBVKASSA"));
+            t.Rows.Add("WebServiceUrl", url);
+            ds.WriteXml(UserSettings.PriviTixAppPath + "\\user.config");
+            // the empty catalog, as on a till whose SQL Server was set up beforehand
+            using (var c = new SqlConnection(m_sql.ConnectionString("master")))
+            {
+                c.Open();
+                new SqlCommand("CREATE DATABASE WBVKASSA", c).ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>Program.Main up to the start form, once: the local database from the central definition, then the
+        /// settings import of a till without RestaurantId.</summary>
+        public DatabaseSetup Start()
+        {
+            lock (this)
+            {
+                if (m_setup == null)
+                {
+                    m_setup = new DatabaseSetup();
+                    if (GlobalVars.Setting.RestaurantId == 0)
+                        GlobalVars.DataBase.ImportSettings();
+                }
+                return m_setup;
+            }
+        }
+
+        public void Dispose()
+        {
+            try { if (!m_web.HasExited) m_web.Kill(); m_web.WaitForExit(5000); } catch (InvalidOperationException) { }
+            m_web.Dispose();
+            m_sql.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Till")]
+    public class TillCollection : ICollectionFixture<TillFixture> { }
+}
