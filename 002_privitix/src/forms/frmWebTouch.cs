@@ -189,6 +189,7 @@ namespace privitix.forms
             catch (Exception ex)
             {
                 Log.LogError(ex, Name + ".InitAsync", true);
+                webTouch.Visible = false; // a WebView2 that failed to start can't paint itself (and throws painting under Mono); the loading panel stays
             }
         }
 
