@@ -1,0 +1,41 @@
+// The till's data load (002 InitApplicationAsync behind the activation check: WebTransfer.GetDataAsync, then
+// DataBase.LoadDataSetAsync) and the categories and items that the main window hands the web page; runs under xvfb-run.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using privitix.classes;
+using privitix.classes.interop;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    [Collection("Till")]
+    public class DataLoadTests
+    {
+        public DataLoadTests(TillFixture till) => till.Start();
+
+        [Fact]
+        public void Full_transfer_brings_the_restaurants_categories_and_items_to_the_page()
+        {
+            // off the UI thread, as Program.InitApplicationAsync runs (GlobalVars' controls gave this thread the WinForms context)
+            Task.Run(async () =>
+            {
+                await GlobalVars.WebTransfer.GetDataAsync(true);
+                await GlobalVars.DataBase.LoadDataSetAsync();
+            }).Wait();
+
+            // frmWebTouch: setStartItemCategory with the start category, then GetItems of a category for renderItems
+            var categories = GlobalVars.DataBase.StartItemCategory.SubCategories;
+            Assert.Equal(new[] { "Vorspeisen", "Hauptspeisen", "Desserts", "Alkoholfreie Getränke", "Bier und Wein" }, categories.Select(c => c.Description));
+            var rendered = new List<string>();
+            var wbv = new WebTouchInterop();
+            wbv.InteropFinished += (s, e) => rendered.Add(e.JavaScriptAction);
+            foreach (var category in categories)
+                wbv.GetItems(category.Id);
+            Assert.Equal(5, rendered.Count);
+            Assert.StartsWith("renderItems(3,", rendered[1]);
+            Assert.Contains("Wiener Schnitzel vom Schwein", rendered[1]);
+            Assert.Equal(20, categories.Sum(c => GlobalVars.DataBase.PriceListByCategory(c.Id).Count));
+        }
+    }
+}
