@@ -17,12 +17,8 @@ namespace Kassa.Tests
         [Fact]
         public void Full_transfer_brings_the_restaurants_categories_and_items_to_the_page()
         {
-            // off the UI thread, as Program.InitApplicationAsync runs (GlobalVars' controls gave this thread the WinForms context)
-            Task.Run(async () =>
-            {
-                await GlobalVars.WebTransfer.GetDataAsync(true);
-                await GlobalVars.DataBase.LoadDataSetAsync();
-            }).Wait();
+            Run(() => GlobalVars.WebTransfer.GetDataAsync(true));
+            Run(() => GlobalVars.DataBase.LoadDataSetAsync());
 
             // frmWebTouch: setStartItemCategory with the start category, then GetItems of a category for renderItems
             var categories = GlobalVars.DataBase.StartItemCategory.SubCategories;
@@ -37,5 +33,20 @@ namespace Kassa.Tests
             Assert.Contains("Wiener Schnitzel vom Schwein", rendered[1]);
             Assert.Equal(20, categories.Sum(c => GlobalVars.DataBase.PriceListByCategory(c.Id).Count));
         }
+
+        [Fact]
+        public void Incremental_transfer_brings_only_central_changes_a_full_one_replaces_all()
+        {
+            const string name = "SELECT MenueDesc FROM tBuffetMenue WHERE ID_BuffetMenue=101";
+            Run(() => GlobalVars.WebTransfer.GetDataAsync(true));
+            GlobalVars.DataBase.ExecuteNonQuery("UPDATE tBuffetMenue SET MenueDesc='lokal' WHERE ID_BuffetMenue=101");
+            Run(() => GlobalVars.WebTransfer.GetDataAsync(false)); // the restaurant's data is older than the last transfer
+            Assert.Equal("lokal", GlobalVars.DataBase.ExecuteScalar(name));
+            Run(() => GlobalVars.WebTransfer.GetDataAsync(true));
+            Assert.Equal("Frittatensuppe", GlobalVars.DataBase.ExecuteScalar(name));
+        }
+
+        // off the UI thread, as Program.InitApplicationAsync runs (GlobalVars' controls gave this thread the WinForms context)
+        private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
     }
 }
