@@ -24,7 +24,7 @@ namespace Kassa.Tests
             Assert.Equal(16.25m, Convert.ToDecimal(db.ExecuteScalar("SELECT SUM(Amount) FROM tX")));
             Assert.Equal(new DateTime(2024, 3, 1, 14, 5, 9), Convert.ToDateTime(db.ExecuteScalar("SELECT D FROM tX WHERE ID=1")));
             Assert.Equal("O'Brien", db.ExecuteScalar("SELECT T FROM tX WHERE ID=1"));
-            Assert.Equal("", db.ExecuteScalar("SELECT T FROM tX WHERE ID=2"));
+            Assert.Null(db.ExecuteScalar("SELECT T FROM tX WHERE ID=2"));
             Assert.Equal(2, db.ExecuteGetDataSet("SELECT * FROM tX; SELECT 1").Tables.Count);
         }
 

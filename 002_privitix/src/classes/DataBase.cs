@@ -217,7 +217,7 @@ namespace privitix.classes
 
         #region SQL ausführen
         /// <summary>
-        /// Erster Wert des Ergebnisses als Text; ohne Ergebnis oder bei NULL ein leerer Text.
+        /// Erster Wert des Ergebnisses als Text; ohne Ergebnis oder bei NULL null.
         /// </summary>
         public string ExecuteScalar(string SQLCommandText, DatabaseType Type = DatabaseType.LocaleDatabase, int Timeout = DEFAULT_TIMEOUT)
         {
@@ -226,7 +226,8 @@ namespace privitix.classes
             {
                 command.CommandTimeout = Timeout;
                 connection.Open();
-                return Convert.ToString(command.ExecuteScalar(), CultureInfo.CurrentCulture);
+                object value = command.ExecuteScalar();
+                return value == null || Convert.IsDBNull(value) ? null : Convert.ToString(value, CultureInfo.CurrentCulture);
             }
         }
 
