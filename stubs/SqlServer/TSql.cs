@@ -381,11 +381,11 @@ namespace SqlServerStub
             return null;
         }
 
-        /// <summary>ORDER BY name, where the list has x.name: SQL Server takes the list's column, SQLite would find the name ambiguous.</summary>
+        /// <summary>ORDER BY name, where the (first) select list has x.name: SQL Server takes the list's column, SQLite would find the name ambiguous.</summary>
         private static void QualifyOrderBy(List<Tok> t)
         {
             int order = FindTop(t, 0, t.Count, "ORDER");
-            if (order >= t.Count - 1 || !t[order + 1].Is("BY") || FindTop(t, 0, t.Count, "UNION") < t.Count) return;
+            if (order >= t.Count - 1 || !t[order + 1].Is("BY")) return;
             int start = t[1].Is("DISTINCT") ? 2 : 1;
             var map = new Dictionary<string, List<Tok>>(StringComparer.OrdinalIgnoreCase);
             var items = new List<List<Tok>>();
@@ -578,12 +578,12 @@ namespace SqlServerStub
         /// <summary>a + b → tds_add(a, b), a - b → tds_sub(a, b): T-SQL's + adds numbers and joins strings, both count days on dates.</summary>
         private static void RewritePlus(List<Tok> t, int from, int to)
         {
-            // inner groups first
+            // inner groups first (CASE ... END is one operand, as a group in brackets)
             for (int i = from; i < to; i++)
             {
-                if (t[i].IsOp("("))
+                if (t[i].IsOp("(") || t[i].Is("CASE"))
                 {
-                    int close = Close(t, i);
+                    int close = t[i].Is("CASE") ? CaseEnd(t, i) : Close(t, i);
                     int before = t.Count;
                     RewritePlus(t, i + 1, close);
                     int grown = t.Count - before;
@@ -596,6 +596,7 @@ namespace SqlServerStub
             while (true)
             {
                 if (j < to && t[j].IsOp("(")) { j = Close(t, j) + 1; continue; }
+                if (j < to && t[j].Is("CASE")) { j = CaseEnd(t, j) + 1; continue; }
                 if (j >= to || IsStop(t[j]))
                 {
                     int grown = RewritePlusSegment(t, segStart, j);
@@ -605,6 +606,17 @@ namespace SqlServerStub
                 }
                 j++;
             }
+        }
+
+        private static int CaseEnd(List<Tok> t, int start)
+        {
+            int depth = 0;
+            for (int i = start; i < t.Count; i++)
+            {
+                if (t[i].Is("CASE")) depth++;
+                else if (t[i].Is("END") && --depth == 0) return i;
+            }
+            throw new SqlErrorException(102, "Incorrect syntax near 'CASE'.");
         }
 
         private static bool IsStop(Tok k)
@@ -622,9 +634,9 @@ namespace SqlServerStub
             bool hasPlus = false;
             for (int i = from; i < to; i++)
             {
-                if (t[i].IsOp("("))
+                if (t[i].IsOp("(") || t[i].Is("CASE"))
                 {
-                    int close = Close(t, i);
+                    int close = t[i].Is("CASE") ? CaseEnd(t, i) : Close(t, i);
                     cur.AddRange(t.GetRange(i, close - i + 1)); i = close; continue;
                 }
                 bool binary = cur.Count > 0 && !(cur[cur.Count - 1].T == TT.Op && cur[cur.Count - 1].V != ")");
