@@ -50,8 +50,9 @@ namespace Kassa.Tests
             }
         }
 
-        /// <summary>Program.Main up to the start form, once: the local database from the central definition, then the
-        /// settings import of a till without RestaurantId.</summary>
+        /// <summary>The first start up to the activation check, once: Program.Main's local database from the central
+        /// definition and settings import of a till without RestaurantId, then GetNewSettings' print settings and fresh
+        /// settings.</summary>
         public DatabaseSetup Start()
         {
             lock (this)
@@ -61,6 +62,8 @@ namespace Kassa.Tests
                     m_setup = new DatabaseSetup();
                     if (GlobalVars.Setting.RestaurantId == 0)
                         GlobalVars.DataBase.ImportSettings();
+                    GlobalVars.WebTransfer.GetPrintSettings(0);
+                    GlobalVars.ResetSettings();
                 }
                 return m_setup;
             }
