@@ -67,5 +67,55 @@ namespace Kassa.Tests
             Assert.Null(GlobalVars.CurrentUser);
             Assert.Equal("logOutUser();", m_js.Last());
         }
+
+        [Theory]
+        [InlineData(false, "Bernd")]
+        [InlineData(true, null)]
+        public void Easy_unlock_shows_a_button_per_user_that_logs_in_unless_a_password_is_asked(bool passwordAsked, string loggedIn)
+        {
+            Set("m_lock_cashier", (bool?)true);
+            Set("m_easyUnlock", (bool?)true);
+            Set("m_easyUnlockPassword", (bool?)passwordAsked);
+            m_wbv.InitLogin();
+            m_wbv.LoadEasyUnlockButtons();
+            Assert.StartsWith("renderTouchButtonContainer(", m_js.Last());
+            Assert.All(new[] { "Anna", "Bernd", "Chefin" }, n => Assert.Contains("\"" + n + "\"", m_js.Last()));
+            m_wbv.EasyUnlock(12);
+            Assert.Equal(loggedIn, GlobalVars.CurrentUser?.UserName);
+        }
+
+        [Fact]
+        public void Items_booked_onto_a_table_are_open_there_until_taken_back_and_billed()
+        {
+            Clear(3);
+            m_wbv.AreaClicked(1);
+            Assert.StartsWith("setAreaTableInfos(1,", m_js.Last());
+            Run(() => m_wbv.TableChairClicked(3)); // an empty table opens into the cart
+            Assert.Contains("changeScreen(0);", m_js);
+            m_wbv.AddItemToCartById(201, 2, false);
+            m_wbv.AddItemToCartById(501, 1, false);
+            Run(() => m_wbv.TableChairClicked(3)); // the filled cart goes onto the table
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Equal(3m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(pieces) FROM tOpenTables WHERE ID_Table=3")));
+
+            m_wbv.GetOpenTables();
+            Assert.StartsWith("renderOpenTables(", m_js.Last());
+            Assert.Contains("Tisch 3", m_js.Last());
+
+            m_wbv.AreaClicked(1);
+            Run(() => m_wbv.TableChairClicked(3));
+            Assert.Contains(m_js, j => j.StartsWith("renderTableContext(") && j.Contains("Wiener Schnitzel vom Schwein"));
+            Run(() => m_wbv.TableContextButtonClicked(GlobalVars.TableButtonActions.AuswahlBuchen));
+            Assert.Equal(3m, GlobalVars.Billing.CurrentCart.Items.Sum(i => i.Pieces));
+            m_wbv.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal);
+            Assert.True(Task.Run(() => m_wbv.CreateBill()).Result);
+            Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT ID_OpenTable FROM tOpenTables WHERE ID_Table=3"));
+        }
+
+        // off the test's thread, whose context the till's awaits would wait for
+        private static void Run(Func<Task> step) => Task.Run(step).Wait();
+
+        private static void Clear(int table) =>
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Table=" + table + "; DELETE FROM tOpens WHERE ID_Table=" + table);
     }
 }
