@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using privitix.classes;
 using privitix.classes.interop;
 using Xunit;
@@ -110,6 +111,38 @@ namespace Kassa.Tests
             m_wbv.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal);
             Assert.True(Task.Run(() => m_wbv.CreateBill()).Result);
             Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT ID_OpenTable FROM tOpenTables WHERE ID_Table=3"));
+        }
+
+        [Fact]
+        public void A_table_locked_by_another_till_shows_locked_and_keeps_its_lock_when_this_till_unlocks()
+        {
+            foreach (int table in new[] { 4, 5 })
+            {
+                Clear(table);
+                GlobalVars.DataBase.ExecuteNonQuery("INSERT INTO tOpens (ID_Table,OpenedAt,IsDeleted) VALUES (" + table + ",GETDATE(),0)");
+            }
+            GlobalVars.DataBase.ExecuteNonQuery("UPDATE tOpens SET LockedUntil=DATEADD(minute,5,GETDATE()),LockedByPos=99 WHERE ID_Table=4");
+            m_wbv.LockOpenTable(5); // this till (POSNR 1)
+            m_wbv.AreaClicked(1);
+            var tables = JArray.Parse(m_js.Last().Substring("setAreaTableInfos(1,".Length).TrimEnd(';', ')'));
+            Assert.True((bool)tables.Single(t => (int)t["id"] == 4)["isLocked"]);
+            Assert.False((bool)tables.Single(t => (int)t["id"] == 5)["isLocked"]);
+
+            m_wbv.UnlockOpenTables();
+            for (int i = 0; i < 50 && GlobalVars.DataBase.ExecuteScalar("SELECT LockedByPos FROM tOpens WHERE ID_Table=5") != null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT LockedByPos FROM tOpens WHERE ID_Table=5"));
+            Assert.Equal(99, Convert.ToInt32(GlobalVars.DataBase.ExecuteScalar("SELECT LockedByPos FROM tOpens WHERE ID_Table=4")));
+        }
+
+        [Theory]
+        [InlineData("Anna", false)] // no rights
+        [InlineData("Chefin", true)] // all rights
+        public void Only_a_user_with_the_right_gets_the_tables_print_button(string user, bool printButton)
+        {
+            GlobalVars.CurrentUser = GlobalVars.UserDataList.GetUserByUserName(user);
+            m_wbv.CreateOnTableButtons(6, 0, 0);
+            Assert.Equal(printButton, m_js.Any(j => j.Contains("\"OT_drucken\"")));
         }
 
         // off the test's thread, whose context the till's awaits would wait for
