@@ -145,6 +145,42 @@ namespace Kassa.Tests
             Assert.Equal(printButton, m_js.Any(j => j.Contains("\"OT_drucken\"")));
         }
 
+        [Theory]
+        [InlineData("1002", 22, "K0002")]
+        [InlineData("9999", null, null)] // an unknown number clears the customer
+        public void Customer_found_by_number_becomes_the_carts_customer(string number, int? contact, string code)
+        {
+            m_wbv.GetCustomer(21);
+            Assert.Equal(21, GlobalVars.Customer.ID_Person);
+            m_wbv.GetCustomerByNr(number);
+            Assert.Equal(contact != null, GlobalVars.Customer.Exists);
+            if (contact != null)
+            {
+                Assert.Equal(contact, GlobalVars.Customer.ID_Person);
+                Assert.Contains(m_js, j => j.Contains(code));
+            }
+        }
+
+        [Fact]
+        public void Customer_filter_narrows_while_typing_and_starts_over_on_a_new_search()
+        {
+            Assert.Equal(new[] { "K0002", "K0003" }, Filter("g"));
+            Assert.Equal(new[] { "K0002" }, Filter("gr"));
+            Assert.Equal(new[] { "K0001" }, Filter("hu")); // not a continuation: the whole list again
+            Assert.Equal(new[] { "K0003" }, Filter("", phone: "333"));
+            Set("m_cardtype", "manual"); // no card reader: the page shows the customer list
+            // its end closes the legacy screens' Access connection, which Mono lacks (README): that throws here only
+            Record.Exception(() => Run(() => m_wbv.SelectCustomerAsync()));
+            Assert.Contains("changeScreen(3);", m_js);
+            Assert.StartsWith("setCustomerList(", m_js.Last());
+        }
+
+        private IEnumerable<string> Filter(string text, string phone = null)
+        {
+            m_wbv.FilterCustomer(text, null, phone);
+            return JArray.Parse(m_js.Last().Substring("setCustomerList(".Length).TrimEnd(';', ')')).Select(c => (string)c["code"]);
+        }
+
         // off the test's thread, whose context the till's awaits would wait for
         private static void Run(Func<Task> step) => Task.Run(step).Wait();
 
