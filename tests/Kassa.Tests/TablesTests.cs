@@ -1,4 +1,4 @@
-// The cashier's login, the tables and areas and the customers as the web page works them through WebTouchInterop
+// The cashier's login, the tables and areas, the customers and the user's area settings as the web page works them through WebTouchInterop
 // (002), on the restaurant of stubs/DataExchange (users Anna 1111, Bernd 2222, Chefin 9999 with all rights);
 // runs under xvfb-run.
 using System;
@@ -143,6 +143,22 @@ namespace Kassa.Tests
             GlobalVars.CurrentUser = GlobalVars.UserDataList.GetUserByUserName(user);
             m_wbv.CreateOnTableButtons(6, 0, 0);
             Assert.Equal(printButton, m_js.Any(j => j.Contains("\"OT_drucken\"")));
+        }
+
+        [Fact]
+        public void An_area_unticked_in_the_users_settings_no_longer_opens_until_he_cancels()
+        {
+            m_wbv.LoadUserSettings(); // an empty choice shows as all areas ticked
+            Assert.Equal(new[] { 1, 2 }, UserSettings.Areas);
+            m_wbv.UserSettingAreaClicked(2);
+            Run(() => m_wbv.UserSettingSubmit());
+            m_wbv.AreaClicked(2);
+            Assert.DoesNotContain(m_js, j => j.StartsWith("setAreaTableInfos(2,"));
+            m_wbv.AreaClicked(1);
+            Assert.StartsWith("setAreaTableInfos(1,", m_js.Last());
+            m_wbv.UserSettingCancel(); // the settings before LoadUserSettings again
+            m_wbv.AreaClicked(2);
+            Assert.StartsWith("setAreaTableInfos(2,", m_js.Last());
         }
 
         [Theory]
