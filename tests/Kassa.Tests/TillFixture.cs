@@ -69,6 +69,23 @@ namespace Kassa.Tests
             }
         }
 
+        /// <summary>The restaurant's data transferred and loaded (InitApplicationAsync's LoadWebDataAsync, LoadDataAsync),
+        /// its users as the till's next start reads them (GlobalVars read them once, before the first transfer), and Anna
+        /// logged in on the page.</summary>
+        public void LoadDataAndLogIn(privitix.classes.interop.WebTouchInterop wbv)
+        {
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                await GlobalVars.WebTransfer.GetDataAsync(true);
+                await GlobalVars.DataBase.LoadDataSetAsync();
+            }).Wait();
+            lock (this)
+                if (GlobalVars.UserDataList.UserDataList.Count == 0)
+                    GlobalVars.UserDataList.UserDataList.AddRange(new UserList().UserDataList);
+            if (!wbv.LoginUser("Anna", "1111"))
+                throw new InvalidOperationException("Anna could not log in");
+        }
+
         public void Dispose()
         {
             try { if (!m_web.HasExited) m_web.Kill(); m_web.WaitForExit(5000); } catch (InvalidOperationException) { }

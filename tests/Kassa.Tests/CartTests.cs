@@ -1,0 +1,116 @@
+// The web page's sale (002): items found by search and scan, the cart edited, paid and billed through WebTouchInterop,
+// as the page calls it (host object "wbv"); the bill lands in the local database. Runs under xvfb-run.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using privitix.classes;
+using privitix.classes.interop;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    [Collection("Till")]
+    public class CartTests
+    {
+        private readonly WebTouchInterop m_wbv = new WebTouchInterop();
+        private readonly List<string> m_js = new List<string>();
+
+        // the restaurant's data loaded, Anna logged in and an empty bill without table, as the page starts a sale
+        public CartTests(TillFixture till)
+        {
+            till.Start();
+            m_wbv.InteropFinished += (s, e) => m_js.Add(e.JavaScriptAction);
+            m_wbv.RunJavaScriptOnWebView += (s, e) => m_js.Add(e.JavaScriptAction);
+            till.LoadDataAndLogIn(m_wbv);
+            Run(() => m_wbv.BillingButtonClicked(GlobalVars.ButtonActions.Abbruch));
+        }
+
+        [Fact]
+        public void Sale_paid_in_cash_becomes_an_invoice_with_its_items_payments_and_taxes()
+        {
+            m_wbv.AddItemToCartById(201, 2, false); // Wiener Schnitzel 14,90 at 10 %
+            m_wbv.AddItemToCartById(501, 1, false); // Märzen 4,80 at 20 %
+            Assert.Equal(34.60m, GlobalVars.Billing.Total);
+            using (var d = new Dialogs())
+            {
+                Run(() => m_wbv.BillingButtonClicked(GlobalVars.ButtonActions.Rechnung));
+                Assert.Empty(d.Texts);
+            }
+            Assert.Contains(m_js, j => j.StartsWith("renderPaymentCategories(") && j.Contains("\"bar\""));
+
+            m_wbv.AddPaymentToCart(1, 34.60);
+            using (var d = new Dialogs())
+            {
+                Assert.True(Task.Run(() => m_wbv.CreateBill()).Result);
+                Assert.Empty(d.Texts);
+            }
+
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            long nr = GlobalVars.Billing.LastSavedInvoiceNr;
+            Assert.Equal(34.60m, System.Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact WHERE i.ID_Invoice=" + nr)));
+            var sold = GlobalVars.DataBase.ExecuteGetDataTable("SELECT ID_BuffetMenue, pieces, spprice FROM tBuffetMenueSold WHERE ID_Invoice=" + nr + " ORDER BY ID_BuffetMenue");
+            Assert.Equal(new[] { "201 2 29.80", "501 1 4.80" }, sold.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {System.Convert.ToDecimal(r[1]):0} {System.Convert.ToDecimal(r[2]):0.00}"));
+        }
+
+        [Fact]
+        public void Quantities_deletes_and_side_dishes_change_the_total_and_its_tax_split()
+        {
+            m_wbv.AddItemToCartById(201, 1, false);      // Wiener Schnitzel 14,90 at 10 %
+            m_wbv.AddItemToCartById(403, 1, true);       // Cola 3,80 at 20 % as its side dish
+            m_wbv.AddItemToCartById(501, 1, false);      // Märzen 4,80 at 20 %
+            var items = GlobalVars.Billing.CurrentCart.Items;
+            m_wbv.UpdateItemFromCart(items[0].Uid, 3, null); // the side dish follows its main item
+            Assert.Equal(new[] { 3m, 3m, 1m }, items.Select(i => i.Pieces));
+            Assert.Equal(3 * 14.90m + 3 * 3.80m + 4.80m, GlobalVars.Billing.Total);
+            var taxes = GlobalVars.Billing.CurrentCart.GetTaxList().GetList().ToDictionary(t => t.TaxValue, t => t.GrossAmount);
+            Assert.Equal(44.70m, taxes[10]);
+            Assert.Equal(16.20m, taxes[20]);
+
+            m_wbv.DeleteItemFromCart(items[0].Uid);      // the main item takes its side dish
+            Assert.Equal(new[] { 501 }, GlobalVars.Billing.CurrentCart.Items.Select(i => i.Id));
+            Assert.Equal(4.80m, GlobalVars.Billing.Total);
+        }
+
+        [Fact]
+        public void A_payment_less_than_the_total_does_not_close_the_bill()
+        {
+            m_wbv.AddItemToCartById(201, 1, false);
+            m_wbv.AddPaymentToCart(1, 10.00);
+            long last = GlobalVars.Billing.LastSavedInvoiceNr;
+            using (var d = new Dialogs())
+            {
+                Task.Run(() => m_wbv.CreateBill()).Wait();
+                Assert.NotEmpty(d.Texts);
+            }
+            Assert.Equal(last, GlobalVars.Billing.LastSavedInvoiceNr);
+            Assert.Equal(1, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Equal(4.90m, GlobalVars.Billing.FinalTotal);
+        }
+
+        private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
+
+        /// <summary>Closes the till's message boxes as a cashier would and keeps their text (the program shows them modal).</summary>
+        private sealed class Dialogs : System.IDisposable
+        {
+            public readonly List<string> Texts = new List<string>();
+            private readonly System.Threading.Timer m_timer;
+
+            public Dialogs() => m_timer = new System.Threading.Timer(_ => CloseAll(), null, 200, 200);
+
+            private void CloseAll()
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f.IsHandleCreated && f.Modal)
+                        f.BeginInvoke(new System.Action(() =>
+                        {
+                            lock (Texts) Texts.Add((f as privitix.frmMessageBox)?.MessageText ?? f.Text + string.Concat(f.Controls.Cast<Control>().Select(c => " " + c.Text)));
+                            f.Close();
+                        }));
+            }
+
+            public void Dispose() => m_timer.Dispose();
+        }
+    }
+}
