@@ -54,6 +54,33 @@ namespace Kassa.Tests
             Assert.Equal(new[] { "201 2 29.80", "501 1 4.80" }, sold.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]} {System.Convert.ToDecimal(r[1]):0} {System.Convert.ToDecimal(r[2]):0.00}"));
         }
 
+        [Theory]
+        [InlineData("2100501007504", "weight", 0.75)]   // PLU 501 weighed: 0,750 kg
+        [InlineData("2200501012345", "grossPrice", 12.34)] // PLU 501 priced: 12,34
+        [InlineData("2800501000037", "pieces", 3)]     // PLU 501 counted: 3 pieces
+        public void Scanned_in_store_codes_give_the_item_of_their_plu_with_weight_price_or_pieces(string ean, string field, double value)
+        {
+            var item = JObject.Parse(m_wbv.GetCartItemByEanJson(ean));
+            Assert.Equal("Märzen 0,5l", (string)item["description"]);
+            Assert.Equal((decimal)value, (decimal)item[field]);
+        }
+
+        [Fact]
+        public void Search_finds_items_by_name_an_unknown_code_finds_none_and_tells_the_cashier()
+        {
+            m_wbv.SearchItems("schnitzel");
+            Assert.StartsWith("renderFoundItems(", m_js.Last());
+            Assert.Contains("Wiener Schnitzel vom Schwein", m_js.Last());
+            Assert.DoesNotContain("Märzen", m_js.Last());
+
+            var errors = new List<string>();
+            Billing.BillingErrorEventHandler onError = (s, e) => errors.Add(e.Message);
+            GlobalVars.Billing.BillingErrorOccurred += onError;
+            try { Assert.Null(m_wbv.GetCartItemByEanJson("9001234567890")); }
+            finally { GlobalVars.Billing.BillingErrorOccurred -= onError; }
+            Assert.Equal(new[] { "Zu diesem EAN-Code wurde kein Artikel gefunden." }, errors);
+        }
+
         [Fact]
         public void Quantities_deletes_and_side_dishes_change_the_total_and_its_tax_split()
         {
