@@ -100,11 +100,13 @@ namespace Kassa.Tests
             Assert.Equal(4.80m, GlobalVars.Billing.Total);
         }
 
-        [Fact]
-        public void A_payment_less_than_the_total_does_not_close_the_bill()
+        [Theory]
+        [InlineData(10.00, 4.90)]  // less than the total
+        [InlineData(20.00, -5.10)] // more: the page books the cash given less the change
+        public void A_payment_other_than_the_total_does_not_close_the_bill(double paid, double open)
         {
             m_wbv.AddItemToCartById(201, 1, false);
-            m_wbv.AddPaymentToCart(1, 10.00);
+            m_wbv.AddPaymentToCart(1, paid);
             long last = GlobalVars.Billing.LastSavedInvoiceNr;
             using (var d = new Dialogs())
             {
@@ -113,7 +115,15 @@ namespace Kassa.Tests
             }
             Assert.Equal(last, GlobalVars.Billing.LastSavedInvoiceNr);
             Assert.Equal(1, GlobalVars.Billing.CurrentCart.ItemCount);
-            Assert.Equal(4.90m, GlobalVars.Billing.FinalTotal);
+            Assert.Equal((decimal)open, GlobalVars.Billing.FinalTotal);
+        }
+
+        [Fact]
+        public void A_rebate_button_lowers_the_items_booked_after_it()
+        {
+            m_wbv.RebateButtonClicked(1000); // 10 %
+            m_wbv.AddItemToCartById(201, 1, false);
+            Assert.Equal(13.41m, GlobalVars.Billing.Total); // 14,90 less 10 %
         }
 
         private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
