@@ -126,6 +126,16 @@ namespace Kassa.Tests
             Assert.Equal(13.41m, GlobalVars.Billing.Total); // 14,90 less 10 %
         }
 
+        [Fact]
+        public void Voucher_info_takes_the_scanners_prefix_and_suffix_off_and_asks_the_central_service()
+        {
+            string code = GlobalVars.WebTransfer.CreateVoucher(1, 25m); // as the bill hands a voucher out
+            m_wbv.GetVoucherInfo(GlobalVars.Setting.EANPrefix + code + GlobalVars.Setting.EANSuffix);
+            Assert.Matches(@"^setVoucherInfo\(25(\.0+)?\);$", m_js.Last());
+            m_wbv.GetVoucherInfo(code.Substring(0, 3)); // shorter than a voucher code: not asked for
+            Assert.Matches(@"^setVoucherInfo\(0(\.0+)?\);$", m_js.Last());
+        }
+
         private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
 
         /// <summary>Closes the till's message boxes as a cashier would and keeps their text (the program shows them modal).</summary>
