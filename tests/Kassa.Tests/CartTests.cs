@@ -136,6 +136,8 @@ namespace Kassa.Tests
             Assert.Matches(@"^setVoucherInfo\(0(\.0+)?\);$", m_js.Last());
         }
 
+        // off the test thread, as the page's calls come: a bill made on the thread that holds GlobalVars' WinForms context
+        // keeps the test host from ending afterwards
         private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
 
         /// <summary>Closes the till's message boxes as a cashier would and keeps their text (the program shows them modal).</summary>
