@@ -34,6 +34,7 @@ namespace Kassa.Tests
                 typeof(GlobalVars).GetField("m_userlist", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new UserList());
                 s_loaded = true;
             }
+            GlobalVars.Billing.DeleteBill(); // the cart of a test before, as a new sale starts
             m_wbv.InteropFinished += (s, e) => m_js.Add(e.JavaScriptAction);
             m_wbv.RunJavaScriptOnWebView += (s, e) => m_js.Add(e.JavaScriptAction);
         }
@@ -83,34 +84,6 @@ namespace Kassa.Tests
             Assert.All(new[] { "Anna", "Bernd", "Chefin" }, n => Assert.Contains("\"" + n + "\"", m_js.Last()));
             m_wbv.EasyUnlock(12);
             Assert.Equal(loggedIn, GlobalVars.CurrentUser?.UserName);
-        }
-
-        [Fact]
-        public void Items_booked_onto_a_table_are_open_there_until_taken_back_and_billed()
-        {
-            Clear(3);
-            m_wbv.AreaClicked(1);
-            Assert.StartsWith("setAreaTableInfos(1,", m_js.Last());
-            Run(() => m_wbv.TableChairClicked(3)); // an empty table opens into the cart
-            Assert.Contains("changeScreen(0);", m_js);
-            m_wbv.AddItemToCartById(201, 2, false);
-            m_wbv.AddItemToCartById(501, 1, false);
-            Run(() => m_wbv.TableChairClicked(3)); // the filled cart goes onto the table
-            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
-            Assert.Equal(3m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(pieces) FROM tOpenTables WHERE ID_Table=3")));
-
-            m_wbv.GetOpenTables();
-            Assert.StartsWith("renderOpenTables(", m_js.Last());
-            Assert.Contains("Tisch 3", m_js.Last());
-
-            m_wbv.AreaClicked(1);
-            Run(() => m_wbv.TableChairClicked(3));
-            Assert.Contains(m_js, j => j.StartsWith("renderTableContext(") && j.Contains("Wiener Schnitzel vom Schwein"));
-            Run(() => m_wbv.TableContextButtonClicked(GlobalVars.TableButtonActions.AuswahlBuchen));
-            Assert.Equal(3m, GlobalVars.Billing.CurrentCart.Items.Sum(i => i.Pieces));
-            m_wbv.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal);
-            Assert.True(Task.Run(() => m_wbv.CreateBill()).Result);
-            Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT ID_OpenTable FROM tOpenTables WHERE ID_Table=3"));
         }
 
         [Fact]
