@@ -14,36 +14,28 @@ namespace Kassa.Tests
     [Collection("Till")]
     public class CartTests
     {
-        private readonly WebTouchInterop m_wbv = new WebTouchInterop();
-        private readonly List<string> m_js = new List<string>();
+        private readonly Page m_page;
 
         // the restaurant's data loaded, Anna logged in and an empty bill without table, as the page starts a sale
-        public CartTests(TillFixture till)
-        {
-            till.Start();
-            m_wbv.InteropFinished += (s, e) => m_js.Add(e.JavaScriptAction);
-            m_wbv.RunJavaScriptOnWebView += (s, e) => m_js.Add(e.JavaScriptAction);
-            till.LoadDataAndLogIn(m_wbv);
-            Run(() => m_wbv.BillingButtonClicked(GlobalVars.ButtonActions.Abbruch));
-        }
+        public CartTests(TillFixture till) => m_page = till.LoadDataAndLogIn();
 
         [Fact]
         public void Sale_paid_in_cash_becomes_an_invoice_with_its_items_payments_and_taxes()
         {
-            m_wbv.AddItemToCartById(201, 2, false); // Wiener Schnitzel 14,90 at 10 %
-            m_wbv.AddItemToCartById(501, 1, false); // Märzen 4,80 at 20 %
+            m_page.Call(w => w.AddItemToCartById(201, 2, false)); // Wiener Schnitzel 14,90 at 10 %
+            m_page.Call(w => w.AddItemToCartById(501, 1, false)); // Märzen 4,80 at 20 %
             Assert.Equal(34.60m, GlobalVars.Billing.Total);
             using (var d = new Dialogs())
             {
-                Run(() => m_wbv.BillingButtonClicked(GlobalVars.ButtonActions.Rechnung));
+                m_page.Call(w => w.BillingButtonClicked(GlobalVars.ButtonActions.Rechnung));
                 Assert.Empty(d.Texts);
             }
-            Assert.Contains(m_js, j => j.StartsWith("renderPaymentCategories(") && j.Contains("\"bar\""));
+            Assert.Contains(m_page.Js, j => j.StartsWith("renderPaymentCategories(") && j.Contains("\"bar\""));
 
-            m_wbv.AddPaymentToCart(1, 34.60);
+            m_page.Call(w => w.AddPaymentToCart(1, 34.60));
             using (var d = new Dialogs())
             {
-                Assert.True(Task.Run(() => m_wbv.CreateBill()).Result);
+                Assert.True(m_page.Call(w => w.CreateBill()));
                 Assert.Empty(d.Texts);
             }
 
@@ -60,7 +52,7 @@ namespace Kassa.Tests
         [InlineData("2800501000037", "pieces", 3)]     // PLU 501 counted: 3 pieces
         public void Scanned_in_store_codes_give_the_item_of_their_plu_with_weight_price_or_pieces(string ean, string field, double value)
         {
-            var item = JObject.Parse(m_wbv.GetCartItemByEanJson(ean));
+            var item = JObject.Parse(m_page.Call(w => w.GetCartItemByEanJson(ean)));
             Assert.Equal("Märzen 0,5l", (string)item["description"]);
             Assert.Equal((decimal)value, (decimal)item[field]);
         }
@@ -68,15 +60,15 @@ namespace Kassa.Tests
         [Fact]
         public void Search_finds_items_by_name_an_unknown_code_finds_none_and_tells_the_cashier()
         {
-            m_wbv.SearchItems("schnitzel");
-            Assert.StartsWith("renderFoundItems(", m_js.Last());
-            Assert.Contains("Wiener Schnitzel vom Schwein", m_js.Last());
-            Assert.DoesNotContain("Märzen", m_js.Last());
+            m_page.Call(w => w.SearchItems("schnitzel"));
+            Assert.StartsWith("renderFoundItems(", m_page.Last);
+            Assert.Contains("Wiener Schnitzel vom Schwein", m_page.Last);
+            Assert.DoesNotContain("Märzen", m_page.Last);
 
             var errors = new List<string>();
             Billing.BillingErrorEventHandler onError = (s, e) => errors.Add(e.Message);
             GlobalVars.Billing.BillingErrorOccurred += onError;
-            try { Assert.Null(m_wbv.GetCartItemByEanJson("9001234567890")); }
+            try { Assert.Null(m_page.Call(w => w.GetCartItemByEanJson("9001234567890"))); }
             finally { GlobalVars.Billing.BillingErrorOccurred -= onError; }
             Assert.Equal(new[] { "Zu diesem EAN-Code wurde kein Artikel gefunden." }, errors);
         }
@@ -84,18 +76,18 @@ namespace Kassa.Tests
         [Fact]
         public void Quantities_deletes_and_side_dishes_change_the_total_and_its_tax_split()
         {
-            m_wbv.AddItemToCartById(201, 1, false);      // Wiener Schnitzel 14,90 at 10 %
-            m_wbv.AddItemToCartById(403, 1, true);       // Cola 3,80 at 20 % as its side dish
-            m_wbv.AddItemToCartById(501, 1, false);      // Märzen 4,80 at 20 %
+            m_page.Call(w => w.AddItemToCartById(201, 1, false));      // Wiener Schnitzel 14,90 at 10 %
+            m_page.Call(w => w.AddItemToCartById(403, 1, true));       // Cola 3,80 at 20 % as its side dish
+            m_page.Call(w => w.AddItemToCartById(501, 1, false));      // Märzen 4,80 at 20 %
             var items = GlobalVars.Billing.CurrentCart.Items;
-            m_wbv.UpdateItemFromCart(items[0].Uid, 3, null); // the side dish follows its main item
+            m_page.Call(w => w.UpdateItemFromCart(items[0].Uid, 3, null)); // the side dish follows its main item
             Assert.Equal(new[] { 3m, 3m, 1m }, items.Select(i => i.Pieces));
             Assert.Equal(3 * 14.90m + 3 * 3.80m + 4.80m, GlobalVars.Billing.Total);
             var taxes = GlobalVars.Billing.CurrentCart.GetTaxList().GetList().ToDictionary(t => t.TaxValue, t => t.GrossAmount);
             Assert.Equal(44.70m, taxes[10]);
             Assert.Equal(16.20m, taxes[20]);
 
-            m_wbv.DeleteItemFromCart(items[0].Uid);      // the main item takes its side dish
+            m_page.Call(w => w.DeleteItemFromCart(items[0].Uid));      // the main item takes its side dish
             Assert.Equal(new[] { 501 }, GlobalVars.Billing.CurrentCart.Items.Select(i => i.Id));
             Assert.Equal(4.80m, GlobalVars.Billing.Total);
         }
@@ -105,12 +97,12 @@ namespace Kassa.Tests
         [InlineData(20.00, -5.10)] // more: the page books the cash given less the change
         public void A_payment_other_than_the_total_does_not_close_the_bill(double paid, double open)
         {
-            m_wbv.AddItemToCartById(201, 1, false);
-            m_wbv.AddPaymentToCart(1, paid);
+            m_page.Call(w => w.AddItemToCartById(201, 1, false));
+            m_page.Call(w => w.AddPaymentToCart(1, paid));
             long last = GlobalVars.Billing.LastSavedInvoiceNr;
             using (var d = new Dialogs())
             {
-                Task.Run(() => m_wbv.CreateBill()).Wait();
+                m_page.Call(w => w.CreateBill());
                 Assert.NotEmpty(d.Texts);
             }
             Assert.Equal(last, GlobalVars.Billing.LastSavedInvoiceNr);
@@ -121,8 +113,8 @@ namespace Kassa.Tests
         [Fact]
         public void A_rebate_button_lowers_the_items_booked_after_it()
         {
-            m_wbv.RebateButtonClicked(1000); // 10 %
-            m_wbv.AddItemToCartById(201, 1, false);
+            m_page.Call(w => w.RebateButtonClicked(1000)); // 10 %
+            m_page.Call(w => w.AddItemToCartById(201, 1, false));
             Assert.Equal(13.41m, GlobalVars.Billing.Total); // 14,90 less 10 %
         }
 
@@ -130,36 +122,11 @@ namespace Kassa.Tests
         public void Voucher_info_takes_the_scanners_prefix_and_suffix_off_and_asks_the_central_service()
         {
             string code = GlobalVars.WebTransfer.CreateVoucher(1, 25m); // as the bill hands a voucher out
-            m_wbv.GetVoucherInfo(GlobalVars.Setting.EANPrefix + code + GlobalVars.Setting.EANSuffix);
-            Assert.Matches(@"^setVoucherInfo\(25(\.0+)?\);$", m_js.Last());
-            m_wbv.GetVoucherInfo(code.Substring(0, 3)); // shorter than a voucher code: not asked for
-            Assert.Matches(@"^setVoucherInfo\(0(\.0+)?\);$", m_js.Last());
+            m_page.Call(w => w.GetVoucherInfo(GlobalVars.Setting.EANPrefix + code + GlobalVars.Setting.EANSuffix));
+            Assert.Matches(@"^setVoucherInfo\(25(\.0+)?\);$", m_page.Last);
+            m_page.Call(w => w.GetVoucherInfo(code.Substring(0, 3))); // shorter than a voucher code: not asked for
+            Assert.Matches(@"^setVoucherInfo\(0(\.0+)?\);$", m_page.Last);
         }
 
-        // off the test thread, as the page's calls come: a bill made on the thread that holds GlobalVars' WinForms context
-        // keeps the test host from ending afterwards
-        private static void Run(System.Func<Task> step) => Task.Run(step).Wait();
-
-        /// <summary>Closes the till's message boxes as a cashier would and keeps their text (the program shows them modal).</summary>
-        private sealed class Dialogs : System.IDisposable
-        {
-            public readonly List<string> Texts = new List<string>();
-            private readonly System.Threading.Timer m_timer;
-
-            public Dialogs() => m_timer = new System.Threading.Timer(_ => CloseAll(), null, 200, 200);
-
-            private void CloseAll()
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    if (f.IsHandleCreated && f.Modal)
-                        f.BeginInvoke(new System.Action(() =>
-                        {
-                            lock (Texts) Texts.Add((f as privitix.frmMessageBox)?.MessageText ?? f.Text + string.Concat(f.Controls.Cast<Control>().Select(c => " " + c.Text)));
-                            f.Close();
-                        }));
-            }
-
-            public void Dispose() => m_timer.Dispose();
-        }
     }
 }

@@ -12,7 +12,9 @@ namespace Kassa.Tests
     [Collection("Till")]
     public class DataLoadTests
     {
-        public DataLoadTests(TillFixture till) => till.Start();
+        private readonly TillFixture m_till;
+
+        public DataLoadTests(TillFixture till) => (m_till = till).Start();
 
         [Fact]
         public void Full_transfer_brings_the_restaurants_categories_and_items_to_the_page()
@@ -23,11 +25,10 @@ namespace Kassa.Tests
             // frmWebTouch: setStartItemCategory with the start category, then GetItems of a category for renderItems
             var categories = GlobalVars.DataBase.StartItemCategory.SubCategories;
             Assert.Equal(new[] { "Vorspeisen", "Hauptspeisen", "Desserts", "Alkoholfreie Getränke", "Bier und Wein" }, categories.Select(c => c.Description));
-            var rendered = new List<string>();
-            var wbv = new WebTouchInterop();
-            wbv.InteropFinished += (s, e) => rendered.Add(e.JavaScriptAction);
+            var page = m_till.LoadData();
             foreach (var category in categories)
-                wbv.GetItems(category.Id);
+                page.Call(w => w.GetItems(category.Id));
+            var rendered = page.Js.Where(j => j.StartsWith("renderItems(")).ToList();
             Assert.Equal(5, rendered.Count);
             Assert.StartsWith("renderItems(3,", rendered[1]);
             Assert.Contains("Wiener Schnitzel vom Schwein", rendered[1]);

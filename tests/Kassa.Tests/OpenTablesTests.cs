@@ -14,34 +14,34 @@ namespace Kassa.Tests
     [Collection("Till")]
     public class OpenTablesTests
     {
-        public OpenTablesTests(TillFixture till) => till.Start();
+        private readonly TillFixture m_till;
+
+        public OpenTablesTests(TillFixture till) => m_till = till;
 
         [Fact]
         public void Open_tables_screen_shows_the_items_booked_on_the_table()
         {
-            Task.Run(async () =>
-            {
-                await GlobalVars.WebTransfer.GetDataAsync(true);
-                await GlobalVars.DataBase.LoadDataSetAsync();
-            }).Wait();
+            var page = m_till.LoadData();
             // the page's cart on table 2 ("Tisch 2"), booked onto the table as the web screen books it
-            var wbv = new WebTouchInterop();
-            wbv.InteropFinished += (s, e) => { };
-            GlobalVars.Billing.TableId = 2;
-            wbv.AddItemToCartById(201, 2, false);
-            wbv.AddItemToCartById(501, 1, false);
-            Assert.True(Task.Run(() => GlobalVars.Billing.TableBookAsync(false)).Result);
+            page.Call(w => GlobalVars.Billing.TableId = 2);
+            page.Call(w => w.AddItemToCartById(201, 2, false));
+            page.Call(w => w.AddItemToCartById(501, 1, false));
+            Assert.True(page.Call(w => GlobalVars.Billing.TableBookAsync(false)));
 
-            // as frmTouchMe opens it for a table (Show instead of ShowDialog)
-            using (var f = new frmOpenTables { CurrentTableNr = 2, CurrentChairNr = 0 })
+            // as frmTouchMe opens it for a table (Show instead of ShowDialog), on the window's thread
+            var rows = page.Call(w =>
             {
-                f.Show();
-                Application.DoEvents();
-                var grid = (UltraGrid)f.Controls.Find("ugtSell", true).Single();
-                var rows = grid.Rows.Cast<UltraGridRow>().Select(r => r.Cells["MenueDesc"].Value.ToString()).ToList();
-                f.Close();
-                Assert.Equal(new[] { "Wiener Schnitzel vom Schwein", "Märzen 0,5l" }, rows);
-            }
+                using (var f = new frmOpenTables { CurrentTableNr = 2, CurrentChairNr = 0 })
+                {
+                    f.Show();
+                    Application.DoEvents();
+                    var grid = (UltraGrid)f.Controls.Find("ugtSell", true).Single();
+                    var cells = grid.Rows.Cast<UltraGridRow>().Select(r => r.Cells["MenueDesc"].Value.ToString()).ToList();
+                    f.Close();
+                    return cells;
+                }
+            });
+            Assert.Equal(new[] { "Wiener Schnitzel vom Schwein", "Märzen 0,5l" }, rows);
         }
     }
 }

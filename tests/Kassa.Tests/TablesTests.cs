@@ -16,32 +16,17 @@ namespace Kassa.Tests
     [Collection("Till")]
     public class TablesTests : IDisposable
     {
-        private static bool s_loaded;
-        private readonly List<string> m_js = new List<string>();
-        private readonly WebTouchInterop m_wbv = new WebTouchInterop();
+        private readonly Page m_page;
 
         public TablesTests(TillFixture till)
         {
-            till.Start();
-            if (!s_loaded)
-            {
-                Task.Run(async () =>
-                {
-                    await GlobalVars.WebTransfer.GetDataAsync(true);
-                    await GlobalVars.DataBase.LoadDataSetAsync();
-                }).Wait();
-                // the users as the next start reads them (GlobalVars reads tUsers once, before the first data load)
-                typeof(GlobalVars).GetField("m_userlist", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new UserList());
-                s_loaded = true;
-            }
-            GlobalVars.Billing.DeleteBill(); // the cart of a test before, as a new sale starts
-            m_wbv.InteropFinished += (s, e) => m_js.Add(e.JavaScriptAction);
-            m_wbv.RunJavaScriptOnWebView += (s, e) => m_js.Add(e.JavaScriptAction);
+            m_page = till.LoadData();
+            m_page.Call(w => GlobalVars.Billing.DeleteBill()); // the cart of a test before, as a new sale starts
         }
 
         public void Dispose()
         {
-            GlobalVars.Billing.DeleteBill();
+            m_page.Call(w => GlobalVars.Billing.DeleteBill());
             GlobalVars.CurrentUser = null;
             GlobalVars.ResetSettings();
         }
@@ -58,16 +43,16 @@ namespace Kassa.Tests
         public void Cashier_logs_in_with_his_password_and_out(string name, string password, string loggedIn)
         {
             Set("m_lock_cashier", (bool?)true);
-            Assert.Equal(loggedIn != null, m_wbv.LoginUser(name, password));
+            Assert.Equal(loggedIn != null, m_page.Call(w => w.LoginUser(name, password)));
             Assert.Equal(loggedIn, GlobalVars.CurrentUser?.UserName);
             if (loggedIn == null)
             {
-                Assert.StartsWith("OpenModalMessageDialog('Anmeldung', 'Benutzer unbekannt'", m_js.Last());
+                Assert.StartsWith("OpenModalMessageDialog('Anmeldung', 'Benutzer unbekannt'", m_page.Last);
                 return;
             }
-            m_wbv.LogOut();
+            m_page.Call(w => w.LogOut());
             Assert.Null(GlobalVars.CurrentUser);
-            Assert.Equal("logOutUser();", m_js.Last());
+            Assert.Equal("logOutUser();", m_page.Last);
         }
 
         [Theory]
@@ -78,12 +63,40 @@ namespace Kassa.Tests
             Set("m_lock_cashier", (bool?)true);
             Set("m_easyUnlock", (bool?)true);
             Set("m_easyUnlockPassword", (bool?)passwordAsked);
-            m_wbv.InitLogin();
-            m_wbv.LoadEasyUnlockButtons();
-            Assert.StartsWith("renderTouchButtonContainer(", m_js.Last());
-            Assert.All(new[] { "Anna", "Bernd", "Chefin" }, n => Assert.Contains("\"" + n + "\"", m_js.Last()));
-            m_wbv.EasyUnlock(12);
+            m_page.Call(w => w.InitLogin());
+            m_page.Call(w => w.LoadEasyUnlockButtons());
+            Assert.StartsWith("renderTouchButtonContainer(", m_page.Last);
+            Assert.All(new[] { "Anna", "Bernd", "Chefin" }, n => Assert.Contains("\"" + n + "\"", m_page.Last));
+            m_page.Call(w => w.EasyUnlock(12));
             Assert.Equal(loggedIn, GlobalVars.CurrentUser?.UserName);
+        }
+
+        [Fact]
+        public void Items_booked_onto_a_table_are_open_there_until_taken_back_and_billed()
+        {
+            Clear(3);
+            m_page.Call(w => w.AreaClicked(1));
+            Assert.StartsWith("setAreaTableInfos(1,", m_page.Last);
+            m_page.Call(w => w.TableChairClicked(3)); // an empty table opens into the cart
+            Assert.Contains("changeScreen(0);", m_page.Js);
+            m_page.Call(w => w.AddItemToCartById(201, 2, false));
+            m_page.Call(w => w.AddItemToCartById(501, 1, false));
+            m_page.Call(w => w.TableChairClicked(3)); // the filled cart goes onto the table
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Equal(3m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(pieces) FROM tOpenTables WHERE ID_Table=3")));
+
+            m_page.Call(w => w.GetOpenTables());
+            Assert.StartsWith("renderOpenTables(", m_page.Last);
+            Assert.Contains("Tisch 3", m_page.Last);
+
+            m_page.Call(w => w.AreaClicked(1));
+            m_page.Call(w => w.TableChairClicked(3));
+            Assert.Contains(m_page.Js, j => j.StartsWith("renderTableContext(") && j.Contains("Wiener Schnitzel vom Schwein"));
+            m_page.Call(w => w.TableContextButtonClicked(GlobalVars.TableButtonActions.AuswahlBuchen));
+            Assert.Equal(3m, GlobalVars.Billing.CurrentCart.Items.Sum(i => i.Pieces));
+            m_page.Call(w => w.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal));
+            Assert.True(m_page.Call(w => w.CreateBill()));
+            Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT ID_OpenTable FROM tOpenTables WHERE ID_Table=3"));
         }
 
         [Fact]
@@ -95,13 +108,13 @@ namespace Kassa.Tests
                 GlobalVars.DataBase.ExecuteNonQuery("INSERT INTO tOpens (ID_Table,OpenedAt,IsDeleted) VALUES (" + table + ",GETDATE(),0)");
             }
             GlobalVars.DataBase.ExecuteNonQuery("UPDATE tOpens SET LockedUntil=DATEADD(minute,5,GETDATE()),LockedByPos=99 WHERE ID_Table=4");
-            m_wbv.LockOpenTable(5); // this till (POSNR 1)
-            m_wbv.AreaClicked(1);
-            var tables = JArray.Parse(m_js.Last().Substring("setAreaTableInfos(1,".Length).TrimEnd(';', ')'));
+            m_page.Call(w => w.LockOpenTable(5)); // this till (POSNR 1)
+            m_page.Call(w => w.AreaClicked(1));
+            var tables = JArray.Parse(m_page.Last.Substring("setAreaTableInfos(1,".Length).TrimEnd(';', ')'));
             Assert.True((bool)tables.Single(t => (int)t["id"] == 4)["isLocked"]);
             Assert.False((bool)tables.Single(t => (int)t["id"] == 5)["isLocked"]);
 
-            m_wbv.UnlockOpenTables();
+            m_page.Call(w => w.UnlockOpenTables());
             for (int i = 0; i < 50 && GlobalVars.DataBase.ExecuteScalar("SELECT LockedByPos FROM tOpens WHERE ID_Table=5") != null; i++)
                 System.Threading.Thread.Sleep(100);
             Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT LockedByPos FROM tOpens WHERE ID_Table=5"));
@@ -114,24 +127,24 @@ namespace Kassa.Tests
         public void Only_a_user_with_the_right_gets_the_tables_print_button(string user, bool printButton)
         {
             GlobalVars.CurrentUser = GlobalVars.UserDataList.GetUserByUserName(user);
-            m_wbv.CreateOnTableButtons(6, 0, 0);
-            Assert.Equal(printButton, m_js.Any(j => j.Contains("\"OT_drucken\"")));
+            m_page.Call(w => w.CreateOnTableButtons(6, 0, 0));
+            Assert.Equal(printButton, m_page.Js.Any(j => j.Contains("\"OT_drucken\"")));
         }
 
         [Fact]
         public void An_area_unticked_in_the_users_settings_no_longer_opens_until_he_cancels()
         {
-            m_wbv.LoadUserSettings(); // an empty choice shows as all areas ticked
+            m_page.Call(w => w.LoadUserSettings()); // an empty choice shows as all areas ticked
             Assert.Equal(new[] { 1, 2 }, UserSettings.Areas);
-            m_wbv.UserSettingAreaClicked(2);
-            Run(() => m_wbv.UserSettingSubmit());
-            m_wbv.AreaClicked(2);
-            Assert.DoesNotContain(m_js, j => j.StartsWith("setAreaTableInfos(2,"));
-            m_wbv.AreaClicked(1);
-            Assert.StartsWith("setAreaTableInfos(1,", m_js.Last());
-            m_wbv.UserSettingCancel(); // the settings before LoadUserSettings again
-            m_wbv.AreaClicked(2);
-            Assert.StartsWith("setAreaTableInfos(2,", m_js.Last());
+            m_page.Call(w => w.UserSettingAreaClicked(2));
+            m_page.Call(w => w.UserSettingSubmit());
+            m_page.Call(w => w.AreaClicked(2));
+            Assert.DoesNotContain(m_page.Js, j => j.StartsWith("setAreaTableInfos(2,"));
+            m_page.Call(w => w.AreaClicked(1));
+            Assert.StartsWith("setAreaTableInfos(1,", m_page.Last);
+            m_page.Call(w => w.UserSettingCancel()); // the settings before LoadUserSettings again
+            m_page.Call(w => w.AreaClicked(2));
+            Assert.StartsWith("setAreaTableInfos(2,", m_page.Last);
         }
 
         [Theory]
@@ -139,14 +152,14 @@ namespace Kassa.Tests
         [InlineData("9999", null, null)] // an unknown number clears the customer
         public void Customer_found_by_number_becomes_the_carts_customer(string number, int? contact, string code)
         {
-            m_wbv.GetCustomer(21);
+            m_page.Call(w => w.GetCustomer(21));
             Assert.Equal(21, GlobalVars.Customer.ID_Person);
-            m_wbv.GetCustomerByNr(number);
+            m_page.Call(w => w.GetCustomerByNr(number));
             Assert.Equal(contact != null, GlobalVars.Customer.Exists);
             if (contact != null)
             {
                 Assert.Equal(contact, GlobalVars.Customer.ID_Person);
-                Assert.Contains(m_js, j => j.Contains(code));
+                Assert.Contains(m_page.Js, j => j.Contains(code));
             }
         }
 
@@ -159,19 +172,16 @@ namespace Kassa.Tests
             Assert.Equal(new[] { "K0003" }, Filter("", phone: "333"));
             Set("m_cardtype", "manual"); // no card reader: the page shows the customer list
             // its end closes the legacy screens' Access connection, which Mono lacks (README): that throws here only
-            Record.Exception(() => Run(() => m_wbv.SelectCustomerAsync()));
-            Assert.Contains("changeScreen(3);", m_js);
-            Assert.StartsWith("setCustomerList(", m_js.Last());
+            Record.Exception(() => m_page.Call(w => w.SelectCustomerAsync()));
+            Assert.Contains("changeScreen(3);", m_page.Js);
+            Assert.StartsWith("setCustomerList(", m_page.Last);
         }
 
         private IEnumerable<string> Filter(string text, string phone = null)
         {
-            m_wbv.FilterCustomer(text, null, phone);
-            return JArray.Parse(m_js.Last().Substring("setCustomerList(".Length).TrimEnd(';', ')')).Select(c => (string)c["code"]);
+            m_page.Call(w => w.FilterCustomer(text, null, phone));
+            return JArray.Parse(m_page.Last.Substring("setCustomerList(".Length).TrimEnd(';', ')')).Select(c => (string)c["code"]);
         }
-
-        // off the test's thread, whose context the till's awaits would wait for
-        private static void Run(Func<Task> step) => Task.Run(step).Wait();
 
         private static void Clear(int table) =>
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Table=" + table + "; DELETE FROM tOpens WHERE ID_Table=" + table);

@@ -20,6 +20,7 @@ namespace Kassa.Tests
         private readonly SqlServerFixture m_sql = new SqlServerFixture();
         private readonly Process m_web;
         private DatabaseSetup m_setup;
+        private Page m_page;
 
         public TillFixture()
         {
@@ -58,36 +59,58 @@ namespace Kassa.Tests
             lock (this)
             {
                 if (m_setup == null)
-                {
-                    m_setup = new DatabaseSetup();
-                    if (GlobalVars.Setting.RestaurantId == 0)
-                        GlobalVars.DataBase.ImportSettings();
-                    GlobalVars.WebTransfer.GetPrintSettings(0);
-                    GlobalVars.ResetSettings();
-                }
+                    m_setup = Page.Run(() =>
+                    {
+                        var setup = new DatabaseSetup(); // on the UI thread, as Program.Main
+                        if (GlobalVars.Setting.RestaurantId == 0)
+                            GlobalVars.DataBase.ImportSettings();
+                        GlobalVars.WebTransfer.GetPrintSettings(0);
+                        GlobalVars.ResetSettings();
+                        return System.Threading.Tasks.Task.FromResult(setup);
+                    });
                 return m_setup;
             }
         }
 
         /// <summary>The restaurant's data transferred and loaded (InitApplicationAsync's LoadWebDataAsync, LoadDataAsync),
-        /// its users as the till's next start reads them (GlobalVars read them once, before the first transfer), and Anna
-        /// logged in on the page.</summary>
-        public void LoadDataAndLogIn(privitix.classes.interop.WebTouchInterop wbv)
+        /// its users as the till's next start reads them (GlobalVars read them once, before the first transfer), and the
+        /// page opened on it, once (frmWebTouch's one page for the whole run).</summary>
+        public Page LoadData()
         {
-            System.Threading.Tasks.Task.Run(async () =>
-            {
-                await GlobalVars.WebTransfer.GetDataAsync(true);
-                await GlobalVars.DataBase.LoadDataSetAsync();
-            }).Wait();
+            Start();
             lock (this)
-                if (GlobalVars.UserDataList.UserDataList.Count == 0)
-                    GlobalVars.UserDataList.UserDataList.AddRange(new UserList().UserDataList);
-            if (!wbv.LoginUser("Anna", "1111"))
+            {
+                if (m_page == null)
+                {
+                    System.Threading.Tasks.Task.Run(async () =>
+                    {
+                        await GlobalVars.WebTransfer.GetDataAsync(true);
+                        await GlobalVars.DataBase.LoadDataSetAsync();
+                    }).Wait();
+                    if (GlobalVars.UserDataList.UserDataList.Count == 0)
+                        GlobalVars.UserDataList.UserDataList.AddRange(new UserList().UserDataList);
+                    m_page = new Page();
+                }
+                lock (m_page.Js) m_page.Js.Clear();
+                return m_page;
+            }
+        }
+
+        /// <summary><see cref="LoadData"/>, Anna logged in on the page and an empty bill without table, as the page
+        /// starts a sale.</summary>
+        public Page LoadDataAndLogIn()
+        {
+            var page = LoadData();
+            if (!page.Call(w => w.LoginUser("Anna", "1111")))
                 throw new InvalidOperationException("Anna could not log in");
+            page.Call(w => w.BillingButtonClicked(GlobalVars.ButtonActions.Abbruch));
+            lock (page.Js) page.Js.Clear();
+            return page;
         }
 
         public void Dispose()
         {
+            m_page?.Dispose();
             try { if (!m_web.HasExited) m_web.Kill(); m_web.WaitForExit(5000); } catch (InvalidOperationException) { }
             m_web.Dispose();
             m_sql.Dispose();
