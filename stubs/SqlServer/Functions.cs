@@ -24,6 +24,7 @@ namespace SqlServerStub
             F("tds_add", a => Add(a[0], a[1], 1));
             F("tds_sub", a => Add(a[0], a[1], -1));
             F("tds_convert", a => Convert((string)a[0], a[1], a.Length > 2 && !IsNull(a[2]) ? (int)Values.ToLong(a[2]) : 0));
+            F("tds_try_parse", a => TryParse(a[0], (string)a[1], IsNull(a[2]) ? null : Values.ToText(a[2])));
             F("tds_dateadd", a => IsNull(a[1]) || IsNull(a[2]) ? null : Values.DateText(DateAdd((string)a[0], Values.ToDouble(a[1]), Values.ToDateTime(a[2]))));
             F("tds_datediff", a => IsNull(a[1]) || IsNull(a[2]) ? null : (object)DateDiff((string)a[0], Values.ToDateTime(a[1]), Values.ToDateTime(a[2])));
             F("tds_datepart", a => IsNull(a[1]) ? null : (object)(Part((string)a[0]) == "weekday" ? ((int)Values.ToDateTime(a[1]).DayOfWeek + 7 - s.DateFirst % 7) % 7 + 1 : DatePart((string)a[0], Values.ToDateTime(a[1]))), false);
@@ -167,6 +168,22 @@ namespace SqlServerStub
                     else text = Values.ToText(v);
                     if (info.Size > 0 && text.Length > info.Size) text = text.Substring(0, info.Size);
                     return text;
+            }
+        }
+
+        /// <summary>TRY_PARSE(value AS type [USING culture]): text read as a number of that culture (the session's
+        /// language, here en-US, without USING), NULL where it isn't one.</summary>
+        public static object TryParse(object v, string type, string culture)
+        {
+            if (IsNull(v)) return null;
+            var c = CultureInfo.GetCultureInfo(culture ?? "en-US");
+            string s = Values.ToText(v).Trim();
+            switch (TypeInfo.Parse(type).Kind)
+            {
+                case Kind.Int: return long.TryParse(s, NumberStyles.Integer | NumberStyles.AllowThousands, c, out long l) ? l : null;
+                case Kind.Decimal: case Kind.Money: case Kind.Float:
+                    return decimal.TryParse(s, NumberStyles.Number | NumberStyles.AllowCurrencySymbol, c, out decimal d) ? Convert(type, (double)d, 0) : null;
+                default: throw new SqliteException("Invalid data type " + type + " in function TRY_PARSE.", 10761);
             }
         }
 

@@ -508,6 +508,21 @@ namespace SqlServerStub
                     t.Insert(i + 2, new Tok(TT.Str, type)); t.Insert(i + 3, new Tok(TT.Op, ","));
                     t[i] = new Tok(TT.Word, "tds_convert");
                 }
+                else if (k.Is("TRY_PARSE"))
+                {
+                    // TRY_PARSE(value AS type [USING culture]) → tds_try_parse(value, 'type', culture)
+                    int close = Close(t, i + 1);
+                    int asAt = FindTop(t, i + 2, close, "AS");
+                    if (asAt == close) throw new SqlErrorException(102, "Incorrect syntax near ')'.");
+                    int usingAt = FindTop(t, asAt + 1, close, "USING");
+                    string type = Join(t.GetRange(asAt + 1, usingAt - asAt - 1)).Replace(" ", "");
+                    var culture = usingAt < close ? t.GetRange(usingAt + 1, close - usingAt - 1) : new List<Tok> { new Tok(TT.Word, "NULL") };
+                    var args = new List<Tok> { new Tok(TT.Op, ","), new Tok(TT.Str, type), new Tok(TT.Op, ",") };
+                    args.AddRange(culture);
+                    t.RemoveRange(asAt, close - asAt);
+                    t.InsertRange(asAt, args);
+                    t[i] = new Tok(TT.Word, "tds_try_parse");
+                }
                 else if (k.Is("DATEADD") || k.Is("DATEDIFF") || k.Is("DATEPART"))
                 {
                     t[i] = new Tok(TT.Word, "tds_" + k.V.ToLowerInvariant());
