@@ -100,6 +100,36 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void Items_on_a_table_go_to_the_page_with_their_price_and_tax()
+        {
+            Book(2, 201, 2m, 501, 1m);
+            var items = ItemsOnTable(2);
+            Assert.Equal(new[] { "Wiener Schnitzel vom Schwein", "Märzen 0,5l" }, items.Select(i => (string)i["description"]));
+            Assert.Equal(new[] { 2m, 1m }, items.Select(i => (decimal)i["pieces"]));
+            Assert.Equal(new[] { 14.9m, 4.8m }, items.Select(i => (decimal)i["grossPrice"]));
+            Assert.Equal(new[] { 10m, 20m }, items.Select(i => (decimal)i["tax"]));
+            Assert.Contains(m_page.Js, j => j.Contains("\"OT_Liste\"")); // the table's buttons follow
+        }
+
+        [Fact]
+        public void A_split_bills_only_the_pieces_moved_and_the_rest_stays_on_the_table()
+        {
+            Book(2, 201, 2m, 501, 1m);
+            var items = ItemsOnTable(2);
+            items[0]["movePieces"] = 1; // one of the two Schnitzel, no beer
+            m_page.Call(w => w.OpenTableBook(items.ToString(), (int)Billing.BookCategory.Split));
+            Assert.Equal(new[] { 1m }, GlobalVars.Billing.CurrentCart.Items.Select(i => i.Pieces));
+            Assert.Equal(14.9m, GlobalVars.Billing.Total);
+            Assert.Equal(14.9m, GlobalVars.Billing.FinalTotal);
+            Assert.Contains(m_page.Js, j => j.StartsWith("renderPaymentCategories(") && j.Contains("\"bar\""));
+
+            m_page.Call(w => w.AddPaymentToCart(1, 14.9));
+            Assert.True(m_page.Call(w => w.CreateBill()));
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Equal(new[] { "Wiener Schnitzel vom Schwein 1", "Märzen 0,5l 1" }, ItemsOnTable(2).Select(i => (string)i["description"] + " " + (decimal)i["pieces"]));
+        }
+
+        [Fact]
         public void A_table_locked_by_another_till_shows_locked_and_keeps_its_lock_when_this_till_unlocks()
         {
             foreach (int table in new[] { 4, 5 })
@@ -181,6 +211,29 @@ namespace Kassa.Tests
         {
             m_page.Call(w => w.FilterCustomer(text, null, phone));
             return JArray.Parse(m_page.Last.Substring("setCustomerList(".Length).TrimEnd(';', ')')).Select(c => (string)c["code"]);
+        }
+
+        // a cart booked onto a table, as the page books it (item, pieces, item, pieces, ...)
+        private void Book(int table, params object[] items)
+        {
+            Clear(table);
+            m_page.Call(w => GlobalVars.Billing.TableId = table);
+            for (int i = 0; i < items.Length; i += 2)
+            {
+                int id = (int)items[i];
+                double pieces = (double)(decimal)items[i + 1];
+                m_page.Call(w => w.AddItemToCartById(id, pieces, false));
+            }
+            Assert.True(m_page.Call(w => GlobalVars.Billing.TableBookAsync(false)));
+        }
+
+        // the table's items as the page gets them to pick from (renderItemsOnTable)
+        private JArray ItemsOnTable(int table)
+        {
+            m_page.Call(w => w.GetItemsOnTableCustomer(table, 0, 0));
+            string js;
+            lock (m_page.Js) js = m_page.Js.Last(j => j.StartsWith("renderItemsOnTable("));
+            return JArray.Parse(js.Substring("renderItemsOnTable(".Length).TrimEnd(';', ')'));
         }
 
         private static void Clear(int table) =>

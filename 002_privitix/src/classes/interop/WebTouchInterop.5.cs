@@ -461,11 +461,11 @@ namespace privitix.classes.interop
                 // query runs with empty text.
                 if (CustomerId != 0)
                 {
-                    sql = GlobalVars.SQLCommand.OpenTableItems(0, 0, CustomerId);
+                    sql = GlobalVars.SQLCommand.OpenTableItems(0, 0, CustomerId, true);
                 }
                 else if (TableId != 0)
                 {
-                    sql = GlobalVars.SQLCommand.OpenTableItems(TableId, ChairNr);
+                    sql = GlobalVars.SQLCommand.OpenTableItems(TableId, ChairNr, null, true);
                 }
 
                 foreach (DataRow row in GlobalVars.DataBase.ExecuteGetDataTable(sql, DatabaseType.LocaleDatabase).Rows)

@@ -154,10 +154,12 @@ namespace privitix.classes.interop
                             foreach (var _mi in _movedOpenTableItems) {
                                 _sb.Append(_mi.SQLUpdateForSplit());
                                 // The cart takes only the quantity being moved. For example, 2 of
-                                // 5 pieces gives a cart line of 2.
+                                // 5 pieces gives a cart line of 2; a line with nothing moved stays off the cart.
                                 _mi.Pieces = _mi.MovePieces;
-                                GlobalVars.Billing.CurrentCart.Items.Add(_mi);
+                                if (_mi.MovePieces != 0)
+                                    GlobalVars.Billing.CurrentCart.Items.Add(_mi);
                             }
+                            GlobalVars.Billing.CalculateTotal();
 
                             // Lines whose pieces dropped to zero through the updates above are
                             // removed in the same batch.
