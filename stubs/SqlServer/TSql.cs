@@ -408,7 +408,8 @@ namespace SqlServerStub
 
         private static bool IsJoinWord(Tok k) => k.Is("INNER") || k.Is("LEFT") || k.Is("RIGHT") || k.Is("FULL") || k.Is("CROSS") || k.Is("JOIN") || k.Is("OUTER");
 
-        /// <summary>UPDATE x SET a = y.b FROM t [AS] x INNER JOIN y ON c WHERE w → UPDATE t AS x SET a = y.b FROM y WHERE (c) AND (w).</summary>
+        /// <summary>UPDATE x SET a = y.b FROM t [AS] x INNER JOIN y ON c WHERE w → UPDATE t AS x SET a = y.b FROM y WHERE (c) AND (w);
+        /// UPDATE x SET ... FROM y INNER JOIN t [AS] x ON c WHERE w → UPDATE t AS x SET ... FROM y WHERE (c) AND (w).</summary>
         private static void RewriteUpdate(List<Tok> t)
         {
             int set = FindTop(t, 1, t.Count, "SET");
@@ -426,22 +427,37 @@ namespace SqlServerStub
             int k = 1;
             if (k < f.Count && f[k].Is("AS")) k++;
             if (k < f.Count && f[k].IsName && !IsJoinWord(f[k]) && !f[k].Is("ON")) alias = f[k++].V;
-            if (!table.Equals(target, StringComparison.OrdinalIgnoreCase) && !(alias ?? "").Equals(target, StringComparison.OrdinalIgnoreCase)) return;
             var cond = new List<Tok>();
             var rest = new List<Tok>();
-            if (k < f.Count && f[k].IsOp(",")) rest = f.GetRange(k + 1, f.Count - k - 1);
+            if (!table.Equals(target, StringComparison.OrdinalIgnoreCase) && !(alias ?? "").Equals(target, StringComparison.OrdinalIgnoreCase))
+            {
+                // the target joined: FROM t ... INNER JOIN u [AS] x ON c ... → UPDATE u AS x ... FROM t ... WHERE (c) AND (w)
+                int join = 1;
+                for (int depth = 0; join + 1 < f.Count; join++)
+                {
+                    if (f[join].IsOp("(")) depth++;
+                    else if (f[join].IsOp(")")) depth--;
+                    else if (depth == 0 && f[join].Is("JOIN") && (!IsJoinWord(f[join - 1]) || f[join - 1].Is("INNER")))
+                    {
+                        int a = join + 2 < f.Count && f[join + 2].Is("AS") ? join + 3 : join + 2;
+                        if ((a < f.Count && f[a].IsName && !f[a].Is("ON") ? f[a].V : f[join + 1].V).Equals(target, StringComparison.OrdinalIgnoreCase)) break;
+                    }
+                }
+                if (join + 1 >= f.Count) return;
+                table = f[join + 1].V;
+                alias = target;
+                int start = f[join - 1].Is("INNER") ? join - 1 : join, on = FindTop(f, join, f.Count, "ON"), end = JoinEnd(f, on + 1);
+                if (on < f.Count) cond = f.GetRange(on + 1, end - on - 1);
+                rest = f.GetRange(0, start);
+                rest.AddRange(f.Skip(end));
+            }
+            else if (k < f.Count && f[k].IsOp(",")) rest = f.GetRange(k + 1, f.Count - k - 1);
             else if (k < f.Count)
             {
                 while (k < f.Count && IsJoinWord(f[k])) k++;
                 int on = FindTop(f, k, f.Count, "ON");
                 rest = f.GetRange(k, on - k);
-                int end = on + 1;
-                for (int depth = 0; end < f.Count; end++)
-                {
-                    if (f[end].IsOp("(")) depth++;
-                    else if (f[end].IsOp(")")) depth--;
-                    else if (depth == 0 && IsJoinWord(f[end])) break;
-                }
+                int end = JoinEnd(f, on + 1);
                 if (on < f.Count) cond = f.GetRange(on + 1, end - on - 1);
                 rest.AddRange(f.Skip(end));
             }
@@ -458,6 +474,19 @@ namespace SqlServerStub
             }
             t.Clear();
             t.AddRange(head);
+        }
+
+        /// <summary>Where a join's ON condition, begun at start, ends: at the next join of its level or the end.</summary>
+        private static int JoinEnd(List<Tok> f, int start)
+        {
+            int end = start;
+            for (int depth = 0; end < f.Count; end++)
+            {
+                if (f[end].IsOp("(")) depth++;
+                else if (f[end].IsOp(")")) depth--;
+                else if (depth == 0 && IsJoinWord(f[end])) break;
+            }
+            return end;
         }
 
         public static int Close(List<Tok> t, int open)

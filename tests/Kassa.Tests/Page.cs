@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -104,9 +105,14 @@ namespace Kassa.Tests
                 if (f.IsHandleCreated && f.Modal)
                     f.BeginInvoke(new Action(() =>
                     {
-                        lock (Texts) Texts.Add((f as privitix.frmMessageBox)?.MessageText ?? f.Text + string.Concat(f.Controls.Cast<Control>().Select(c => " " + c.Text)));
+                        lock (Texts) Texts.Add((f as privitix.frmMessageBox)?.MessageText ?? f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string
+                            ?? f.Text + string.Concat(f.Controls.Cast<Control>().Select(c => " " + c.Text)));
                         if (f is privitix.frmMessageBox box) box.Result = m_answer;
-                        f.Close();
+                        // Mono's MessageBox: its button of the answer (Yes stands for OK and back)
+                        Button button = f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == m_answer.ToString())
+                            ?? f.Controls.OfType<Button>().FirstOrDefault(b => b.Text == (m_answer == DialogResult.Yes ? "OK" : m_answer == DialogResult.OK ? "Yes" : null));
+                        if (button != null) button.PerformClick();
+                        else f.Close();
                     }));
         }
 

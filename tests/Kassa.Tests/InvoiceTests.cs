@@ -1,0 +1,60 @@
+// The invoices of the web page's invoice screen (002): items of a sale, the cancel of an invoice, the change of payment
+// category and the day close over the bills, through WebTouchInterop as the page calls it. Runs under xvfb-run.
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using privitix.classes;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    [Collection("Till")]
+    public class InvoiceTests : IDisposable
+    {
+        private readonly Page m_page;
+
+        // the restaurant's data loaded, Anna logged in and an empty bill without table, as the page starts a sale
+        public InvoiceTests(TillFixture till) => m_page = till.LoadDataAndLogIn();
+
+        public void Dispose()
+        {
+            m_page.Call(w => GlobalVars.Billing.DeleteBill(true));
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Contact=21 OR ID_Table=9");
+        }
+
+        /// <summary>A sale paid in cash, for the customer when given, as the page books it; its invoice number.</summary>
+        private long Sale(int? customer, params (int Id, bool SideDish)[] items)
+        {
+            if (customer != null)
+                m_page.Call(w => w.GetCustomer(customer.Value));
+            foreach (var item in items)
+                m_page.Call(w => w.AddItemToCartById(item.Id, 1, item.SideDish));
+            m_page.Call(w => w.AddPaymentToCart(1, (double)GlobalVars.Billing.Total));
+            using (var d = new Dialogs())
+                Assert.True(m_page.Call(w => w.CreateBill()), string.Join("|", d.Texts));
+            return GlobalVars.Billing.LastSavedInvoiceNr;
+        }
+
+        private static string Scalar(string sql) => GlobalVars.DataBase.ExecuteScalar(sql);
+
+        [Theory]
+        [InlineData(21, "ID_Contact=21")] // K0001's invoice goes back to K0001
+        [InlineData(null, "ID_Table=9")]  // an invoice without table or customer goes to the cancel table "Storno"
+        public void Cancel_books_a_negative_invoice_and_puts_the_items_back(int? customer, string back)
+        {
+            long nr = Sale(customer, (201, false), (403, true), (501, false)); // Wiener Schnitzel 14,90, Cola 3,80 as its side dish, Märzen 4,80
+            using (new Dialogs(DialogResult.Yes))
+                m_page.Call(w => w.CancelInvoice(nr));
+
+            Assert.NotNull(Scalar("SELECT CanceledAt FROM tInvoiceContact WHERE ID_Invoice=" + nr));
+            long cancel = GlobalVars.Billing.LastInvoiceNumber;
+            Assert.NotEqual(nr, cancel);
+            Assert.Equal(-23.50m, Convert.ToDecimal(Scalar("SELECT SUM(Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact WHERE i.ID_Invoice=" + cancel)));
+            var sold = GlobalVars.DataBase.ExecuteGetDataTable("SELECT ID_BuffetMenue, pieces, spprice, SaleNr, IsSideDishFrom FROM tBuffetMenueSold WHERE ID_Invoice=" + cancel + " ORDER BY ID_BuffetMenue")
+                .Rows.Cast<System.Data.DataRow>().ToList();
+            Assert.Equal(new[] { "201 -1 -14.90", "403 -1 -3.80", "501 -1 -4.80" }, sold.Select(r => $"{r[0]} {Convert.ToDecimal(r[1]):0} {Convert.ToDecimal(r[2]):0.00}"));
+            Assert.Equal(sold[0]["SaleNr"].ToString(), sold[1]["IsSideDishFrom"].ToString()); // the side dish of the cancel's own Schnitzel
+            Assert.Equal("3", Scalar("SELECT COUNT(*) FROM tOpenTables WHERE " + back));
+        }
+    }
+}
