@@ -396,14 +396,14 @@ WHERE tBuffetMenueSold.ID_Invoice=@ID_Invoice AND Parent.ID_Invoice=@ID_Invoice;
 
         public string InvoicesInCollected(DateTime StartDate, DateTime EndDate)
         {
-            return @"SELECT tInvoiceContactRequestNrs.RequestNote,tInvoiceContact.ID_Invoice
+            return (@"SELECT tInvoiceContactRequestNrs.RequestNote,tInvoiceContact.ID_Invoice
             FROM [dbo].[tInvoiceContactRequestNrs]
             INNER JOIN dbo.tInvoiceContact
             ON tInvoiceContact.ID_InvoiceContact=tInvoiceContactRequestNrs.ID_InvoiceContact
             WHERE tInvoiceContactRequestNrs.RequestDate>=<StartDate/>
             AND tInvoiceContactRequestNrs.RequestDate<=<EndDate/>
             AND tInvoiceContactRequestNrs.RequestNr LIKE '" + Resources.tCreateInvoiceCollectionCode + @" %'
-AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;"
+AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;")
 .Replace("<StartDate/>", Utils.SQLDate(StartDate))
 .Replace("<EndDate/>", Utils.SQLDate(EndDate));
         }

@@ -375,22 +375,27 @@ namespace DataExchangeStub
         private object InvoiceList(Call Call)
         {
             DataSet data = new DataSet("InvoiceList");
-            DataTable invoices = data.Tables.Add("Invoices");
+            DataTable invoices = data.Tables.Add("tInvoiceContact");
             invoices.Columns.Add("ID_Invoice", typeof(long));
+            invoices.Columns.Add("ID_Person", typeof(int));
             invoices.Columns.Add("InvoiceDate", typeof(DateTime));
             invoices.Columns.Add("ContactCode", typeof(string));
             invoices.Columns.Add("TableDesc", typeof(string));
             invoices.Columns.Add("UserName", typeof(string));
             invoices.Columns.Add("GrossTotal", typeof(decimal));
             invoices.Columns.Add("PaymentCategories", typeof(string));
-            DataTable items = data.Tables.Add("Items");
+            DataTable items = data.Tables.Add("tBuffetMenueSold");
             items.Columns.Add("ID_Invoice", typeof(long));
+            items.Columns.Add("ID_BuffetMenue", typeof(int));
+            items.Columns.Add("ID_Menue", typeof(int));
+            items.Columns.Add("SoldType", typeof(string));
+            items.Columns.Add("TextEntered", typeof(string));
             items.Columns.Add("MenueDesc", typeof(string));
             items.Columns.Add("Tax", typeof(decimal));
             items.Columns.Add("spprice", typeof(decimal));
             items.Columns.Add("Pieces", typeof(decimal));
             items.Columns.Add("Weight", typeof(decimal));
-            DataTable payments = data.Tables.Add("Payments");
+            DataTable payments = data.Tables.Add("tInvoiceContactPayments");
             payments.Columns.Add("ID_Invoice", typeof(long));
             payments.Columns.Add("ID_ContactPaymentCategory", typeof(int));
             payments.Columns.Add("PaymentCategoryDesc", typeof(string));
@@ -431,12 +436,12 @@ namespace DataExchangeStub
                     foreach (DataRow item in document.Tables["tBuffetMenueSold"].Rows)
                     {
                         DataRow menu = menus.Rows.Find(item["ID_BuffetMenue"]);
-                        items.Rows.Add(id, menu?["MenueDesc"], menu?["Tax"], item["spprice"], item["pieces"], item.Table.Columns.Contains("weight") ? item["weight"] : DBNull.Value);
+                        items.Rows.Add(id, item["ID_BuffetMenue"], menu?["ID_Menue"], item["SoldType"], item["TextEntered"], menu?["MenueDesc"], menu?["Tax"], item["spprice"], item["pieces"], item.Table.Columns.Contains("weight") ? item["weight"] : DBNull.Value);
                     }
                 }
                 DataRow customer = customers.Rows.Find(invoice["ID_Person"]);
                 DataRow table = Convert.IsDBNull(invoice["ID_Table"]) ? null : tables.Rows.Find(invoice["ID_Table"]);
-                invoices.Rows.Add(id, date, customer?["ContactCode"], table?["TableDesc"], invoice["cUser"],
+                invoices.Rows.Add(id, invoice["ID_Person"], date, customer?["ContactCode"], table?["TableDesc"], invoice["cUser"],
                     paid.Rows.Cast<DataRow>().Sum(p => Convert.ToDecimal(p["Amount"])), string.Join(", ", names.Where(n => n != null)));
             }
             data.AcceptChanges();

@@ -56,5 +56,35 @@ namespace Kassa.Tests
             Assert.Equal(sold[0]["SaleNr"].ToString(), sold[1]["IsSideDishFrom"].ToString()); // the side dish of the cancel's own Schnitzel
             Assert.Equal("3", Scalar("SELECT COUNT(*) FROM tOpenTables WHERE " + back));
         }
+
+        [Theory]
+        [InlineData(GlobalVars.ButtonActions.PaymentCategory, "Zahlungsartwechsel")]
+        [InlineData(GlobalVars.ButtonActions.SammelRechnung, "Sammelrechnung")]
+        public void Collective_invoice_and_change_of_payment_category_book_the_invoices_off_and_on_again(GlobalVars.ButtonActions action, string code)
+        {
+            long a = Sale(21, (201, false)), b = Sale(21, (501, false)); // K0001, paid in cash: 14,90 and 4,80
+            m_page.Call(w => GlobalVars.WebTransfer.SendInvoicesAsync(0L));
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            m_page.Call(w => w.GetInvoiceList(action, 21, 1, today, today));
+            Assert.StartsWith("renderInvoicePaymentList(", m_page.Last);
+            Assert.Contains("" + a, m_page.Last);
+            Assert.Contains("" + b, m_page.Last);
+
+            using (var d = new Dialogs())
+            {
+                m_page.Call(w => w.CreateInvoiceCollection(action, a + "," + b, 21, 1, 2)); // bar to Bankomat
+                Assert.Contains("Erstellung der " + code + "\n war erfolgreich!", d.Texts);
+            }
+            var booked = GlobalVars.DataBase.ExecuteGetDataTable("SELECT r.RequestNr, r.RequestNote, i.ID_Person, p.ID_ContactPaymentCategory, p.Amount, (SELECT SUM(spprice) FROM tBuffetMenueSold s WHERE s.ID_Invoice=i.ID_Invoice) FROM tInvoiceContactRequestNrs r JOIN tInvoiceContact i ON i.ID_InvoiceContact=r.ID_InvoiceContact JOIN tInvoiceContactPayments p ON p.ID_InvoiceContact=i.ID_InvoiceContact WHERE r.RequestNote='" + a + "," + b + "' ORDER BY i.ID_Invoice, p.Amount");
+            Assert.Equal(new[] { code + " Abbuchung|21|1|-14.90|-19.70", code + " Abbuchung|21|1|-4.80|-19.70", // the items and payments off
+                                 code + " Gegenbuchung|21|2|4.80|19.70", code + " Gegenbuchung|21|2|14.90|19.70" },     // on again, paid by Bankomat
+                booked.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}|{r[2]}|{r[3]}|{Convert.ToDecimal(r[4]):0.00}|{Convert.ToDecimal(r[5]):0.00}"));
+            if (action == GlobalVars.ButtonActions.SammelRechnung) // a collected invoice is not offered again
+            {
+                m_page.Call(w => w.GetInvoiceList(action, 21, 1, today, today));
+                Assert.StartsWith("renderInvoicePaymentList(", m_page.Last);
+                Assert.DoesNotContain("" + a, m_page.Last);
+            }
+        }
     }
 }
