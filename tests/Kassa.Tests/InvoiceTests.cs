@@ -20,6 +20,7 @@ namespace Kassa.Tests
         {
             m_page.Call(w => GlobalVars.Billing.DeleteBill(true));
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Contact=21 OR ID_Table=9");
+            GlobalVars.CurrentUser = null;
         }
 
         /// <summary>A sale paid in cash, for the customer when given, as the page books it; its invoice number.</summary>
@@ -36,6 +37,17 @@ namespace Kassa.Tests
         }
 
         private static string Scalar(string sql) => GlobalVars.DataBase.ExecuteScalar(sql);
+
+        [Fact]
+        public void Items_of_a_sale_go_to_the_page_with_their_pieces_price_and_tax()
+        {
+            m_page.Call(w => w.AddItemToCartById(201, 2, false)); // Wiener Schnitzel 14,90 at 10 %
+            long nr = Sale(null, (501, false));                   // Märzen 4,80 at 20 %
+            m_page.Call(w => w.GetInvoiceItems(nr));
+            Assert.StartsWith("setInvoiceItems(", m_page.Last);
+            var items = Newtonsoft.Json.Linq.JArray.Parse(m_page.Last.Substring("setInvoiceItems(".Length, m_page.Last.IndexOf(");renderInvoicePrintItems();") - "setInvoiceItems(".Length));
+            Assert.Equal(new[] { "2 29.80 10", "1 4.80 20" }, items.OrderBy(i => (decimal)i["tax"]).Select(i => $"{(decimal)i["pieces"]:0} {(decimal)i["grossTotal"]:0.00} {(decimal)i["tax"]:0}"));
+        }
 
         [Theory]
         [InlineData(21, "ID_Contact=21")] // K0001's invoice goes back to K0001
@@ -75,16 +87,30 @@ namespace Kassa.Tests
                 m_page.Call(w => w.CreateInvoiceCollection(action, a + "," + b, 21, 1, 2)); // bar to Bankomat
                 Assert.Contains("Erstellung der " + code + "\n war erfolgreich!", d.Texts);
             }
-            var booked = GlobalVars.DataBase.ExecuteGetDataTable("SELECT r.RequestNr, r.RequestNote, i.ID_Person, p.ID_ContactPaymentCategory, p.Amount, (SELECT SUM(spprice) FROM tBuffetMenueSold s WHERE s.ID_Invoice=i.ID_Invoice) FROM tInvoiceContactRequestNrs r JOIN tInvoiceContact i ON i.ID_InvoiceContact=r.ID_InvoiceContact JOIN tInvoiceContactPayments p ON p.ID_InvoiceContact=i.ID_InvoiceContact WHERE r.RequestNote='" + a + "," + b + "' ORDER BY i.ID_Invoice, p.Amount");
+            var booked = GlobalVars.DataBase.ExecuteGetDataTable("SELECT r.RequestNr, i.ID_Person, p.ID_ContactPaymentCategory, p.Amount, (SELECT SUM(spprice) FROM tBuffetMenueSold s WHERE s.ID_Invoice=i.ID_Invoice) FROM tInvoiceContactRequestNrs r JOIN tInvoiceContact i ON i.ID_InvoiceContact=r.ID_InvoiceContact JOIN tInvoiceContactPayments p ON p.ID_InvoiceContact=i.ID_InvoiceContact WHERE r.RequestNote='" + a + "," + b + "' ORDER BY i.ID_Invoice, p.Amount");
             Assert.Equal(new[] { code + " Abbuchung|21|1|-14.90|-19.70", code + " Abbuchung|21|1|-4.80|-19.70", // the items and payments off
                                  code + " Gegenbuchung|21|2|4.80|19.70", code + " Gegenbuchung|21|2|14.90|19.70" },     // on again, paid by Bankomat
-                booked.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}|{r[2]}|{r[3]}|{Convert.ToDecimal(r[4]):0.00}|{Convert.ToDecimal(r[5]):0.00}"));
+                booked.Rows.Cast<System.Data.DataRow>().Select(r => $"{r[0]}|{r[1]}|{r[2]}|{Convert.ToDecimal(r[3]):0.00}|{Convert.ToDecimal(r[4]):0.00}"));
             if (action == GlobalVars.ButtonActions.SammelRechnung) // a collected invoice is not offered again
             {
                 m_page.Call(w => w.GetInvoiceList(action, 21, 1, today, today));
                 Assert.StartsWith("renderInvoicePaymentList(", m_page.Last);
                 Assert.DoesNotContain("" + a, m_page.Last);
             }
+        }
+
+        [Fact]
+        public void Day_close_takes_a_bill_made_in_its_own_second()
+        {
+            Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // may close the day
+            using (new Dialogs())
+                m_page.Call(w => w.DayCloseAsync(DateTime.Now)); // the bills before closed, so only this one counts
+            long nr = Sale(null, (501, false));
+            var billed = (DateTime)GlobalVars.DataBase.ExecuteGetDataTable("SELECT InvoiceDate FROM tInvoiceContact WHERE ID_Invoice=" + nr).Rows[0][0];
+            DateTime close = billed.AddTicks(-(billed.Ticks % TimeSpan.TicksPerSecond)).AddMilliseconds(999); // later in the same second
+            using (new Dialogs())
+                m_page.Call(w => w.DayCloseAsync(close));
+            Assert.NotNull(Scalar("SELECT ID_DayClose FROM tDayCloseInvoices WHERE ID_Invoice=" + nr));
         }
     }
 }

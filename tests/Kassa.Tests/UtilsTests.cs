@@ -22,7 +22,7 @@ namespace Kassa.Tests
             try
             {
                 Assert.Equal("12.5", 12.5m.SQLNumber());
-                Assert.Equal("'2024-03-01T14:05:09'", new DateTime(2024, 3, 1, 14, 5, 9).SQLDate());
+                Assert.Equal("'2024-03-01T14:05:09.250'", new DateTime(2024, 3, 1, 14, 5, 9, 250).SQLDate());
             }
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
         }

@@ -75,11 +75,11 @@ namespace privitix.classes
 
         /// <summary>
         /// Datum als SQL-Zeichenkette im ISO-Format, unabhängig von der Spracheinstellung des
-        /// Servers, z.B. '2024-03-01T14:05:00'
+        /// Servers, mit Millisekunden, z.B. '2024-03-01T14:05:00.250'
         /// </summary>
         public static string SQLDate(this DateTime Value)
         {
-            return "'" + Value.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture) + "'";
+            return "'" + Value.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture) + "'";
         }
 
         /// <summary>
