@@ -1,6 +1,8 @@
 // Stands in for the central web service (dataexchange, SOAP 1.1 as ASMX serves it) on 127.0.0.1:
 // GET answers 200 (the till's reachability check), POST answers the operation named in the body.
-// Arguments: the address to listen on, the data file, the folder that keeps what the till sends.
+// The same central side's REST API (Api.cs) listens at the restaurant's setting ApiUrl.
+// Arguments: the address to listen on, the data file, the folder that keeps what the till sends, then
+// NAME=VALUE for each setting of the restaurant that differs from the data file (e.g. ApiUrl=...).
 using System;
 using System.IO;
 using System.Linq;
@@ -18,13 +20,39 @@ namespace DataExchangeStub
             string dataFile = args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "restaurant.txt");
             string folder = args.Length > 2 ? args[2] : Path.Combine(AppContext.BaseDirectory, "received");
 
-            Service service = new Service(Restaurant.Load(dataFile), folder);
+            Restaurant data = Restaurant.Load(dataFile);
+            foreach (string setting in args.Skip(3).Where(a => a.Contains('=')))
+            {
+                string name = setting.Substring(0, setting.IndexOf('=')), value = setting.Substring(name.Length + 1);
+                Restaurant.Table settings = data.Find("Settings");
+                settings.Rows.RemoveAll(r => r[0] == name);
+                settings.Rows.Add(new[] { name, value });
+            }
+            Service service = new Service(data, folder);
+            string apiUrl = Api.Setting(data, "ApiUrl");
+            if (!string.IsNullOrEmpty(apiUrl))
+            {
+                Api api = new Api(data, service, folder);
+                HttpListener apiListener = new HttpListener();
+                apiListener.Prefixes.Add(new Uri(apiUrl).GetLeftPart(UriPartial.Authority) + "/");
+                apiListener.Start();
+                Task.Run(() =>
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = apiListener.GetContext();
+                        Task.Run(() => api.Handle(context));
+                    }
+                });
+            }
             HttpListener listener = new HttpListener();
             // The listener takes the path of the service, so every address below it answers.
             Uri uri = new Uri(url);
             listener.Prefixes.Add(uri.GetLeftPart(UriPartial.Authority) + "/");
             listener.Start();
             Console.WriteLine("dataexchange stand-in on " + url + " (data " + dataFile + ", received calls in " + folder + ")");
+            if (!string.IsNullOrEmpty(apiUrl))
+                Console.WriteLine("api stand-in on " + apiUrl);
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();

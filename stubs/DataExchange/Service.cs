@@ -449,6 +449,29 @@ namespace DataExchangeStub
         }
         #endregion
 
+        #region Rechnungen für die REST-API
+        /// <summary>The headers (tInvoiceContact) of the invoices that the tills sent.</summary>
+        private IEnumerable<DataRow> InvoiceHeaders()
+        {
+            return m_invoices.Select(d => d.Tables["tInvoiceContact"]).Where(t => t != null && t.Rows.Count > 0).Select(t => t.Rows[0]);
+        }
+
+        /// <summary>Whether a till sent the invoice with this number and unique id (InvoiceUID).</summary>
+        public bool HasInvoice(long InvoiceId, string Guid)
+        {
+            lock (this)
+                return InvoiceHeaders().Any(h => Convert.ToInt64(h["ID_Invoice"]) == InvoiceId && h.Table.Columns.Contains("InvoiceUID")
+                    && string.Equals(h["InvoiceUID"].ToString(), Guid, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>How many invoices of the customer (ID_Person) the tills sent.</summary>
+        public int InvoiceCount(int CustomerId)
+        {
+            lock (this)
+                return InvoiceHeaders().Count(h => !Convert.IsDBNull(h["ID_Person"]) && Convert.ToInt32(h["ID_Person"]) == CustomerId);
+        }
+        #endregion
+
         #region Gutscheine
         private object CreateVoucher(Call Call)
         {

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using privitix.classes;
 using privitix.classes.interop;
+using vallania.api;
 using Xunit;
 
 namespace Kassa.Tests
@@ -77,7 +78,11 @@ namespace Kassa.Tests
             Clear(3);
             m_page.Call(w => w.AreaClicked(1));
             Assert.StartsWith("setAreaTableInfos(1,", m_page.Last);
-            m_page.Call(w => w.TableChairClicked(3)); // an empty table opens into the cart
+            m_page.Call(w => w.TableChairClicked(3)); // a table not opened yet: the page opens its table order first
+            Assert.Equal("openTableOrder(3);", m_page.Last);
+            m_page.Call(w => w.OpenTableOrder(3)); // through the till's REST API (stubs/DataExchange/Api.cs)
+            Assert.NotNull(m_page.Call(w => TableOrder.GetTableIdentifier(3)));
+            m_page.Call(w => w.TableChairClicked(3)); // now the empty table opens into the cart
             Assert.Contains("changeScreen(0);", m_page.Js);
             m_page.Call(w => w.AddItemToCartById(201, 2, false));
             m_page.Call(w => w.AddItemToCartById(501, 1, false));
@@ -97,6 +102,10 @@ namespace Kassa.Tests
             m_page.Call(w => w.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal));
             Assert.True(m_page.Call(w => w.CreateBill()));
             Assert.Null(GlobalVars.DataBase.ExecuteScalar("SELECT ID_OpenTable FROM tOpenTables WHERE ID_Table=3"));
+            // the emptied table's order is closed at the REST API (sent without waiting for it)
+            for (int i = 0; i < 50 && m_page.Call(w => TableOrder.GetTableIdentifier(3)) != null; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Null(m_page.Call(w => TableOrder.GetTableIdentifier(3)));
         }
 
         [Fact]

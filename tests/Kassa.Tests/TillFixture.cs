@@ -24,12 +24,10 @@ namespace Kassa.Tests
 
         public TillFixture()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            string url = "http://127.0.0.1:" + port + "/dataexchange/dataexchange.asmx", line;
-            m_web = SqlServerFixture.StartStandIn("DataExchange", url + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "received") + "\"", out line);
+            string url = "http://127.0.0.1:" + FreePort() + "/dataexchange/dataexchange.asmx", line;
+            // the REST API at ApiUrl: one more listener of the same stand-in, on a free port too
+            m_web = SqlServerFixture.StartStandIn("DataExchange", url + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "received") + "\""
+                + " ApiUrl=http://127.0.0.1:" + FreePort(), out line);
             if (line == null)
             {
                 Dispose();
@@ -49,6 +47,15 @@ namespace Kassa.Tests
                 c.Open();
                 new SqlCommand("CREATE DATABASE WBVKASSA", c).ExecuteNonQuery();
             }
+        }
+
+        private static int FreePort()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            return port;
         }
 
         /// <summary>The first start up to the activation check, once: Program.Main's local database from the central
