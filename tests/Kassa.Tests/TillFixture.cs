@@ -19,15 +19,19 @@ namespace Kassa.Tests
     {
         private readonly SqlServerFixture m_sql = new SqlServerFixture();
         private readonly Process m_web;
+        private readonly Process m_hotel;
         private DatabaseSetup m_setup;
         private Page m_page;
 
         public TillFixture()
         {
             string url = "http://127.0.0.1:" + FreePort() + "/dataexchange/dataexchange.asmx", line;
+            // the hotel system (stubs/Cloudbed), its address handed to the till as the restaurant's setting
+            string hotelUrl = "http://127.0.0.1:" + FreePort() + "/api/v1.1/";
+            m_hotel = SqlServerFixture.StartStandIn("Cloudbed", hotelUrl + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "Cloudbed", "hotel.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "hotel") + "\"", out line);
             // the REST API at ApiUrl: one more listener of the same stand-in, on a free port too
             m_web = SqlServerFixture.StartStandIn("DataExchange", url + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "received") + "\""
-                + " ApiUrl=http://127.0.0.1:" + FreePort(), out line);
+                + " ApiUrl=http://127.0.0.1:" + FreePort() + " CTRL:CloudBedApiUrl=" + hotelUrl, out line);
             if (line == null)
             {
                 Dispose();
@@ -120,6 +124,8 @@ namespace Kassa.Tests
             m_page?.Dispose();
             try { if (!m_web.HasExited) m_web.Kill(); m_web.WaitForExit(5000); } catch (InvalidOperationException) { }
             m_web.Dispose();
+            try { if (!m_hotel.HasExited) m_hotel.Kill(); m_hotel.WaitForExit(5000); } catch (InvalidOperationException) { }
+            m_hotel.Dispose();
             m_sql.Dispose();
         }
     }

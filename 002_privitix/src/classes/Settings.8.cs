@@ -1524,6 +1524,22 @@ namespace privitix.classes
             }
         }
         /// <summary>
+        /// The hotel system's API address; without a setting its public address.
+        /// </summary>
+        public string CloudBedApiUrl
+        {
+            get
+            {
+                if (m_cloudBedApiUrl == null)
+                {
+                    m_cloudBedApiUrl = GetSettingFromDatabase("CTRL:CloudBedApiUrl");
+                    if (string.IsNullOrEmpty(m_cloudBedApiUrl))
+                        m_cloudBedApiUrl = vallania.classes.cloudbed.CloudbedApi.CLOUDBED_API_URL;
+                }
+                return m_cloudBedApiUrl;
+            }
+        }
+        /// <summary>
         /// An empty value gives 0.
         /// </summary>
         public int CloudBedPaymentId

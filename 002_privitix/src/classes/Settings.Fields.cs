@@ -581,6 +581,7 @@ namespace privitix.classes
         private string m_gSACustomerNumber;
         private bool? m_cloudBedApi;
         private string m_cloudBedApiKey;
+        private string m_cloudBedApiUrl;
         private int? m_cloudBedPaymentId;
         private string m_cloudBedPaymentDesc;
 

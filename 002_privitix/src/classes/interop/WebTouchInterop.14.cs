@@ -125,6 +125,8 @@ namespace privitix.classes.interop
         /// <summary>
         /// Bucht eine Zahlung in den Warenkorb. Billing meldet die Änderung
         /// (PaymentChangedOccurred), darauf zeichnet die Seite Zahlungen und Zahlungsarten neu.
+        /// Die Hotelzahlung (CloudBedPaymentId) zeigt zuerst die Reservierungen; RoomReservationClicked
+        /// bucht den Warenkorb auf das Zimmer und trägt dann erst diese Zahlung ein.
         /// </summary>
         public void AddPaymentToCart(int PaymentCategoryId, double Amount)
         {
@@ -132,6 +134,11 @@ namespace privitix.classes.interop
             try
             {
                 GlobalVars.Action();
+                if (GlobalVars.Setting.CloudBedApi && PaymentCategoryId == GlobalVars.Setting.CloudBedPaymentId && string.IsNullOrEmpty(GlobalVars.Billing.TransactionId))
+                {
+                    OpenCloudBedReservations();
+                    return;
+                }
                 GlobalVars.Billing.AddPayment(PaymentCategoryId, (decimal)Amount, true, null, null);
                 GlobalVars.Locking.ResetLockTimer();
             }

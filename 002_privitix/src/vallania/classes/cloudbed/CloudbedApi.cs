@@ -54,7 +54,7 @@ namespace vallania.classes.cloudbed
       public async Task<Boolean> CheckAuthorization()
       {
          // Succeeds only on a 2xx status; the body is not read.
-         Uri uri = new Uri( CLOUDBED_API_URL + "userinfo");
+         Uri uri = new Uri( GlobalVars.Setting.CloudBedApiUrl + "userinfo");
          HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
          return response.IsSuccessStatusCode;
@@ -74,7 +74,7 @@ namespace vallania.classes.cloudbed
       {
          // Only checked-in reservations, without guest details; the guestList is still read when
          // posting and when building a RoomReservation.
-         Uri uri = new Uri( CLOUDBED_API_URL + "getReservations?status=checked_in&includeGuestsDetails=false");
+         Uri uri = new Uri( GlobalVars.Setting.CloudBedApiUrl + "getReservations?status=checked_in&includeGuestsDetails=false");
          HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
          var str = await response.Content.ReadAsStringAsync();
@@ -100,7 +100,7 @@ namespace vallania.classes.cloudbed
             GetCloudbedBilled();
 
          // Date is written as yyyy-MM-dd.
-         Uri uri = new Uri( CLOUDBED_API_URL + "getReservations?status=checked_out&includeGuestsDetails=false&checkOutFrom="
+         Uri uri = new Uri( GlobalVars.Setting.CloudBedApiUrl + "getReservations?status=checked_out&includeGuestsDetails=false&checkOutFrom="
                         + DateTime.Today.AddDays(-CLOUDBED_MAX_CHECKOUT_DAYS).ToString("yyyy-MM-dd"));
          HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
@@ -119,7 +119,7 @@ namespace vallania.classes.cloudbed
 
       public async Task<List<CloudbedTransaction>> GetTransactions( String ReservationId)
       {
-         Uri uri = new Uri(CLOUDBED_API_URL + "getTransactions?reservationID="+ReservationId);
+         Uri uri = new Uri(GlobalVars.Setting.CloudBedApiUrl + "getTransactions?reservationID="+ReservationId);
          HttpClient httpClient = new HttpClient { DefaultRequestHeaders = { { "x-api-key", GlobalVars.Setting.CloudBedApiKey } } };
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
          var str = await response.Content.ReadAsStringAsync();
@@ -136,7 +136,7 @@ namespace vallania.classes.cloudbed
 
       public async Task GetCloudbedCheckoutReservations()
       {
-         Uri uri = new Uri( CLOUDBED_API_URL + "getReservations?status=checked_out&includeGuestsDetails=false");
+         Uri uri = new Uri( GlobalVars.Setting.CloudBedApiUrl + "getReservations?status=checked_out&includeGuestsDetails=false");
          HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
          var str = await response.Content.ReadAsStringAsync();
@@ -154,7 +154,7 @@ namespace vallania.classes.cloudbed
 
       public async Task GetCloudbedItems()
       {
-         Uri uri = new Uri( CLOUDBED_API_URL + "getItems");
+         Uri uri = new Uri( GlobalVars.Setting.CloudBedApiUrl + "getItems");
          HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
          HttpResponseMessage response = await httpClient.GetAsync(uri.ToString());
          var str = await response.Content.ReadAsStringAsync();
@@ -211,7 +211,7 @@ namespace vallania.classes.cloudbed
                   referenceID = GlobalVars.Billing.NextInvoiceNumber.ToString()
                };
 
-               Uri uri = new Uri(CLOUDBED_API_URL + "postCustomItem");
+               Uri uri = new Uri(GlobalVars.Setting.CloudBedApiUrl + "postCustomItem");
                HttpClient httpClient = new HttpClient {DefaultRequestHeaders = {{"x-api-key", GlobalVars.Setting.CloudBedApiKey}}};
                HttpResponseMessage response = await httpClient.PostAsync( uri.ToString(), PostCbItem.ToFormUrlEncodedContent());
                var str = await response.Content.ReadAsStringAsync();
