@@ -83,7 +83,11 @@ namespace Kassa.Tests
             }
         }
 
-        /// <summary>The restaurant's data transferred and loaded (InitApplicationAsync's LoadWebDataAsync, LoadDataAsync),
+        /// <summary>What the till sent to the central service: the dataexchange stand-in's folder of received calls.</summary>
+        public string Received => Path.Combine(m_sql.DataDir, "received");
+
+        /// <summary>The restaurant's data transferred and loaded (InitApplicationAsync's LoadWebDataAsync, LoadWebStockDataAsync,
+        /// LoadDataAsync),
         /// its users as the till's next start reads them (GlobalVars read them once, before the first transfer), and the
         /// page opened on it, once (frmWebTouch's one page for the whole run).</summary>
         public Page LoadData()
@@ -96,6 +100,8 @@ namespace Kassa.Tests
                     System.Threading.Tasks.Task.Run(async () =>
                     {
                         await GlobalVars.WebTransfer.GetDataAsync(true);
+                        await GlobalVars.WebTransfer.GetStockDataAsync(true); // LoadWebStockDataAsync
+                        await GlobalVars.WebTransfer.GetSaleDataAsync(true);
                         await GlobalVars.DataBase.LoadDataSetAsync();
                     }).Wait();
                     if (GlobalVars.UserDataList.UserDataList.Count == 0)

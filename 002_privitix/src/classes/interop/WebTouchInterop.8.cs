@@ -538,11 +538,11 @@ namespace privitix.classes.interop
                                                                             p.CorrectionAmount != 0).ToList<StockItem>();
             if (CorrectionStock.Count > 0)
             {
-                // This is a small state step. NotStarted builds the correction booking and moves
-                // to Gegenbuchen. A second pass in Gegenbuchen moves to Succeed. Having no
-                // corrections at all also means Succeed. In any other state with corrections, the
-                // status is left as it is.
-                if (GlobalVars.CurrentDayCloseStatus == GlobalVars.DayCloseStatus.NotStarted)
+                // This is a small state step. Started (the day close's checked stock list) builds
+                // the correction booking and moves to Gegenbuchen. A second pass in Gegenbuchen
+                // moves to Succeed. Having no corrections at all also means Succeed. In any other
+                // state with corrections, the status is left as it is.
+                if (GlobalVars.CurrentDayCloseStatus == GlobalVars.DayCloseStatus.Started)
                 {
                     // These calls run in this order on the new correction object. Each one runs
                     // after the previous one on the same instance.
