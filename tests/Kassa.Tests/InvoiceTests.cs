@@ -99,17 +99,38 @@ namespace Kassa.Tests
             }
         }
 
+        /// <summary>A day close as the page makes it: DayCloseAsync, then, the restaurant counting its stock at the day close
+        /// (openStock(true)), the stock list confirmed as it is (SubmitStockCheck runs the close on, up to openDayClose).
+        /// Whether the close came to the stock screen (it didn't when it found no bills).</summary>
+        private bool DayClose(DateTime date)
+        {
+            lock (m_page.Js) m_page.Js.Clear();
+            using (new Dialogs())
+            {
+                m_page.Call(w => w.DayCloseAsync(date));
+                lock (m_page.Js)
+                    if (!m_page.Js.Contains("openStock(true);"))
+                        return false;
+                m_page.Call(w => w.GetStock(true));
+                m_page.Call(w => w.SubmitStockCheck());
+                for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(200))
+                    lock (m_page.Js)
+                        if (m_page.Js.Contains("openDayClose();"))
+                            return true;
+            }
+            throw new TimeoutException("the day close did not end");
+        }
+
         [Fact]
         public void Day_close_takes_a_bill_made_in_its_own_second()
         {
             Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // may close the day
-            using (new Dialogs())
-                m_page.Call(w => w.DayCloseAsync(DateTime.Now)); // the bills before closed, so only this one counts
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables"); // tables other tests left open (the day close refuses them)
+            DayClose(DateTime.Now); // the bills before closed, so only this one counts
             long nr = Sale(null, (501, false));
             var billed = (DateTime)GlobalVars.DataBase.ExecuteGetDataTable("SELECT InvoiceDate FROM tInvoiceContact WHERE ID_Invoice=" + nr).Rows[0][0];
             DateTime close = billed.AddTicks(-(billed.Ticks % TimeSpan.TicksPerSecond)).AddMilliseconds(999); // later in the same second
-            using (new Dialogs())
-                m_page.Call(w => w.DayCloseAsync(close));
+            Assert.True(DayClose(close)); // it found the bill
             Assert.NotNull(Scalar("SELECT ID_DayClose FROM tDayCloseInvoices WHERE ID_Invoice=" + nr));
         }
     }

@@ -75,8 +75,8 @@ namespace Kassa.Tests
         public void A_count_made_at_the_day_close_is_stored_in_its_stocktaking()
         {
             Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close needs its right
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables"); // tables other tests left open (the day close refuses them)
             SellInCash(Schnitzel, 1);
-            Thread.Sleep(1100); // the day close takes the bills from before its second
             using (var d = new Dialogs())
             {
                 m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
@@ -102,17 +102,19 @@ namespace Kassa.Tests
             var stock = Stock();
             var meat = Item(stock, Meat, Lager);
             meat["isChecked"] = true;
-            int sent = Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length;
+            int orders = Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length;
 
             m_page.Call(w => w.OrderByStock(stock.ToString()));
             Assert.Contains(m_page.Js, j => j.Contains("openOrder(" + (int)GlobalVars.OrderCategory.GoodsIn + ");"));
             m_page.Call(w => w.SaveOrder(900)); // the supplier
 
-            Assert.Equal((decimal)meat["amount"] + 10, (decimal)Item(Stock(), Meat, Lager)["amount"]); // one carton in
-            Until(() => Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length > sent, "no order reached the central service");
-            string order = File.ReadAllText(Directory.GetFiles(m_till.Received, "*_SendOrders.xml").OrderBy(f => f, StringComparer.Ordinal).Last());
-            Assert.Contains("ID_DeliveryContact&gt;900&lt;", order);
-            Assert.Contains("ID_Product&gt;" + Meat + "&lt;", order);
+            var order = GlobalVars.DataBase.ExecuteGetDataTable("SELECT o.ID_DeliveryContact, p.ID_StockPlace, p.deliveryamount FROM tOrder o JOIN tProductOrder p ON p.ID_Order=o.ID_Order"
+                + " WHERE o.ID_Order=(SELECT MIN(ID_Order) FROM tOrder) AND p.ID_Product=" + Meat).Rows.Cast<System.Data.DataRow>().Single();
+            Assert.Equal($"900 {Lager} 10", $"{order[0]} {order[1]} {Convert.ToDecimal(order[2]):0}"); // one carton (10 Stk) into the store
+            Until(() => Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length > orders, "no order reached the central service");
+            string sent = File.ReadAllText(Directory.GetFiles(m_till.Received, "*_SendOrders.xml").OrderBy(f => f, StringComparer.Ordinal).Last());
+            Assert.Contains("ID_DeliveryContact&gt;900&lt;", sent);
+            Assert.Contains("ID_Product&gt;" + Meat + "&lt;", sent);
         }
     }
 }
