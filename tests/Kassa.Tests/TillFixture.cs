@@ -25,6 +25,15 @@ namespace Kassa.Tests
 
         public TillFixture()
         {
+            // the printers: a cupsd of this run with the queues of restaurant.txt (stubs/Cups), before Mono's printing
+            // first asks CUPS for them
+            string cups = Cups("start", "\"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\"");
+            if (!cups.StartsWith("CUPS_SERVER="))
+            {
+                m_sql.Dispose();
+                throw new InvalidOperationException("cupsd did not start: " + cups);
+            }
+            Environment.SetEnvironmentVariable("CUPS_SERVER", cups.Trim().Substring("CUPS_SERVER=".Length));
             string url = "http://127.0.0.1:" + FreePort() + "/dataexchange/dataexchange.asmx", line;
             // the hotel system (stubs/Cloudbed), its address handed to the till as the restaurant's setting
             string hotelUrl = "http://127.0.0.1:" + FreePort() + "/api/v1.1/";
@@ -60,6 +69,24 @@ namespace Kassa.Tests
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             return port;
+        }
+
+        /// <summary>The folder of the printers' PDF files, one folder a queue (prints/KÜCHE/...).</summary>
+        public string PrintsDir => Path.Combine(m_sql.DataDir, "prints");
+
+        private string Cups(string command, string arguments = "")
+        {
+            var info = new ProcessStartInfo("bash", "\"" + Path.Combine(SqlServerFixture.Root, "stubs", "Cups", "cups-queues") + "\" " + command + " \"" + m_sql.DataDir + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using (var process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
 
         /// <summary>The first start up to the activation check, once: Program.Main's local database from the central
@@ -132,6 +159,7 @@ namespace Kassa.Tests
             m_web.Dispose();
             try { if (!m_hotel.HasExited) m_hotel.Kill(); m_hotel.WaitForExit(5000); } catch (InvalidOperationException) { }
             m_hotel.Dispose();
+            Cups("stop");
             m_sql.Dispose();
         }
     }
