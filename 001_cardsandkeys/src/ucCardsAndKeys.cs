@@ -194,8 +194,8 @@ namespace cardsandkeys
         public ushort PepperTerminalType { get; set; }
 
         /// <summary>
-        /// Prüft bei increase und decrease von Guthabenkarten, dass das neue Guthaben (Cent) zwischen minAmount und
-        /// maxAmount liegt.
+        /// Prüft bei increase und decrease von Guthabenkarten, dass das neue Guthaben zwischen minAmount und
+        /// maxAmount (Euro, wie die Einstellungen MinCardAmount und MaxCardAmount) liegt.
         /// </summary>
         public bool CheckAmount { get; set; } = true;
         public int maxAmount { get; set; } = 10000;
@@ -330,18 +330,18 @@ namespace cardsandkeys
                     m_gatWriter.InitializeReader();
                     break;
                 case CardType.kt2:
-                    m_kt2 = new KT2 { ComPort = ComPort, MaxAmount = maxAmount, MinAmount = minAmount };
+                    m_kt2 = new KT2 { ComPort = ComPort, MaxAmount = maxAmount * 100, MinAmount = minAmount * 100 };
                     break;
                 case CardType.nfc:
-                    m_nfc = new nfc { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount, MaxError = MaxErrorCount, LogPath = m_logPath };
+                    m_nfc = new nfc { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount * 100, MaxError = MaxErrorCount, LogPath = m_logPath };
                     m_nfc.InitializeReader();
                     break;
                 case CardType.evislegic:
-                    m_evisLegic = new EvisLegic { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount, MaxError = MaxErrorCount, ReadSerial = ReadSerial, ReverseSerial = ReverseSerial, LogPath = m_logPath };
+                    m_evisLegic = new EvisLegic { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount * 100, MaxError = MaxErrorCount, ReadSerial = ReadSerial, ReverseSerial = ReverseSerial, LogPath = m_logPath };
                     m_evisLegic.InitializeReader();
                     break;
                 case CardType.evislegic5:
-                    m_evisLegic5 = new EvisLegic5 { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount, MaxError = MaxErrorCount, ReadSerial = ReadSerial, ReverseSerial = ReverseSerial, LogPath = m_logPath };
+                    m_evisLegic5 = new EvisLegic5 { ComPort = ComPort, Setting = Setting, WaitMS = WaitMS, TimeOut = TimeOut, MaxAmount = maxAmount * 100, MaxError = MaxErrorCount, ReadSerial = ReadSerial, ReverseSerial = ReverseSerial, LogPath = m_logPath };
                     m_evisLegic5.InitializeReader();
                     break;
                 case CardType.microsensyslegic:
@@ -407,6 +407,7 @@ namespace cardsandkeys
                     m_testTerminal.Init();
                     break;
                 case CardType.bluecode:
+                case CardType.Paybox:
                     m_blueCode = new BlueCode { User = Header, Password = PassWord, Branch = PepperShop, Terminal = PepperCashRegisterNumber };
                     if (m_logPath.Length > 0)
                         m_blueCode.LogPath = m_logPath;
@@ -621,6 +622,7 @@ namespace cardsandkeys
                 case CardType.demo:
                     return Pay(() => m_testTerminal.SendPayment(value, InvoiceNr), value);
                 case CardType.bluecode:
+                case CardType.Paybox:
                     m_blueCode.Barcode = BarCode;
                     return Pay(() => Task.Run(() => m_blueCode.SendPaymentAsync(value, InvoiceNr)).GetAwaiter().GetResult(), value);
                 case CardType.coinwaypay:
@@ -689,6 +691,7 @@ namespace cardsandkeys
                     int.TryParse(reference, out receipt);
                     return Pay(() => Task.Run(() => m_cardComplete.SendCreditAsync(value, InvoiceNr, OriginalTrxDate, receipt)).GetAwaiter().GetResult(), value);
                 case CardType.bluecode:
+                case CardType.Paybox:
                     m_blueCode.Barcode = BarCode;
                     return Pay(() => Task.Run(() => m_blueCode.SendRefundAsync(value, InvoiceNr)).GetAwaiter().GetResult(), value);
                 default:
@@ -795,6 +798,7 @@ namespace cardsandkeys
                     m_nfc.CancelPayment();
                     break;
                 case CardType.bluecode:
+                case CardType.Paybox:
                     m_blueCode.CancelPayment();
                     break;
                 default:
@@ -902,16 +906,17 @@ namespace cardsandkeys
         }
 
         /// <summary>
-        /// Mit CheckAmount muss das Guthaben nach der Buchung zwischen minAmount und maxAmount (Cent) liegen.
+        /// Mit CheckAmount darf das Guthaben (Cent) nach der Buchung minAmount nicht unter- und nach einer Aufbuchung
+        /// maxAmount nicht überschreiten (beide in Euro).
         /// </summary>
         private void CheckNewBalance(int change)
         {
             if (!CheckAmount || !HoldsBalance)
                 return;
             decimal balance = m_amount * 100 + change;
-            if (balance > maxAmount)
-                throw new InvalidOperationException("Betrag zu hoch: das Guthaben darf " + (maxAmount / 100m).ToString("#,##0.00") + " nicht übersteigen");
-            if (balance < minAmount)
+            if (change > 0 && balance > maxAmount * 100)
+                throw new InvalidOperationException("Betrag zu hoch: das Guthaben darf " + maxAmount.ToString("#,##0.00") + " nicht übersteigen");
+            if (balance < minAmount * 100)
                 throw new InvalidOperationException("Guthaben nicht ausreichend");
         }
 

@@ -530,8 +530,10 @@ namespace Kassa.Tests
             }
         }
 
-        [Fact]
-        public void BlueCode_PaysRefundsAndPassesDeclineOnAtProvider()
+        [Theory]
+        [InlineData("bluecode")]
+        [InlineData("paybox")] // Paybox pays through Blue Code (the till asks for the customer's BlueCode)
+        public void BlueCode_PaysRefundsAndPassesDeclineOnAtProvider(string type)
         {
             using (var provider = new CardsAndKeysHttp((path, body) =>
                 path.EndsWith("/payment") && body.Contains("\"barcode\": \"98765\"")
@@ -539,7 +541,7 @@ namespace Kassa.Tests
                     : path.EndsWith("/payment")
                         ? Tuple.Create(200, "{\"result\":\"OK\",\"payment\":{\"state\":\"DECLINED\",\"code\":\"INSUFFICIENT_FUNDS\"}}")
                         : Tuple.Create(200, "{\"result\":\"OK\"}")))
-            using (var uc = Control("bluecode"))
+            using (var uc = Control(type))
             {
                 uc.TerminalIP = provider.Url + "v4/";
                 uc.Header = "kasse";
@@ -756,7 +758,7 @@ namespace Kassa.Tests
         }
 
         [Theory]
-        [InlineData(true, 2001, "Betrag zu hoch")]                // balance 2000 + 2001 > maxAmount 4000
+        [InlineData(true, 2001, "Betrag zu hoch")]                // balance 2000 + 2001 cents > maxAmount 40 euros
         [InlineData(true, -2001, "Guthaben nicht ausreichend")]    // balance 2000 - 2001 < minAmount 0
         [InlineData(false, -2001, "Betrag konnte nicht abgebucht werden, da jener zu hoch ist.")]
         public void StoredValue_AmountLimitsRefuseBookingAndKeepCard(bool checkAmount, int change, string message)
@@ -768,7 +770,7 @@ namespace Kassa.Tests
                 uc.Section = "2";
                 uc.PassWord = "1";
                 uc.CheckAmount = checkAmount;
-                uc.maxAmount = 4000;
+                uc.maxAmount = 40;
                 uc.minAmount = 0;
                 uc.ReadCard();
 

@@ -415,7 +415,11 @@ namespace privitix.classes.interop
                 catch { }
                 GlobalVars.Display.DisplayLine("bitte Karte");
                 GlobalVars.Display.DisplayLine("auflegen!");
-                _apiFunctions.RunUserBeep();
+                try
+                {
+                    _apiFunctions.RunUserBeep();
+                }
+                catch { }
             }
             ucCustomerCard.Line1 = "Buchung erfolgt";
             // Abgebucht wird in Cent: 12,35 wird 1235.
@@ -427,7 +431,12 @@ namespace privitix.classes.interop
             if (!isNfc)
             {
                 DisplayCustomerCredit();
-                _apiFunctions.RunUserBeep();
+                // Der Signalton (Win32) fehlt außerhalb von Windows; die Zahlung ist schon gebucht.
+                try
+                {
+                    _apiFunctions.RunUserBeep();
+                }
+                catch { }
                 return true;
             }
 

@@ -33,6 +33,8 @@ namespace privitix.classes.interop
 
                 var DayCloseDocument = new PrintDocument();
                 DayCloseDocument.PrintPage += new PrintPageEventHandler(prntDayClose_PrintPage);
+                // Der Ordner der Berichte (PaymentDayClose_*.log) wird angelegt, wie der der Münz- und Scheinbelege.
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\");
 
                 // An empty card type means no first terminal is configured, and its day close is
                 // skipped.

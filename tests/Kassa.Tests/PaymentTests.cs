@@ -1,0 +1,154 @@
+// The web page's payments (002) through WebTouchInterop, as the page calls it (host object "wbv"): a bill paid on the
+// card terminal (the SIX TimApi stand-in, Paymentcardtype tim), the terminal's day close, a bill paid from the credit
+// of the customer card (the KT2 reader stand-in, cardtype kt2) and a voucher sold and paid with. Runs under xvfb-run.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using privitix.classes;
+using privitix.classes.interop;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    [Collection("Till")]
+    public class PaymentTests
+    {
+        private readonly Page m_page;
+
+        // the restaurant's data loaded, Anna logged in and an empty bill without table, as the page starts a sale
+        public PaymentTests(TillFixture till) => m_page = till.LoadDataAndLogIn();
+
+        [Fact]
+        public void Bill_paid_on_the_card_terminal_declined_once_then_approved_keeps_the_terminals_receipt()
+        {
+            m_page.Call(w => w.AddItemToCartById(201, 1, false)); // Wiener Schnitzel 14,90
+            m_page.Call(w => w.AddPaymentToCart(2, 14.90));        // Bankomat: the card terminal
+            long last = GlobalVars.Billing.LastSavedInvoiceNr;
+            using (var d = new Dialogs())
+            {
+                SIX.TimApi.StandIn.Approve = false;
+                Assert.True(m_page.Call(w => w.CreateBill()));
+                WaitForBillEnd();
+            }
+            lock (m_page.Js) Assert.Contains(m_page.Js, j => j.Contains("TRANSAKTION FEHLGESCHLAGEN"));
+            Assert.Equal(last, GlobalVars.Billing.LastSavedInvoiceNr);
+            Assert.Equal(1, GlobalVars.Billing.CurrentCart.ItemCount);
+
+            using (var d = new Dialogs())
+            {
+                SIX.TimApi.StandIn.Approve = true;
+                try
+                {
+                    Assert.True(m_page.Call(w => w.CreateBill()));
+                    WaitForBillEnd();
+                }
+                finally { SIX.TimApi.StandIn.Approve = false; }
+                Assert.Empty(d.Texts);
+            }
+            long nr = GlobalVars.Billing.LastSavedInvoiceNr;
+            Assert.NotEqual(last, nr);
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            var receipt = GlobalVars.DataBase.ExecuteGetDataTable("SELECT CustomerReciept, MerchantReciept FROM tInvoiceContactTerminalReciepts WHERE ID_Invoice=" + nr);
+            Assert.Equal(1, receipt.Rows.Count);
+            Assert.Contains("DEBIT EUR 14.90 Ref ", (string)receipt.Rows[0][0]); // the bill's amount, sent to the terminal
+            Assert.StartsWith("HAENDLERBELEG", (string)receipt.Rows[0][1]);
+        }
+
+        [Fact]
+        public void Day_close_from_the_admin_menu_ends_with_the_terminals_report()
+        {
+            Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close right
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables; DELETE FROM tOpens"); // no table left open, which refuses a day close
+            DateTime before = GlobalVars.Setting.LastPaymentControllDayClose;
+            using (var d = new Dialogs())
+            {
+                m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
+                var watch = Stopwatch.StartNew();
+                while (GlobalVars.Setting.LastPaymentControllDayClose == before)
+                {
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "no terminal day close was saved: " + string.Join(" | ", d.Texts));
+                    Thread.Sleep(200);
+                }
+            }
+            string logs = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
+            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(Directory.GetFiles(logs, "PaymentDayClose_*.log").OrderBy(f => f).Last()));
+        }
+
+        [Fact]
+        public void Bill_paid_from_the_customer_cards_credit_debits_the_card_and_becomes_an_invoice()
+        {
+            // the KT2 reader on COM1 (cardtype kt2, cardPort 1) holds Maria Huber's card 4711 with 50,00
+            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N")), card = Path.Combine(dir, "COM1");
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("KT2_DIR", dir);
+            File.WriteAllText(card, "4711 5000\n");
+            try
+            {
+                // the card read as SelectCustomerAsync reads it; that call itself is left out: its end makes an OleDbConnection
+                // (the legacy screens' Access database, which Mono lacks), whose finalizer throws and ends the test process
+                typeof(WebTouchInterop).GetField("_identityNr", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m_page.Wbv, "4711");
+                m_page.Call(w => w.GetCustomer(21)); // Maria Huber, IdentityNr 4711
+                m_page.Call(w => w.AddItemToCartById(201, 1, false)); // Wiener Schnitzel 14,90
+                m_page.Call(w => w.AddPaymentToCart(5, 14.90));        // Kundenkarte: from the card's credit
+                long last = GlobalVars.Billing.LastSavedInvoiceNr;
+                using (var d = new Dialogs())
+                {
+                    Assert.True(m_page.Call(w => w.CreateBill()));
+                    Assert.Empty(d.Texts);
+                }
+                Assert.Equal("4711 3510", File.ReadAllText(card).Trim());
+                Assert.False(GlobalVars.Billing.RunningBill);
+                long nr = GlobalVars.Billing.LastSavedInvoiceNr;
+                Assert.NotEqual(last, nr);
+                Assert.Equal(14.90m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact WHERE p.ID_ContactPaymentCategory=5 AND i.ID_Invoice=" + nr)));
+            }
+            finally
+            {
+                Directory.Delete(dir, true); // the card leaves the reader
+            }
+        }
+
+        [Fact]
+        public void Voucher_sold_gets_a_code_from_the_central_service_and_pays_a_later_bill()
+        {
+            m_page.Call(w => w.CreateVoucher(1, 25));          // a voucher of 25,00 (item PLU 901, CTRL:VoucherProductNr)
+            m_page.Call(w => w.AddPaymentToCart(1, 25));       // paid in cash
+            using (var d = new Dialogs())
+            {
+                Assert.True(m_page.Call(w => w.CreateBill()));
+                Assert.Empty(d.Texts);
+            }
+            long sold = GlobalVars.Billing.LastSavedInvoiceNr;
+            string code = (string)GlobalVars.DataBase.ExecuteScalar("SELECT ProductionInfo FROM tBuffetMenueSold WHERE ID_BuffetMenue=901 AND ID_Invoice=" + sold);
+            Assert.Equal(25m, GlobalVars.WebTransfer.GetVoucherValue(code));
+
+            m_page.Call(w => w.AddItemToCartById(201, 1, false)); // Wiener Schnitzel 14,90
+            m_page.Call(w => w.PayoutVoucher(code));            // the voucher scanned at the payment
+            m_page.Call(w => w.AddPaymentToCart(1, (double)GlobalVars.Billing.FinalTotal));
+            using (var d = new Dialogs())
+            {
+                Assert.True(m_page.Call(w => w.CreateBill()));
+                Assert.Empty(d.Texts);
+            }
+            long nr = GlobalVars.Billing.LastSavedInvoiceNr;
+            Assert.NotEqual(sold, nr);
+            Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Equal(25m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact WHERE p.ID_ContactPaymentCategory=4 AND i.ID_Invoice=" + nr)));
+            Assert.Equal(0m, GlobalVars.WebTransfer.GetVoucherValue(code)); // redeemed
+        }
+
+        /// <summary>A terminal payment runs on after CreateBill returned; it ends with RunningBill false.</summary>
+        private static void WaitForBillEnd()
+        {
+            var watch = Stopwatch.StartNew();
+            while (GlobalVars.Billing.RunningBill)
+            {
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "the terminal payment did not end");
+                Thread.Sleep(100);
+            }
+        }
+    }
+}
