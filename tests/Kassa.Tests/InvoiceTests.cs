@@ -115,7 +115,7 @@ namespace Kassa.Tests
                 m_page.Call(w => w.SubmitStockCheck());
                 for (int i = 0; i < 300; i++, System.Threading.Thread.Sleep(200))
                     lock (m_page.Js)
-                        if (m_page.Js.Contains("openDayClose();"))
+                        if (m_page.Js.Contains("openDayClose();") && !GlobalVars.Billing.RunningBill) // the close ran to its end (terminal day close, transfer)
                             return true;
             }
             throw new TimeoutException("the day close did not end");

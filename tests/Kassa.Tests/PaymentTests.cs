@@ -62,19 +62,32 @@ namespace Kassa.Tests
         {
             Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close right
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables; DELETE FROM tOpens"); // no table left open, which refuses a day close
-            DateTime before = GlobalVars.Setting.LastPaymentControllDayClose;
-            using (var d = new Dialogs())
+            string logs = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
+            Func<string[]> reports = () => Directory.Exists(logs) ? Directory.GetFiles(logs, "PaymentDayClose_*.log") : new string[0];
+            string[] before = reports();
+            DateTime now = DateTime.Now, minute = now.Date.AddHours(now.Hour).AddMinutes(now.Minute); // saved to the minute
+            lock (m_page.Js) m_page.Js.Clear();
+            using (new Dialogs())
             {
                 m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
+                bool counted = false;
                 var watch = Stopwatch.StartNew();
-                while (GlobalVars.Setting.LastPaymentControllDayClose == before)
+                while (reports().Length == before.Length || GlobalVars.Billing.RunningBill) // the report, then the close's end
                 {
-                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "no terminal day close was saved: " + string.Join(" | ", d.Texts));
+                    Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "the day close wrote no terminal report");
+                    bool stock;
+                    lock (m_page.Js) stock = m_page.Js.Contains("openStock(true);");
+                    if (stock && !counted) // the restaurant counts its stock at the day close: the list confirmed as it is
+                    {
+                        m_page.Call(w => w.GetStock(true));
+                        m_page.Call(w => w.SubmitStockCheck());
+                        counted = true;
+                    }
                     Thread.Sleep(200);
                 }
             }
-            string logs = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
-            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(Directory.GetFiles(logs, "PaymentDayClose_*.log").OrderBy(f => f).Last()));
+            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(reports().Except(before).Single()));
+            Assert.True(GlobalVars.Setting.LastPaymentControllDayClose >= minute); // saved: the next auto close does not run it again
         }
 
         [Fact]
