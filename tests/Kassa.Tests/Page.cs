@@ -26,9 +26,14 @@ namespace Kassa.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void StartUiThread()
         {
+            // Mono lacks OleDb (the legacy screens' Access connection, e.g. closed by SelectCustomerAsync): a connection it
+            // made throws again when the finalizer disposes it, which ends the test process; only there it is let be
+            new HarmonyLib.Harmony("Kassa.Tests.Page").Patch(HarmonyLib.AccessTools.Method(typeof(System.Data.OleDb.OleDbConnection), "Dispose", new[] { typeof(bool) }),
+                finalizer: new HarmonyLib.HarmonyMethod(typeof(Page), nameof(NoOleDb)));
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext()); // here, before ready
                 s_window = new Form { ShowInTaskbar = false, Opacity = 0 };
                 s_window.Show(); // the first open form: the till shows its message boxes on its thread
                 ready.Set();
@@ -39,6 +44,8 @@ namespace Kassa.Tests
             thread.Start();
             ready.Wait();
         }
+
+        private static Exception NoOleDb(Exception __exception) => __exception is NotImplementedException ? null : __exception;
 
         /// <summary>The page opened: wbv made on the UI thread and frmWebTouch.InitAsync's Init calls made there.</summary>
         public Page()

@@ -19,6 +19,7 @@ namespace Kassa.Tests
             Assert.True(GlobalVars.Setting.DBVersion >= 6037);
             Assert.True(GlobalVars.Setting.IsLoaded);
             Assert.Equal(1, GlobalVars.Setting.RestaurantId);
+            Assert.Equal(1, m_till.PosNrAtStart); // the imported settings are in force at once, not from the next start
             Assert.True(GlobalVars.WebTransfer.IsConnected(true));
             // the stand-in, as the central service for a till not activated, answers false: the start ends here
             Assert.False(GlobalVars.WebTransfer.IsActive());

@@ -23,6 +23,9 @@ namespace Kassa.Tests
         private DatabaseSetup m_setup;
         private Page m_page;
 
+        /// <summary>The till's number as Program.Main reads it after the settings import of the first start.</summary>
+        public int PosNrAtStart { get; private set; }
+
         public TillFixture()
         {
             // the printers: a cupsd of this run with the queues of restaurant.txt (stubs/Cups), before Mono's printing
@@ -102,6 +105,7 @@ namespace Kassa.Tests
                         var setup = new DatabaseSetup(); // on the UI thread, as Program.Main
                         if (GlobalVars.Setting.RestaurantId == 0)
                             GlobalVars.DataBase.ImportSettings();
+                        PosNrAtStart = GlobalVars.Setting.POSNR; // the window title and the lock file read it next
                         GlobalVars.WebTransfer.GetPrintSettings(0);
                         GlobalVars.ResetSettings();
                         return System.Threading.Tasks.Task.FromResult(setup);
@@ -162,6 +166,27 @@ namespace Kassa.Tests
             Cups("stop");
             m_sql.Dispose();
         }
+    }
+
+    /// <summary>What Log.LogError hands log4net (its logger "log") while it is open.</summary>
+    public sealed class LoggedErrors : log4net.Appender.AppenderSkeleton, IDisposable
+    {
+        public readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
+        private readonly log4net.Repository.Hierarchy.Logger m_logger = (log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger("log").Logger;
+
+        public LoggedErrors()
+        {
+            Threshold = log4net.Core.Level.Error;
+            m_logger.Repository.Configured = true; // Log.Setup's configuration is the program's config file
+            m_logger.AddAppender(this);
+        }
+
+        protected override void Append(log4net.Core.LoggingEvent e)
+        {
+            lock (Texts) Texts.Add(e.RenderedMessage + " " + e.ExceptionObject);
+        }
+
+        public void Dispose() => m_logger.RemoveAppender(this);
     }
 
     [CollectionDefinition("Till")]

@@ -328,6 +328,8 @@ namespace privitix.classes
                     GlobalVars.Setting.UpdateSettingInDatabase(row["OfflineSettingKey"].ToString(), row["SettingValue"].ToString(), computerName);
                 }
                 GlobalVars.Setting.UpdateSettingInDatabase("LastUpdate", DateTime.Now.ToString());
+                // die importierten Einstellungen gelten ab jetzt, nicht erst beim nächsten Start
+                GlobalVars.ResetSettings();
             }
             catch (Exception ex)
             {
