@@ -36,6 +36,9 @@ namespace Kassa.Tests
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext()); // here, before ready
                 s_window = new Form { ShowInTaskbar = false, Opacity = 0 };
                 s_window.Show(); // the first open form: the till shows its message boxes on its thread
+                // Mono's X11 loop sleeps without timeout when no timer runs, and another thread pumping WinForms (the tests of
+                // 001) can take the wake-up of a BeginInvoke to this thread: a timer keeps it looking at its queue
+                new System.Windows.Forms.Timer { Interval = 50, Enabled = true };
                 ready.Set();
                 Application.Run(s_window);
             });

@@ -32,7 +32,11 @@ namespace Kassa.Tests
         {
             string cipher = UtilCrypt.Encrypt("geheim", "pass");
             Assert.Equal("geheim", UtilCrypt.Decrypt(cipher, "pass"));
-            Assert.ThrowsAny<Exception>(() => UtilCrypt.Decrypt(cipher, "other"));
+            // a wrong key mostly breaks the padding; where the padding happens to fit, the text is still not given back
+            string wrong;
+            try { wrong = UtilCrypt.Decrypt(cipher, "other"); }
+            catch (System.Security.Cryptography.CryptographicException) { wrong = null; }
+            Assert.NotEqual("geheim", wrong);
         }
     }
 }
