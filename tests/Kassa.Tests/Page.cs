@@ -21,8 +21,7 @@ namespace Kassa.Tests
         public WebTouchInterop Wbv { get; private set; }
         public readonly List<string> Js = new List<string>();
 
-        /// <summary>The window's UI thread, started before any test touches WinForms: Mono's WindowsFormsSynchronizationContext
-        /// posts every await's continuation to the thread that first made one, as Program.Main's thread is in the program.</summary>
+        /// <summary>The window's UI thread, started before any test touches WinForms, as Program.Main's thread is in the program.</summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void StartUiThread()
         {
@@ -33,12 +32,12 @@ namespace Kassa.Tests
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext()); // here, before ready
                 s_window = new Form { ShowInTaskbar = false, Opacity = 0 };
                 s_window.Show(); // the first open form: the till shows its message boxes on its thread
-                // Mono's X11 loop sleeps without timeout when no timer runs, and another thread pumping WinForms (the tests of
-                // 001) can take the wake-up of a BeginInvoke to this thread: a timer keeps it looking at its queue
-                new System.Windows.Forms.Timer { Interval = 50, Enabled = true };
+                // the awaits of the page's calls continue on this thread, as WindowsFormsSynchronizationContext makes them
+                // on Windows; Mono's posts through one control of the thread that happened to make the first context
+                WindowsFormsSynchronizationContext.AutoInstall = false;
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
                 ready.Set();
                 Application.Run(s_window);
             });
@@ -46,6 +45,13 @@ namespace Kassa.Tests
             thread.IsBackground = true;
             thread.Start();
             ready.Wait();
+        }
+
+        private sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => s_window.BeginInvoke(d, state);
+            public override void Send(SendOrPostCallback d, object state) => s_window.Invoke(d, state);
+            public override SynchronizationContext CreateCopy() => this;
         }
 
         private static Exception NoOleDb(Exception __exception) => __exception is NotImplementedException ? null : __exception;
