@@ -63,6 +63,24 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void A_cart_whose_lines_the_hotel_cannot_take_whole_is_not_charged_to_the_room()
+        {
+            m_page.Call(w => w.AddItemToCartById(201, 1.5, false)); // the hotel takes whole pieces only: 1 x 14.90 is not 22.35
+            using (var dialogs = new Dialogs())
+            {
+                m_page.Call(w => w.AddPaymentToCart(HOTEL_PAYMENT, (double)GlobalVars.Billing.FinalTotal));
+                Rendered("openRoomReservationDialog(");
+                m_page.Call(w => w.RoomReservationClicked("4711002"));
+                for (int i = 0; i < 100 && dialogs.Texts.Count == 0; i++)
+                    Thread.Sleep(100);
+                Assert.Contains(dialogs.Texts, t => t.Contains("Die Buchung auf die Zimmerreservierung ist fehlgeschlagen"));
+            }
+            Assert.Equal(1, GlobalVars.Billing.CurrentCart.ItemCount);
+            Assert.Empty(GlobalVars.Billing.CurrentCart.Payments);
+            Assert.DoesNotContain(HotelTransactions("4711002"), t => (string)t["transactionCategory"] == "custom_item");
+        }
+
+        [Fact]
         public void A_check_outs_transactions_come_into_the_cart_and_once_billed_it_is_no_longer_offered()
         {
             m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.GetCloudbedTransaction));
