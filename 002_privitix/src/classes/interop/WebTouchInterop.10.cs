@@ -305,7 +305,7 @@ namespace privitix.classes.interop
                 GlobalVars.Setting.LastDayClose < dayCloseDate &&
                 !GlobalVars.Setting.CheckStockOnDayClose &&
                 GlobalVars.SQLCommand.DayCloseInvoiceCount(dayCloseDate) > 0) {
-                DayCloseAsync(dayCloseDate);
+                DayCloseAsync(dayCloseDate, true);
                 return;
             }
             // The payment-control close needs an empty cart with no payments. It only starts while
