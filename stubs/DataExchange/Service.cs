@@ -505,7 +505,7 @@ namespace DataExchangeStub
         private object GetCashBookBalance(Call Call)
         {
             DateTime keyDate = Call.T("KeyDate");
-            return CashBookRows(Call).Where(r => (DateTime)r["RecordDate"] < keyDate).Sum(r => (decimal)r["AmountIn"] - (decimal)r["AmountOut"]);
+            return CashBookRows(Call).Where(r => (DateTime)r["RecordDate"] < keyDate).Sum(r => r.Field<decimal?>("AmountIn") ?? -r.Field<decimal>("AmountOut"));
         }
 
         /// <summary>Entries in [StartDate, EndDate].</summary>
@@ -535,8 +535,9 @@ namespace DataExchangeStub
             decimal amount = Call.D("Amount");
             row["RecordDate"] = Call.T("RecordDate");
             row["RecordDesc"] = Call.S("RecordDesc");
-            row["AmountIn"] = amount > 0 ? amount : 0m;
-            row["AmountOut"] = amount < 0 ? -amount : 0m;
+            // one side per entry, the other NULL (the till takes AmountIn where it is set)
+            row["AmountIn"] = amount >= 0 ? (object)amount : DBNull.Value;
+            row["AmountOut"] = amount < 0 ? (object)(-amount) : DBNull.Value;
             row["Tax"] = Call.D("Tax");
             row["cUser"] = Call.S("UserName");
             row["ID_ContactPaymentCategory"] = Call.I("PaymentCategory");

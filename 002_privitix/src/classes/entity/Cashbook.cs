@@ -23,7 +23,7 @@ namespace privitix.classes.entity
                 return StartBalance + Records.Sum(q => q.Amount);
             }
         }
-        public List<CashbookRecord> Records { get; set; }
+        public List<CashbookRecord> Records { get; set; } = new List<CashbookRecord>();
 
         public void GetData()
         {
