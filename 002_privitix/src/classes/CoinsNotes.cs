@@ -86,9 +86,9 @@ namespace privitix.classes
         {
             if (m_dsusersetting.Tables.Count > 0)
             {
-                // The filter is a DataTable expression built from the decimal's ToString, so the
-                // value text has to parse as a number in that expression syntax.
-                var row = m_dsusersetting.Tables[0].Select("value=" + coinNote.Value.ToString());
+                // The filter is a DataTable expression, so the value is written invariantly (a
+                // decimal point, whatever the till's culture).
+                var row = m_dsusersetting.Tables[0].Select("value=" + Utils.SQLNumber(coinNote.Value));
                 if (row.Length > 0)
                 {
                     row[0]["Amount"] = coinNote.Amount;
@@ -132,9 +132,11 @@ namespace privitix.classes
 
         /// <summary>
         /// Runs only while the data set is null, so the file is read at most once per instance.
+        /// Without the file the data set stays null, and CoinsNotesData falls back to its default
+        /// list and writes it as the file.
         /// </summary>
         public void Init(){
-            if (m_dsusersetting == null)
+            if (m_dsusersetting == null && File.Exists(CoinsConfigPath))
             {
                 m_dsusersetting = new DataSet();
                 // Coins

@@ -26,7 +26,7 @@ namespace privitix.classes.entity
             CoinCategory = data["CoinCategory"].ToString();
             Description = data["Description"].ToString();
             Value = Convert.ToDecimal(data["Value"]);
-            BankTransfer = Convert.ToBoolean(data["Value"]);
+            BankTransfer = Convert.ToBoolean(data["BankTransfer"]);
         }
     }
 }

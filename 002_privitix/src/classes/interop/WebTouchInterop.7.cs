@@ -572,9 +572,9 @@ namespace privitix.classes.interop
                 foreach (CoinNote cn1 in coins)
                 {
                     cn.SetAmount(cn1);
-                    // Value is in hundredths of the currency unit: 3 pieces at Value 200 add 3 *
-                    // 200 / 100 = 6.00 to the total.
-                    amount += cn1.Amount * cn1.Value / 100;
+                    // Value is in the currency unit, as in the config file and the QR code: 3
+                    // pieces at Value 2 add 6.00 to the total.
+                    amount += cn1.Amount * cn1.Value;
                 }
                 // The deposit leaves the till, so the cashbook entry is negative.
                 SaveCashbook(0, DateTime.Today.ToString("yyyy-MM-dd"), "Banktransfer EWS: " + ews, (double)(-amount), 0);
