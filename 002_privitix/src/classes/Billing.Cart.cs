@@ -541,8 +541,8 @@ namespace privitix.classes
         #region Payments
 
         /// <summary>
-        /// Adds a payment. A card result decides whether it succeeded; a redeemed voucher is noted
-        /// for the bill. RaisePaymentChanged false is for corrections the cashier did not make.
+        /// Adds a payment. A card result decides whether it succeeded, any other payment is made
+        /// by DoPayments (which opens the drawer for it); a redeemed voucher is noted for the bill. RaisePaymentChanged false is for corrections the cashier did not make.
         /// </summary>
         public void AddPayment(int PaymentCategoryId, decimal Amount, bool RaisePaymentChanged = true, CardPaymentResult PaymentResult = null, Voucher RedeemedVoucher = null)
         {
@@ -558,7 +558,7 @@ namespace privitix.classes
                 }
                 PaymentItem payment = new PaymentItem(category, Amount);
                 payment.PaymentResult = PaymentResult;
-                payment.PaymentSucceed = PaymentResult != null ? PaymentResult.IsOk : !payment.RequiresBook;
+                payment.PaymentSucceed = PaymentResult != null && PaymentResult.IsOk;
                 _cart.Payments.Add(payment);
 
                 if (RedeemedVoucher != null)
