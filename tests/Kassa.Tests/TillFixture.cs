@@ -13,18 +13,26 @@ namespace Kassa.Tests
     /// <summary>
     /// The till's servers for the tests of 002 (GlobalVars holds its settings and connections for the whole run, so they
     /// share one): the SQL Server stand-in and the central web service's stand-in (stubs/DataExchange, its restaurant.txt)
-    /// on free ports with fresh data folders, and the till's user.config, where UserSettings reads it, pointing at both.
+    /// on free ports with fresh data folders, and the till's user.config, where UserSettings reads it, pointing at both;
+    /// the other servers the restaurant's settings point at (hotel system, fiskaltrust cashbox, FinanzOnline, printers).
     /// </summary>
     public sealed class TillFixture : IDisposable
     {
         private readonly SqlServerFixture m_sql = new SqlServerFixture();
         private readonly Process m_web;
         private readonly Process m_hotel;
+        private readonly Process m_cashbox, m_fon;
         private DatabaseSetup m_setup;
         private Page m_page;
 
         /// <summary>The till's number as Program.Main reads it after the settings import of the first start.</summary>
         public int PosNrAtStart { get; private set; }
+
+        /// <summary>The data folder of the fiskaltrust cashbox's stand-in (its key, certificate.pem and queues).</summary>
+        public string CashboxDir => Path.Combine(m_sql.DataDir, "fiskaltrust");
+
+        /// <summary>The SQL Server stand-in's connection string of the till's database.</summary>
+        public string ConnectionString => m_sql.ConnectionString("WBVKASSA");
 
         public TillFixture()
         {
@@ -41,9 +49,15 @@ namespace Kassa.Tests
             // the hotel system (stubs/Cloudbed), its address handed to the till as the restaurant's setting
             string hotelUrl = "http://127.0.0.1:" + FreePort() + "/api/v1.1/";
             m_hotel = SqlServerFixture.StartStandIn("Cloudbed", hotelUrl + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "Cloudbed", "hotel.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "hotel") + "\"", out line);
+            // the fiskaltrust cashbox (stubs/FiskaltrustCashbox) and FinanzOnline (stubs/FinanzOnline, which knows the
+            // cashbox's certificate), their addresses handed to the till as the restaurant's settings
+            string cashboxUrl = "http://127.0.0.1:" + FreePort() + "/fiskaltrust/", fonUrl = "http://127.0.0.1:" + FreePort() + "/fonws/ws/";
+            m_cashbox = SqlServerFixture.StartStandIn("FiskaltrustCashbox", cashboxUrl + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "FiskaltrustCashbox", "cashbox.txt") + "\" \"" + CashboxDir + "\"", out line);
+            m_fon = SqlServerFixture.StartStandIn("FinanzOnline", fonUrl + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "FinanzOnline", "finanzonline.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "finanzonline") + "\" \"" + Path.Combine(CashboxDir, "certificate.pem") + "\"", out line);
             // the REST API at ApiUrl: one more listener of the same stand-in, on a free port too
             m_web = SqlServerFixture.StartStandIn("DataExchange", url + " \"" + Path.Combine(SqlServerFixture.Root, "stubs", "DataExchange", "restaurant.txt") + "\" \"" + Path.Combine(m_sql.DataDir, "received") + "\""
-                + " ApiUrl=http://127.0.0.1:" + FreePort() + " CTRL:CloudBedApiUrl=" + hotelUrl, out line);
+                + " ApiUrl=http://127.0.0.1:" + FreePort() + " CTRL:CloudBedApiUrl=" + hotelUrl
+                + " FT_CashboxUrl=" + cashboxUrl + " CTRL:FON-SessionUrl=" + fonUrl + "sessionService CTRL:FON-RkdbUrl=" + fonUrl + "rkdb", out line);
             if (line == null)
             {
                 Dispose();
@@ -134,6 +148,9 @@ namespace Kassa.Tests
                         await GlobalVars.WebTransfer.GetStockDataAsync(true); // LoadWebStockDataAsync
                         await GlobalVars.WebTransfer.GetSaleDataAsync(true);
                         await GlobalVars.DataBase.LoadDataSetAsync();
+                        // as the start then signs what is unsigned (in the background), which connects the cashbox that
+                        // GlobalVars' Billing could not reach before the settings were there
+                        GlobalVars.Billing.SignAllInvoicesNotSigned();
                     }).Wait();
                     if (GlobalVars.UserDataList.UserDataList.Count == 0)
                         GlobalVars.UserDataList.UserDataList.AddRange(new UserList().UserDataList);
@@ -163,6 +180,11 @@ namespace Kassa.Tests
             m_web.Dispose();
             try { if (!m_hotel.HasExited) m_hotel.Kill(); m_hotel.WaitForExit(5000); } catch (InvalidOperationException) { }
             m_hotel.Dispose();
+            foreach (Process standIn in new[] { m_cashbox, m_fon })
+            {
+                try { if (!standIn.HasExited) standIn.Kill(); standIn.WaitForExit(5000); } catch (InvalidOperationException) { }
+                standIn.Dispose();
+            }
             Cups("stop");
             m_sql.Dispose();
         }

@@ -14,7 +14,7 @@ namespace privitix.FON.rksv {
     public partial class rkdbService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public rkdbService() {
-            this.Url = global::privitix.Properties.Settings.Default.privitix_FON_rksv_rkdbService;
+            this.Url = global::privitix.classes.GlobalVars.Setting.FONRkdbUrl;
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("rkdb", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Bare)]

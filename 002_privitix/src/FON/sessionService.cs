@@ -14,7 +14,7 @@ namespace privitix.FON.sessionService {
     public partial class sessionService : System.Web.Services.Protocols.SoapHttpClientProtocol {
         
         public sessionService() {
-            this.Url = global::privitix.Properties.Settings.Default.privitix_FON_sessionService_sessionService;
+            this.Url = global::privitix.classes.GlobalVars.Setting.FONSessionUrl;
         }
         
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("login", RequestElementName="loginRequest", RequestNamespace="https://finanzonline.bmf.gv.at/fon/ws/session", ResponseElementName="loginResponse", ResponseNamespace="https://finanzonline.bmf.gv.at/fon/ws/session", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]

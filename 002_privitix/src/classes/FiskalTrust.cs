@@ -165,7 +165,7 @@ namespace privitix.classes
                     // A channel is created without contacting the service, so the echo round trip
                     // is the first real proof that the cashbox answers; on mismatch the proxy is
                     // dropped and Connected reports false.
-                    if (test != proxy.Echo(test))
+                    if (test != OhneKontext(() => proxy.Echo(test)))
                     { 
                         Log.LogError("TEST Message not returned", "Fiskaltrust.Connect");
                         proxy = null;
@@ -180,11 +180,30 @@ namespace privitix.classes
         }
 
         /// <summary>
+        /// Ruft den Dienst ohne den SynchronizationContext des Aufrufers auf: Monos WCF-Kanal stellt die
+        /// Antwort sonst zuweilen in die Nachrichtenschleife des UI-Threads, der auf sie wartet, und der
+        /// Aufruf läuft nach einer Minute ins Timeout.
+        /// </summary>
+        private static T OhneKontext<T>(Func<T> Aufruf)
+        {
+            System.Threading.SynchronizationContext kontext = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                return Aufruf();
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(kontext);
+            }
+        }
+
+        /// <summary>
         /// Throws if no proxy is present; check Connected first.
         /// </summary>
         public bool Echo(string Message)
         {
-            return ( Message == proxy.Echo(Message) );
+            return ( Message == OhneKontext(() => proxy.Echo(Message)) );
         }
 
         public void Disconnect()
@@ -344,7 +363,7 @@ namespace privitix.classes
                     // Stored before Sign so SetResponse can pick the texts that fit this receipt
                     // type.
                     _receiptCase = (Billing.ReceiptCase)ReceiptCase;
-                    _receiptData = proxy.Sign(RequestInvoice(InvoiceNumber, ReceiptCase, POS, ReceiptDate));
+                    _receiptData = OhneKontext(() => proxy.Sign(RequestInvoice(InvoiceNumber, ReceiptCase, POS, ReceiptDate)));
                     SetResponse();
                 }
 
@@ -436,7 +455,7 @@ namespace privitix.classes
                 if (proxy != null)
                 {
                     // Journal limits are given as DateTime ticks, not as Unix time.
-                    Stream stream = proxy.Journal((long)4707387510509010945L, Start.Ticks, End.Ticks);
+                    Stream stream = OhneKontext(() => proxy.Journal((long)4707387510509010945L, Start.Ticks, End.Ticks));
                     MemoryStream streamBinary = new MemoryStream();
                     stream.CopyTo(streamBinary);
                     return streamBinary.ToArray();
@@ -469,7 +488,7 @@ namespace privitix.classes
                 wt.Close();
                 return "NO SERVICE";
             }
-            StreamReader sr = new StreamReader(proxy.Journal((long)4707387510509010944L, DateTime.Now.AddDays(-7).Ticks, DateTime.Now.Ticks));
+            StreamReader sr = new StreamReader(OhneKontext(() => proxy.Journal((long)4707387510509010944L, DateTime.Now.AddDays(-7).Ticks, DateTime.Now.Ticks)));
             content = sr.ReadToEnd();
             wt.Write(content);
             wt.Close();
@@ -514,7 +533,7 @@ namespace privitix.classes
                     cbChargeItems = new ChargeItem[] { },
                     cbPayItems = new PayItem[] { }
                 };
-                proxy.Sign(receiptRequest);
+                OhneKontext(() => proxy.Sign(receiptRequest));
             }
 
         }

@@ -592,6 +592,56 @@ namespace privitix.classes
         /// has length 1.
         /// </summary>
         public bool FONCheck => FONTId.Length > 1;
+        /// <summary>
+        /// Adresse des FinanzOnline-Sessiondienstes; ohne Einstellung die öffentliche Adresse der
+        /// Anwendungseinstellungen.
+        /// </summary>
+        public string FONSessionUrl
+        {
+            get
+            {
+                if (m_fon_SessionUrl == null)
+                {
+                    string sval = GetSettingFromDatabase("CTRL:FON-SessionUrl");
+
+                    if (sval.Length > 1)
+                    {
+                        m_fon_SessionUrl = sval;
+                    }
+                    else
+                    {
+                        m_fon_SessionUrl = global::privitix.Properties.Settings.Default.privitix_FON_sessionService_sessionService;
+                    }
+                }
+
+                return m_fon_SessionUrl;
+            }
+        }
+        /// <summary>
+        /// Adresse des FinanzOnline-Registrierkassendienstes (rkdb); ohne Einstellung die
+        /// öffentliche Adresse der Anwendungseinstellungen.
+        /// </summary>
+        public string FONRkdbUrl
+        {
+            get
+            {
+                if (m_fon_RkdbUrl == null)
+                {
+                    string sval = GetSettingFromDatabase("CTRL:FON-RkdbUrl");
+
+                    if (sval.Length > 1)
+                    {
+                        m_fon_RkdbUrl = sval;
+                    }
+                    else
+                    {
+                        m_fon_RkdbUrl = global::privitix.Properties.Settings.Default.privitix_FON_rksv_rkdbService;
+                    }
+                }
+
+                return m_fon_RkdbUrl;
+            }
+        }
         #endregion
 
         #endregion

@@ -537,6 +537,8 @@ namespace privitix.classes
         private string m_fon_Password;
         private string m_fon_vatuid;
         private bool? m_fon_Test;
+        private string m_fon_SessionUrl;
+        private string m_fon_RkdbUrl;
         private string m_invoicePDFUrl;
         private string m_appinvoicePDFUrl;
         private string m_blobImageUrl;
