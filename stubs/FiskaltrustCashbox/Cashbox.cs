@@ -223,7 +223,7 @@ namespace FiskaltrustCashboxStub
         private static string Base64Url(byte[] Data) => Convert.ToBase64String(Data).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         /// <summary>The journal of the receipts whose moment (local time, in ticks) lies in [From, To]: type 0x...01 the
-        /// RKSV DEP export (JSON), 0x...00 the queues' state with their receipts' codes.</summary>
+        /// RKSV DEP export (JSON), 0x...00 the queues' state (counters, receipts in the period, the last receipt).</summary>
         public byte[] Journal(long Type, long From, long To)
         {
             lock (m_lock)
@@ -251,7 +251,8 @@ namespace FiskaltrustCashboxStub
                         ["Belegzaehler"] = q.ReceiptCounter,
                         ["Umsatzzaehler"] = q.TurnoverCents / 100m,
                         ["Ausser-Betrieb"] = q.Closed,
-                        ["Belege"] = q.Receipts.Where(inRange).Select(r => r.Response.ftSignatures.First(s => s.ftSignatureFormat == FORMAT_QRCODE).Data).ToArray(),
+                        ["Belege-im-Zeitraum"] = q.Receipts.Count(inRange),
+                        ["Letzter-Beleg"] = q.Receipts.LastOrDefault()?.Response.ftReceiptIdentification,
                     }).ToArray();
                 else
                     journal = new object[0];

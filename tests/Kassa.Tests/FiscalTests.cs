@@ -1,7 +1,7 @@
 // Fiscal signing (RKSV) of 002 through WebTouchInterop, as the page calls it: bills, the start receipt and zero receipts
-// signed by the fiskaltrust cashbox's stand-in (stubs/FiskaltrustCashbox), and FinanzOnline's receipt check of the last
-// zero receipt (stubs/FinanzOnline). Signatures are verified with the cashbox's certificate (BouncyCastle: Mono has no
-// ECDSA). Runs under xvfb-run.
+// signed by the fiskaltrust cashbox's stand-in (stubs/FiskaltrustCashbox), the close receipt, the DEP export of its
+// journal, and FinanzOnline's receipt check of the last zero receipt (stubs/FinanzOnline). Signatures are verified with
+// the cashbox's certificate (BouncyCastle: Mono has no ECDSA). Runs under xvfb-run.
 using System;
 using System.IO;
 using System.Linq;
@@ -109,6 +109,39 @@ namespace Kassa.Tests
                 && j.Contains("Ergebnis: Der übermittelte Beleg ist fehlerhaft.','" + WebTouchInterop.ALERT_DANGER_CLASS));
         }
 
+        [Fact]
+        public void After_the_close_receipt_no_bill_is_signed_until_the_next_start_receipt()
+        {
+            try
+            {
+                using (var d = new Dialogs(DialogResult.OK))
+                    m_page.Call(w => w.RKSVClose());
+                Assert.Contains("Außerbetriebnahme-Beleg", GlobalVars.DataBase.ExecuteScalar("SELECT ftZeroBillData FROM tInvoiceContactSigned WHERE ID_Invoice=" + GlobalVars.Billing.LastSavedInvoiceNr));
+                Assert.True(string.IsNullOrEmpty(Code(Sell(501, 4.80))));
+                Assert.Equal((long)ReceiptStates.OutOfOrder, GlobalVars.Billing.ZeroBillRequired);
+            }
+            finally
+            {
+                using (var d = new Dialogs(DialogResult.OK))
+                    m_page.Call(w => w.RKSVStart());
+            }
+            Assert.Equal(0, GlobalVars.Billing.ZeroBillRequired);
+            Assert.True(Verify(Code(Sell(501, 4.80))));
+        }
+
+        [Fact]
+        public void The_DEP_export_holds_the_signed_receipts_and_the_cashboxs_certificate()
+        {
+            string code = Code(Sell(403, 3.80)); // Cola 3,80 at 20 %
+            m_page.Call(w => w.RKSVExport(DateTime.Today.ToString("yyyy-MM-dd"), DateTime.Today.AddDays(1).ToString("yyyy-MM-dd")));
+
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SYNOVIA", "KASSA", "RKSV");
+            var dep = JObject.Parse(File.ReadAllText(new DirectoryInfo(folder).GetFiles("DEP7_*.json").OrderBy(f => f.LastWriteTimeUtc).Last().FullName));
+            var group = dep["Belege-Gruppe"].Single();
+            Assert.Equal(Convert.ToBase64String(Certificate().GetEncoded()), (string)group["Signaturzertifikat"]);
+            Assert.Equal(Jws(code), (string)group["Belege-kompakt"].Last());
+        }
+
         /// <summary>A cash bill of one item, as the page makes it.</summary>
         private long Sell(int item, double price)
         {
@@ -132,19 +165,21 @@ namespace Kassa.Tests
         // the JWS (compact) of a code: header {"alg":"ES256"}, the code without its signature, the signature
         private static string SigningInput(string code) => "eyJhbGciOiJFUzI1NiJ9." + Base64Url(Encoding.UTF8.GetBytes(code.Substring(0, code.LastIndexOf('_'))));
 
+        private static string Jws(string code) => SigningInput(code) + "." + Base64Url(Convert.FromBase64String(code.Substring(code.LastIndexOf('_') + 1)));
+
         // RKSV's chaining value: the first 8 bytes of SHA-256 of the previous receipt's JWS
         private static string Chain(string code)
         {
-            string jws = SigningInput(code) + "." + Base64Url(Convert.FromBase64String(code.Substring(code.LastIndexOf('_') + 1)));
             using (var sha = SHA256.Create())
-                return Convert.ToBase64String(sha.ComputeHash(Encoding.ASCII.GetBytes(jws)).Take(8).ToArray());
+                return Convert.ToBase64String(sha.ComputeHash(Encoding.ASCII.GetBytes(Jws(code))).Take(8).ToArray());
         }
+
+        private X509Certificate Certificate() => new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(m_till.CashboxDir, "certificate.pem")));
 
         private bool Verify(string code)
         {
-            var certificate = new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Path.Combine(m_till.CashboxDir, "certificate.pem")));
             var signer = SignerUtilities.GetSigner("SHA-256withPLAIN-ECDSA");
-            signer.Init(false, certificate.GetPublicKey());
+            signer.Init(false, Certificate().GetPublicKey());
             byte[] input = Encoding.ASCII.GetBytes(SigningInput(code));
             signer.BlockUpdate(input, 0, input.Length);
             return signer.VerifySignature(Convert.FromBase64String(code.Substring(code.LastIndexOf('_') + 1)));
