@@ -62,7 +62,7 @@ namespace privitix.classes
                 m_nettotal = 0;
                 m_printtype = PrintSettings.PrintType.Schwund;
 
-                 m_printablearea = e.PageSettings.PrintableArea;
+                 m_printablearea = PrintableArea(e.PageSettings);
 
                 // The vertical positions passed to DrawOnPrintDocument only set the order of the
                 // elements. Where each one lands depends on how far m_top has moved.
@@ -283,7 +283,7 @@ namespace privitix.classes
                 {
                     int left = Convert.ToInt32(e.MarginBounds.Left);
 
-                    m_printablearea = e.PageSettings.PrintableArea;
+                    m_printablearea = PrintableArea(e.PageSettings);
                     // The 5 units taken off the printable width act as a right-hand margin for the
                     // layout code that reads m_printablearea.
                     m_printablearea.Width = m_printablearea.Width - 5;

@@ -74,7 +74,7 @@ namespace privitix.classes
       {
         int leftMargin = e.MarginBounds.Left;
         int topMargin = e.MarginBounds.Top;
-        m_printablearea = e.PageSettings.PrintableArea;
+        m_printablearea = PrintableArea(e.PageSettings);
 
         System.Data.DataRow[] drs = m_tableprintsettings.Select("ID_PrintSection=" + ((int)privitix.classes.entity.PrintSettings.Sections.Header).ToString());
         for (int i = 0; i < drs.Length; i++)
@@ -463,7 +463,7 @@ namespace privitix.classes
 
         int leftMargin = e.MarginBounds.Left;
         int topMargin = e.MarginBounds.Top;
-        m_printablearea = e.PageSettings.PrintableArea;
+        m_printablearea = PrintableArea(e.PageSettings);
 
         AggregatePOSProductsWithNoSideDish();
 

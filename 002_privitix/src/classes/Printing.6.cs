@@ -79,7 +79,7 @@ namespace privitix.classes
                 {
                     int left = e.MarginBounds.Left;
                     int top = e.MarginBounds.Top;
-                    m_printablearea = e.PageSettings.PrintableArea;
+                    m_printablearea = PrintableArea(e.PageSettings);
                     // The width is made 5 units smaller than the printable area, so drawn content
                     // stays inside the edge.
                     m_printablearea.Width -= 5;

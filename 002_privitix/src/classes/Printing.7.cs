@@ -363,7 +363,7 @@ namespace privitix.classes
             // Sections are drawn header, details, footer, each ordered by line then column.
             if ((m_messageprintsettings != null) && (m_pageCount < MAX_PAGES))
             {
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
                 m_top = GlobalVars.Setting.PrintTop;
 
                 foreach (PrintSettings ps in m_messageprintsettings.Where(q => q.Section == PrintSettings.PrintSection.Header).OrderBy(l => l.Line).ThenBy(c => c.Column).ToList())
@@ -397,7 +397,7 @@ namespace privitix.classes
             // When the page limit is reached or no layout exists, the page stays blank.
             if ((m_openTablePrintSettings != null) && (m_pageCount < MAX_PAGES))
             {
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
                 m_top = GlobalVars.Setting.PrintTop;
                 int x = 0;
                 int left = (int)e.MarginBounds.Left;
@@ -491,7 +491,7 @@ namespace privitix.classes
 
             if ((m_lossprintsettings != null) && (m_pageCount < MAX_PAGES))
             {
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
 
                 // m_dtdetails must be filled before printing; the column renames change that table
                 // in place, so they run only once.

@@ -37,7 +37,7 @@ namespace privitix.classes
 
                 int left = e.MarginBounds.Left;
                 int top = e.MarginBounds.Top;
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
 
                 // Each section is drawn from the rows of the loaded print settings whose
                 // ID_PrintSection matches that section. The Info rows come first, then InfoExtend,
@@ -189,7 +189,7 @@ namespace privitix.classes
                 int left = e.MarginBounds.Left;
                 int top = e.MarginBounds.Top;
 
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
 
                 // A suggestion print starts with a fixed, centred, bold line at line number -1,
                 // which puts it before the configured header.
@@ -339,7 +339,7 @@ namespace privitix.classes
                     int left = e.MarginBounds.Left;
                     int top = e.MarginBounds.Top;
 
-                    m_printablearea = e.PageSettings.PrintableArea;
+                    m_printablearea = PrintableArea(e.PageSettings);
 
                     // The columns are renamed so the DayClose layout can bind Pieces and spprice.
                     // A second page finds them already renamed.
@@ -462,7 +462,7 @@ namespace privitix.classes
         {
             try
             {
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 5, 1, "Verdana", 20, 1, "#000000", "#ffffff", Privitix.Languages.Resources.tUserDayClose);
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 10, 1, "Verdana", 20, 1, "#000000", "#ffffff", GetStringToKnow("UserName"));
                 DrawOnPrintDocument(e, "<hr/>", 100, "left", 12, 1, null, 1, 0, "#000000", "#ffffff", "");
@@ -561,7 +561,7 @@ namespace privitix.classes
                     int left = e.MarginBounds.Left;
                     int top = e.MarginBounds.Top;
 
-                    m_printablearea = e.PageSettings.PrintableArea;
+                    m_printablearea = PrintableArea(e.PageSettings);
 
                     int line = 1;
 

@@ -45,7 +45,7 @@ namespace privitix.classes
                 int startAtYaxis = e.MarginBounds.Top;
                 // The printable area is stored before the first draw call, and the QR placement at
                 // the end of the page also uses it.
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 1, 1, null, GlobalVars.Setting.HeaderFontSize, 1, "#000000", "#ffffff", "Abfuhrbeleg " + GlobalVars.Setting.RestaurantDesc);
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 2, 1, null, GlobalVars.Setting.HeaderFontSize, 1, "#000000", "#ffffff", DateTime.Now.ToString("dd.MM.yyyy HH:mm"));
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 3, 1, null, GlobalVars.Setting.HeaderFontSize, 1, "#000000", "#ffffff", "EWS-Nummer:");
@@ -198,7 +198,7 @@ namespace privitix.classes
                 int FontSizeStat = GlobalVars.Setting.PrintStatFontSize;
                 int startAtXaxis = e.MarginBounds.Left;
                 int startAtYaxis = e.MarginBounds.Top;
-                m_printablearea = e.PageSettings.PrintableArea;
+                m_printablearea = PrintableArea(e.PageSettings);
                 // Line numbers on this slip are not consecutive, for example 5, 60, 70 and 85. The
                 // gaps are passed through to DrawOnPrintDocument unchanged.
                 DrawOnPrintDocument(e, "<content/>", 100, "left", 1, 1, null, GlobalVars.Setting.HeaderFontSize, 1, "#000000", "#ffffff", GlobalVars.Setting.RestaurantDesc + " Kassa: " + GlobalVars.Setting.POSNR.ToString());

@@ -123,7 +123,7 @@ namespace privitix.classes
         private string m_email = "";
         private bool m_issuggestion;
 
-        private PrintController m_printController = new StandardPrintController();
+        private PrintController m_printController = new SinglePrintController();
         private double m_printFooterHeight = 30;
 
         private const int MAX_PAGES = 50;
@@ -481,6 +481,61 @@ namespace privitix.classes
             catch { }
         }
 
+        /// <summary>
+        /// Prints one document at a time: Mono's GDI+ (libgdiplus) measures and draws the text of
+        /// two documents printed at once from two threads (the receipt and the production ticket
+        /// of a bill) into each other's layout. A document whose print ended in an exception never
+        /// reaches OnEndPrint: after 10 seconds the next one takes its place.
+        /// </summary>
+        private class SinglePrintController : StandardPrintController
+        {
+            private static readonly object m_lock = new object();
+            private static PrintDocument m_current;
+            private static DateTime m_currentSince;
+
+            public override void OnStartPrint(PrintDocument document, PrintEventArgs e)
+            {
+                lock (m_lock)
+                {
+                    while (m_current != null && DateTime.Now - m_currentSince < TimeSpan.FromSeconds(10))
+                        System.Threading.Monitor.Wait(m_lock, 100);
+                    m_current = document;
+                    m_currentSince = DateTime.Now;
+                }
+                base.OnStartPrint(document, e);
+            }
+
+            public override void OnEndPrint(PrintDocument document, PrintEventArgs e)
+            {
+                try
+                {
+                    base.OnEndPrint(document, e);
+                }
+                finally
+                {
+                    lock (m_lock)
+                    {
+                        if (m_current == document)
+                            m_current = null;
+                        System.Threading.Monitor.PulseAll(m_lock);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The printable area of the page. Mono leaves PageSettings.PrintableArea empty, and its
+        /// printer Graphics places text in points (1/72 inch) where it takes other coordinates in
+        /// hundredths of an inch: there the paper's size in points stands in for it, so the
+        /// layout's text stays on the paper.
+        /// </summary>
+        private static RectangleF PrintableArea(PageSettings Settings)
+        {
+            if (Settings.PrintableArea.IsEmpty)
+                return new RectangleF(0, 0, Settings.PaperSize.Width * 0.72f, Settings.PaperSize.Height * 0.72f);
+            return Settings.PrintableArea;
+        }
+
         private DataTable LoadPrintSettings(PrintSettings.PrintType printType)
         {
             return GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.PrintSettings((int)printType), DataBase.DatabaseType.LocaleDatabase);
@@ -591,7 +646,7 @@ namespace privitix.classes
                 }
                 // The printable width is recomputed from the new left margin minus 5 units, so
                 // later percentage widths and alignments use the narrowed area.
-                m_printablearea.Width = printDoc.PageSettings.PrintableArea.Width - GlobalVars.Setting.PrintLeft - 5;
+                m_printablearea.Width = PrintableArea(printDoc.PageSettings).Width - GlobalVars.Setting.PrintLeft - 5;
 
                 // The top coordinate is parsed with Convert.ToInt32, so unlike the left value it
                 // takes whole millimetres only; a decimal such as "2.5" throws here.

@@ -1496,8 +1496,10 @@ namespace privitix.classes
             {
                 if (!m_printtop.HasValue)
                 {
-                    // Convert.ToInt32 throws on an empty setting, so a value must be stored.
-                    m_printtop = Convert.ToInt32(GetSettingFromDatabase("PrintTop"));
+                    // An empty setting means a margin of 0 (so on a first start, before the settings
+                    // are imported, the documents of Billing's printings are still made).
+                    string setting = GetSettingFromDatabase("PrintTop");
+                    m_printtop = String.IsNullOrEmpty(setting) ? 0 : Convert.ToInt32(setting);
                 }
                 return m_printtop.Value;
             }
@@ -1509,8 +1511,10 @@ namespace privitix.classes
             {
                 if (!m_printleft.HasValue)
                 {
-                    // Convert.ToInt32 throws on an empty setting, so a value must be stored.
-                    m_printleft = Convert.ToInt32(GetSettingFromDatabase("PrintLeft"));
+                    // An empty setting means a margin of 0 (so on a first start, before the settings
+                    // are imported, the documents of Billing's printings are still made).
+                    string setting = GetSettingFromDatabase("PrintLeft");
+                    m_printleft = String.IsNullOrEmpty(setting) ? 0 : Convert.ToInt32(setting);
                 }
                 return m_printleft.Value;
             }

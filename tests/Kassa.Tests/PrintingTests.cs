@@ -1,0 +1,110 @@
+// The till's prints (002): the receipt at the bill, the kitchen's production ticket and the totals, printed through
+// Mono's PrintDocument onto the run's CUPS queues (stubs/Cups: cups-pdf, one folder of PDF files a queue) and read back
+// with pdftotext. Runs under xvfb-run.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using privitix.classes;
+using Xunit;
+
+namespace Kassa.Tests
+{
+    [Collection("Till")]
+    public class PrintingTests
+    {
+        private readonly TillFixture m_till;
+        private readonly Page m_page;
+
+        // the restaurant's data loaded, Anna logged in and an empty bill without table, as the page starts a sale
+        public PrintingTests(TillFixture till)
+        {
+            m_till = till;
+            m_page = till.LoadDataAndLogIn();
+        }
+
+        [Fact]
+        public void The_receipt_of_a_cash_sale_holds_its_items_total_and_payment()
+        {
+            string[] before = Pdfs("BONDRUCKER");
+            Sell();
+            string receipt = NewPdfText("BONDRUCKER", before);
+            Assert.Contains("Wiener Schnitzel vom Schwein", receipt);
+            Assert.Contains("Märzen 0,5l", receipt);
+            Assert.Contains(29.80m.ToString("#,##0.00"), receipt);
+            Assert.Contains(34.60m.ToString("#,##0.00"), receipt);
+            Assert.Contains("bar", receipt);
+        }
+
+        [Fact]
+        public void The_kitchen_ticket_of_a_sale_holds_only_the_kitchens_items()
+        {
+            string[] before = Pdfs("KÜCHE"), beforeBar = Pdfs("SCHANK");
+            Sell();
+            string kitchen = NewPdfText("KÜCHE", before);
+            Assert.Contains("Wiener Schnitzel vom Schwein", kitchen);
+            Assert.DoesNotContain("Märzen", kitchen);
+            string bar = NewPdfText("SCHANK", beforeBar);
+            Assert.Contains("Märzen 0,5l", bar);
+            Assert.DoesNotContain("Schnitzel", bar);
+        }
+
+        [Fact]
+        public void The_totals_print_the_categories_sold_in_the_chosen_time()
+        {
+            Sell();
+            string[] before = Pdfs("BONDRUCKER");
+            GlobalVars.CurrentUser = GlobalVars.UserDataList.GetUserByUserName("Chefin");
+            m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.Umsatz));
+            m_page.Call(w => w.GetTotals(DateTime.Today.ToString("yyyy-MM-ddT00:00"), DateTime.Now.AddMinutes(1).ToString("yyyy-MM-ddTHH:mm"), ""));
+            m_page.Call(w => w.PrintTotals());
+            string totals = NewPdfText("BONDRUCKER", before);
+            Assert.Contains("UMSATZ:" + DateTime.Today.ToString("dd.MM.yyyy") + " 00:00", totals);
+            Assert.Contains("Hauptspeisen", totals); // the Schnitzel's category
+            Assert.Contains("Bier und Wein", totals); // the Märzen's
+        }
+
+        /// <summary>Two Wiener Schnitzel (kitchen) and a Märzen (bar) for 34,60, paid in cash and billed.</summary>
+        private void Sell()
+        {
+            m_page.Call(w => w.AddItemToCartById(201, 2, false));
+            m_page.Call(w => w.AddItemToCartById(501, 1, false));
+            using (new Dialogs())
+            {
+                m_page.Call(w => w.BillingButtonClicked(GlobalVars.ButtonActions.Rechnung));
+                m_page.Call(w => w.AddPaymentToCart(1, 34.60));
+                Assert.True(m_page.Call(w => w.CreateBill()));
+            }
+        }
+
+        private string[] Pdfs(string queue)
+        {
+            string dir = Path.Combine(m_till.PrintsDir, queue);
+            return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
+        }
+
+        /// <summary>The text of the PDF that the queue prints next (after those of before), read with pdftotext.</summary>
+        private string NewPdfText(string queue, string[] before)
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                string pdf = Pdfs(queue).Except(before).FirstOrDefault();
+                // cups-pdf writes the file and then hands it over: its size stays put once it is done
+                if (pdf != null && new FileInfo(pdf).Length > 0)
+                {
+                    Thread.Sleep(500);
+                    var info = new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+                    using (var process = Process.Start(info))
+                    {
+                        string text = process.StandardOutput.ReadToEnd();
+                        process.WaitForExit();
+                        return text;
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("nothing printed on " + queue);
+        }
+    }
+}
