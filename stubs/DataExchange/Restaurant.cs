@@ -39,8 +39,9 @@ namespace DataExchangeStub
         /// <summary>
         /// Reads the data file: "version N", "restaurant ID", "table NAME [OPERATION]" with one
         /// column a line ("NAME TYPE [key] [identity] [notnull] [default VALUE]"), "result NAME
-        /// OPERATION", "index TABLE NAME COLUMNS [unique]" and "rows COLUMN|COLUMN|..." followed by
-        /// indented rows "VALUE|VALUE|..." (NULL for no value) of the table above.
+        /// OPERATION" (with or without column lines), "index TABLE NAME COLUMNS [unique]" and
+        /// "rows COLUMN|COLUMN|..." followed by indented rows "VALUE|VALUE|..." (NULL for no
+        /// value) of the table above.
         /// </summary>
         public static Restaurant Load(string FileName)
         {
@@ -157,12 +158,12 @@ namespace DataExchangeStub
 
         /// <summary>
         /// The table as a DataTable with its rows (or without them), its key as primary key. A
-        /// result's columns are those of its rows line, as text.
+        /// result without column lines has those of its rows line, as text.
         /// </summary>
         public DataTable ToDataTable(Table Source, bool WithRows)
         {
             DataTable table = new DataTable(Source.Name);
-            if (Source.Local)
+            if (Source.Local || Source.Columns.Count > 0)
             {
                 foreach (Column column in Source.Columns)
                     table.Columns.Add(column.Name, ClrType(column.Type));

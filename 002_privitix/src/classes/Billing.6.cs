@@ -637,7 +637,7 @@ namespace privitix.classes
                         else
                             await TableBookAsync(false, BookingStatus.Classic, false);
 
-                        ErpImported();
+                        ErpImported?.Invoke();
                     }
                 }
             }

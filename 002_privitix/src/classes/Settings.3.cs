@@ -858,8 +858,12 @@ namespace privitix.classes
             {
                 if (!m_displayport.HasValue)
                 {
-                    // Convert.ToInt32 throws on an empty setting, so a port number must be stored.
-                    m_displayport = Convert.ToInt32(GetSettingFromDatabase("displayPort"));
+                    string setting = GetSettingFromDatabase("displayPort");
+                    // An empty setting means display port 0 (no pole display).
+                    if (String.IsNullOrEmpty(setting))
+                        m_displayport = 0;
+                    else
+                        m_displayport = Convert.ToInt32(setting);
                 }
                 return m_displayport.Value;
             }

@@ -577,7 +577,10 @@ namespace privitix.classes
                 if (!CanTransfer())
                     return;
 
-                WriteDataSet(CreateService().Preorder(Location, DBUser, DBPassword), true);
+                DataSet preorders = CreateService().Preorder(Location, DBUser, DBPassword);
+                WriteDataSet(preorders, true);
+                if (preorders != null && preorders.Tables.Count > 0)
+                    GlobalVars.DataBase.Preorder = preorders.Tables[0];
             }
             catch (Exception ex)
             {

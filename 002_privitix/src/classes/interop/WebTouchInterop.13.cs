@@ -532,6 +532,7 @@ namespace privitix.classes.interop
                 string lockFileName = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\" + LOCK_FILE;
                 if (!File.Exists(lockFileName))
                 {
+                    Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV");
                     File.Create(lockFileName).Close();
                 }
                 mobileLockFile = File.Open(lockFileName, FileMode.Open, FileAccess.Read, FileShare.None);
