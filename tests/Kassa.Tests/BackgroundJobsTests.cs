@@ -56,7 +56,8 @@ namespace Kassa.Tests
         [Fact]
         public void A_head_office_getData_message_makes_the_till_transfer_and_reload_its_data()
         {
-            string last = GlobalVars.Setting.GetSettingFromDatabase("LastTransfer", "-");
+            const string lastTransfer = "SELECT SettingValue FROM tOfflinePOSSettings WHERE OfflineSettingKey='LastTransfer' AND ComputerName='-'";
+            string last = GlobalVars.DataBase.ExecuteScalar(lastTransfer);
             int reloaded = 0;
             Billing.DataReloadedEventHandler count = (s, e) => Interlocked.Increment(ref reloaded);
             GlobalVars.Billing.DataReloaded += count;
@@ -67,7 +68,7 @@ namespace Kassa.Tests
                 var headOffice = TopicClient.CreateFromConnectionString(GlobalVars.Setting.ServiceBusEndpoint, MessageBroker.TOPIC_LOCATION);
                 headOffice.SendAsync(new BrokeredMessage(new MemoryStream(Encoding.UTF8.GetBytes("{\"messageType\":9,\"message\":\"getData\",\"fromPosNr\":0,\"toPosNr\":0}")))).Wait();
 
-                Assert.True(WaitFor(() => reloaded > 0 && GlobalVars.Setting.GetSettingFromDatabase("LastTransfer", "-") != last));
+                Assert.True(WaitFor(() => reloaded > 0 && GlobalVars.DataBase.ExecuteScalar(lastTransfer) != last)); // read on a connection of its own, as the transfer writes it
             }
             finally
             {
@@ -90,7 +91,8 @@ namespace Kassa.Tests
                 + "',GETDATE(),0)");
             try
             {
-                m_page.Call(w => w.RunMobileQueueAsync(true));
+                using (new Dialogs())
+                    m_page.Call(w => w.RunMobileQueueAsync(true));
 
                 Assert.Equal(2m, Pieces(6));
                 Assert.Equal("Zwiebelrostbraten", GlobalVars.DataBase.ExecuteScalar("SELECT m.MenueDesc FROM tOpenTables o JOIN tBuffetMenue m ON m.ID_BuffetMenue=o.ID_BuffetMenue WHERE o.ID_Table=6"));
@@ -116,7 +118,8 @@ namespace Kassa.Tests
             File.WriteAllText(Path.Combine(folder.FullName, "auftrag2.csv"), "501;Märzen 0,5l;14,40;3;2\r\n", encoding);
             try
             {
-                m_page.Call(w => GlobalVars.Billing.GetERPFilesAsync());
+                using (new Dialogs())
+                    m_page.Call(w => GlobalVars.Billing.GetERPFilesAsync());
 
                 Assert.Equal(2m, Pieces(1));
                 Assert.Equal(3m, Pieces(2));
