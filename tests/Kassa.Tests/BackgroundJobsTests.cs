@@ -73,6 +73,7 @@ namespace Kassa.Tests
             finally
             {
                 GlobalVars.Billing.DataReloaded -= count;
+                GlobalVars.Action(); // active again: the reload set the till inactive, which lets the transfer timer work in later tests
             }
         }
 
