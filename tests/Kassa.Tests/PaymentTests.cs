@@ -64,7 +64,8 @@ namespace Kassa.Tests
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables; DELETE FROM tOpens"); // no table left open, which refuses a day close
             string logs = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
             Func<string[]> reports = () => Directory.Exists(logs) ? Directory.GetFiles(logs, "PaymentDayClose_*.log") : new string[0];
-            string[] before = reports();
+            DateTime started = DateTime.Now; // a report is named to the second: a close in the same second as one before rewrites it
+            Func<string[]> written = () => reports().Where(f => File.GetLastWriteTime(f) >= started).ToArray();
             DateTime now = DateTime.Now, minute = now.Date.AddHours(now.Hour).AddMinutes(now.Minute); // saved to the minute
             lock (m_page.Js) m_page.Js.Clear();
             using (new Dialogs())
@@ -72,7 +73,7 @@ namespace Kassa.Tests
                 m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
                 bool counted = false;
                 var watch = Stopwatch.StartNew();
-                while (reports().Length == before.Length || GlobalVars.Billing.RunningBill) // the report, then the close's end
+                while (written().Length == 0 || GlobalVars.Billing.RunningBill) // the report, then the close's end
                 {
                     Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), "the day close wrote no terminal report");
                     bool stock;
@@ -86,7 +87,7 @@ namespace Kassa.Tests
                     Thread.Sleep(200);
                 }
             }
-            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(reports().Except(before).Single()));
+            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(written().Single()));
             Assert.True(GlobalVars.Setting.LastPaymentControllDayClose >= minute); // saved: the next auto close does not run it again
         }
 
