@@ -33,10 +33,13 @@ namespace Kassa.Tests
             Assert.Contains(m_page.Js, j => j.StartsWith("renderPaymentCategories(") && j.Contains("\"bar\""));
 
             m_page.Call(w => w.AddPaymentToCart(1, 34.60));
+            using (var errors = new LoggedErrors())
             using (var d = new Dialogs())
             {
                 Assert.True(m_page.Call(w => w.CreateBill()));
                 Assert.Empty(d.Texts);
+                System.Threading.Thread.Sleep(2000); // the receipt's print and the messages run on after the bill
+                Assert.Empty(errors.Texts);
             }
 
             Assert.Equal(0, GlobalVars.Billing.CurrentCart.ItemCount);
