@@ -14,6 +14,7 @@ using Microsoft.ServiceBus.Messaging;
 using privitix;
 using privitix.classes;
 using Xunit;
+using static Kassa.Tests.TillFixture;
 
 namespace Kassa.Tests
 {
@@ -35,10 +36,6 @@ namespace Kassa.Tests
             GlobalVars.DataBase.Preorder = null; // not loaded, as on a till that has not asked for them
             GlobalVars.ResetSettings();
         }
-
-        // a setting as the till's settings hold it, until the test ends (Dispose reads them afresh)
-        private static void Set(string field, object value) =>
-            typeof(Settings).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GlobalVars.Setting, value);
 
         private static void Clear(int table) =>
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Table=" + table + "; DELETE FROM tOpens WHERE ID_Table=" + table);

@@ -12,6 +12,7 @@ using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using privitix.classes;
 using Xunit;
+using static Kassa.Tests.TillFixture;
 
 namespace Kassa.Tests
 {
@@ -133,10 +134,6 @@ namespace Kassa.Tests
                 finally { GlobalVars.Billing.CashDrawer.ComPort = (short)GlobalVars.Setting.DrawerPort; }
             }
         }
-
-        // a setting as the till's settings hold it, until the test ends (Dispose reads them afresh)
-        private static void Set(string field, object value) =>
-            typeof(Settings).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GlobalVars.Setting, value);
 
         private static object Scalar(string sql) => GlobalVars.DataBase.ExecuteScalar(sql);
 

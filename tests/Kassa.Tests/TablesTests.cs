@@ -11,6 +11,7 @@ using privitix.classes;
 using privitix.classes.interop;
 using vallania.api;
 using Xunit;
+using static Kassa.Tests.TillFixture;
 
 namespace Kassa.Tests
 {
@@ -31,10 +32,6 @@ namespace Kassa.Tests
             GlobalVars.CurrentUser = null;
             GlobalVars.ResetSettings();
         }
-
-        // a setting as the till's settings hold it, until the test ends (Dispose reads them afresh)
-        private static void Set(string field, object value) =>
-            typeof(Settings).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(GlobalVars.Setting, value);
 
         [Theory]
         [InlineData("Anna", "1111", "Anna")]

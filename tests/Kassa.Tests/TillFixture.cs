@@ -173,6 +173,10 @@ namespace Kassa.Tests
             return page;
         }
 
+        /// <summary>A setting as the till's settings hold it, until the test ends (its Dispose reads them afresh).</summary>
+        public static void Set(string field, object value) =>
+            typeof(Settings).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(GlobalVars.Setting, value);
+
         public void Dispose()
         {
             m_page?.Dispose();
