@@ -27,12 +27,19 @@ namespace Kassa.Tests
         {
             // Mono lacks OleDb (the legacy screens' Access connection, e.g. closed by SelectCustomerAsync): a connection it
             // made throws again when the finalizer disposes it, which ends the test process; only there it is let be
-            new HarmonyLib.Harmony("Kassa.Tests.Page").Patch(HarmonyLib.AccessTools.Method(typeof(System.Data.OleDb.OleDbConnection), "Dispose", new[] { typeof(bool) }),
+            var harmony = new HarmonyLib.Harmony("Kassa.Tests.Page");
+            harmony.Patch(HarmonyLib.AccessTools.Method(typeof(System.Data.OleDb.OleDbConnection), "Dispose", new[] { typeof(bool) }),
                 finalizer: new HarmonyLib.HarmonyMethod(typeof(Page), nameof(NoOleDb)));
+            // Mono's X11 driver opens the display once, in XplatUI's type initializer, and is lost for the whole process
+            // when that one XOpenDisplay fails, as it now and then does in a test process under Xvfb: there it is tried again
+            harmony.Patch(HarmonyLib.AccessTools.Method(typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11"), "SetDisplay"),
+                prefix: new HarmonyLib.HarmonyMethod(typeof(Page), nameof(OpenDisplayAgain)));
             var ready = new ManualResetEventSlim();
+            Exception failed = null;
             var thread = new Thread(() =>
             {
-                s_window = new Form { ShowInTaskbar = false, Opacity = 0 };
+                try { s_window = new Form { ShowInTaskbar = false, Opacity = 0 }; }
+                catch (Exception ex) { failed = ex; ready.Set(); return; }
                 s_window.Show(); // the first open form: the till shows its message boxes on its thread
                 // the awaits of the page's calls continue on this thread, as WindowsFormsSynchronizationContext makes them
                 // on Windows; Mono's posts through one control of the thread that happened to make the first context
@@ -45,6 +52,7 @@ namespace Kassa.Tests
             thread.IsBackground = true;
             thread.Start();
             ready.Wait();
+            if (failed != null) throw new InvalidOperationException("the UI thread could not make its window", failed);
         }
 
         private sealed class UiContext : SynchronizationContext
@@ -55,6 +63,18 @@ namespace Kassa.Tests
         }
 
         private static Exception NoOleDb(Exception __exception) => __exception is NotImplementedException ? null : __exception;
+
+        private static void OpenDisplayAgain(ref IntPtr display_handle)
+        {
+            for (int i = 0; display_handle == IntPtr.Zero && i < 50; i++)
+            {
+                Thread.Sleep(100);
+                display_handle = XOpenDisplay(IntPtr.Zero);
+            }
+        }
+
+        [System.Runtime.InteropServices.DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
 
         /// <summary>The page opened: wbv made on the UI thread and frmWebTouch.InitAsync's Init calls made there.</summary>
         public Page()
