@@ -388,7 +388,8 @@ AND InvoiceDate>=@MonthStart AND tInvoiceContactRequestNrs.RequestNr LIKE 'Monat
         /// When no status-12 invoice with ftState % 8 of 0 or 1 exists yet, this returns 1 so the
         /// check counts as passed. Otherwise the start is the earlier of the two most recent days
         /// before today that have invoices. For example, with sales on Friday and Monday and today
-        /// Tuesday, the start is Friday 00:00. Signed invoices after that point are then counted.
+        /// Tuesday, the start is Friday 00:00; with no invoices before today, it is today 00:00.
+        /// Signed invoices after that point are then counted.
         /// The comparison is a strict &gt;, so an invoice at exactly midnight on the start day is
         /// not counted.
         /// </summary>
@@ -409,7 +410,7 @@ AND InvoiceDate>=@MonthStart AND tInvoiceContactRequestNrs.RequestNr LIKE 'Monat
 							SELECT 1 AS InvoicesSignedWithSuccess;
 						ELSE 
 						BEGIN
-							SELECt @StartDate=MIN(InvoiceDate) FROM (
+							SELECt @StartDate=ISNULL(MIN(InvoiceDate),@Today) FROM (
 							SELECT DISTINCT  TOP 2 CONVERT(Date,InvoiceDate) AS InvoiceDate
 							FROM dbo.tInvoiceContact
 							WHERE InvoiceDate<@Today

@@ -1,6 +1,7 @@
 // Stand-in for the SIX TimApi SDK: the members that 001's TimApi driver calls. The terminal is simulated here:
 // a transaction or balance runs on a worker thread, shows one display line and completes. A transaction is
-// declined unless a test's own call has set StandIn.Approve; a balance (day close) always completes with a receipt.
+// declined unless a test's own call has set StandIn.Approve; a balance (day close) always completes with a
+// receipt that counts the terminal's approved transactions since its last one.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -120,7 +121,10 @@ namespace SIX.TimApi
         }
 
         private readonly TerminalSettings m_settings;
-        private int m_sequence;
+        // the terminal's own counts, whichever connection made them: its transaction numbers and, per terminal id,
+        // the approved transactions since its last day close
+        private static int s_sequence;
+        private static readonly Dictionary<string, int> s_sinceDayClose = new Dictionary<string, int>();
 
         public Terminal(TerminalSettings settings) { m_settings = settings; Released = false; }
 
@@ -155,7 +159,9 @@ namespace SIX.TimApi
                     e.TimError = new TimException(Constants.ResultCode.DECLINED);
                 else
                 {
-                    int nr = Interlocked.Increment(ref m_sequence);
+                    int nr = Interlocked.Increment(ref s_sequence);
+                    lock (s_sinceDayClose)
+                        s_sinceDayClose[m_settings.TerminalId ?? ""] = SinceDayClose() + 1;
                     decimal value = request.Amount?.DecValue ?? 0;
                     string text = type + " EUR " + value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " Ref " + request.TransactionData?.TransRef;
                     e.TransactionResponse = new TransactionResponse
@@ -176,10 +182,18 @@ namespace SIX.TimApi
             {
                 ShowDisplay("Tagesabschluss");
                 var response = new BalanceResponse();
-                response.PrintData.Receipts.Add(new Receipt { Value = "TAGESABSCHLUSS Terminal " + m_settings.TerminalId + " Transaktionen " + m_sequence });
+                int count;
+                lock (s_sinceDayClose)
+                {
+                    count = SinceDayClose();
+                    s_sinceDayClose[m_settings.TerminalId ?? ""] = 0;
+                }
+                response.PrintData.Receipts.Add(new Receipt { Value = "TAGESABSCHLUSS Terminal " + m_settings.TerminalId + " Transaktionen " + count });
                 BalanceCompleted?.Invoke(this, new BalanceCompletedEventArgs { BalanceResponse = response });
             }).Start();
         }
+
+        private int SinceDayClose() => s_sinceDayClose.TryGetValue(m_settings.TerminalId ?? "", out int count) ? count : 0;
 
         private void ShowDisplay(string line)
         {

@@ -1,5 +1,5 @@
-// The till's background jobs (002) on the restaurant of stubs/DataExchange, which switches them on: a head-office
-// message over the Service Bus (the in-process stubs/Microsoft.ServiceBus), a mobile order from the till's queue, the
+// The till's background jobs (002) on the restaurant of stubs/DataExchange, which switches them on: head-office
+// messages over the Service Bus (the in-process stubs/Microsoft.ServiceBus), a mobile order from the till's queue, the
 // ERP export folder and the preorders; runs under xvfb-run.
 using System;
 using System.Data;
@@ -100,6 +100,62 @@ namespace Kassa.Tests
             finally
             {
                 Clear(6);
+            }
+        }
+
+        [Fact]
+        public void A_table_order_sent_by_the_head_office_lands_on_its_table_of_the_mobile_host()
+        {
+            Clear(5);
+            Set("m_ismobilehost", (bool?)true);
+            Set("m_mobileQueuePort", (int?)0);
+            const string guid = "6f1c2a34-0000-4000-8000-000000000022";
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tQueue WHERE GUID='" + guid + "'");
+            Billing.MobilePushEventHandler push = (s, e) => m_page.Call(w => w.RunMobileQueueAsync(true)); // as frmWebTouch joins it on a mobile host
+            GlobalVars.Billing.MobilePushOccurred += push;
+            try
+            {
+                MessageBroker.Connect(); // as the message reader's timer connects
+                string order = "{\"OrderGuid\":\"" + guid + "\",\"TableId\":5,\"OrderItems\":[{\"itemId\":202,\"pieces\":2},{\"itemId\":501,\"pieces\":1}]}";
+                string message = new Newtonsoft.Json.Linq.JObject { ["messageType"] = 21, ["message"] = order, ["fromPosNr"] = 0, ["toPosNr"] = 0 }.ToString();
+                using (new Dialogs())
+                {
+                    TopicClient.CreateFromConnectionString(GlobalVars.Setting.ServiceBusEndpoint, MessageBroker.TOPIC_LOCATION)
+                        .SendAsync(new BrokeredMessage(new MemoryStream(Encoding.UTF8.GetBytes(message)))).Wait();
+                    Assert.True(WaitFor(() => Pieces(5) == 3m));
+                }
+                Assert.Equal("1 Märzen 0,5l, 2 Zwiebelrostbraten", string.Join(", ", GlobalVars.DataBase.ExecuteGetDataTable("SELECT o.pieces, m.MenueDesc FROM tOpenTables o JOIN tBuffetMenue m ON m.ID_BuffetMenue=o.ID_BuffetMenue WHERE o.ID_Table=5 ORDER BY m.MenueDesc")
+                    .Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r[0]).ToString("0") + " " + r[1])));
+            }
+            finally
+            {
+                GlobalVars.Billing.MobilePushOccurred -= push;
+                Clear(5);
+            }
+        }
+
+        [Fact]
+        public void A_customer_identified_by_the_card_gets_the_preorder_in_the_cart()
+        {
+            // the KT2 reader on COM1 (cardtype kt2) holds Maria Huber's card 4711
+            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("KT2_DIR", dir);
+            File.WriteAllText(Path.Combine(dir, "COM1"), "4711 5000\n");
+            try
+            {
+                Assert.True(m_page.Call(w => w.LoginUser("Anna", "1111")));
+                using (new Dialogs())
+                {
+                    m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.Vorbestellung)); // the preorders loaded
+                    m_page.Call(w => w.BillingButtonClicked(GlobalVars.ButtonActions.Kunden));     // the card read
+                }
+                Assert.Equal(21, GlobalVars.Customer.ID_Person);
+                Assert.Equal(201, GlobalVars.Billing.CurrentCart.Items.Single().ID_Sell); // her Wiener Schnitzel
+            }
+            finally
+            {
+                Directory.Delete(dir, true); // the card leaves the reader
             }
         }
 

@@ -110,6 +110,25 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void The_starts_check_of_a_till_whose_signed_bills_are_all_from_today_keeps_its_signature_unit_in_operation()
+        {
+            m_page.Call(w => w.RKSVZeroBill()); // a till's first day: its receipts and bills are all from today
+            Sell(501, 4.80);
+            var errors = new System.Collections.Generic.List<string>();
+            Billing.BillingErrorEventHandler shown = (s, e) => { lock (errors) errors.Add(e.Message); }; // as frmWebTouch shows them
+            GlobalVars.Billing.BillingErrorOccurred += shown;
+            try
+            {
+                m_page.Call(w => GlobalVars.Billing.CheckAndSetSignatureCardStateAsync()); // as the start checks the unit
+            }
+            finally { GlobalVars.Billing.BillingErrorOccurred -= shown; }
+            Assert.Empty(errors);
+            using (var d = new Dialogs())
+                m_page.Call(w => w.RKSVFONCheck());
+            Assert.Contains("setLabelAlerts('lblFONStateSEResult','IN_BETRIEB','" + WebTouchInterop.ALERT_SUCCESS_CLASS + "');", m_page.Js);
+        }
+
+        [Fact]
         public void After_the_close_receipt_no_bill_is_signed_until_the_next_start_receipt()
         {
             try

@@ -58,15 +58,39 @@ namespace Kassa.Tests
         }
 
         [Fact]
-        public void Day_close_from_the_admin_menu_ends_with_the_terminals_report()
+        public void Day_close_from_the_admin_menu_ends_with_the_terminals_report_of_the_payments_since_its_last()
         {
             Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close right
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables; DELETE FROM tOpens"); // no table left open, which refuses a day close
+            DateTime now = DateTime.Now, minute = now.Date.AddHours(now.Hour).AddMinutes(now.Minute); // saved to the minute
+            DayClose(); // the terminal's last close
+            Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999")));
+            SIX.TimApi.StandIn.Approve = true;
+            try
+            {
+                for (int i = 0; i < 2; i++) // two bills paid on the terminal, each on a connection of its own (PaymentAutoClose)
+                {
+                    m_page.Call(w => w.AddItemToCartById(201, 1, false));
+                    m_page.Call(w => w.AddPaymentToCart(2, 14.90));
+                    using (new Dialogs())
+                        Assert.True(m_page.Call(w => w.CreateBill()));
+                    WaitForBillEnd();
+                }
+            }
+            finally { SIX.TimApi.StandIn.Approve = false; }
+
+            Assert.Matches(@"^TAGESABSCHLUSS Terminal \S* Transaktionen 2$", DayClose().Trim());
+            Assert.True(GlobalVars.Setting.LastPaymentControllDayClose >= minute); // saved: the next auto close does not run it again
+        }
+
+        /// <summary>The day close from the admin menu, through the stock count as the restaurant asks, up to the terminal's
+        /// report and the close's end; the report.</summary>
+        private string DayClose()
+        {
             string logs = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
             Func<string[]> reports = () => Directory.Exists(logs) ? Directory.GetFiles(logs, "PaymentDayClose_*.log") : new string[0];
             DateTime started = DateTime.Now; // a report is named to the second: a close in the same second as one before rewrites it
             Func<string[]> written = () => reports().Where(f => File.GetLastWriteTime(f) >= started).ToArray();
-            DateTime now = DateTime.Now, minute = now.Date.AddHours(now.Hour).AddMinutes(now.Minute); // saved to the minute
             lock (m_page.Js) m_page.Js.Clear();
             using (new Dialogs())
             {
@@ -87,8 +111,7 @@ namespace Kassa.Tests
                     Thread.Sleep(200);
                 }
             }
-            Assert.Contains("TAGESABSCHLUSS Terminal", File.ReadAllText(written().Single()));
-            Assert.True(GlobalVars.Setting.LastPaymentControllDayClose >= minute); // saved: the next auto close does not run it again
+            return File.ReadAllText(written().Single());
         }
 
         [Fact]

@@ -1,6 +1,6 @@
-// The till's prints (002): the receipt at the bill, the kitchen's production ticket and the totals, printed through
-// Mono's PrintDocument onto the run's CUPS queues (stubs/Cups: cups-pdf, one folder of PDF files a queue) and read back
-// with pdftotext. Runs under xvfb-run.
+// The till's prints (002): the receipt at the bill with its RKSV code, the kitchen's production ticket, the totals and
+// the day close's report, printed through Mono's PrintDocument onto the run's CUPS queues (stubs/Cups: cups-pdf, one
+// folder of PDF files a queue) and read back with pdftotext. Runs under xvfb-run.
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -35,6 +35,10 @@ namespace Kassa.Tests
             Assert.Contains(29.80m.ToString("#,##0.00"), receipt);
             Assert.Contains(34.60m.ToString("#,##0.00"), receipt);
             Assert.Contains("bar", receipt);
+            // the RKSV code of the signed bill: its QR image and the lines beside it
+            Assert.Contains("Kassa-ID:KASSE-1", receipt);
+            Assert.Contains("FT-Nr:", receipt);
+            Assert.Contains("FT-Datum:" + DateTime.Today.ToString("yyyy-MM-dd"), receipt);
         }
 
         [Fact]
@@ -65,6 +69,36 @@ namespace Kassa.Tests
             Assert.Contains("Bier und Wein", totals); // the Märzen's
         }
 
+        [Fact]
+        public void The_day_close_prints_its_report_with_the_days_totals()
+        {
+            Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close right
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables"); // tables other tests left open (a day close refuses them)
+            Sell();
+            TillFixture.Set("m_checkstockondayclose", (bool?)false); // without the stock count (the stock tests take that way)
+            try
+            {
+                using (new Dialogs(System.Windows.Forms.DialogResult.Yes)) // confirmed
+                {
+                    m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
+                    Func<bool> ended = () => { lock (m_page.Js) return m_page.Js.Contains("openDayClose();") && !GlobalVars.Billing.RunningBill; };
+                    for (int i = 0; i < 600 && !ended(); i++)
+                        Thread.Sleep(100);
+                    Assert.True(ended(), "the day close did not end");
+                }
+                string[] before = Pdfs("BONDRUCKER");
+                m_page.Call(w => w.GetDayCloseData()); // as the page shows the close
+                string report = NewPdfText("BONDRUCKER", before, "Summe EUR"); // not the terminal's report, printed by the close
+                decimal total = Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(p.Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact"
+                    + " JOIN tDayCloseInvoices d ON d.ID_Invoice=i.ID_Invoice WHERE d.ID_DayClose=" + GlobalVars.CurrentDayClose));
+                Assert.Contains("Tagesabschluss", report);
+                Assert.Contains("x bar", report);
+                Assert.Contains("Summe EUR", report);
+                Assert.Contains(total.ToString("#,##0.00"), report);
+            }
+            finally { GlobalVars.ResetSettings(); }
+        }
+
         /// <summary>Two Wiener Schnitzel (kitchen) and a Märzen (bar) for 34,60, paid in cash and billed.</summary>
         private void Sell()
         {
@@ -84,12 +118,14 @@ namespace Kassa.Tests
             return Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf") : new string[0];
         }
 
-        /// <summary>The text of the PDF that the queue prints next (after those of before), read with pdftotext.</summary>
-        private string NewPdfText(string queue, string[] before)
+        /// <summary>The text of the PDF that the queue prints next (after those of before) and that holds the text holding,
+        /// read with pdftotext.</summary>
+        private string NewPdfText(string queue, string[] before, string holding = "")
         {
+            var seen = before.ToList();
             for (int i = 0; i < 300; i++)
             {
-                string pdf = Pdfs(queue).Except(before).FirstOrDefault();
+                string pdf = Pdfs(queue).Except(seen).FirstOrDefault();
                 // cups-pdf writes the file and then hands it over: its size stays put once it is done
                 if (pdf != null && new FileInfo(pdf).Length > 0)
                 {
@@ -99,7 +135,9 @@ namespace Kassa.Tests
                     {
                         string text = process.StandardOutput.ReadToEnd();
                         process.WaitForExit();
-                        return text;
+                        if (text.Contains(holding))
+                            return text;
+                        seen.Add(pdf);
                     }
                 }
                 Thread.Sleep(100);

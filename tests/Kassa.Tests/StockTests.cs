@@ -17,6 +17,7 @@ namespace Kassa.Tests
     public class StockTests
     {
         private const int Schnitzel = 201, Lager = 2, Meat = 1; // item, stock place and product (recipe: 1 Stk a plate)
+        private const int Schank = 3, Beer = 3; // the bar and its beer, counted by its tap's counter (5 dl a glass)
         private readonly TillFixture m_till;
         private readonly Page m_page;
 
@@ -72,7 +73,7 @@ namespace Kassa.Tests
         }
 
         [Fact]
-        public void A_count_made_at_the_day_close_is_stored_in_its_stocktaking()
+        public void Counts_made_at_the_day_close_by_amount_and_by_counter_are_stored_in_its_stocktaking()
         {
             Assert.True(m_page.Call(w => w.LoginUser("Chefin", "9999"))); // the day close needs its right
             GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables"); // tables other tests left open (the day close refuses them)
@@ -82,9 +83,12 @@ namespace Kassa.Tests
                 m_page.Call(w => w.MoreButtonClicked(GlobalVars.ButtonActions.DayClose));
                 Until(() => { lock (m_page.Js) return m_page.Js.Contains("openStock(true);"); }, "no stock screen at the day close: " + string.Join("; ", d.Texts));
 
-                var booked = Item(Stock(true), Meat, Lager);
+                var stock = Stock(true);
+                var booked = Item(stock, Meat, Lager);
                 decimal counted = Math.Floor((decimal)booked["amount"] / 10) - 1; // whole cartons (10 Stk), one fewer than booked
                 m_page.Call(w => w.StockCorrectionSubmitted(Meat, Lager, counted, 0));
+                decimal tap = (decimal)Item(stock, Beer, Schank)["counter"] + 3; // the tap (in dl) shows 0,3 l more than booked: no whole glass
+                m_page.Call(w => w.StockCorrectionSubmitted(Beer, Schank, tap, 0));
                 m_page.Call(w => w.SubmitStockCheck());
                 Assert.Contains(m_page.Js, j => j.EndsWith("openCorrectionBooking();"));
                 m_page.Call(w => w.SubmitCorrectionBooking());
@@ -93,6 +97,9 @@ namespace Kassa.Tests
                 object amount = GlobalVars.DataBase.ExecuteScalar("SELECT p.amount FROM tProductStocktaking p JOIN tStockTaking s ON s.ID_Stocktaking=p.ID_Stocktaking"
                     + " WHERE s.note='ABRECHNUNG " + GlobalVars.CurrentDayClose + "' AND p.ID_Product=" + Meat + " AND p.ID_StockPlace=" + Lager);
                 Assert.Equal(counted * 10, Convert.ToDecimal(amount));
+                object counter = GlobalVars.DataBase.ExecuteScalar("SELECT p.Counter FROM tProductStocktaking p JOIN tStockTaking s ON s.ID_Stocktaking=p.ID_Stocktaking"
+                    + " WHERE s.note='ABRECHNUNG " + GlobalVars.CurrentDayClose + "' AND p.ID_Product=" + Beer + " AND p.ID_StockPlace=" + Schank);
+                Assert.Equal(tap, Convert.ToDecimal(counter));
             }
         }
 

@@ -450,6 +450,8 @@ namespace privitix.classes.interop
                     // starts.
                     Thread.Sleep(100);
                 }
+                // The counted amounts and counters go into the day close's stocktaking.
+                _stockItemCorrectionDone = tmpCurrentStock.stockItemCorrection;
                 // The status becomes Succeed and the day close runs even when no cart items were
                 // booked.
                 GlobalVars.CurrentDayCloseStatus = GlobalVars.DayCloseStatus.Succeed;
