@@ -138,11 +138,7 @@ namespace Kassa.Tests
         public void A_customer_identified_by_the_card_gets_the_preorder_in_the_cart()
         {
             // the KT2 reader on COM1 (cardtype kt2) holds Maria Huber's card 4711
-            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("KT2_DIR", dir);
-            File.WriteAllText(Path.Combine(dir, "COM1"), "4711 5000\n");
-            try
+            using (new Kt2Card("COM1", "4711 5000"))
             {
                 Assert.True(m_page.Call(w => w.LoginUser("Anna", "1111")));
                 using (new Dialogs())
@@ -152,10 +148,6 @@ namespace Kassa.Tests
                 }
                 Assert.Equal(21, GlobalVars.Customer.ID_Person);
                 Assert.Equal(201, GlobalVars.Billing.CurrentCart.Items.Single().ID_Sell); // her Wiener Schnitzel
-            }
-            finally
-            {
-                Directory.Delete(dir, true); // the card leaves the reader
             }
         }
 

@@ -274,10 +274,7 @@ namespace Kassa.Tests
         [Fact]
         public void Kt2_ReadsAndChangesBalanceThroughNativeLibrary()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("KT2_DIR", dir);
-            File.WriteAllText(Path.Combine(dir, "COM3"), "4711 2500\n");
+            using (var card = new Kt2Card("COM3", "4711 2500"))
             using (var uc = Control("kt2", 3))
             {
                 uc.ReadCard();
@@ -287,9 +284,8 @@ namespace Kassa.Tests
                 uc.increase(200);
 
                 Assert.Equal(20.00m, uc.Amount);
-                Assert.Equal("4711 2000", File.ReadAllText(Path.Combine(dir, "COM3")).Trim());
+                Assert.Equal("4711 2000", File.ReadAllText(card.File).Trim());
             }
-            Directory.Delete(dir, true);
         }
 
         [Theory]

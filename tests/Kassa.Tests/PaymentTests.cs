@@ -118,11 +118,7 @@ namespace Kassa.Tests
         public void Bill_paid_from_the_customer_cards_credit_debits_the_card_and_becomes_an_invoice()
         {
             // the KT2 reader on COM1 (cardtype kt2, cardPort 1) holds Maria Huber's card 4711 with 50,00
-            string dir = Path.Combine(Path.GetTempPath(), "kt2." + Guid.NewGuid().ToString("N")), card = Path.Combine(dir, "COM1");
-            Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("KT2_DIR", dir);
-            File.WriteAllText(card, "4711 5000\n");
-            try
+            using (var card = new Kt2Card("COM1", "4711 5000"))
             {
                 // the card read as SelectCustomerAsync reads it; that call itself is left out: its end makes an OleDbConnection
                 // (the legacy screens' Access database, which Mono lacks), whose finalizer throws and ends the test process
@@ -136,16 +132,12 @@ namespace Kassa.Tests
                     Assert.True(m_page.Call(w => w.CreateBill()));
                     Assert.Empty(d.Texts);
                 }
-                Assert.Equal("4711 3510", File.ReadAllText(card).Trim());
+                Assert.Equal("4711 3510", File.ReadAllText(card.File).Trim());
                 Assert.False(GlobalVars.Billing.RunningBill);
                 long nr = GlobalVars.Billing.LastSavedInvoiceNr;
                 Assert.NotEqual(last, nr);
                 Assert.Equal(14.90m, Convert.ToDecimal(GlobalVars.DataBase.ExecuteScalar("SELECT SUM(Amount) FROM tInvoiceContactPayments p JOIN tInvoiceContact i ON i.ID_InvoiceContact=p.ID_InvoiceContact WHERE p.ID_ContactPaymentCategory=5 AND i.ID_Invoice=" + nr)));
-            }
-            finally
-            {
-                Directory.Delete(dir, true); // the card leaves the reader
-            }
+            } // the card leaves the reader
         }
 
         [Fact]
