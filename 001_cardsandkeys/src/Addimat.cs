@@ -32,12 +32,12 @@ namespace cardsandkeys
 
                 // Initialize serial port for mag code reader
                 spCom = new SerialPort();
-                // The port is opened before the handler is attached. If opening fails, the handler
-                // is never attached and the message box is shown instead.
-                OpenPort();
-
+                // The handler is attached before the port is opened. If opening fails, the message
+                // box is shown instead.
                 // Handle mag code input
                 spCom.DataReceived += SpCom_DataReceived;
+
+                OpenPort();
 
                 WriteLog("Init Finished;;;");
             }
@@ -81,9 +81,13 @@ namespace cardsandkeys
 
                     {
                         // Only the first 12 characters are kept. A complete line of 12 characters
-                        // or fewer stays in the buffer, and later data is appended to it.
+                        // or fewer is dropped up to and including its newline.
                         idnr = _buffer.Substring(0, 12);
                         _buffer = string.Empty;
+                    }
+                    else
+                    {
+                        _buffer = _buffer.Substring(_buffer.IndexOf("\n") + 1);
                     }
                 }
             }
