@@ -70,9 +70,11 @@ namespace cardsandkeys
         {
             try
             {
-                // Whatever bytes have arrived at this moment are treated as one frame. A frame
-                // split across two events fails the length check and clears the ID.
+                // Bytes are left in the buffer until a whole 21-byte frame has arrived, so a frame
+                // split across several events is read as one.
                 var cnt = spCom.BytesToRead;
+                if (cnt < 21)
+                    return;
                 var respBuffer = new byte[cnt];
 
                 spCom.Read(respBuffer, 0, cnt);
