@@ -279,10 +279,9 @@ namespace cardsandkeys
             DigitalEnabled = false;
             PhysicalEnabled = true;
 
-            HttpWebRequest request = CreateWebRequest(PAYMENT_ACTION, Amount, m_transactionNumber);
-
             try
             {
+                HttpWebRequest request = CreateWebRequest(PAYMENT_ACTION, Amount, m_transactionNumber);
                 HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
                 TransactionStateChanged(this, new TransactionStateChangeEventArgs(TransactionState.Requested));
                 Display(this, new DisplayEventArgs(TRANSACTION_RESULT_RECIEVED));
@@ -354,6 +353,7 @@ namespace cardsandkeys
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
                     WriteLog("payment failure;" + Amount.ToString() + ";" + InvoiceNumber.ToString() + ";" + Barcode);
 
+                    if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
@@ -425,7 +425,11 @@ namespace cardsandkeys
                 TransactionStateChanged(this, new TransactionStateChangeEventArgs(TransactionState.Error));
             }
             else
+            {
                 m_lastTransactionResult = "";
+                CardPaymentResult cardPaymentResult = new CardPaymentResult(InvoiceNumber, Amount, InvoiceNumber.ToString(), InvoiceNumber.ToString(), null, null, null, "Die Zahlung konnte nicht duchgeführt werden.", false, false);
+                PaymentFinished(this, new PaymentFinishedEventArgs(cardPaymentResult));
+            }
 
 
 
@@ -457,10 +461,9 @@ namespace cardsandkeys
 
             // For refunds the Barcode property fills the acquirer_tx_id field of the body, so it
             // must hold the acquirer transaction id of the payment, not a scanned code.
-            HttpWebRequest request = CreateWebRequest(REFUND_ACTION, Amount, Barcode);
-
             try
             {
+                HttpWebRequest request = CreateWebRequest(REFUND_ACTION, Amount, Barcode);
                 HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
                 TransactionStateChanged(this, new TransactionStateChangeEventArgs(TransactionState.Requested));
                 Display(this, new DisplayEventArgs(TRANSACTION_RESULT_RECIEVED));
@@ -485,6 +488,7 @@ namespace cardsandkeys
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
                     WriteLog("refund failure;" + Amount.ToString() + ";;" + Barcode);
 
+                    if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
@@ -562,10 +566,12 @@ namespace cardsandkeys
             HttpWebRequest request = CreateWebRequest(CREATE_RECEIPT_ACTION, 0, Barcode);
             try
             {
-                HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync())
                 {
-                    WriteLog("send receipt OK;0;;" + Barcode);
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        WriteLog("send receipt OK;0;;" + Barcode);
+                    }
                 }
             }
             catch (WebException webEx)
@@ -597,10 +603,9 @@ namespace cardsandkeys
             {
                 throw new InvalidOperationException("Storno nicht möglich da keine Transaktion läuft");
             }
-            HttpWebRequest request = CreateWebRequest(CANCEL_ACTION, 0, m_transactionNumber);
-
             try
             {
+                HttpWebRequest request = CreateWebRequest(CANCEL_ACTION, 0, m_transactionNumber);
                 // This is a synchronous request, because it runs from inside the polling loop.
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 Display(this, new DisplayEventArgs(TRANSACTION_RESULT_RECIEVED));
@@ -627,6 +632,7 @@ namespace cardsandkeys
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
                     WriteLog("cancel failure;0;" + m_transactionNumber + ";");
 
+                    if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
@@ -635,7 +641,7 @@ namespace cardsandkeys
                     }
                     WriteLog("payment ERROR;;" + m_transactionNumber + ";");
 
-                    if (m_blueCodeCancelResult != null)
+                    if (m_blueCodeCancelResult != null && httpResponse != null)
                     {
                         m_lastTransactionResult = "Storno konnte nicht duchgeführt werden\n" + httpResponse.StatusCode.ToString() + "\n" + ErrorMessage(m_blueCodeCancelResult.Payment != null ? m_blueCodeCancelResult.Payment.Code : m_blueCodeCancelResult.Error_Code, "ERROR_");
                     }
@@ -679,11 +685,9 @@ namespace cardsandkeys
             string message = "";
             WriteLog("get status;" + TransactionNumber + ";; " + Barcode);
 
-            HttpWebRequest request = CreateWebRequest(STATUS_ACTION, 0, TransactionNumber);
-
-
             try
             {
+                HttpWebRequest request = CreateWebRequest(STATUS_ACTION, 0, TransactionNumber);
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -707,6 +711,7 @@ namespace cardsandkeys
                 using (WebResponse response = webEx.Response)
                 {
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
+                    if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
@@ -727,9 +732,9 @@ namespace cardsandkeys
             string message = "";
             // The heartbeat template has no transaction-id token, so the "0" passed here never
             // reaches the body.
-            HttpWebRequest request = CreateWebRequest(HEARTBEAT_ACTION, 0, "0");
             try
             {
+                HttpWebRequest request = CreateWebRequest(HEARTBEAT_ACTION, 0, "0");
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
@@ -744,6 +749,7 @@ namespace cardsandkeys
                 using (WebResponse response = webEx.Response)
                 {
                     HttpWebResponse httpResponse = (HttpWebResponse)response;
+                    if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
