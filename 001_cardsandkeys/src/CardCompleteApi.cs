@@ -86,6 +86,10 @@ namespace cardsandkeys
             set
             {
                 m_logPath = value;
+                if (value == string.Empty)
+                {
+                    return;
+                }
                 if (!Directory.Exists(m_logPath))
                 {
                     Directory.CreateDirectory(m_logPath);
@@ -305,8 +309,10 @@ namespace cardsandkeys
                 if (m_lastransactionResult.ResultCode == TransactionResultCode.DeclinedClearingNeeded)
                 {
                     WriteLog("Declined_clearingNeeded;" + m_lastransactionResult.Message + ";" + Amount.ToString() + ";" + InvoiceNumber.ToString());
-                    
+                    TransactionResult declinedResult = m_lastransactionResult;
+
                     await DayCloseAsync();
+                    m_lastransactionResult = declinedResult;
                 }
                 else if (m_lastransactionResult.ResultCode == TransactionResultCode.TimeoutTransaction || m_lastransactionResult.ResultCode == TransactionResultCode.SystemError || m_lastransactionResult.ResultCode == TransactionResultCode.Abort || m_lastransactionResult.ResultCode == TransactionResultCode.MoneyIsMissing)
                 {
