@@ -106,6 +106,10 @@ namespace cardsandkeys
             set
             {
                 m_logPath = value;
+                if (m_logPath == string.Empty)
+                {
+                    return;
+                }
                 if (!Directory.Exists(m_logPath))
                 {
                     Directory.CreateDirectory(m_logPath);
