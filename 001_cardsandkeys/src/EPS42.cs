@@ -239,6 +239,7 @@ namespace cardsandkeys
 				{
 					// Loyalty query: the last receipts are cleared only after the terminal accepts
 					// the request.
+					m_origResponse = string.Empty;
 					lastResult = Class1.EPS42_LoyaltyQuery();
 					if(lastResult == 0)
 					{
@@ -420,10 +421,8 @@ namespace cardsandkeys
 			m_lastEps42State = -99;
 			if(m_terminalInit)
 			{
-				// Only the result of the first credit settlement call is checked; the second
-				// call's result is discarded.
+				// The credit settlement result is checked before waiting for the report.
 				lastResult = Class1.EPS42_EndOfDay_Credit();
-				Class1.EPS42_EndOfDay_Credit();
 				if(lastResult == 0)
 				{
 					DateTime timeout = DateTime.Now.AddSeconds(timeOut);
