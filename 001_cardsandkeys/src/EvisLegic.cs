@@ -209,6 +209,7 @@ namespace cardsandkeys
         private uint m_serial;
         private bool m_readSerial;
         private bool m_reverseserial;
+        private bool m_balanceread;
         /// <summary>
         /// Identifier passed with every balance write; kept fixed for the lifetime of the object.
         /// </summary>
@@ -336,6 +337,7 @@ namespace cardsandkeys
             m_guthaben = 0;
             m_maxguthaben = 0;
             m_amount = 0;
+            m_balanceread = false;
             iLastReturn = int.MinValue;
             // When the reader is closed nothing is queried and the cleared values are returned.
             if (m_readeropen)
@@ -362,6 +364,7 @@ namespace cardsandkeys
                 {
                     // Throws OverflowException if the stored balance exceeds int.MaxValue.
                     m_amount = Convert.ToInt32(m_guthaben);
+                    m_balanceread = true;
                 }
                 if (m_readSerial)
                 {
@@ -502,14 +505,15 @@ namespace cardsandkeys
         /// </summary>
         public int WriteAmount(int Amount)
         {
-            ReadCard();
-            // Uses the balance just read; if that read failed the balance is 0 and the computed
-            // change is negative the target.
-            Amount = (int)m_guthaben - Amount;
             int m = 0;
             iLastReturn = int.MinValue;
             if (!m_readeropen)
                 InitializeReader();
+            ReadCard();
+            if (!m_balanceread)
+                throw new Exception("Der Betrag konnte nicht geschrieben werden.");
+            // Uses the balance just read; a failed read throws above.
+            Amount = (int)m_guthaben - Amount;
 
             writeLog("WRITE AMOUNT;0;" + Amount.ToString());
             m_errorcount = 0;
