@@ -107,8 +107,8 @@ namespace cardsandkeys
                 WriteLog("Init Started;;;");
                 //open Port
                 spCom = new SerialPort();
-                OpenPort();
                 spCom.DataReceived += new SerialDataReceivedEventHandler(SpCom_DataReceived);
+                OpenPort();
                 WriteLog("Init Finished;;;");
             }
             catch (Exception ex)
@@ -246,6 +246,7 @@ namespace cardsandkeys
             {
                 WriteLog("SpCom_DataReceived Error:" + ex.Message);
                 _idnr = "";
+                _buffer = string.Empty;
             }
 
         }
