@@ -337,8 +337,10 @@ namespace cardsandkeys
 				m_response = m_terminal.Cancel((double)Amount/100, m_transactionId);
 				if(m_response.IsOk)
 				{
-					m_lastCustomerReceipt = m_response.CustomerReceipt;
-					m_lastMerchantReceipt = m_response.MerchantReceipt;
+					m_customerReceipt = m_response.CustomerReceipt;
+					m_merchantReceipt = m_response.MerchantReceipt;
+					m_lastCustomerReceipt = m_customerReceipt;
+					m_lastMerchantReceipt = m_merchantReceipt;
 
 					CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, (long)Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
 					PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
@@ -369,6 +371,7 @@ namespace cardsandkeys
 		public void SendReversal(string reversableTrxRefNum, long InvoiceNumber)
 		{
 			WriteLog("RequestReversal;;" + Amount.ToString() + ";" + InvoiceNumber.ToString());
+			ClearReceipts();
 			try
 			{
 				m_terminal.OpenCommunication();
@@ -384,8 +387,10 @@ namespace cardsandkeys
 			m_response = m_terminal.Cancel((double)Amount/100, reversableTrxRefNum);
 			if (m_response.IsOk)
 			{
-				m_lastCustomerReceipt = m_response.CustomerReceipt;
-				m_lastMerchantReceipt = m_response.MerchantReceipt;
+				m_customerReceipt = m_response.CustomerReceipt;
+				m_merchantReceipt = m_response.MerchantReceipt;
+				m_lastCustomerReceipt = m_customerReceipt;
+				m_lastMerchantReceipt = m_merchantReceipt;
 
 				CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, (long)Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
 				PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
@@ -417,6 +422,8 @@ namespace cardsandkeys
 			catch (Exception ex)
 			{
 				_apiException = ex;
+				WriteLog("DayClose Failed;;;" + ex.Message);
+				throw;
 			}
 			WriteLog("DayClose OK;;;");
 		}
