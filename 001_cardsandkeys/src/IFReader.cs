@@ -30,7 +30,7 @@ namespace cardsandkeys
 
 		//--	short getMC( INT64 mode, long *m_Mc );
 		[DllImport("IFReader.dll")]
-		public static extern short getMC(double mode, ref int val);
+		public static extern short getMC(long mode, ref int val);
 
 		#endregion
 

@@ -18,7 +18,7 @@ short setPort(int port)
 }
 
 /* Reads the card's main code (MC) into *value. */
-short getMC(double mode, int *value)
+short getMC(long long mode, int *value)
 {
     char path[512];
     const char *dir = getenv("IFREADER_DIR");
