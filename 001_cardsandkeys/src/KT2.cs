@@ -163,12 +163,19 @@ namespace cardsandkeys
 				m_cardid = 0;
 				m_amountpayed = 0;
 
-				// Counts reads, and this counter is only ever incremented. The return codes of
-				// open and status land in m_r and are overwritten without being checked.
+				// Counts reads, and this counter is only ever incremented. If open or status
+				// fails, the return code is kept in m_error and no card is reported.
 				m_logcount = m_logcount + 1;
 
 				m_r =  kt2_open_interface(ref m_handle, m_comport, UIOPTION);
-				m_r = kt2_status(ref m_handle, ref m_card, ref m_terminal);
+				if (m_r == 0)
+					m_r = kt2_status(ref m_handle, ref m_card, ref m_terminal);
+				if (m_r != 0)
+				{
+					m_error = m_r;
+					m_r = kt2_close_interface(ref m_handle);
+					return m_idnr.ToString();
+				}
 				// A card number above Int32.MaxValue turns negative through this cast. A card
 				// number of 0 is what the booking methods treat as "no card".
 				m_idnr = (int)m_card.number;
@@ -187,6 +194,7 @@ namespace cardsandkeys
 
 				m_r =  kt2_open_interface(ref m_handle, m_comport, UIOPTION);
 				m_r = kt2_status(ref m_handle, ref m_card, ref m_terminal);
+				m_error = m_r;
 				m_idnr = (int)m_card.number;
 				m_cardid = m_idnr;
 				m_amount = (int)m_card.value;
@@ -230,6 +238,7 @@ namespace cardsandkeys
 
 				m_r =  kt2_open_interface(ref m_handle, m_comport, UIOPTION);
 				m_r = kt2_status(ref m_handle, ref m_card, ref m_terminal);
+				m_error = m_r;
 				m_idnr = (int)m_card.number;
 				m_cardid = m_idnr;
 				m_amount = (int)m_card.value;
@@ -274,13 +283,16 @@ namespace cardsandkeys
 
 				m_r =  kt2_open_interface(ref m_handle, m_comport, UIOPTION);
 				m_r = kt2_status(ref m_handle, ref m_card, ref m_terminal);
+				m_error = m_r;
 				m_idnr = (int)m_card.number;
 				m_cardid = m_idnr;
 				m_amount = (int)m_card.value;
 
 				if (m_idnr != 0 & m_error == 0 & m_maxamount  >=  Amount & m_minamount  <=  Amount)
 				{
-					m_r = kt2_debit(ref m_handle, ref m_card, (uint)(Amount + m_amount), ref m_response, ref m_length);
+					m_r = Amount >= m_amount
+						? kt2_revalue(ref m_handle, ref m_card, (uint)(Amount - m_amount), ref m_response, ref m_length)
+						: kt2_debit(ref m_handle, ref m_card, (uint)(m_amount - Amount), ref m_response, ref m_length);
 					m_lastwriteoperation = DateTime.Now;
 					m_error = m_response;
 					if (m_error == 0)
