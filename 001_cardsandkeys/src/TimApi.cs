@@ -515,6 +515,8 @@ namespace cardsandkeys
                 reversableTrxRefNum = m_sixTrxRefNum;
 			}
 
+            m_currentInvoiceNr = InvoiceNumber;
+
             TransactionRequest trxRequest = new TransactionRequest();
             trxRequest.TransactionData = new TransactionData();
             trxRequest.TransactionData.SixTrxRefNum = reversableTrxRefNum;
@@ -729,11 +731,11 @@ namespace cardsandkeys
 		{
             try
 			{
-                _balanceResponse = balanceCompletedEventArgs.BalanceResponse;
+                var balanceResponse = balanceCompletedEventArgs.BalanceResponse;
 
                 if (balanceCompletedEventArgs.Error == null)
                 {
-                    foreach (var receipt in _balanceResponse.PrintData.Receipts)
+                    foreach (var receipt in balanceResponse.PrintData.Receipts)
                     {
                         if (!string.IsNullOrEmpty(m_endOfDayText))
                         {
@@ -744,6 +746,8 @@ namespace cardsandkeys
 
                         BackupTicket("endofday_" + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt", m_endOfDayText);
                     }
+
+                    _balanceResponse = balanceResponse;
                 }
                 else
                 {
