@@ -7,8 +7,9 @@ namespace cardsandkeys
 {
     /// <summary>
     /// Wraps a serial card reader driven through a native library: reads holder number, balance and
-    /// optionally serial, and writes balance changes. Each native call is retried up to MaxError
-    /// times; a failed write throws, a failed read leaves fields at zero.
+    /// optionally serial, and writes balance changes. Each read is retried up to MaxError times,
+    /// a write only while the card stays unwritten; a failed write throws, a failed read leaves
+    /// fields at zero.
     /// </summary>
     public class EvisLegic
     {
@@ -465,7 +466,7 @@ namespace cardsandkeys
                 // through the ref arguments.
                 iLastReturn = ThirdWriteBetrag(ObjReader, -Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 m++;
-            } while (iLastReturn != SCHREIBEN_OK && m < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && m < m_maxerror);
             if (iLastReturn == SCHREIBEN_OK)
                 m_amount = Convert.ToInt32(m_guthaben);
             else
@@ -491,7 +492,7 @@ namespace cardsandkeys
             {
                 iLastReturn = ThirdWriteBetrag(ObjReader, Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 m++;
-            } while (iLastReturn != SCHREIBEN_OK && m < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && m < m_maxerror);
             if (iLastReturn == SCHREIBEN_OK)
                 m_amount = Convert.ToInt32(m_guthaben);
             else
@@ -522,7 +523,7 @@ namespace cardsandkeys
             {
                 iLastReturn = ThirdWriteBetrag(ObjReader, -Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 m++;
-            } while (iLastReturn != SCHREIBEN_OK && m < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && m < m_maxerror);
             if (iLastReturn == SCHREIBEN_OK)
                 m_amount = Convert.ToInt32(m_guthaben);
             else

@@ -120,6 +120,7 @@ namespace cardsandkeys {
 		private UInt32 m_serial = 0;
 		private bool m_readSerial = false;
 		private bool m_reverseserial = false;
+		private bool m_amountread = false;
 		[DllImport("3rd_DLL5.dll", CallingConvention = CallingConvention.Cdecl)]
 		public static extern UInt32 ThirdGetRS232Com();
 		[DllImport("3rd_DLL5.dll", CallingConvention = CallingConvention.Cdecl)]
@@ -274,6 +275,7 @@ namespace cardsandkeys {
 			m_guthaben = 0;
 			m_maxguthaben = 0;
 			m_amount = 0;
+			m_amountread = false;
             iLastReturn = int.MinValue;
 
             if (m_readeropen) {
@@ -298,6 +300,7 @@ namespace cardsandkeys {
                 // OverflowException if the unsigned balance is above int.MaxValue.
                 if (iLastReturn == 0) {
 					m_amount = Convert.ToInt32(m_guthaben);
+					m_amountread = true;
                 }
 
                 // With ReadSerial on, the card serial replaces the holder number as the returned
@@ -389,11 +392,11 @@ namespace cardsandkeys {
             int i = 0;
             do {
                 // The change is passed as a negative value to debit. Only a return of 1
-                // (SCHREIBEN_OK) counts as success, and every other code is retried up to MaxError
-                // times.
+                // (SCHREIBEN_OK) counts as success. Only KEIN_DAT and DAT_FALSCH, which leave the
+                // card unwritten, are retried up to MaxError times.
                 iLastReturn = ThirdWriteBetrag(ObjReader, -Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 i++;
-            } while (iLastReturn != 1 && i < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
             if (iLastReturn == 1) {
                 m_amount = Convert.ToInt32(m_guthaben);
@@ -424,7 +427,7 @@ namespace cardsandkeys {
             do {
                 iLastReturn = ThirdWriteBetrag(ObjReader, Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 i++;
-            } while (iLastReturn != 1 && i < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
             if (iLastReturn == 1) {
                 m_amount = Convert.ToInt32(m_guthaben);
@@ -443,9 +446,17 @@ namespace cardsandkeys {
         /// </summary>
         public int WriteAmount(int Amount)
         {
+            if (m_readeropen == false)
+            {
+                InitializeReader();
+            }
             ReadCard();
-            // Relies on m_guthaben from the ReadCard call just above. If that read failed, the
-            // balance is 0 and the whole target is added on top of whatever is on the card.
+            if (m_amountread == false)
+            {
+                throw new Exception("Der Betrag konnte nicht gelesen werden.");
+            }
+            // Relies on m_guthaben from the ReadCard call just above, which must have read the
+            // balance.
             Amount = (int)m_guthaben - Amount;
             iLastReturn = int.MinValue;
             m_errorcount = 0;
@@ -463,7 +474,7 @@ namespace cardsandkeys {
             {
                 iLastReturn = ThirdWriteBetrag(ObjReader, -Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 i++;
-            } while (iLastReturn != 1 && i < m_maxerror);
+            } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
             if (iLastReturn == 1)
             {
