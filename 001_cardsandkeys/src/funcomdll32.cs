@@ -152,7 +152,22 @@ namespace cardsandkeys
                         m_cardid = cardid;
                         if (ReadSegmentBlock(porthandle, segment, cardid, 0, 0, fDataStr) == ANSWER_OK)
                         {
-                            CreateIDNR(fDataStr.ToString());
+                            try
+                            {
+                                CreateIDNR(fDataStr.ToString());
+                            }
+                            catch (ArgumentOutOfRangeException)
+                            {
+                                m_idnr = 0;
+                            }
+                            catch (FormatException)
+                            {
+                                m_idnr = 0;
+                            }
+                            catch (OverflowException)
+                            {
+                                m_idnr = 0;
+                            }
                         }
                         else
                         {
