@@ -143,6 +143,10 @@ namespace cardsandkeys
 			//Betrag abbuchen
 			m_mr1.F =(short)APDUInstructions.WRITE_DEBIT_MEMORY;
 			ReadCard();
+			if (m_result != 0)
+			{
+				throw new InvalidOperationException("Betrag konnte nicht abgebucht werden.");
+			}
 			if (m_amount>= DecreaseAmount)
 			{
 				m_mr1.F = (short)APDUInstructions.WRITE_DEBIT_MEMORY;
@@ -178,6 +182,10 @@ namespace cardsandkeys
 			//Betrag aufbuchen
 			m_mr1.F =(short) APDUInstructions.WRITE_DEBIT_MEMORY;
 			ReadCard();
+			if (m_result != 0)
+			{
+				throw new InvalidOperationException("Betrag konnte nicht aufgebucht werden.");
+			}
 			// m_amount + IncreaseAmount is evaluated in int, so a sum above Int32.MaxValue wraps
 			// negative before the comparison is made.
 			if (m_amount + IncreaseAmount  <=  c_maxamo)
