@@ -94,7 +94,7 @@ namespace cardsandkeys
 			catch (Exception ex)
 			{
 				// Failures are shown to the user and leave Reader null. ReadCard then returns ""
-				// via the catch, but CloseReader would throw.
+				// via the catch, and CloseReader does nothing.
 				MessageBox.Show(ex.Message);
 				
 				Reader = null;
@@ -134,7 +134,8 @@ namespace cardsandkeys
 		public void CloseReader()
 		{
 
-			Reader.Terminate();
+			if (Reader != null)
+				Reader.Terminate();
 
 			Reader = null;
 		}
