@@ -121,10 +121,10 @@ namespace cardsandkeys
 					string[] setting = m_setting.Split(',');
 				
 					m_spCom.PortName = "COM" + m_comport.ToString();
-					// Setting has the form "baud,parity,databits,stopbits". Convert.ToInt16 limits
-					// the baud rate to 32767, so 9600 works but 57600 throws. An unknown parity or
+					// Setting has the form "baud,parity,databits,stopbits". The baud rate is parsed
+					// as a 32-bit integer. An unknown parity or
 					// stop-bit value keeps the port's previous setting.
-					m_spCom.BaudRate = (int)Convert.ToInt16(setting[0]);
+					m_spCom.BaudRate = Convert.ToInt32(setting[0]);
 					if(setting[1].ToUpper() == "E")
 					{
 						m_spCom.Parity = Parity.Even;
@@ -215,8 +215,8 @@ namespace cardsandkeys
 					strToCom("s");
 					//Login
 					strToCom("l" + m_sectionid + m_password + "\r");
-					// The login succeeded only if the reply reduced to exactly "L". All three
-					// attempts always run, and the last one decides m_idnr.
+					// The login succeeded only if the reply reduced to exactly "L". Attempts stop
+					// once an ID has been read; otherwise the last one decides m_idnr.
 					if(m_curText.ToUpper().Equals("L"))
 					{
 						//read:
@@ -224,6 +224,7 @@ namespace cardsandkeys
 						if (m_curText.Length == 32)
 						{
 							m_idnr = m_curText.Substring(m_startid, m_lenid);
+							break;
 						}
 						else
 						{
