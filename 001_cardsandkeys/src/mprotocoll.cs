@@ -255,7 +255,7 @@ namespace cardsandkeys
 				m_error = mMpr.Open(Device, aAccKeys);
 	
 				// A failed open leaves mMpr null, and any later call on the reader will throw. Any
-				// other exception in initialisation is swallowed.
+				// other exception in initialisation leaves mMpr null and is passed on to the caller.
 				if (m_error > 0)
 				{
 					mMpr = null;
@@ -268,7 +268,11 @@ namespace cardsandkeys
 				mMpr.ReaderState(2);
 				mMpr.Display(4, 0, m_line1);
 				mMpr.Display(4, 1, m_line2);
-			} catch {}
+			} catch (Exception ex) {
+				mMpr = null;
+				m_errordesc = ex.Message;
+				throw;
+			}
 		}
 
 		public string ReadCard()
