@@ -192,8 +192,8 @@ namespace cardsandkeys
                 m_result = SendMessage(COMMAND_MARKETCLOSE);
             }
 
-            // 58 is the market-close command plus 50, the expected success answer.
-            if (m_result != 58)
+            // 59 is the market-close command plus 50, the expected success answer.
+            if (m_result != 59)
             {
                 throw new Exception(m_result.ToString() + ":" + m_returnmessage);
             }
@@ -352,9 +352,10 @@ namespace cardsandkeys
                     writeLog("FAILED;" + (m_result).ToString() + " NO INIT");
                     // Marking the reader closed makes the reinitialisation below open it again.
                     m_readeropen = false;
+                    int errors = m_errorcount;
                     InitializeReader();
                     m_result = 0;
-                    m_errorcount = m_errorcount + 1;
+                    m_errorcount = errors + 1;
                 }
                 else if (m_result == ERROR_NO_OPEN || m_result == ERROR_NO_CLOSE || m_result == ERROR_TOO_MUCH_TX || m_result == ERROR_CLOSING_FIRST)
                 {
@@ -381,16 +382,17 @@ namespace cardsandkeys
                         }
                         catch { }
                     }
+                    int errors = m_errorcount;
                     InitializeReader();
                     m_result = 0;
-                    m_errorcount = m_errorcount + 1;
+                    m_errorcount = errors + 1;
                 }
                 else
                 {
                     throw new Exception(m_result.ToString() + ":" + ErrorMessage(m_result));
                 }
             }
-            return Amount;
+            throw new Exception(m_error.ToString() + ":" + ErrorMessage(m_error));
         }
 
         private void ClosePort()
