@@ -149,7 +149,7 @@ namespace cardsandkeys
 
         /// <summary>
         /// Errors are logged, not thrown, so the caller has to check IsOpen afterwards. The handler
-        /// is attached only after the port opened without error.
+        /// is attached before the port is opened, so a later reopen also receives replies.
         /// </summary>
         public void InitializeReader()
         {
@@ -159,8 +159,8 @@ namespace cardsandkeys
                 WriteLog("Init Started;;;");
 
                 spCom = new System.IO.Ports.SerialPort();
-                OpenPort();
                 spCom.DataReceived += new SerialDataReceivedEventHandler(SpCom_DataReceived);
+                OpenPort();
                 WriteLog("Init Finished;;;");
             }
             catch (Exception ex)
@@ -171,7 +171,7 @@ namespace cardsandkeys
         }
 
         /// <summary>
-        /// The buffer and amount are cleared before the command is sent, so a reply left over from
+        /// The buffer, card number and amount are cleared before the command is sent, so a reply left over from
         /// an earlier command is not read. Waits until the handler clears m_readStarted or WaitMS
         /// runs out. Errors are only logged.
         /// </summary>
@@ -181,6 +181,7 @@ namespace cardsandkeys
             {
                 OpenPort();
                 _buffer = "";
+                _idnr = "";
                 _amount = 0;
                 m_readStarted = true;
                 spCom.Write(READ_CARD);
