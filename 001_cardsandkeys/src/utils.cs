@@ -14,7 +14,7 @@ namespace cardsandkeys
             try
             {
                 XDocument doc = XDocument.Parse(Xml);
-                var xElement = doc.Descendants(FieldName).First();
+                var xElement = doc.Descendants().First(e => e.Name.LocalName == FieldName);
 
 
                 return xElement.Value;
