@@ -222,7 +222,7 @@ namespace cardsandkeys
 
                     m_resultcode = SCardTransmit(hCard, pioSendPci, SendBuff, SendBuff.Length, pioRecvPci, RecvBuff, ref lenOfResp);
 
-                    if (m_resultcode == 0)
+                    if (m_resultcode == 0 && lenOfResp >= 2 && RecvBuff[lenOfResp - 2] == 0x90 && RecvBuff[lenOfResp - 1] == 0x00)
                     {
                         m_successcount = (m_successcount + 1);
                         // A long is needed because four bytes reach 4294967295, past int.MaxValue.
