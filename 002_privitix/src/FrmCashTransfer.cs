@@ -133,6 +133,8 @@ namespace privitix
                 // payment type, with dAmount in different argument positions.
                 int iResult = (int)GlobalVars.SQLCommand.UpdateCashBook(0, DateTime.Today, sNote, 0, dAmount, 0, 0, this.cbToUser.Text, Convert.ToInt32(item.Value));
 
+                try
+                {
                 if (this._collectCoinsAndNotes)
                 {
                     string sFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\SYNOVIA" + EXPORT_FOLDER;
@@ -185,6 +187,11 @@ namespace privitix
                         }
                     }
                 }
+                }
+                catch (Exception exCounts)
+                {
+                    Log.LogError(exCounts, this.Name + ".SaveTransfer", true);
+                }
 
                 // The second entry is for the giving member and is booked after the optional count
                 // upload. Its note reverses the order of the names, e.g. "Bar von X an Y" where
@@ -203,7 +210,7 @@ namespace privitix
                 p.PrintCashTransfer(GlobalVars.Setting.PrinterName);
 
                 // The form closes only after both entries are booked and the slip is printed. On
-                // any exception it stays open and the error is logged.
+                // any exception outside the count export it stays open and the error is logged.
                 this.Dispose();
             }
             catch (Exception ex)
