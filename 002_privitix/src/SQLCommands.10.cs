@@ -68,7 +68,7 @@ namespace privitix
                     strSQL += "tax=" + Utils.SQLNumber(Tax);
                     strSQL += ",cUser=" + Utils.SQLText(User);
                     strSQL += " WHERE ID_CashBook=" + ID_Cashbook.ToString();
-                    strSQL += " AND IsNull(AllowUpdate) AND IsNull(ID_Online)";
+                    strSQL += " AND AllowUpdate IS NULL AND ID_Online IS NULL";
                     cmdSQL.CommandText = strSQL;
                     cmdSQL.ExecuteNonQuery();
                     return ID_Cashbook;
@@ -433,7 +433,7 @@ namespace privitix
 
                 // Neuerungen für TableTransfer---------------------------------------------------------------------
                 strSQL += "\nUNION\n";
-                strSQL += "SELECT " + cartItem.Id.ToString();
+                strSQL += "SELECT " + cartItem.ID_Sell.ToString();
                 strSQL += "," + Utils.SQLDate(cartItem.OrderDate);
                 if (TransferPersonId == "0")
                 { strSQL += ",NULL"; }
@@ -551,7 +551,7 @@ END CATCH";
         public string CheckUser(string IdentityNumber, string UserName, string PassWord)
         {
             if (IdentityNumber != null)
-                return "SELECT UserName,ID_Contact,UserNr,IdentityNr FROM dbo.tUsers WHERE IdentityNr LIKE '%" + IdentityNumber.Replace("'", "''") + @"%' AND ISNULL(exitdate,GETDATE()+1)>GETDATE()";
+                return "SELECT UserName,ID_Contact,UserNr,IdentityNr FROM dbo.tUsers WHERE IdentityNr='" + IdentityNumber.Replace("'", "''") + @"' AND ISNULL(exitdate,GETDATE()+1)>GETDATE()";
             else
                 return "SELECT UserName,ID_Contact,UserNr,IdentityNr FROM dbo.tUsers WHERE UserName='" + (UserName ?? string.Empty).Replace("'", "''") + @"' AND Password=CONVERT(VARCHAR(MAX),HASHBYTES('SHA1','" + (PassWord ?? string.Empty).Replace("'", "''") + GlobalVars.Setting.PassWordSalt + "'),2) AND ISNULL(exitdate,GETDATE()+1)>GETDATE()";
         }
