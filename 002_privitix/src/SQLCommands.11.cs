@@ -142,7 +142,7 @@ SELECT ISNULL(@MinStartDate,CONVERT(DateTime,'1.1.' + CONVERT(VARCHAR(4),YEAR(GE
 
         public String ProductStatistic(DateTime StartDate,DateTime EndDate, Int32 PosNr, DataTable dtSelectedFields)
         {
-            String SQL = @"DECLARE @MinStartDate datetime";
+            String SQL = @"DECLARE @MinStartDate datetime;";
             String groupby = "";
             Int32 selected=0;
             Boolean isSP = dtSelectedFields.Select("Id=101 AND selected=1").Length == 0;
@@ -221,7 +221,7 @@ WHERE tInvoiceContact.InvoiceDate>=@MinStartDate AND tInvoiceContact.InvoiceDate
 
         public String ProductStatistic(DateTime StartDate, DateTime EndDate, Int32 PosNr, List<TouchButton> SelectedButtons, Dictionary<String, String> Filters,String OrderBy)
         {
-            String SQL = @"DECLARE @MinStartDate datetime";
+            String SQL = @"DECLARE @MinStartDate datetime;";
             String filterBy = "";
             String groupby = "";
             Int32 selected=0;
