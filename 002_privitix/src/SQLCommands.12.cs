@@ -58,7 +58,7 @@ FROM            dbo.tBuffetMenueSold INNER JOIN
                          dbo.tDayCloseInvoices ON dbo.tBuffetMenueSold.ID_Invoice = dbo.tDayCloseInvoices.ID_Invoice
                        LEFT JOIN dbo.tDayClose ON tDayClose.ID_DayClose=tDayCloseInvoices.ID_DayClose
 WHERE        ((tDayCloseInvoices.ID_Invoice IS NULL  OR tDayClose.ID_Online IS NULL OR tDayClose.ID_Online IN ({dayCloseIds})))  AND tBuffetMenueSold.pieces<>0 AND  tBuffetMenueSold.solddate>={StartDate.SQLDate()} AND tBuffetMenueSold.solddate<{EndDate.SQLDate()}
-UNION 
+UNION ALL
 SELECT        dbo.tBuffetMenueSold.ID_Invoice, dbo.tBuffetMenueSold.pieces AS Stk, dbo.tBuffetMenueSold.orderdate AS BestellDatum,dbo.tBuffetMenueSold.spprice/tBuffetMenueSold.pieces AS Preis, dbo.tBuffetMenueSold.spprice AS Umsatz, 
                         dbo.tMeals.MealDesc AS Artikel, dbo.tMeals.tax AS Mwst, dbo.tMeals.SortCode AS PLU, NULL AS EAN
 FROM            dbo.tBuffetMenueSold INNER JOIN
@@ -74,7 +74,7 @@ dbo.tBuffetMenue ON dbo.tBuffetMenueOrderCancelled.ID_BuffetMenue = dbo.tBuffetM
 INNER JOIN dbo.tSoldCategory
 ON tBuffetMenueOrderCancelled.ID_SoldCategory = tSoldCategory.ID_SoldCategory
 WHERE tBuffetMenueOrderCancelled.pieces <> 0 AND tBuffetMenueOrderCancelled.OrderDate >= {StartDate.SQLDate()}  AND tBuffetMenueOrderCancelled.OrderDate < {EndDate.SQLDate()}
-UNION
+UNION ALL
 
 SELECT      tSoldCategory.SoldCategoryDesc,   dbo.tBuffetMenueOrderCancelled.pieces AS Stk, dbo.tBuffetMenueOrderCancelled.orderdate AS BestellDatum,dbo.tBuffetMenueOrderCancelled.spprice / tBuffetMenueOrderCancelled.pieces AS Preis, dbo.tBuffetMenueOrderCancelled.spprice AS Umsatz,  
 dbo.tMeals.MealDesc AS Artikel, dbo.tMeals.tax AS Mwst, dbo.tMeals.SortCode AS PLU, NULL AS EAN
