@@ -82,7 +82,7 @@ SET @ID_BuffetCategory =" + ID_BuffetCategory.ToString() + @"
             // SUM then adds both counts for each category.
             sRet += @"
 		GROUP BY tBuffetCategory.ID_BuffetCategory
-UNION
+UNION ALL
 SELECT tBuffetCategory.ID_BuffetCategory,COUNT(*) AS ItemCount FROM tBuffetMenue
 INNER JOIN tBuffetCategorySorting
 ON tBuffetMenue.ID_BuffetMenue = tBuffetCategorySorting.ID_BuffetMenue
@@ -167,7 +167,7 @@ WHERE tBuffetCategory.BuffetHierarchy.GetLevel()= 0) AS BM";
 		            AND  (tBuffetMenue.EndDate IS NULL OR tBuffetMenue.EndDate>GETDATE())
 		            <POSFILTER/>
 		            GROUP BY tBuffetCategory.ID_BuffetCategory
-            UNION
+            UNION ALL
                 SELECT tBuffetCategory.ID_BuffetCategory,COUNT(*) AS ItemCount FROM tBuffetMenue
                 INNER JOIN tBuffetCategorySorting
                 ON tBuffetMenue.ID_BuffetMenue = tBuffetCategorySorting.ID_BuffetMenue
@@ -236,7 +236,7 @@ WHERE tBuffetCategory.BuffetHierarchy.GetLevel()= 0) AS BM";
 		            AND  (tBuffetMenue.EndDate IS NULL OR tBuffetMenue.EndDate>GETDATE())
 		            <POSFILTER/>
 		            GROUP BY tBuffetCategory.ID_BuffetCategory
-            UNION
+            UNION ALL
                 SELECT tBuffetCategory.ID_BuffetCategory,COUNT(*) AS ItemCount FROM tBuffetMenue
                 INNER JOIN tBuffetCategorySorting
                 ON tBuffetMenue.ID_BuffetMenue = tBuffetCategorySorting.ID_BuffetMenue
@@ -333,7 +333,7 @@ INNER JOIN (SELECT  ID_Product,sum(amount) AS amount FROM
 (SELECT 'ST' AS qType,ID_StockPlace,ID_Product,sum(tProductStocktaking.amount) AS amount,SUM(tProductStocktaking.Counter) AS Counter FROM dbo.tProductStocktaking WHERE ID_Stocktaking=@LastStockTakingId GROUP BY ID_StockPlace,ID_Product     
 UNION      SELECT 'Order' AS qType,ID_StockPlace,ID_Product,sum(tProductOrder.deliveryamount) AS amount,0 AS Counter FROM dbo.tProductOrder WHERE deliverydate>=@LastStockTaking GROUP BY ID_StockPlace,ID_Product      
 UNION     SELECT 'Sold' AS qType,ISNULL(tProductStockPLace.ID_StockPlace,tRecipe.ID_StockPlace) AS ID_Stockplave,tRecipe.ID_Product,-sum(tBuffetMenueSold.pieces*Amount_unit) AS amount,sum(tBuffetMenueSold.pieces*tRecipe.Counter) AS Counter FROM dbo.tBuffetMenueSold  INNER JOIN dbo.tBuffetMenue ON tBuffetMenueSold.ID_BuffetMenue=tBuffetMenue.ID_BuffetMenue INNER JOIN dbo.tRecipe ON tRecipe.ID_Recipe = tBuffetMenueSold.ID_BuffetMenue AND tRecipe.RecipeType=tBuffetMenueSold.SoldType  
-INNER JOIN dbo.tProductStockPLace ON tRecipe.ID_Product=tProductStockPLace.ID_Product AND tBuffetMenue.ID_ContactPOS=tProductStockPLace.ID_ContactPos AND tProductStockPLace.CheckOnDayClose<>0 
+LEFT JOIN dbo.tProductStockPLace ON tRecipe.ID_Product=tProductStockPLace.ID_Product AND tBuffetMenue.ID_ContactPOS=tProductStockPLace.ID_ContactPos AND tProductStockPLace.CheckOnDayClose<>0 
 WHERE tBuffetMenueSold.orderdate>@LastStockTaking GROUP BY ISNULL(tProductStockPLace.ID_StockPlace,tRecipe.ID_StockPlace),tRecipe.ID_Product  ) AS STOCKCALC";
                 // This filter applies to all three sources together, because it runs on the
                 // combined STOCKCALC set before the per-product GROUP BY.
