@@ -47,9 +47,9 @@ namespace privitix
                         +"INNER JOIN dbo.tProducts ON tProducts.ID_Product=torder.details.value('ID_Product[1]','INT')";
             }
             // Any error jumps to CATCH and rolls back, so an order is stored whole or not at all;
-            // the error is swallowed, not raised to the caller.
+            // the error is then raised again to the caller.
             sSQL += "\nIF @@TRANCOUNT>0\nCOMMIT TRANSACTION\nEND TRY\n";
-            sSQL += "BEGIN CATCH\nIF @@TRANCOUNT>0\nROLLBACK TRANSACTION\nEND CATCH";
+            sSQL += "BEGIN CATCH\nIF @@TRANCOUNT>0\nROLLBACK TRANSACTION;\nTHROW;\nEND CATCH";
 
             return sSQL;
         }
