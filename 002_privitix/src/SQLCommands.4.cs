@@ -257,9 +257,11 @@ END TRY
                 int.TryParse(pId, out dcpId);
                 if (dcpId == 0)
                 {
-                    // The total row is assigned without a UNION ALL prefix; if it is not the first
-                    // entry it replaces the text built so far, so it belongs first in the list.
-                    sqlCommand += @"SELECT  CONVERT(date, tDayClose.DayCloseDate) AS RecordDate,'Einnahmen Gesamt' AS RecordDesc, SUM(tInvoiceContactPayments.amount) AS Amount,  " + (GlobalVars.Setting.DayCloseToCashBookWithUser ? "tInvoiceContact.cUser" : "'" + SqlText(GlobalVars.Setting.DatabaseUser) + "'") + @" AS cUser,  0 AS ID_ContactPaymentCategory
+                    // The total row is joined to earlier entries with UNION ALL like the other
+                    // entries, so it may stand anywhere in the list.
+                    sqlCommand += (sqlCommand.Length > 0 ? @"
+UNION ALL
+" : "") + @"SELECT  CONVERT(date, tDayClose.DayCloseDate) AS RecordDate,'Einnahmen Gesamt' AS RecordDesc, SUM(tInvoiceContactPayments.amount) AS Amount,  " + (GlobalVars.Setting.DayCloseToCashBookWithUser ? "tInvoiceContact.cUser" : "'" + SqlText(GlobalVars.Setting.DatabaseUser) + "'") + @" AS cUser,  0 AS ID_ContactPaymentCategory
 FROM dbo.tInvoiceContact
 INNER JOIN dbo.tInvoiceContactPayments
 ON tInvoiceContact.ID_InvoiceContact = tInvoiceContactPayments.ID_InvoiceContact
