@@ -30,7 +30,7 @@ namespace privitix
             {
                 // Meals booked on open tables (SoldType M) whose collector date is before today,
                 // so earlier meals still on a table can be billed.
-                return "SELECT tMeals.ID_Meal, tMeals.MealDesc, tMeals.SortCode, tMeals.price, tMeals.tax, tMeals.supporting, tMeals.addsupport, tMealCollector.ID_Contact FROM (tMeals INNER JOIN tOpenTables ON tMeals.ID_Meal = tOpenTables.ID_BuffetMenue) INNER JOIN tMealCollector ON tMeals.ID_MealCollector = tMealCollector.ID_MealCollector WHERE (((tOpenTables.SoldType)=\"M\") AND ((tMealCollector.MealCollectorDate)<CONVERT(DATE,GetDate()))) ";
+                return "SELECT tMeals.ID_Meal, tMeals.MealDesc, tMeals.SortCode, tMeals.price, tMeals.tax, tMeals.supporting, tMeals.addsupport, tMealCollector.ID_Contact FROM (tMeals INNER JOIN tOpenTables ON tMeals.ID_Meal = tOpenTables.ID_BuffetMenue) INNER JOIN tMealCollector ON tMeals.ID_MealCollector = tMealCollector.ID_MealCollector WHERE (((tOpenTables.SoldType)='M') AND ((tMealCollector.MealCollectorDate)<CONVERT(DATE,GetDate()))) ";
             }
         }
 
@@ -94,8 +94,9 @@ namespace privitix
                 strSQLBld.Append("DECLARE @ID_InvoiceContact bigint,@ID_Invoice bigint=" + iD_Invoice.ToString() + ",@ID_Person int=NULL,@ID_Table int=" + iD_Table.ToString() + ",@InvoiceDate DateTime,@PreviousID_Invoice bigint,@RunningTotal money,\n@ID_BuffetSold int,\n@InvoiceUID uniqueidentifier;");
                 // RunningTotal chains on from the most recently inserted header, by highest
                 // ID_InvoiceContact, and this invoice's total is added to it. When the table is
-                // empty, both @RunningTotal and @PreviousID_Invoice stay NULL.
+                // empty, @PreviousID_Invoice stays NULL and @RunningTotal starts at this invoice's total.
                 strSQLBld.Append("\nSELECT TOP 1 @PreviousID_Invoice =ID_Invoice,@RunningTotal=RunningTotal+" + Utils.SQLNumber(total) + " FROM dbo.tInvoiceContact ORDER BY ID_InvoiceContact DESC;");
+                strSQLBld.Append("\nSET @RunningTotal=ISNULL(@RunningTotal," + Utils.SQLNumber(total) + ");");
                 strSQLBld.Append("\nSET @InvoiceDate=" + Utils.SQLDate(invoiceDate));
                 if (iD_Person != null)
                 {
@@ -554,7 +555,8 @@ AND NOT tInvoiceContactRequestNrs.RequestNote IS NULL;")
                             FROM tOpenTablesInvoices
                             WHERE tOpenTablesInvoices.ID_Invoice=<ID_Invoice/>
                             AND tOpenTablesInvoices.InvoiceDate=<InvoiceDate/>
-                            AND tOpenTablesInvoices.ID_BuffetMenue<>0;
+                            AND tOpenTablesInvoices.ID_BuffetMenue<>0
+                            AND tOpenTablesInvoices.ErrorCode<0;
 
                             UPDATE tOpenTablesInvoices
                             SET ErrorCode=ABS(ErrorCode)
