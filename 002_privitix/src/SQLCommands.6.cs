@@ -127,12 +127,12 @@ ORDER BY CASE WHEN tInvoiceContact.ID_Invoice BETWEEN " + (privitix.classes.Glob
             {
                 string sWHEREsFullText = "";
                 string[] words = sFilter.Split(' ');
-                // Here TOP limits the rows before the word filter runs on @Sale, so fewer than
-                // TopInvoicePrint matches can come back even when more exist.
+                // TOP applies only after the word filter runs on @Sale, so the limit counts
+                // matches and not scanned rows.
                 string sWHEREs = "DECLARE @Sale table (ID_Invoice bigint,InvoiceDate datetime,ContactCode nvarchar(100),Sale money,TableDesc nvarchar(50),sFullText nvarchar(max),UserName nvarchar(50));" +
         @"
 INSERT INTO @Sale (ID_Invoice,InvoiceDate,ContactCode,Sale,TableDesc,sFullText,UserName)
-SELECT TOP " + privitix.classes.GlobalVars.Setting.TopInvoicePrint.ToString() + @" tInvoiceContact.ID_Invoice, tInvoiceContact.InvoiceDate, tContactEmployeeGroup.ContactCode,ISNULL(sum(Sold.spprice),0) AS Sale ,ISNULL(tTables.TableDesc,tInvoiceContact.ID_Table),CONCAT(Convert(nvarchar(20),tInvoiceContact.ID_Invoice),tContactEmployeeGroup.PersonalNr,tContactEmployeeGroup.IdentityNr,tContactEmployeeGroup.ContactCode,CONVERT(varchar(5),tInvoiceContact.InvoiceDate,104),CONVERT(varchar(5),tInvoiceContact.InvoiceDate,114),REPLACE(CONVERT(nvarchar(30),sum(Sold.spprice)),'.',','),ISNULL(tTables.TableDesc,tInvoiceContact.ID_Table),tInvoiceContact.cUser),tInvoiceContact.cUser
+SELECT tInvoiceContact.ID_Invoice, tInvoiceContact.InvoiceDate, tContactEmployeeGroup.ContactCode,ISNULL(sum(Sold.spprice),0) AS Sale ,ISNULL(tTables.TableDesc,tInvoiceContact.ID_Table),CONCAT(Convert(nvarchar(20),tInvoiceContact.ID_Invoice),tContactEmployeeGroup.PersonalNr,tContactEmployeeGroup.IdentityNr,tContactEmployeeGroup.ContactCode,CONVERT(varchar(5),tInvoiceContact.InvoiceDate,104),CONVERT(varchar(5),tInvoiceContact.InvoiceDate,114),REPLACE(CONVERT(nvarchar(30),sum(Sold.spprice)),'.',','),ISNULL(tTables.TableDesc,tInvoiceContact.ID_Table),tInvoiceContact.cUser),tInvoiceContact.cUser
 FROM tInvoiceContact LEFT JOIN tContactEmployeeGroup ON tContactEmployeeGroup.ID_Contact=tInvoiceContact.ID_Person LEFT JOIN dbo.tBuffetMenueSold  AS Sold ON tInvoiceContact.ID_Invoice=Sold.ID_Invoice  LEFT JOIN tTables ON tInvoiceContact.ID_Table=tTables.ID_Table 
 WHERE  tInvoiceContact.InvoiceDate>DATEADD(day,-" + privitix.classes.GlobalVars.Setting.MaxInvoiceDay.ToString() + @"  ,GETDATE())
  AND tInvoiceContact.CanceledAt IS NULL
@@ -143,7 +143,7 @@ AND NOT EXISTS(SELECT* FROM dbo.tInvoiceContactPayments AS E INNER JOIN dbo.tCon
  @"GROUP BY  tInvoiceContact.ID_Invoice, tInvoiceContact.InvoiceDate,tContactEmployeeGroup.PersonalNr,tContactEmployeeGroup.IdentityNr,tContactEmployeeGroup.ContactCode,ISNULL(tTables.TableDesc,tInvoiceContact.ID_Table),tInvoiceContact.cUSer
 ";
                 sSQL = sWHEREs +
-                    "SELECT ID_Invoice ,InvoiceDate ,ContactCode,TableDesc,Sale,UserName  FROM @Sale \n";
+                    "SELECT TOP " + privitix.classes.GlobalVars.Setting.TopInvoicePrint.ToString() + " ID_Invoice ,InvoiceDate ,ContactCode,TableDesc,Sale,UserName  FROM @Sale \n";
                 foreach (string word in words)
                 {
                     sWHEREsFullText += sWHEREsFullText == "" ? "WHERE sFulltext LIKE '%" + word.Replace("'", "''") + "%'" : " AND sFulltext LIKE '%" + word.Replace("'", "''") + "%'";
