@@ -163,11 +163,11 @@ END";
         {
             get
             {
-                return "SELECT qBuffetMenue.MenueNr AS MenueNr,qBuffetMenue.ID_BuffetMenue, qBuffetMenue.MenueDesc, qBuffetMenue.price, qBuffetMenue.ID_Contact, qBuffetMenue.supporting, qBuffetMenue.tax, qBuffetMenue.ID_BuffetCategory, 0 AS addsupport, \"BM\" AS Selltype FROM (" + this.BuffetMenue + ") AS qBuffetMenue" +
+                return "SELECT qBuffetMenue.MenueNr AS MenueNr,qBuffetMenue.ID_BuffetMenue, qBuffetMenue.MenueDesc, qBuffetMenue.price, qBuffetMenue.ID_Contact, qBuffetMenue.supporting, qBuffetMenue.tax, qBuffetMenue.ID_BuffetCategory, 0 AS addsupport, 'BM' AS Selltype FROM (" + this.BuffetMenue + ") AS qBuffetMenue" +
                 "\nUNION \n" +
-                "SELECT qMeals.SortCode AS MenueNr,qMeals.ID_Meal AS ID_BuffetMenue, qMeals.MealDesc AS MenueDesc, qMeals.price, qMeals.ID_Contact, qMeals.supporting, qMeals.tax, -1 AS ID_BuffetCategory, qMeals.addsupport, \"M\" AS Selltype FROM (" + this.Meals + ") AS qMeals\n" +
+                "SELECT qMeals.SortCode AS MenueNr,qMeals.ID_Meal AS ID_BuffetMenue, qMeals.MealDesc AS MenueDesc, qMeals.price, qMeals.ID_Contact, qMeals.supporting, qMeals.tax, -1 AS ID_BuffetCategory, qMeals.addsupport, 'M' AS Selltype FROM (" + this.Meals + ") AS qMeals\n" +
                 "UNION\n" +
-                "SELECT qMealsOT.SortCode AS MenueNr,qMealsOT.ID_Meal AS ID_BuffetMenue, qMealsOT.MealDesc AS MenueDesc, qMealsOT.price, qMealsOT.ID_Contact, qMealsOT.supporting, qMealsOT.tax, 100000000 AS ID_BuffetCategory, qMealsOT.addsupport, \"M\" AS Selltype FROM (" + MealsOpenTable + ") qMealsOT  " +
+                "SELECT qMealsOT.SortCode AS MenueNr,qMealsOT.ID_Meal AS ID_BuffetMenue, qMealsOT.MealDesc AS MenueDesc, qMealsOT.price, qMealsOT.ID_Contact, qMealsOT.supporting, qMealsOT.tax, 100000000 AS ID_BuffetCategory, qMealsOT.addsupport, 'M' AS Selltype FROM (" + MealsOpenTable + ") qMealsOT  " +
                 "ORDER BY ID_BuffetCategory, MenueNr;";
 
             }
@@ -455,7 +455,7 @@ WHERE ComputerName='-' AND OfflineSettingKey='LastTableAction';";
         public string SelectableAreas(string Areas)
         {
             string sCmd;
-            if (Areas == "0")
+            if (string.IsNullOrEmpty(Areas) || Areas == "0")
             {
                 // Open-table counts include only tables with a positive size, and areas without
                 // tables are left out. A synthetic area 0 for customers is added, sized from the
