@@ -193,7 +193,7 @@ namespace privitix
                 try
                 {
                     SqlCommand cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
-                    cmd.CommandText = "ALTER TABLE tContactAmount ADD COLUMN IncreaseType TEXT(15)";
+                    cmd.CommandText = "ALTER TABLE tContactAmount ADD IncreaseType NVARCHAR(15)";
                     cmd.ExecuteNonQuery();
                 }
                 catch
@@ -212,15 +212,15 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tCashBook (ID_CashBook COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tCashBook (ID_CashBook INT IDENTITY(1,1) CONSTRAINT PK_tCashBook PRIMARY KEY,";
                     sql += "ID_Contact INTEGER,";
                     sql += "RecordNr INTEGER,";
                     sql += "RecordDate DATETIME,";
-                    sql += "RecordDesc TEXT(50),";
-                    sql += "amount currency,";
-                    sql += "tax currency,";
+                    sql += "RecordDesc NVARCHAR(50),";
+                    sql += "amount MONEY,";
+                    sql += "tax MONEY,";
                     sql += "cDate DATETIME,";
-                    sql += "cUser TEXT(30),";
+                    sql += "cUser NVARCHAR(30),";
                     sql += "ID_Online INTEGER)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
@@ -246,7 +246,7 @@ namespace privitix
                 try
                 {
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
-                    cmd.CommandText = "ALTER TABLE tCashBook ADD COLUMN AllowUpdate integer";
+                    cmd.CommandText = "ALTER TABLE tCashBook ADD AllowUpdate integer";
                     cmd.ExecuteNonQuery();
                 }
                 catch
@@ -265,8 +265,8 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tEuroBankNotes (CashValue currency CONSTRAINT PrimaryKey PRIMARY KEY,";
-                    sql += "CashDesc TEXT(20))";
+                    string sql = "CREATE TABLE tEuroBankNotes (CashValue MONEY CONSTRAINT PK_tEuroBankNotes PRIMARY KEY,";
+                    sql += "CashDesc NVARCHAR(20))";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -335,12 +335,12 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tCashierClose (ID_CashierClose COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tCashierClose (ID_CashierClose INT IDENTITY(1,1) CONSTRAINT PK_tCashierClose PRIMARY KEY,";
                     sql += "ID_CashierCloseHeader INTEGER NOT NULL,";
                     sql += "Amount INTEGER NOT NULL,";
-                    sql += "CashValue currency NOT NULL,";
+                    sql += "CashValue MONEY NOT NULL,";
                     sql += "cDate DATETIME NOT NULL,";
-                    sql += "cUser TEXT(30),";
+                    sql += "cUser NVARCHAR(30),";
                     sql += "ID_Online INTEGER)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
@@ -369,7 +369,7 @@ namespace privitix
                 {
                     // The unique constraint on (ID_CashierCloseHeader, CashValue) can only be
                     // added once the header column exists.
-                    string sql = "ALTER TABLE tCashierClose ADD column ID_CashierCloseHeader integer";
+                    string sql = "ALTER TABLE tCashierClose ADD ID_CashierCloseHeader integer";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -385,11 +385,11 @@ namespace privitix
                 // example because it already exists, both drop steps are skipped.
                 try
                 {
-                    string sql = "ALTER TABLE tCashierClose ADD column cUser TEXT(30)";
+                    string sql = "ALTER TABLE tCashierClose ADD cUser NVARCHAR(30)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
-                    sql = "DROP INDEX IX_CashierCloseDT ON tCashierClose";
+                    sql = "ALTER TABLE tCashierClose DROP CONSTRAINT IX_CashierCloseDT";
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                     sql = "ALTER TABLE tCashierClose DROP column CloseDateTime";
@@ -404,7 +404,7 @@ namespace privitix
                 {
                     // A NOT NULL column added to a table that already holds rows can be rejected.
                     // That failure is ignored like the others.
-                    string sql = "ALTER TABLE tCashierClose ADD column cDate DATETIME NOT NULL";
+                    string sql = "ALTER TABLE tCashierClose ADD cDate DATETIME NOT NULL";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -425,12 +425,12 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tCashierCloseHeader (ID_CashierCloseHeader COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tCashierCloseHeader (ID_CashierCloseHeader INT IDENTITY(1,1) CONSTRAINT PK_tCashierCloseHeader PRIMARY KEY,";
                     sql += "CloseDateTime DateTime,";
-                    sql += "VariousAmount currency NOT NULL,";
-                    sql += "deficiency currency NOT NULL,";
+                    sql += "VariousAmount MONEY NOT NULL,";
+                    sql += "deficiency MONEY NOT NULL,";
                     sql += "cDate DATETIME NOT NULL,";
-                    sql += "cUser TEXT(30),";
+                    sql += "cUser NVARCHAR(30),";
                     sql += "ID_Online INTEGER)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
@@ -454,7 +454,7 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "ALTER TABLE tCashierCloseHeader ADD ID_CashierCloseHeader Counter";
+                    string sql = "ALTER TABLE tCashierCloseHeader ADD ID_CashierCloseHeader INT IDENTITY(1,1)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -478,8 +478,8 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tInvoiceContactRequestNrs (ID_InvoiceContact INTEGER CONSTRAINT PrimaryKey PRIMARY KEY,";
-                    sql += "RequestNr TEXT(30),";
+                    string sql = "CREATE TABLE tInvoiceContactRequestNrs (ID_InvoiceContact INTEGER CONSTRAINT PK_tInvoiceContactRequestNrs PRIMARY KEY,";
+                    sql += "RequestNr NVARCHAR(30),";
                     sql += "ID_Online INTEGER)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
@@ -503,11 +503,11 @@ namespace privitix
                 try
                 {
                     string sql;
-                    sql = "ALTER TABLE tInvoiceContactRequestNrs ADD COLUMN RequestDate DATETIME";
+                    sql = "ALTER TABLE tInvoiceContactRequestNrs ADD RequestDate DATETIME";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
-                    sql = "ALTER TABLE tInvoiceContactRequestNrs ADD COLUMN RequestNote TEXT(100)";
+                    sql = "ALTER TABLE tInvoiceContactRequestNrs ADD RequestNote NVARCHAR(100)";
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                 }
@@ -529,12 +529,12 @@ namespace privitix
                 {
                     // The composite primary key is added after creation. If it fails, the table
                     // remains without a key.
-                    string sql = "CREATE TABLE tBuffetMenueASCONR (ID_BuffetMenue INTEGER,";
-                    sql += "ASCONR INTEGER)";
+                    string sql = "CREATE TABLE tBuffetMenueASCONR (ID_BuffetMenue INTEGER NOT NULL,";
+                    sql += "ASCONR INTEGER NOT NULL)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
-                    sql = "ALTER TABLE tBuffetMenueASCONR ADD CONSTRAINT PrimaryKey PRIMARY KEY  (ID_BuffetMenue,ASCONR)";
+                    sql = "ALTER TABLE tBuffetMenueASCONR ADD CONSTRAINT PK_tBuffetMenueASCONR PRIMARY KEY  (ID_BuffetMenue,ASCONR)";
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                 }
@@ -554,27 +554,27 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tVendingMachineSale (ID_VendingMachineSale COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tVendingMachineSale (ID_VendingMachineSale INT IDENTITY(1,1) CONSTRAINT PK_tVendingMachineSale PRIMARY KEY,";
                     sql += "ID_Contact INTEGER NOT NULL,";
                     sql += "ID_ContactPOS INTEGER NOT NULL,";
-                    sql += "Format Text(15) NOT NULL,";
-                    sql += "Amount currency NOT NULL,";
+                    sql += "Format NVARCHAR(15) NOT NULL,";
+                    sql += "Amount MONEY NOT NULL,";
                     sql += "Pieces INTEGER NOT NULL,";
                     sql += "SalesDate DateTime NOT NULL,";
                     sql += "MDE_NR INTEGER NOT NULL,";
                     sql += "PrevDate DateTime,";
                     sql += "PrevMDE_NR INTEGER,";
-                    sql += "cumAmount CURRENCY,";
-                    sql += "cumPieces CURRENCY,";
-                    sql += "Cash CURRENCY,";
-                    sql += "Notes CURRENCY,";
-                    sql += "Coins CURRENCY,";
-                    sql += "Returned CURRENCY,";
-                    sql += "Overpayed CURRENCY,";
-                    sql += "Cashless CURRENCY,";
-                    sql += "cumCashless CURRENCY,";
-                    sql += "FileName Text(50) NOT NULL,";
-                    sql += "cUser Text(30) NOT NULL,";
+                    sql += "cumAmount MONEY,";
+                    sql += "cumPieces MONEY,";
+                    sql += "Cash MONEY,";
+                    sql += "Notes MONEY,";
+                    sql += "Coins MONEY,";
+                    sql += "Returned MONEY,";
+                    sql += "Overpayed MONEY,";
+                    sql += "Cashless MONEY,";
+                    sql += "cumCashless MONEY,";
+                    sql += "FileName NVARCHAR(50) NOT NULL,";
+                    sql += "cUser NVARCHAR(30) NOT NULL,";
                     sql += "cDate DateTime NOT NULL)";
                     SqlCommand cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
@@ -601,13 +601,13 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tSupportByFile (ID_SupportByFile COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tSupportByFile (ID_SupportByFile INT IDENTITY(1,1) CONSTRAINT PK_tSupportByFile PRIMARY KEY,";
                     sql += "ID_Contact INTEGER NOT NULL,";
-                    sql += "Amount currency NOT NULL,";
+                    sql += "Amount MONEY NOT NULL,";
                     sql += "PeriodDate DATETIME NOT NULL,";
                     sql += "PayOutDate DATETIME,";
                     sql += "cDate DATETIME NOT NULL,";
-                    sql += "cUser TEXT(30) NOT NULL)";
+                    sql += "cUser NVARCHAR(30) NOT NULL)";
                     SqlCommand cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
@@ -635,7 +635,7 @@ namespace privitix
                 try
                 {
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
-                    cmd.CommandText = "ALTER TABLE tContactPOS ADD COLUMN Printers TEXT(255)";
+                    cmd.CommandText = "ALTER TABLE tContactPOS ADD Printers NVARCHAR(255)";
                     cmd.ExecuteNonQuery();
                 }
                 catch
@@ -654,15 +654,15 @@ namespace privitix
             {
                 try
                 {
-                    string sql = "CREATE TABLE tBuffetMenueOrderCancelled (ID_BuffetMenueOrderCancelled COUNTER CONSTRAINT PrimaryKey PRIMARY KEY,";
+                    string sql = "CREATE TABLE tBuffetMenueOrderCancelled (ID_BuffetMenueOrderCancelled INT IDENTITY(1,1) CONSTRAINT PK_tBuffetMenueOrderCancelled PRIMARY KEY,";
                     sql += "ID_BuffetMenue INTEGER,";
                     sql += "OrderDate DATETIME,";
                     sql += "ID_Person INTEGER,";
                     sql += "pieces INTEGER,";
-                    sql += "spprice currency,";
-                    sql += "ID_SoldCategory Byte,";
-                    sql += "SoldTYpe TEXT(2),";
-                    sql += "cUser TEXT(30),";
+                    sql += "spprice MONEY,";
+                    sql += "ID_SoldCategory TINYINT,";
+                    sql += "SoldTYpe NVARCHAR(2),";
+                    sql += "cUser NVARCHAR(30),";
                     sql += "ID_Online INTEGER)";
                     var cmd = GlobalVars.DataBase.WBVSQLConnection.CreateCommand();
                     cmd.CommandText = sql;
