@@ -72,7 +72,7 @@ namespace privitix
 
             try
             {
-                SqlDataAdapter da = new SqlDataAdapter(new SqlCommand("SELECT sum(pieces) AS Pieces,sum(spprice) AS spprice, FROM tBuffetMenueSold WITH (NOLOCK) LEFT JOIN tContactEmployeeGroup ON tInvoiceContact.ID_Person=tContactEmployeeGroup.ID_Contact WHERE (ID_Invoice=" + InvoiceId.ToString() + ")", GlobalVars.DataBase.WBVSQLConnection)); //fill
+                SqlDataAdapter da = new SqlDataAdapter(new SqlCommand("SELECT sum(pieces) AS Pieces,sum(spprice) AS spprice FROM tBuffetMenueSold WITH (NOLOCK) WHERE (ID_Invoice=" + InvoiceId.ToString() + ")", GlobalVars.DataBase.WBVSQLConnection)); //fill
                 DataTable dt = new DataTable();
                 da.Fill(dt);
                 if (dt.Rows.Count > 0)
@@ -124,7 +124,7 @@ namespace privitix
             sql = "SELECT COUNT(*) FROM tContactAmount WHERE ID_Contact=";
             sql = sql + ID_Contact.ToString() ;
             sql = sql + " AND IncreaseType='Stützung'";
-            sql = sql + " AND cDate>=#" + DateTime.Today.Year.ToString() + "/" + DateTime.Today.Month.ToString() + "/1#";
+            sql = sql + " AND cDate>=" + Utils.SQLDate(new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1));
             // Opens the shared connection on demand. It is left open for later callers.
             if (GlobalVars.DataBase.WBVSQLConnection.State != ConnectionState.Open) { GlobalVars.DataBase.WBVSQLConnection.Open(); }
             cmd = new SqlCommand(sql, GlobalVars.DataBase.WBVSQLConnection);
