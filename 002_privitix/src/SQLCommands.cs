@@ -77,7 +77,8 @@ namespace privitix
                     "END TRY\n" +
                     "BEGIN CATCH\n" +
                     "IF @@TRANCOUNT>0\n"+
-                    "ROLLBACK Transaction\n"+
+                    "ROLLBACK Transaction;\n"+
+                    "THROW;\n"+
                     "END CATCH";
         }
 
