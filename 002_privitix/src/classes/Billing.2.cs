@@ -119,6 +119,7 @@ namespace privitix.classes
                                 System.Windows.Forms.Application.DoEvents();
                                 Thread.Sleep(10);
                             }
+                            bSendToDispensingSystemSucceed = taskSend.Status == TaskStatus.RanToCompletion && taskSend.Result;
 
                             // When the dispenser rejects or fails and billing is not forced,
                             // nothing has been written yet. The cart stays as it is and the
@@ -342,7 +343,7 @@ namespace privitix.classes
                                     // Statements are started afresh so the next invoice does not
                                     // repeat the SQL of this one.
                                     stbSQL = new System.Text.StringBuilder();
-                                    invoiceNr = (long)NextInvoiceNumber;
+                                    invoiceNr = redirectPosNr > 0 ? NextInvoiceNumberByPosNr(redirectPosNr) : (long)NextInvoiceNumber;
                                 }
                                 GlobalVars.Billing.Total = CalculateTotal();
                                 GlobalVars.SetLastTableAction();
@@ -463,21 +464,24 @@ namespace privitix.classes
                         {
                             _ftE131.SignReceipt(InvoiceNr, 0x4154000000020000);
                         }
-                        // Categories 90 to 99 get this extra SignReceipt call, and then one of the
-                        // two calls below still runs. Such a receipt is therefore signed twice.
-                        if ((int)m_soldcategory >= 90 && (int)m_soldcategory < 100)
-                        {
-                            _ftE131.SignReceipt(InvoiceNr, 0x4154000000040000);
-                        }
-                        // Only sale, counter-booking and follow-up booking use the standard case.
-                        // Every other category gets the alternate case.
-                        if (m_soldcategory == SoldCategory.Verkauf || m_soldcategory == SoldCategory.Gegenbuchen || m_soldcategory == SoldCategory.Nachbuchen)
-                        {
-                            _ftE131.SignReceipt(InvoiceNr, 0x4154000000000000);
-                        }
                         else
                         {
-                            _ftE131.SignReceipt(InvoiceNr, 0x415400000000000E);
+                            // Categories 90 to 99 get this extra SignReceipt call, and then one of the
+                            // two calls below still runs. Such a receipt is therefore signed twice.
+                            if ((int)m_soldcategory >= 90 && (int)m_soldcategory < 100)
+                            {
+                                _ftE131.SignReceipt(InvoiceNr, 0x4154000000040000);
+                            }
+                            // Only sale, counter-booking and follow-up booking use the standard case.
+                            // Every other category gets the alternate case.
+                            if (m_soldcategory == SoldCategory.Verkauf || m_soldcategory == SoldCategory.Gegenbuchen || m_soldcategory == SoldCategory.Nachbuchen)
+                            {
+                                _ftE131.SignReceipt(InvoiceNr, 0x4154000000000000);
+                            }
+                            else
+                            {
+                                _ftE131.SignReceipt(InvoiceNr, 0x415400000000000E);
+                            }
                         }
                         // Only the low byte of the receipt state is kept as the zero-receipt flag
                         // set. For example, a state of 0x0102 leaves 0x02. Zero means nothing is
@@ -806,8 +810,7 @@ namespace privitix.classes
                 CalculateTotal();
                 m_tip = 0;
                 _cart.CashGiven = m_total;
-                CreateBill(m_availableamountoncard);
-                return true;
+                return CreateBill(m_availableamountoncard);
             }
             catch (Exception ex)
             {
