@@ -392,11 +392,11 @@ namespace privitix.classes
                             }
                         }
                         // If the payment is still larger than the voucher just handled, the
-                        // payment amount is set back to the original list total and the spreading
-                        // stops. Vouchers that were already raised keep their new values.
+                        // payment amount is set to the current total of the listed vouchers and the
+                        // spreading stops. Vouchers that were already raised keep their new values.
                         if (paymentVoucher.Amount > v.Value)
                         {
-                            paymentVoucher.Amount = totalVoucherList;  // Process abortion 
+                            paymentVoucher.Amount = _voucherRedeemedList.Sum(x => x.Value);  // Process abortion 
                             missingVoucherSum = 0;
                         }
                         if (missingVoucherSum == 0m)
@@ -587,6 +587,8 @@ namespace privitix.classes
                     // from the first line whose description matches a known payment.
                     foreach (FileInfo file in WatchFolder.GetFiles())
                     {
+                        orderTableId = 0;
+                        paymentId = 0;
                         decimal iPieces = 1;
                         decimal iTotalAmount = 0;
                         int iPlu = 0;
@@ -657,8 +659,8 @@ namespace privitix.classes
         {
             try
             {
-                // The query uses the ChairNr property, not the ChairNumber parameter.
-                string strSql = GlobalVars.SQLCommand.OpenTableItems(Id, ChairNr, CustomerId, false);
+                // The query uses the ChairNumber parameter.
+                string strSql = GlobalVars.SQLCommand.OpenTableItems(Id, ChairNumber, CustomerId, false);
 
                 DataTable printTable = GlobalVars.DataBase.ExecuteGetDataTable(strSql, DataBase.DatabaseType.LocaleDatabase);
                 printTable.TableName = TMPSELL_TABLENAME;
@@ -668,7 +670,7 @@ namespace privitix.classes
                 m_tableprint.DetailData = printTable.Copy();
 
                 m_tableprint.PrintTable(GlobalVars.Setting.PrinterName);
-                Log.LogEvent(Log.EventType.PrintTable, Privitix.Languages.Resources.tPrintTableInfo + (CustomerId != 0 ? " Kunde:" : "") + Id + "/" + ChairNr, GlobalVars.Setting.DatabaseUser);
+                Log.LogEvent(Log.EventType.PrintTable, Privitix.Languages.Resources.tPrintTableInfo + (CustomerId != 0 ? " Kunde:" : "") + Id + "/" + ChairNumber, GlobalVars.Setting.DatabaseUser);
             }
             catch (Exception ex)
             {
