@@ -363,10 +363,12 @@ namespace privitix.classes
 						tConnection.Close();
 
 
+					// Set only after the update ran, which lets CheckDataBase store the new
+					// version.
+					bUpdated = true;
 				}
-				// Also set when the service is unreachable and nothing was done, which lets
-				// CheckDataBase store the new version anyway.
-				bUpdated = true;
+				else
+					bUpdated = false;
 			}
 			catch (Exception ex)
 			{
