@@ -117,6 +117,12 @@ namespace privitix.classes
                     return false;
                 }
 
+                if (ldeliveryno == -1)
+                {
+                    Utils.ShowMessage("Lieferscheinnummernbereich erschöpft");
+                    return false;
+                }
+
                 // Without a customer only a message is shown; the note is still written with
                 // customer id 0.
                 if (GlobalVars.Customer.Exists)
