@@ -287,6 +287,16 @@ namespace privitix.classes
 
 			Pieces = Math.Abs(Pieces);
 
+			// The receive handler is detached while the reply is read here and attached again afterwards.
+			bool bReadData = m_readdata;
+			if (bReadData == true)
+			{
+				m_spCom.DataReceived -= new SerialDataReceivedEventHandler(m_spCom_DataReceived);
+			}
+
+			try
+			{
+
 			for(int i=0;i<Pieces && m_errorcount < m_maxerrorcount;i++)
 			{
 				string sCMDEasy = "";
@@ -338,6 +348,15 @@ namespace privitix.classes
 					m_errorcount++;
 				}
 				
+			}
+
+			}
+			finally
+			{
+				if (bReadData == true)
+				{
+					m_spCom.DataReceived += new SerialDataReceivedEventHandler(m_spCom_DataReceived);
+				}
 			}
 
 			return (m_errorcount == 0);
