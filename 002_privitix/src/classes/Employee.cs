@@ -191,6 +191,7 @@ namespace privitix.classes
                 {
                     m_employeeid = Convert.ToInt32(m_dremployee[0]["ID_Person"]);
                     m_idnr = m_dremployee[0]["IdentityNr"].ToString();
+                    m_personalnr = m_dremployee[0]["PersonalNr"].ToString();
                 }
 
             }
