@@ -352,13 +352,13 @@ namespace privitix.classes
                             }
 
                             // The info form is closed and the data marked unloaded and inactive
-                            // before fetching. GetDataAsync is not awaited, so DataLoaded turns
-                            // true as soon as the call returns.
+                            // before fetching. GetDataAsync is waited for, so DataLoaded turns
+                            // true only after the data has been fetched.
                             GlobalVars.CloseInfoForm();
                             GlobalVars.DataLoaded = false;
                             GlobalVars.SetInactive();
 
-                            GlobalVars.WebTransfer.GetDataAsync(false);
+                            GlobalVars.WebTransfer.GetDataAsync(false).GetAwaiter().GetResult();
                             GlobalVars.DataLoaded = true;
                             GlobalVars.Billing.SetDataReloaded();
                             break;
@@ -375,7 +375,7 @@ namespace privitix.classes
                             GlobalVars.SetInactive();
 
                             // Same sequence as GET_DATA, but passes true.
-                            GlobalVars.WebTransfer.GetDataAsync(true);
+                            GlobalVars.WebTransfer.GetDataAsync(true).GetAwaiter().GetResult();
                             GlobalVars.DataLoaded = true;
                             GlobalVars.Billing.SetDataReloaded();
                             break;
