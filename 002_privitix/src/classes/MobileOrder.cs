@@ -44,6 +44,7 @@ namespace privitix.classes
         private const string LOG_FOLDER = @"\KASSA\logs\";
         private string _logPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\WBV\KASSA\logs\";
         private TcpClient _tcpClient;
+        private readonly List<TcpClient> _tcpClients = new List<TcpClient>();
         private readonly List<MobileLogItem> m_mobileLogItems = new List<MobileLogItem>();
         #endregion
 
@@ -92,6 +93,14 @@ namespace privitix.classes
             {
                 _tcpClient.Close();
             }
+            lock (_tcpClients)
+            {
+                foreach (TcpClient openClient in _tcpClients)
+                {
+                    openClient.Close();
+                }
+                _tcpClients.Clear();
+            }
 
             if (tcpListener != null)
             {
@@ -134,6 +143,10 @@ namespace privitix.classes
                     try
                     {
                         _tcpClient = this.tcpListener.AcceptTcpClient();
+                        lock (_tcpClients)
+                        {
+                            _tcpClients.Add(_tcpClient);
+                        }
 
                         //create a thread to handle communication 
                         //with connected client
@@ -202,6 +215,7 @@ namespace privitix.classes
                         byte[] buffer = encoder.GetBytes(MSG_HELLO_YOU);
                         clientStream.Write(buffer, 0, buffer.Length);
                         clientStream.Flush();
+                        _msgStr = "";
                     }
                     else
                     {
@@ -235,6 +249,7 @@ namespace privitix.classes
                                 clientStream.Write(buffer, 0, buffer.Length);
                                 clientStream.Flush();
                             }
+                            _msgStr = "";
                         }
                     }
                 }
@@ -242,6 +257,10 @@ namespace privitix.classes
                 if (tcpClient.Connected)
                 {
                     tcpClient.Close();
+                }
+                lock (_tcpClients)
+                {
+                    _tcpClients.Remove(tcpClient);
                 }
             }
             catch { }
