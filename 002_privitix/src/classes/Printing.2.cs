@@ -63,7 +63,7 @@ namespace privitix.classes
                     try
                     {
                         string script = printContent.Substring(1, (printContent.IndexOf("?>") - 1));
-                        script = ReplacePrintTags(script);
+                        script = ReplaceScriptTags(script);
 
                         if (!Z.Expressions.Eval.Execute<bool>(script))
                             return;
@@ -333,6 +333,24 @@ namespace privitix.classes
                 Log.LogError(ex, "Printing.ReplacePrintTags." + printContent, true);
             }
             return "";
+        }
+        private string ReplaceScriptTags(string script)
+        {
+            int p1 = script.IndexOf('<', 0);
+            while (p1 >= 0)
+            {
+                int p2 = script.IndexOf("/>", p1 + 1);
+                int next = p1 + 1;
+                if (p2 > p1)
+                {
+                    string value = (ReplaceValue(script.Substring(p1, p2 - p1 + 2)) ?? "").Replace("\\", "\\\\")
+                        .Replace("\"", "\\\"").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
+                    script = script.Substring(0, p1) + value + script.Substring(p2 + 2);
+                    next = p1 + value.Length;
+                }
+                p1 = script.IndexOf('<', next);
+            }
+            return script;
         }
         private string ReplaceHTMLPrintTags(string printContent)
         {
