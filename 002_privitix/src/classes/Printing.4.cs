@@ -667,11 +667,11 @@ namespace privitix.classes
           {
             if (Convert.IsDBNull(dr["CourseNr"]))
             {
-              strFilter = "SaleCounter<> " + dr["SaleCounter"].ToString() + " AND ID_Sell=" + dr["ID_Sell"].ToString() + " AND Selltype='" + dr["SellType"].ToString() + "' AND printto='" + dr["printTo"].ToString() + "' AND  HasSideDish=0 AND IsSideDishFrom IS NULL AND (ProductionInfo IS NULL OR LEN(ProductionInfo)=0) AND CourseNr IS NULL AND pieces<>0  AND Deleted=0 ";
+              strFilter = "SaleCounter<> " + dr["SaleCounter"].ToString() + " AND ID_Sell=" + dr["ID_Sell"].ToString() + " AND Selltype='" + dr["SellType"].ToString() + "' AND printto='" + dr["printTo"].ToString() + "' AND  HasSideDish=0 AND IsSideDishFrom IS NULL AND (ProductionInfo IS NULL OR LEN(ProductionInfo)=0) AND (TextEntered IS NULL OR LEN(TextEntered)=0) AND CourseNr IS NULL AND pieces<>0  AND Deleted=0 ";
             }
             else
             {
-              strFilter = "SaleCounter<> " + dr["SaleCounter"].ToString() + " AND ID_Sell=" + dr["ID_Sell"].ToString() + " AND Selltype='" + dr["SellType"].ToString() + "' AND printto='" + dr["printTo"].ToString() + "' AND HasSideDish=0 AND IsSideDishFrom IS NULL AND (ProductionInfo IS NULL OR LEN(ProductionInfo)=0) AND CourseNr=" + dr["CourseNr"].ToString() + " AND pieces<>0  AND Deleted=0 ";
+              strFilter = "SaleCounter<> " + dr["SaleCounter"].ToString() + " AND ID_Sell=" + dr["ID_Sell"].ToString() + " AND Selltype='" + dr["SellType"].ToString() + "' AND printto='" + dr["printTo"].ToString() + "' AND HasSideDish=0 AND IsSideDishFrom IS NULL AND (ProductionInfo IS NULL OR LEN(ProductionInfo)=0) AND (TextEntered IS NULL OR LEN(TextEntered)=0) AND CourseNr=" + dr["CourseNr"].ToString() + " AND pieces<>0  AND Deleted=0 ";
             }
             foreach (DataRow drsameprice in m_dtdetails.Select(strFilter))
             {
