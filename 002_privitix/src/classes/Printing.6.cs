@@ -55,9 +55,12 @@ namespace privitix.classes
                 }
 
                 int printcount = Convert.ToInt32(m_drheader["PrintCount"]);
-                // A print count above zero means the invoice was printed before, so this output is
-                // marked as a copy.
-                m_printcopy = printcount > 0 ? true : false;
+                // A print count above zero on the first page means the invoice was printed before,
+                // so this output is marked as a copy.
+                if (m_pageCount == 1)
+                {
+                    m_printcopy = printcount > 0 ? true : false;
+                }
                 string ftZeroBillData = m_drheader["ftZeroBillData"].ToString();
                 List<entity.StringToKnow> lstZeroBill = new List<entity.StringToKnow>();
                 if (!string.IsNullOrEmpty(ftZeroBillData))
@@ -450,7 +453,7 @@ namespace privitix.classes
 
                     // The customer slip is framed by two dashed rules in Courier New. It is laid
                     // out on lines 1 to 3, counted from the m_currentline reset above.
-                    if (!Convert.IsDBNull(m_drheader["CustomerReciept"]) && m_drheader["CustomerReciept"].ToString() != string.Empty)
+                    if (!m_FooterIsPrinted && !Convert.IsDBNull(m_drheader["CustomerReciept"]) && m_drheader["CustomerReciept"].ToString() != string.Empty)
                     {
                         m_currentline = 0;
                         m_top = m_top + GlobalVars.Setting.LineSpace;
