@@ -517,6 +517,7 @@ namespace privitix.classes
 
         private void PrintSaleFinished()
         {
+            m_printingsale = false;
             m_printing = false;
         }
 
