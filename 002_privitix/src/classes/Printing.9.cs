@@ -384,6 +384,8 @@ namespace privitix.classes
             m_drdetails = null;
             m_total = 0;
             m_nettotal = 0;
+            m_totalgivenrebate = 0;
+            m_taxlist.GetList().Clear();
 
 
             // These are the Rechnung settings, even when InvoicePDF has loaded RechnungPDF into
