@@ -558,7 +558,12 @@ namespace privitix.classes
 
         public void SetInvoicePrintSettingsByPosNr(int PosNr)
         {
-            GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.InvoicePrintSettings(PosNr), DataBase.DatabaseType.LocaleDatabase);
+            DataTable dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.InvoicePrintSettings(PosNr), DataBase.DatabaseType.LocaleDatabase);
+            m_invoiceprintsettings = new List<PrintSettings>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                m_invoiceprintsettings.Add(new PrintSettings(dr));
+            }
 
         }
         public void ClearInvoicePrintSettings()
@@ -754,6 +759,10 @@ namespace privitix.classes
                         Bitmap bitmap = barcodeWriter.Write(str);
                         xXPos = GetLeftPrintPosition(printWidth, printAlign);
                         printDoc.Graphics.DrawImage(bitmap, (int)xXPos, (int)m_top, (int)printWidth, (int)printWidth);
+                        if (m_maxlineheight < (int)printWidth)
+                        {
+                            m_maxlineheight = (int)printWidth;
+                        }
                         // Records that an invoice with a printed link was produced.
                         m_invoiceToTransfer = true;
                     }
