@@ -48,6 +48,9 @@ namespace privitix.classes
                 ASCIIEncoding asen = new ASCIIEncoding();
                 byte[] outStream = asen.GetBytes("<cmd>GETWEIGHT</cmd>");
 
+                // Without a timeout a silent scale would block the till indefinitely.
+                stream.ReadTimeout = 5000;
+
                 stream.Write(outStream, 0, outStream.Length);
                 stream.Flush();
                 byte[] inStream = new byte[1024];
