@@ -1491,10 +1491,13 @@ namespace privitix.classes
             {
                 if (!m_maxLockTime.HasValue)
                 {
-                    // The result comes from int.TryParse. Because TryParse always assigns its out
-                    // argument, a value that fails to parse gives 0 rather than 5.
+                    // The result comes from int.TryParse. A value that fails to parse falls back
+                    // to 5.
                     int returnValue = 5;
-                    int.TryParse(GetSettingFromDatabase("MaxLockTime"), out returnValue);
+                    if (!int.TryParse(GetSettingFromDatabase("MaxLockTime"), out returnValue))
+                    {
+                        returnValue = 5;
+                    }
                     m_maxLockTime = returnValue;
                 }
 
