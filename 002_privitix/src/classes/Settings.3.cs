@@ -821,9 +821,9 @@ namespace privitix.classes
                 {
                     string s = null;
                     s = GetSettingFromDatabase("FirstMonthSupport");
-                    // Only a null result triggers the default. Any other string is parsed by
+                    // Only a null or empty result triggers the default. Any other string is parsed by
                     // Convert.ToDateTime using the current culture.
-                    if (s == null)
+                    if (String.IsNullOrEmpty(s))
                     {
                         // Subtracting Day - 1 days lands on the first of the month. On the 17th,
                         // for example, AddDays(-16) gives the 1st.
