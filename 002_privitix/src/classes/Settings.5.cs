@@ -521,7 +521,7 @@ namespace privitix.classes
         {
             get
             {
-                if (m_formfontfamily == null)
+                if ((m_formfontfamily == null) || (m_formfontsize == null) || (m_formfontstyle == null))
                 {
                     string tmpstr = GetSettingFromDatabase("FontFamily");
                     if ((tmpstr != string.Empty) && (Utils.FontExists(tmpstr)))
@@ -590,9 +590,9 @@ namespace privitix.classes
             {
                 if (m_gridfontsize == null)
                 {
-                    // This writes to the shared form-font family field. Whichever of the grid,
-                    // action or form getters runs first fixes the family, and the form-font getter
-                    // then skips its own load if the field is already set.
+                    // This writes to the shared form-font family field. The grid, action and form
+                    // getters all set the family, and the form-font getter still loads its own
+                    // size and style if they are not yet set.
                     string tmpstr = GetSettingFromDatabase("FontFamily");
                     if ((tmpstr != string.Empty) && (Utils.FontExists(tmpstr)))
                     {
