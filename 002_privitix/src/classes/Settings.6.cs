@@ -1337,10 +1337,9 @@ namespace privitix.classes
                 {
                     //Hole den Wert aus der Datenbank
                     string defaultpaymentamounts = GetSettingFromDatabase("DefaultPaymentAmounts", null);
-                    // Split never returns an empty array, so the zero-length branch below is not
-                    // reached; an empty setting gives one empty entry, which Convert.ToDecimal has
-                    // to parse.
-                    string[] defaultpaymentamount_array = defaultpaymentamounts.Split(';');
+                    // An empty or missing setting gives an empty array, so the zero-length branch
+                    // below is taken.
+                    string[] defaultpaymentamount_array = string.IsNullOrEmpty(defaultpaymentamounts) ? new string[0] : defaultpaymentamounts.Split(';');
                     if (defaultpaymentamount_array.Length == 0)
                     {
                         m_defaultpaymentyamounts = new decimal[0];
