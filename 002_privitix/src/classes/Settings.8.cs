@@ -396,10 +396,10 @@ namespace privitix.classes
         }
 
         /// <summary>
-        /// Returns the stored rate, or 20 when the value is empty. Convert.ToDecimal uses the
-        /// current culture, so "20.5" and "20,5" parse differently depending on the machine's
-        /// locale, and text it cannot parse throws out of the getter instead of falling back to the
-        /// default.
+        /// Returns the stored rate, or 20 when the value is empty. A comma is read as a dot and
+        /// Convert.ToDecimal uses the invariant culture, so "20.5" and "20,5" both give 20.5
+        /// whatever the machine's locale. Text it cannot parse throws out of the getter instead of
+        /// falling back to the default.
         /// </summary>
         public decimal TaxDefaultRate
         {
@@ -412,7 +412,7 @@ namespace privitix.classes
 
                     if (sval.Length > 0)
                     {
-                        m_taxdefaultrate = System.Convert.ToDecimal(sval);
+                        m_taxdefaultrate = System.Convert.ToDecimal(sval.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -437,7 +437,7 @@ namespace privitix.classes
 
                     if (sval.Length > 0)
                     {
-                        m_taxreduced1rate = System.Convert.ToDecimal(sval);
+                        m_taxreduced1rate = System.Convert.ToDecimal(sval.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
@@ -462,7 +462,7 @@ namespace privitix.classes
 
                     if (sval.Length > 0)
                     {
-                        m_taxreduced2rate = System.Convert.ToDecimal(sval);
+                        m_taxreduced2rate = System.Convert.ToDecimal(sval.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else
                     {
