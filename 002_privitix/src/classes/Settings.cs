@@ -649,8 +649,8 @@ namespace privitix.classes
 			{
 				if (m_posdescriptions == null)
 				{
-					SqlCommand cmd1 = new SqlCommand(GlobalVars.SQLCommand.PosDescription, GlobalVars.DataBase.WBVSQLConnection);
-					SqlDataReader rd1 = cmd1.ExecuteReader();
+					using (SqlCommand cmd1 = new SqlCommand(GlobalVars.SQLCommand.PosDescription, GlobalVars.DataBase.WBVSQLConnection))
+					using (SqlDataReader rd1 = cmd1.ExecuteReader())
 					while (rd1.Read())
 					{
 						// Builds a comma-separated list of descriptions, one per row, in reader
@@ -667,7 +667,7 @@ namespace privitix.classes
 			}
 			set
 			{
-				m_pos = value;
+				m_posdescriptions = value;
 			}
 		}
 
