@@ -64,10 +64,10 @@ namespace privitix.classes
         /// </summary>
         public void CalcTablePoints()
         {
-            var yZvis = Math.Sqrt(Math.Pow(Width, 2) / (1 + Math.Tan(Math.Abs(Angle) * Math.PI / 180)));
+            var yZvis = Math.Sqrt(Math.Pow(Width, 2) / (1 + Math.Pow(Math.Tan(Math.Abs(Angle) * Math.PI / 180), 2)));
             var xZvis = Math.Sqrt(Math.Pow(Width, 2) - Math.Pow(yZvis, 2));
 
-            var xZvis2 = Math.Sqrt(Math.Pow(Height, 2) / (1 + Math.Tan((90 - Math.Abs(Angle)) * Math.PI / 180)));
+            var xZvis2 = Math.Sqrt(Math.Pow(Height, 2) / (1 + Math.Pow(Math.Tan((90 - Math.Abs(Angle)) * Math.PI / 180), 2)));
             var yZvis2 = Math.Sqrt(Math.Pow(Height, 2) - Math.Pow(xZvis2, 2));
 
             B = new PointF(A.X + (float)yZvis, A.Y - (float)xZvis);
@@ -132,6 +132,7 @@ namespace privitix.classes
         public List<GraphicsPath> RenderChairPoints()
         {
             PointF[] _pointsCh = new PointF[4];
+            gPathChairs = new List<GraphicsPath>();
             double DistanceX = B.X - A.X;
             double DistanceY = C.Y - B.Y;
             double chairSizePerpx = (double)CHAIR_SIZE / ScaleRatio;
