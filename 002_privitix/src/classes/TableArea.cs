@@ -55,7 +55,7 @@ namespace privitix.classes
                 {
                     string[] co = s.Split(',');
                     if (co.Length == 2)
-                        _cornerList.Add(new PointF((float)Convert.ToDouble(co[0]), (float)Convert.ToDouble(co[1])));
+                        _cornerList.Add(new PointF((float)Convert.ToDouble(co[0], System.Globalization.CultureInfo.InvariantCulture), (float)Convert.ToDouble(co[1], System.Globalization.CultureInfo.InvariantCulture)));
                 }
             }
 
