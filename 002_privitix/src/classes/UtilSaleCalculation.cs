@@ -79,7 +79,7 @@ namespace privitix.classes
                 // Reading NextSaleCheck queries the database and sets the next reload time; the
                 // value it returns is not used here.
                 DateTime nextsalecheck = NextSaleCheck;
-                m_saleexists = false;
+                m_saleexists = m_saleList.Any(q => q.HasCode);
 
 
                 // The order matters. Schedules fill m_saleList and set m_saleexists, and the
@@ -290,7 +290,7 @@ namespace privitix.classes
         {
             // Only in rebate-by-code mode: sales that have a code are dropped, then the ids stored
             // for this table and contact (separated by ';') are loaded again through the web
-            // service, in parallel.
+            // service, one after another.
             if (GlobalVars.Setting.RebateByCode)
             {
                 // no check if the rebate exists allready
@@ -307,18 +307,15 @@ namespace privitix.classes
                     List<string> SaleList = data.ToString().Split(new char[] { ';' }).ToList();
                     if (SaleList.Count() > 0)
                     {
-                        List<Task> tList = new List<Task>();
+                        // This blocks the caller until all loads finish. Each load is awaited in
+                        // full before the next one starts.
                         foreach (string saleId in SaleList)
                         {
                             if (!string.IsNullOrEmpty(saleId))
                             {
-                                tList.Add(Task.Factory.StartNew(() => AddSaleScheduleById(Convert.ToInt32(saleId))));
+                                Task.Run(() => AddSaleScheduleById(Convert.ToInt32(saleId))).Wait();
                             }
                         }
-                        // This blocks the caller until all loads finish. Each task only starts the
-                        // async load, so the wait covers the start of each load, not the whole
-                        // load.
-                        Task.WaitAll(tList.ToArray());
                     }
                 }
                 catch (Exception x)
@@ -583,7 +580,7 @@ namespace privitix.classes
 
                 if (m_nextsalecheck <= DateTime.Now)
                 {
-                    LoadDataAsync().RunSynchronously();
+                    Task.Run(() => LoadDataAsync()).Wait();
                 }
                 if (m_saleexists == true)
                 {
@@ -667,6 +664,7 @@ namespace privitix.classes
                 Thread.Sleep(10); // Wait until allready running calculation is finished
             }
 
+            m_cancelCalculationTask = false;
             m_calculationTaskRunning = true;
             m_calculationTaskStartTime = DateTime.Now;
 
@@ -700,8 +698,8 @@ namespace privitix.classes
                     // SaleId is already set.
                     foreach (entity.Sale _sale in m_saleList.Where(q => q.CalcSaleBy == calcSaleBy).OrderBy(q => -q.Priority).ThenBy(q => q.RebatePercentage).ThenBy(q => q.RebateAbsoluteAmount).ToList())
                     {
-                        // Cancellation is only checked between sales. The flag is reset here, so
-                        // the call that set it does not cancel itself.
+                        // Cancellation is only checked between sales. The flag is reset here and when
+                        // a calculation starts, so the call that set it does not cancel itself.
                         if (m_cancelCalculationTask)
                         {
                             m_cancelCalculationTask = false;
@@ -839,6 +837,10 @@ namespace privitix.classes
                                 {
                                     break;
                                 }
+                            }
+                            else
+                            {
+                                cartitems.Where(q => q.SaleId == int.MinValue).ToList().ForEach(v => v.SaleId = null);
                             }
                         }
                     }
