@@ -820,7 +820,6 @@ namespace privitix.classes
                                                 GlobalVars.DataBase.WBVSQLConnection);
                 cmd.Parameters.AddWithValue("@rotationtime", rotationTime.Value);
                 object val = cmd.ExecuteScalar();
-                var r = cmd.ExecuteReader();
                 // With no matching row ExecuteScalar returns null, not DBNull, and
                 // Convert.ToInt32(null) gives 0, the same result as the else branch.
                 if (!Convert.IsDBNull(val))
