@@ -386,9 +386,9 @@ namespace privitix.classes.entity
                 TextEntered = TableOrderItem.textEntered,
             };
 
-            // The total is fixed from the price-list price times the ordered pieces, so weight
-            // plays no part in Total for these items.
-            CartItem.SetGrossTotal(product.GrossPrice * TableOrderItem.pieces);
+            // The total is fixed from the price-list price times the ordered pieces and, for
+            // weighed articles, the ordered weight.
+            CartItem.SetGrossTotal(product.GrossPrice * TableOrderItem.pieces * (CartItem.EnterWeight ? ((decimal?)TableOrderItem.weight ?? 1) : 1));
 
             // Orders without a user name are booked under "KUNDE".
             if (String.IsNullOrEmpty(TableOrderItem.userName))
@@ -457,8 +457,8 @@ namespace privitix.classes.entity
         {
             get
             {
-                // Math.Round without a digit count rounds to whole units.
-                return Math.Round(GrossPrice / (1 + Tax / 100));
+                // Rounded to the configured display decimals.
+                return Math.Round(GrossPrice / (1 + Tax / 100), GlobalVars.Setting.DecimalPlaces);
             }
         }
 
