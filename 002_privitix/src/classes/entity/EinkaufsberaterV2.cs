@@ -247,7 +247,7 @@ namespace privitix.classes.entity
                     NetPrice = Convert.ToDecimal(drLineItem["NetTotal"]);
                 }
                 Name = drLineItem["MenueDesc"].ToString();
-                TaxPercentage = drLineItem["Tax"].ToString();
+                TaxPercentage = Convert.ToString(drLineItem["Tax"], EXPORT_CULTURE);
                 MajorGroupIdentifier = drLineItem["ID_MainCategory"].ToString();
                 MajorGroupName = drLineItem["MainCategoryDesc"].ToString();
                 ProductGroupIdentifier = drLineItem["ID_BuffetCategory"].ToString();
