@@ -397,11 +397,13 @@ namespace privitix
                 {
                     // Floor of MinStock minus the converted stock; division binds tighter, so only
                     // amount * amount_unit is divided by camount. Example: MinStock 10, amount 3,
-                    // amount_unit 2, camount 4 gives 10 - 6 / 4 = 8.5, floored to 8. Stock above
-                    // MinStock gives a negative amount, which is added as it is. A camount of zero
-                    // throws, which ends the loop; rows added before that stay in the list.
+                    // amount_unit 2, camount 4 gives 10 - 6 / 4 = 8.5, floored to 8. A result of
+                    // zero or less means the minimum is already met, so no line is added. A camount
+                    // of zero throws, which ends the loop; rows added before that stay in the list.
                     var amountNeeded = (int)Math.Floor(
                         Convert.ToDecimal(row["MinStock"]) - (Convert.ToDecimal(row["amount"]) * Convert.ToDecimal(row["amount_unit"])) / Convert.ToDecimal(row["camount"]));
+                    if (amountNeeded <= 0)
+                        continue;
 
                     // AddProduct takes the target place from cbToStock, so the combo is switched
                     // to each row's place first. After the loop it stays on the last row's place.

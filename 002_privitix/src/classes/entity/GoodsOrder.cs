@@ -311,9 +311,9 @@ namespace privitix.classes.entity
                     {
                         // Worked example: MinStock 10, amount 2, amount_unit 3, camount 2.
                         // Multiplication and division come before subtraction, so 10 - 2*3/2 = 7.
-                        // The result can be zero or negative and is still passed to AddOrderItem.
+                        // A result of zero or less means the minimum is already met, so no line is added.
                         int amount = (int)Math.Floor(Convert.ToDecimal(item["MinStock"]) - Convert.ToDecimal(item["amount"]) * Convert.ToDecimal(item["amount_unit"]) / Convert.ToDecimal(item["camount"]));
-                        AddOrderItem(Convert.ToInt32(item["ID_Product"]), amount, StockPlaceId, FromStockPlaceId);
+                        if (amount > 0) { AddOrderItem(Convert.ToInt32(item["ID_Product"]), amount, StockPlaceId, FromStockPlaceId); }
                     }
                 }
             }
