@@ -18,8 +18,8 @@ namespace privitix.classes.entity
         {
             get
             {
-                // Rounded to whole units, so gross 11.90 at 19% gives 10.
-                return Math.Round(GrossPrice / (1 + (Tax / 100)));
+                // Rounded to the same decimal places as GrossPrice, so gross 11.90 at 19% gives 10.00.
+                return Math.Round(GrossPrice / (1 + (Tax / 100)), GlobalVars.Setting.CalculateNetTotal ? 4 : GlobalVars.Setting.DecimalPlaces);
             }
             
         }
