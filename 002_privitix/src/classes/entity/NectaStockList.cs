@@ -215,7 +215,7 @@ public class NectaStockList
     public string SaveStockListXML()
     {
         StringBuilder _xml = new StringBuilder();
-        _xml.Append("<?xml version=\"1.0\" encoding=\"UTF - 8\"?>\n<DataSection desc =\"\" type =\"\" version=\"\" generated=\"\" currency=\"\" language=\"\">");
+        _xml.Append("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<DataSection desc =\"\" type =\"\" version=\"\" generated=\"\" currency=\"\" language=\"\">");
 
         foreach(NectaProduct _product in Products)
         {
