@@ -104,6 +104,10 @@ namespace privitix.classes.entity
             if (GlobalVars.CurrentUser != null && GlobalVars.CurrentUser.UserName.Equals(UserName))
             {
                 assignedToMe = false;
+                if (!string.IsNullOrEmpty(AssignedTo))
+                {
+                    this.AssignedTo = string.Join(",", AssignedTo.Split(',').ToList().Where((q) => { return !q.Equals(UserName); }).ToList());
+                }
             }
             else
             {
