@@ -86,8 +86,8 @@ namespace privitix.classes.entity
             }
             if (Data.Table.Columns.Contains("RedeemsOpen"))
             {
-                // A DBNull in RedeemsOpen would throw here, since no null check is made.
-                RedeemsOpen = Convert.ToInt32(Data["RedeemsOpen"]);
+                // A DBNull in RedeemsOpen leaves the property null.
+                RedeemsOpen = Convert.IsDBNull(Data["RedeemsOpen"]) ? (int?)null : Convert.ToInt32(Data["RedeemsOpen"]);
             }
         }
     }
