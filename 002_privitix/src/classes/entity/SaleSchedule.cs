@@ -24,7 +24,7 @@ namespace privitix.classes.entity
             FrequencyInterval = Convert . ToInt32 ( drSaleSchedule [ "FrequencyInterval" ] );
             FrequencyRelativeInterval = Convert . ToInt32 ( drSaleSchedule [ "FrequencyRelativeInterval" ] );
             StartDate = Convert . ToDateTime ( drSaleSchedule [ "StartDate" ] );
-            EndDate = Convert . ToDateTime ( drSaleSchedule [ "EndDate" ] );
+            EndDate = drSaleSchedule [ "EndDate" ] == DBNull . Value ? ( DateTime? ) null : Convert . ToDateTime ( drSaleSchedule [ "EndDate" ] );
             StartTime = Convert . ToDateTime ( drSaleSchedule [ "StartTime" ] );
             EndTime = Convert . ToDateTime ( drSaleSchedule [ "EndTime" ] );
             // An end at or before the start means the window runs past midnight, so the end moves
@@ -39,9 +39,14 @@ namespace privitix.classes.entity
         {
             get
             {
-                // Compares full DateTime values, so the result depends on the date part stored in
-                // StartTime and EndTime, not only the clock time.
-                return ( DateTime . Now >= StartTime && DateTime . Now < EndTime );
+                // Compares only the clock time; a window whose end lies on a later day than its
+                // start runs past midnight.
+                TimeSpan now = DateTime . Now . TimeOfDay;
+                if ( EndTime . Date > StartTime . Date )
+                {
+                    return ( now >= StartTime . TimeOfDay || now < EndTime . TimeOfDay );
+                }
+                return ( now >= StartTime . TimeOfDay && now < EndTime . TimeOfDay );
             }
         }
     }
