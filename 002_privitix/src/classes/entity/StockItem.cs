@@ -98,9 +98,8 @@ namespace privitix.classes.entity
             {
                 CorrectionPrice = Convert . ToDecimal ( Data [ "CorrPrice" ] );
             }
-            // The column is optional in the result set. The null check does not catch DBNull,
-            // which Convert.ToDecimal rejects.
-            if ( Data . Table . Columns . Contains ( C_AmountForCorrection ) && Data [ C_AmountForCorrection ] != null )
+            // The column is optional in the result set. A DBNull value leaves CorrectionAmount null.
+            if ( Data . Table . Columns . Contains ( C_AmountForCorrection ) && !Convert . IsDBNull ( Data [ C_AmountForCorrection ] ) )
             {
                 CorrectionAmount = Convert . ToDecimal ( Data [ C_AmountForCorrection ] );
             }
