@@ -215,6 +215,7 @@ namespace privitix.classes.entity
 
                         }
                     }
+                    rd . Close ( );
 
                 }
             }
