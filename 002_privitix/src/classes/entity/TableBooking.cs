@@ -48,9 +48,8 @@ namespace privitix.classes.entity
         {
             get
             {
-                // TotalHours is rounded, not truncated, so 1h30 shows as "2h 30m". Use Hours to
-                // get a whole-hour prefix.
-                string sRet = Duration . TotalHours . ToString ( "0" ) + "h";
+                // TotalHours is truncated to whole hours, so 1h30 shows as "1h 30m".
+                string sRet = Math . Floor ( Duration . TotalHours ) . ToString ( "0" ) + "h";
                 if ( Duration . Minutes > 0 )
                 {
                     sRet += " " + Duration . Minutes . ToString ( "0" ) + "m";
@@ -119,6 +118,7 @@ namespace privitix.classes.entity
         public List<TableBooking> TableBookingList { get; } = new List<TableBooking> ( );
         public DateTime LastRefresh {get;set;} = DateTime.MinValue;
         private List<TableBooking> tableBookingsTodayList = null;
+        private readonly object bookingLock = new object ( );
         public TableBookings()
         {
             Refresh ( );
@@ -127,34 +127,46 @@ namespace privitix.classes.entity
         {
             // The cache is built once and reused, so it goes stale when the day changes until
             // Refresh runs again.
-            if ( tableBookingsTodayList == null )
+            lock ( bookingLock )
             {
-                tableBookingsTodayList = this . TableBookingList . Where ( q => q . IsToday ) . ToList ( );
+                if ( tableBookingsTodayList == null )
+                {
+                    tableBookingsTodayList = this . TableBookingList . Where ( q => q . IsToday ) . ToList ( );
+                }
+                return tableBookingsTodayList;
             }
-            return tableBookingsTodayList;
         }
         public void Refresh()
         {
             try
             {
                 // The load runs on a separate task while the UI thread may still be reading
-                // TableBookingList, and there is no locking.
+                // TableBookingList, so the list is swapped under a lock.
                 Task tAux = new Task ( ( ) =>
                 {
                     DataSet DTS = GlobalVars . WebTransfer . GetBookingData ( );
+                    List<TableBooking> lstAux = null;
                     if ( DTS != null )
                     {
-                        // The list is cleared only when data arrived, so a failed fetch keeps the
-                        // old bookings.
-                        this . TableBookingList . Clear ( );
+                        lstAux = new List<TableBooking> ( );
                         foreach ( DataRow DR in DTS . Tables [ 0 ] . Rows )
                         {
-                            this . TableBookingList . Add ( new TableBooking ( DR ) );
+                            lstAux . Add ( new TableBooking ( DR ) );
                         }
                     }
-                    // Resetting the cache makes the next BookingsToday call rebuild from the fresh
-                    // list.
-                    tableBookingsTodayList = null;
+                    lock ( bookingLock )
+                    {
+                        if ( lstAux != null )
+                        {
+                            // The list is cleared only when data arrived, so a failed fetch keeps the
+                            // old bookings.
+                            this . TableBookingList . Clear ( );
+                            this . TableBookingList . AddRange ( lstAux );
+                        }
+                        // Resetting the cache makes the next BookingsToday call rebuild from the fresh
+                        // list.
+                        tableBookingsTodayList = null;
+                    }
 
                     Task . Run ( ( ) =>
                     {
