@@ -42,9 +42,8 @@ namespace privitix.classes.entity
             PassWord = drUser [ "PassWord" ] . ToString ( );
             OfflinePOSAuthorizationType = Convert . ToInt32 ( drUser [ "ID_OfflinePOSAuthorizationType" ] );
             // Bit 0x1000000 of the authorization type grants admin. The user is also admin if the
-            // name appears anywhere inside ";"+Admin+";". This is a substring match, so a name
-            // contained in a longer name matches too.
-            IsAdmin = ( OfflinePOSAuthorizationType & 0x1000000 ) > 0 || ( ";" + GlobalVars . Setting . Admin . ToLower ( ) + ";" ) . IndexOf ( drUser [ "UserName" ] . ToString ( ) . ToLower ( ) ) > -1;
+            // non-empty name appears as a whole entry in the ";"-separated Admin list.
+            IsAdmin = ( OfflinePOSAuthorizationType & 0x1000000 ) > 0 || ( drUser [ "UserName" ] . ToString ( ) . Length > 0 && ( ";" + GlobalVars . Setting . Admin . ToLower ( ) + ";" ) . IndexOf ( ";" + drUser [ "UserName" ] . ToString ( ) . ToLower ( ) + ";" ) > -1 );
         }
         private DateTime m_lastLoginTime;
         public List<int> GrantedPaymentIdList {get;set;} = new List<int> ( );
