@@ -118,13 +118,13 @@ namespace privitix.classes.entity
         }
 
         /// <summary>
-        /// Existence is checked on MenuImageFolder, but files are searched in CategoryImageFolder.
+        /// Existence is checked on CategoryImageFolder, where the files are searched.
         /// Any file starting with the Id matches, so Id 1 also matches "12.png". With several jpg
         /// or png matches, the last one returned wins.
         /// </summary>
         private void SetImageUrl()
         {
-            if (!String.IsNullOrEmpty(GlobalVars.Setting.MenuImageFolder) && System.IO.Directory.Exists(GlobalVars.Setting.MenuImageFolder))
+            if (!String.IsNullOrEmpty(GlobalVars.Setting.CategoryImageFolder) && System.IO.Directory.Exists(GlobalVars.Setting.CategoryImageFolder))
             {
                 string FilePath = GlobalVars.Setting.CategoryImageFolder;
 
