@@ -620,7 +620,7 @@ namespace privitix.classes.interop
                 if (string.IsNullOrEmpty(StartDate)) {
                     // With no start date the range begins on the first day of the previous month,
                     // e.g. today the 17th gives the 1st of last month.
-                    StartDate = DateTime.Today.AddMonths(-1).AddDays(1 - DateTime.Today.Day).ToString("yyyy-MM-dd");
+                    StartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-1).ToString("yyyy-MM-dd");
                 }
                 if (string.IsNullOrEmpty(EndDate)) {
                     EndDate = DateTime.Today.ToString("yyyy-MM-dd");
