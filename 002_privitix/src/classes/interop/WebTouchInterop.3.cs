@@ -642,16 +642,13 @@ namespace privitix.classes.interop
                     return;
                 }
 
-                if(_currentAreaOnTableCustomerInfos != null)
-                {
-                    _currentTableInfo = _currentAreaOnTableCustomerInfos.FirstOrDefault(q => q.Id == CustomerId && q.IsCustomer == true);
-                }
+                _currentTableInfo = _currentAreaOnTableCustomerInfos?.FirstOrDefault(q => q.Id == CustomerId && q.IsCustomer == true);
 
                 var ds = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.OpenTableMenuesSummary(0,0, GlobalVars.Customer.ID_Person), DataBase.DatabaseType.LocaleDatabase);
 
                 // A customer with no items and no bookings goes straight to the cart screen.
                 // Otherwise the table context is shown with the summary loaded above.
-                if (_currentTableInfo.ItemCount == 0 && _currentTableInfo.BookingCount == 0)
+                if (_currentTableInfo == null || (_currentTableInfo.ItemCount == 0 && _currentTableInfo.BookingCount == 0))
                 {
                     string jsonTableInfo = JsonConvert.SerializeObject(_currentTableInfo, _jsonSerializerSettings);
                     string jsonCart = JsonConvert.SerializeObject(GlobalVars.Billing.CurrentCart, _jsonSerializerSettings);
@@ -726,11 +723,12 @@ namespace privitix.classes.interop
 
         public void LoadCustomerData(bool IsDialog)
         {
-            // The list is cut to MaxCustomerButtons entries. This also replaces the cached list
-            // that FilterCustomer narrows.
-            _contactList = GlobalVars.DataBase.ContactList.Take(GlobalVars.Setting.MaxCustomerButtons).ToList();
+            // The list is cut to MaxCustomerButtons entries. The cached list that FilterCustomer
+            // narrows is cleared, so the next search starts from the full contact list.
+            var contactList = GlobalVars.DataBase.ContactList.Take(GlobalVars.Setting.MaxCustomerButtons).ToList();
+            _contactList = null;
 
-            string jsonCustomerList = JsonConvert.SerializeObject(_contactList, this._jsonSerializerSettings);
+            string jsonCustomerList = JsonConvert.SerializeObject(contactList, this._jsonSerializerSettings);
 
             string jsCustomerList = "setCustomerList(" + jsonCustomerList + ");";
 
