@@ -747,15 +747,16 @@ namespace privitix.classes.interop
                     await SelectTableAsync();
                     return;
                 }
-                if (_currentAreaOnTableCustomerInfos != null)
+                _currentTableInfo = _currentAreaOnTableCustomerInfos?.FirstOrDefault(q => q.Id == TableId && !q.IsCustomer);
+                if (_currentTableInfo == null)
                 {
-                    _currentTableInfo = _currentAreaOnTableCustomerInfos.FirstOrDefault(q => q.Id == TableId && !q.IsCustomer);
+                    return;
                 }
 
                 DataTable dt = GlobalVars.DataBase.ExecuteGetDataTable(GlobalVars.SQLCommand.OpenTableMenuesSummary(TableId, ChairId));
 
-                // _currentTableInfo stays from an earlier click, or null, when the table is not in
-                // the current area list or is a customer row.
+                // The click ends above when the table is not in the current area list or is a
+                // customer row.
                 _currentTableInfo.BookingCount = GlobalVars.Setting.LoadWebTableBooking ? GlobalVars.DataBase.TableBookings.CurrentTableBookingsToday(TableId) : 0;
                 // Only a click on the whole table, without bypass, asks for assignment when the
                 // table is unassigned or for a table order when it has not been opened.
