@@ -152,7 +152,7 @@ namespace privitix.classes.entity
 
             if (productToOrder != null)
             {
-                _orderDeailNumber++;
+                _orderDeailNumber = Math.Max(_orderDeailNumber, OrderItems.Select(q => q.DetailNumber).DefaultIfEmpty(0).Max()) + 1;
 
                 // A line is identified by product, target place and source place. Adding the same
                 // product to the same place pair increases the amount on that line.

@@ -373,9 +373,10 @@ namespace privitix.classes.interop
                 {
                     int nextItem = 0;
                     // An existing order is kept, and the checked items are appended to it. The
-                    // running number starts again at 1 on each call.
+                    // running number continues after the highest existing detail number.
                     if (tmpOrderData == null)
                         tmpOrderData = new GoodsOrder();
+                    nextItem = tmpOrderData.OrderItems.Select(q => q.DetailNumber).DefaultIfEmpty(0).Max();
                     // Only the items ticked on the page are turned into order lines.
                     foreach (StockItem stockItem in CurrentStock.StockItems.Where(q => q.IsChecked).ToList())
                     {
