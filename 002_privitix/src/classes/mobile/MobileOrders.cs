@@ -343,6 +343,7 @@ namespace privitix.classes.mobile
                     // Only items not yet fully claimed are picked, so repeated passes move on to
                     // the next line of the group.
                     OrderItem orderItem = this.orderItemList.Find(q => q.Key == tableAction.key && q.pieces != q.movePieces);
+                    if (orderItem == null) break;
                     if (orderItem.pieces - orderItem.movePieces >= tableAction.movePieces)
                     {
                         orderItem.movePieces += tableAction.movePieces;
