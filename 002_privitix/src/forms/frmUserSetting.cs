@@ -18,13 +18,14 @@ namespace privitix.forms
         private List<Area> _areas = new List<Area>();
         private bool _posChanged = false;
         /// <summary>
-        /// These four snapshots are taken when the form is constructed, before Load runs. Cancel
-        /// writes them back to UserSettings.
+        /// These snapshots are taken when the form is constructed, before Load runs. Cancel
+        /// writes them back to UserSettings and the global printer name.
         /// </summary>
         private List<int> _currentPOS = UserSettings.PointOfSales;
         private List<int> _currentAreas = UserSettings.Areas;
         private List<string> _currentPrinters = UserSettings.ProductionPrinters;
         private string _currentDefaultPrinter = UserSettings.DefaultPrinter;
+        private string _currentPrinterName = GlobalVars.Setting.PrinterName;
 
         public frmUserSetting()
         {
@@ -412,6 +413,7 @@ namespace privitix.forms
                 UserSettings.PointOfSales = this._currentPOS;
                 UserSettings.ProductionPrinters = _currentPrinters;
                 UserSettings.DefaultPrinter = _currentDefaultPrinter;
+                GlobalVars.Setting.PrinterName = _currentPrinterName;
                 UserSettings.Areas = this._currentAreas;
                 this.Dispose();
             }
