@@ -395,7 +395,7 @@ namespace privitix.forms
                 // "6.".
                 if (!string.IsNullOrEmpty(versionInfo) && versionInfo.StartsWith("null") && _connectTryCount < 10)
                 {
-                    Thread.Sleep(1000);
+                    await Task.Delay(1000);
                     _connectTryCount++;
                     this.webTouch.Source = new Uri(GlobalVars.Setting.WebTouchUrl + "/?" + DateTime.Now.Ticks);
                     return;
@@ -422,7 +422,7 @@ namespace privitix.forms
                 while (isReady != "true" && _checkFishedRuns < 30)
                 {
                     _checkFishedRuns++;
-                    Thread.Sleep(1000);
+                    await Task.Delay(1000);
                     isReady = await this.webTouch.ExecuteScriptAsync("getDocumentReadyFinished();");
                 }
                 if (GlobalVars.DataLoaded == true)
