@@ -366,6 +366,7 @@ namespace privitix
                 if (GlobalVars.Setting.CashBookOnline)
                 {
                     balance = GlobalVars.WebTransfer.CashBookBalance(dtStartDate.Value, cbUser.Text, 0);
+                    lblBalance.Text = "Übertrag: " + balance.ToString("#,##0.00 €");
                     dsCashBook = GlobalVars.WebTransfer.CashBook(dtStartDate.Value, dtEndDate.Value, cbUser.Text, 0);
                     // The DataMember and every Tables["CashBook"] lookup depend on this name.
                     dsCashBook.Tables[0].TableName = "CashBook";
@@ -658,8 +659,8 @@ namespace privitix
             int? iID_ContactPaymentCategory = null;
 
             DateTime dtRecordDate = DateTime.Today;
-            // The lower date bound is read from the local command object in both modes.
-            DateTime dtMaxRecordDate = GlobalVars.SQLCommand.MaxRecordDate();
+            // The lower date bound is read from the online book in online mode, else from the local command object.
+            DateTime dtMaxRecordDate = GlobalVars.Setting.CashBookOnline ? GlobalVars.WebTransfer.CashBookLastRecordDate() : GlobalVars.SQLCommand.MaxRecordDate();
 
             // The row is marked dirty before any check. A row rejected by any check below keeps
             // IsDirty = 1, and only a successful save at the end resets it.
