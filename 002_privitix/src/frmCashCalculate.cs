@@ -198,7 +198,7 @@ namespace privitix
 			// Only a repeat call finds tables here; the first call from Load starts with an empty
 			// DataSet.
 			if(dsCashCalc.Tables.Count > 0)
-				dsCashCalc.Tables["CashCalc"].Clear();
+				dsCashCalc.Tables["EuroNotes"].Clear();
 			sql = privitix.classes.GlobalVars.SQLCommand.SQLEuroNotes(DateTime.Now);
 			OleDbDataAdapter dataAdapter3 = new OleDbDataAdapter(sql, privitix.classes.GlobalVars.DataBase.SendConnection);
 			dataAdapter3.Fill(dsCashCalc, "EuroNotes");
