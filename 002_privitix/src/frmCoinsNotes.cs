@@ -153,6 +153,7 @@ namespace privitix
             sLastFocusedControl = sFocusedControl;
             Control ctl = Controls.Find(sFocusedControl, true)[0];
             bFirstNumberClick = true;
+            ucNumbers.Visible = true;
         }
         #endregion
         #region "Form Setup"
