@@ -518,8 +518,8 @@ namespace privitix
 			try
 			{
 				m_identitynr = e.Cell.Row.Cells["IdentityNr"].Value.ToString();
-				// The id passed on here is taken from the ID_Person column.
-				m_id_contact = Convert.ToInt32(e.Cell.Row.Cells["ID_Person"].Value);
+				// The id passed on here is taken from the ID_Contact column.
+				m_id_contact = Convert.ToInt32(e.Cell.Row.Cells["ID_Contact"].Value);
                 if (e.Cell.Column.Key == M_CUSTOMER_INFO_BUTTON)
 				{
 					OpenWebForm(m_id_contact);
@@ -651,6 +651,7 @@ namespace privitix
 		{
 			try
 			{
+				contactList = null;
 				FindCustomer();
 			}
 			catch (Exception ex)
@@ -663,6 +664,7 @@ namespace privitix
 		{
 			try
 			{
+				contactList = null;
 				FindCustomer();
 			}
 			catch (Exception ex)
@@ -675,6 +677,7 @@ namespace privitix
 		{
 			try
 			{
+				contactList = null;
 				FindCustomer();
 			}
 			catch (Exception ex)
