@@ -293,8 +293,8 @@ namespace privitix
 						VoucherTypes[i,1]=singleType[i].Split(',')[0];
 						VoucherAmounts[i]=Convert.ToInt32(singleType[i].Split(',')[1]);
 					}
-					// Integer division over two columns: 5 types give 2 rows.
-					ucVoucherTypes.Rows=Convert.ToInt16(singleType.Length/2);
+					// Rounded up over two columns: 5 types give 3 rows.
+					ucVoucherTypes.Rows=Convert.ToInt16((singleType.Length+1)/2);
 					ucVoucherTypes.crButtons(VoucherTypes,0);
 				}
 			}
@@ -349,7 +349,7 @@ namespace privitix
 			// KeyPreview lets Return confirm from any control.
 			if (e.KeyCode==Keys.Return) 
 			{
-				Hide();
+				btnOK_Click(this, EventArgs.Empty);
 			}
 		}
 
