@@ -379,6 +379,10 @@ namespace privitix
 
         public void AddScalingInfo(ScalingItem scalingItem)
         {
+            if (GlobalVars.Setting.InfoFormScreenNr == 0)
+            {
+                return;
+            }
             if (this.InvokeRequired)
             {
                 AddScalingInfoCallback d = new AddScalingInfoCallback(AddScalingInfo);
