@@ -502,7 +502,7 @@ namespace privitix
 					classes.GlobalVars.CurrentUser.LastLoginTime = DateTime.Now;
 				}
 					//sonst melde den neuen User an.
-				else if (classes.GlobalVars.CurrentUser == null && !string.IsNullOrEmpty(m_currentidnr))
+				else if (classes.GlobalVars.CurrentUser == null && !m_manualLogin && !string.IsNullOrEmpty(m_currentidnr))
 				{
 					LoginByKey();
 				}
