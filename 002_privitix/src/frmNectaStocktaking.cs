@@ -244,13 +244,13 @@ namespace privitix
         }
 
         /// <summary>
-        /// Only clicks in the Actual column open the keypad.
+        /// Only clicks in the InStock column open the keypad, and not in read-only mode.
         /// </summary>
         private void ugtStocktaking_ClickCell(object sender, Infragistics.Win.UltraWinGrid.ClickCellEventArgs e)
         {
-            if (e.Cell.Column.Key == "Actual")
+            if (e.Cell.Column.Key == "InStock" && !ReadOnly)
             {
-                DisplayNumberControl("ugtStocktaking", "Actual");
+                DisplayNumberControl("ugtStocktaking", "InStock");
             }
         }
 
@@ -294,7 +294,7 @@ namespace privitix
                 {
                     Control ctrl = Controls.Find(sLastFocusedControl, true)[0];
 
-                    if (sLastFocusedControl == "Actual" && ugtStocktaking.DisplayLayout.ActiveRow != null)
+                    if (sLastFocusedControl == "ugtStocktaking" && ugtStocktaking.DisplayLayout.ActiveRow != null)
                     {
                         int iMaxRow = ugtStocktaking.DisplayLayout.ActiveRow.Index;
 
@@ -314,7 +314,7 @@ namespace privitix
                         }
                         else if (e.IDClicked == -1 && sCurrent.Length > 0)
                         {
-                            sCurrent = ctrl.Text.Substring(0, ctrl.Text.Length - 1);
+                            sCurrent = sCurrent.Substring(0, sCurrent.Length - 1);
                         }
                         else if (e.IDClicked == -3 && sCurrent.Length > 0)
                         {
@@ -338,6 +338,12 @@ namespace privitix
                         }
 
                         ugtStocktaking.PerformAction(Infragistics.Win.UltraWinGrid.UltraGridAction.ExitEditMode);
+
+                        decimal dValue;
+                        if (decimal.TryParse(sCurrent, Utils.NumberStyle, Utils.Culture, out dValue))
+                        {
+                            ugtStocktaking.DisplayLayout.ActiveRow.Cells["InStock"].Value = dValue;
+                        }
                     }
                 }
             }
