@@ -680,7 +680,7 @@ namespace privitix
 				{
 					decimal dOldPieces = this.m_pieces;
 					decimal dNewPieces = this.m_pieces;
-					decimal.TryParse(txtPieces.Text, Utils.NumberStyle, Utils.Culture, out dNewPieces);
+					dNewPieces = decimal.Parse(txtPieces.Text, Utils.NumberStyle, Utils.Culture);
 					// The price is kept proportional to the quantity. For example, 2 pieces at
 					// 10.00 changed to 3 gives 3 * (10.00 / 2) = 15.00. When the old quantity is
 					// 0, the price is left unchanged to avoid dividing by zero.
