@@ -131,7 +131,7 @@ namespace privitix
                     uG.DisplayLayout.Bands[0].Columns["pcsSelected"].Hidden = CurrentBook == BookCategory.GetAll;
                     #endregion
                 }
-                else if (uG.DataMember == TBLSELL_ORDERDATESUMMARY || ugtSelect.DataMember == TBLSELECTION_ORDERDATESUMMARY)
+                else if (uG.DataMember == TBLSELL_ORDERDATESUMMARY || uG.DataMember == TBLSELECTION_ORDERDATESUMMARY)
                 {
                     #region Group
                     // Group rows share one header style with no alternation, so they stand apart
@@ -274,7 +274,7 @@ namespace privitix
                     }
                     #endregion
                 }
-                else if (uG.DataMember == TBLSELL_MENUESUMMARY || ugtSelect.DataMember == TBLSELECTION_MENUESUMMARY)
+                else if (uG.DataMember == TBLSELL_MENUESUMMARY || uG.DataMember == TBLSELECTION_MENUESUMMARY)
                 {
                     #region Group
                     uG.DisplayLayout.Bands[0].Override.RowAppearance = GlobalVars.Setting.GridHeaderAppereance;
@@ -416,7 +416,7 @@ namespace privitix
                     uG.DisplayLayout.Bands[0].Columns["MenueDesc"].ColSpan = 4;
                 }
 
-                else if (uG.DataMember == TBLSELL_USERSUMMARY || ugtSelect.DataMember == TBLSELECTION_USERSUMMARY)
+                else if (uG.DataMember == TBLSELL_USERSUMMARY || uG.DataMember == TBLSELECTION_USERSUMMARY)
                 {
                     #region Group
                     uG.DisplayLayout.Bands[0].Override.RowAppearance = GlobalVars.Setting.GridHeaderAppereance;
@@ -547,7 +547,7 @@ namespace privitix
                     #endregion
                 }
 
-                else if (uG.DataMember == TBLSELL_CHAIRSUMMARY || ugtSelect.DataMember == TBLSELECTION_CHAIRSUMMARY)
+                else if (uG.DataMember == TBLSELL_CHAIRSUMMARY || uG.DataMember == TBLSELECTION_CHAIRSUMMARY)
                 {
                     #region Group
                     uG.DisplayLayout.Bands[0].Override.RowAppearance = GlobalVars.Setting.GridHeaderAppereance;
