@@ -611,12 +611,12 @@ namespace privitix
         private TouchButton RebateButton(decimal rebate, int position)
         {
             // The ID encodes the percentage times 100 so that ucEGRebate_Clicked can recover the
-            // fraction from the ID alone. Convert.ToInt32 rounds to the nearest integer first, so
-            // a rebate of 12.5 becomes ID 1200 (12%), while Tag keeps the exact value as text.
+            // fraction from the ID alone. The percentage is scaled before the conversion, so
+            // a rebate of 12.5 becomes ID 1250 (12.5%), while Tag keeps the exact value as text.
             return new TouchButton
             {
-                ID = Convert.ToInt32(rebate) * 100,
-                Description = rebate.ToString("0") + "%",
+                ID = Convert.ToInt32(rebate * 100),
+                Description = rebate.ToString("0.##") + "%",
                 Tag = rebate.ToString(),
                 Position = position,
                 ImageFileName = String.Empty,
