@@ -484,7 +484,7 @@ namespace privitix
 
                 // Runs even when nothing was saved, so OK with an empty list just closes the form.
                 classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Clear();
-                this.Dispose();
+                this.Close();
             }
             catch (Exception ex)
             {
@@ -1394,7 +1394,7 @@ namespace privitix
                 {
                     if (ugProductOrder.DisplayLayout.ActiveRow != null)
                     {
-                        int iRowIndex = ugProductOrder.DisplayLayout.ActiveRow.Index; // Zeilenindex 
+                        int iRowIndex = ugProductOrder.DisplayLayout.ActiveRow.ListIndex; // Zeilenindex 
                         string sValue = classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Rows[iRowIndex]["amount"].ToString();
                         if (e.IDClicked >= 0) // Ziffern/Zahlen
                         {
@@ -1443,7 +1443,7 @@ namespace privitix
                                 sValue = "1";
                             }
                         }
-                        classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Rows[ugProductOrder.DisplayLayout.ActiveRow.Index]["amount"] = sValue;
+                        classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Rows[iRowIndex]["amount"] = sValue;
                         // Accepting right after the write keeps the row Unchanged, so the table
                         // never holds pending edits between taps.
                         classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].AcceptChanges();
@@ -1467,7 +1467,7 @@ namespace privitix
             if (classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"] == null || classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Rows.Count == 0 || MessageBox.Show((this.m_ordercategory == GlobalVars.OrderCategory.GoodsIn ? "Bestellung" : "Warentransfer") + " abbrechen?", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 classes.GlobalVars.DataBase.OrderData.Tables["tmpProductOrder"].Clear();
-                this.Dispose();
+                this.Close();
             }
         }
 

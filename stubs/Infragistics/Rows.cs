@@ -69,6 +69,8 @@ namespace Infragistics.Win.UltraWinGrid
         internal UltraGridBand Band { get { return m_grid.DisplayLayout.Bands[0]; } }
         public CellsCollection Cells { get; }
         public int Index { get { return m_row.Index; } }
+        /// <summary>The row's index in the list of the data (before filtering).</summary>
+        public int ListIndex { get { return m_grid.SourceList.IndexOf(ListObject); } }
         public object ListObject { get { return m_row.DataBoundItem; } }
         public AppearanceBase Appearance { get; set; } = new Appearance();
         public Activation Activation { get; set; }

@@ -238,7 +238,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>The list of the data as the view got it (before filtering).</summary>
-        private IList SourceList
+        internal IList SourceList
         {
             get
             {
