@@ -252,7 +252,7 @@ namespace privitix
 				ugpreorder.DisplayLayout.Bands[1].Columns["BM"].Hidden = true;
 
 				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Right;
-				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].Format = "hh:mm";
+				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].Format = "HH:mm";
 				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].Header.Caption = "Uhrzeit"; 
 				ugpreorder.DisplayLayout.Bands[1].Columns["rotationdesc"].Header.Caption = "Bezeichnung"; 
 				ugpreorder.DisplayLayout.Bands[1].Columns["ContactCode"].Header.Caption = "Mitarbeiter";
@@ -288,7 +288,7 @@ namespace privitix
 
 				ugpreorder.DisplayLayout.ViewStyle = Infragistics.Win.UltraWinGrid.ViewStyle.MultiBand;
 				ugpreorder.DisplayLayout.Bands[0].Columns["rotationtime"].Header.Caption = "Uhrzeit";
-				ugpreorder.DisplayLayout.Bands[0].Columns["rotationtime"].Format = "hh:mm";
+				ugpreorder.DisplayLayout.Bands[0].Columns["rotationtime"].Format = "HH:mm";
 				ugpreorder.DisplayLayout.Bands[0].Columns["rotationdesc"].Header.Caption = "Bezeichnung"; 
 				ugpreorder.DisplayLayout.Bands[1].Columns["MenueNr"].Header.Caption = "Nr";
 				ugpreorder.DisplayLayout.Bands[1].Columns["MenueDesc"].Header.Caption = "Speise";
@@ -369,7 +369,7 @@ namespace privitix
 				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].CellAppearance.TextHAlign = Infragistics.Win.HAlign.Right;
 
 				ugpreorder.DisplayLayout.Bands[0].Columns["Preis"].Format = "#,##0.00";
-				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].Format = "hh:mm";
+				ugpreorder.DisplayLayout.Bands[1].Columns["rotationtime"].Format = "HH:mm";
 				ugpreorder.DisplayLayout.Bands[1].Columns["price"].Format = "#,##0.00";
 				ugpreorder.DisplayLayout.Bands[0].Columns["ContactCode"].Width = ugpreorder.Width / 5;
 				ugpreorder.DisplayLayout.Bands[0].Columns["Anzahl"].Width = 50;
