@@ -100,7 +100,8 @@ namespace privitix
                     btnCancel.Visible = false;
                 }
 
-                SqlDataReader rs = cmd.ExecuteReader();
+                using (SqlDataReader rs = cmd.ExecuteReader())
+                {
                 TouchButton tb;
                 decimal price = 0;
 
@@ -151,6 +152,7 @@ namespace privitix
                     {
                         iRows = Convert.ToInt32(rs["SideRows"]);
                     }
+                }
                 }
 
                 if (iRows > 0)
@@ -324,6 +326,10 @@ namespace privitix
             {
                 CartItem item = (CartItem)e.Cell.Row.ListObject;
                 m_selected.Remove(item);
+                if (m_selected.Count < m_parentItem.MinSideDish)
+                {
+                    btnCancel.Visible = false;
+                }
             }
         }
     }
