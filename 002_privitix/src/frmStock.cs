@@ -840,10 +840,10 @@ namespace privitix
             List<StockItem> corrections = m_currentStock.Where(q => q.CorrectionAmount != null && q.CorrectionAmount != 0).ToList();
             if (corrections.Count > 0)
             {
-                // Confirmation takes two steps. The first click with status None builds the
-                // bookings and switches to Gegenbuchen, and the second click with Gegenbuchen
+                // Confirmation takes two steps. The first click with status None or Started builds
+                // the bookings and switches to Gegenbuchen, and the second click with Gegenbuchen
                 // confirms. With corrections pending and any other status, nothing changes.
-                if (GlobalVars.CurrentDayCloseStatus == GlobalVars.DayCloseStatus.None)
+                if (GlobalVars.CurrentDayCloseStatus == GlobalVars.DayCloseStatus.None || GlobalVars.CurrentDayCloseStatus == GlobalVars.DayCloseStatus.Started)
                 {
                     m_stockItemCorrection = new StockItemCorrection(corrections);
                     m_stockItemCorrection.SetCorrectionAmount();
@@ -866,7 +866,10 @@ namespace privitix
                     btnStock.BackColor = Color.DarkOrange;
                     // The correction buttons stay hidden while the bookings are listed.
                     // btnCancelDayClose_Click shows them again.
-                    ugStock.DisplayLayout.Bands[0].Columns["btnCorr"].Hidden = true;
+                    if (ugStock.DisplayLayout.Bands[0].Columns.Exists("btnCorr"))
+                    {
+                        ugStock.DisplayLayout.Bands[0].Columns["btnCorr"].Hidden = true;
+                    }
                     // This status change makes the next click on btnStock confirm instead of
                     // rebuilding the bookings.
                     GlobalVars.CurrentDayCloseStatus = GlobalVars.DayCloseStatus.Gegenbuchen;
@@ -963,7 +966,10 @@ namespace privitix
                 btnStock.Text = "Lagerstand wurde überprüft und ich betsätige diesen!";
                 btnStock.Left = ugStock.Left;
                 btnStock.Width = ugStock.Width;
-                ugStock.DisplayLayout.Bands[0].Columns["btnCorr"].Hidden = false;
+                if (ugStock.DisplayLayout.Bands[0].Columns.Exists("btnCorr"))
+                {
+                    ugStock.DisplayLayout.Bands[0].Columns["btnCorr"].Hidden = false;
+                }
             }
             catch (Exception ex)
             {
