@@ -87,8 +87,8 @@ namespace privitix
                 lblDescr.Text = "Daten werden übertragen...";
                 lblDescr.BringToFront();
                 Refresh();
-                // Sending data is started on a worker thread and not awaited, so shutdown carries
-                // on while the transfer may still be running.
+                // Sending data is started on a worker thread and is waited for before global
+                // state is closed, so the batch lines below run while the transfer is going on.
                 Task t = System.Threading.Tasks.Task.Run(() => { GlobalVars.WebTransfer.SendData(); });
 
                 try
@@ -117,6 +117,7 @@ namespace privitix
                 lblDescr.ForeColor = Color.White;
                 lblDescr.BringToFront();
                 Refresh();
+                t.Wait();
                 CleanUp();
                 GlobalVars.Close();
 
