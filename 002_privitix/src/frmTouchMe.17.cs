@@ -350,9 +350,9 @@ public partial class frmTouchMe : Form
 				setKioskBooking();
 				if (GlobalVars.Customer.Exists)
 				{
-					// This shrinks the current height by the customer panel, so it assumes the
-					// grid is at its full height; running it twice in a row would shrink it twice.
-					ugtSell.Height -= pnlCustomer.Height;
+					// Sets the grid to its full height less the customer panel, so running it
+					// twice in a row gives the same height.
+					ugtSell.Height = GlobalVars.MainFormHeight * GlobalVars.Setting.LayoutWorkSpaceSale[2] / 100 - ucEGRebate.Height - pnlCustomer.Height;
 					ugtSell.Top = pnlCustomer.Top + pnlCustomer.Height;
 					pnlCustomer.Visible = true;
 				}
