@@ -430,7 +430,8 @@ namespace privitix
                 // are hidden and their amount is shown smaller and in italic.
                 if (Convert.ToBoolean(e.Row.Cells["EnterWeight"].Value))
                 {
-                    e.Row.Cells["Pieces"].Appearance.FontData.SizeInPoints = e.Row.Cells["Pieces"].Appearance.FontData.SizeInPoints - 2;
+                    float baseSize = ugtSell.DisplayLayout.Override.RowAppearance.FontData.SizeInPoints > 0 ? ugtSell.DisplayLayout.Override.RowAppearance.FontData.SizeInPoints : ugtSell.Font.SizeInPoints;
+                    e.Row.Cells["Pieces"].Appearance.FontData.SizeInPoints = baseSize - 2;
                     e.Row.Cells["Pieces"].Appearance.FontData.Italic = DefaultableBoolean.True;
                     // This size is taken from Pieces after Pieces was already shrunk, so
                     // ProductionInfo ends up 4 points below the original Pieces size, not 2.
