@@ -142,6 +142,8 @@ namespace privitix
     private void prntCash_PrintPage(object sender, PrintPageEventArgs e)
     {
       Log.LogInfo("prntCash_PrintPage", Name);
+      OleDbCommand myCmd = null;
+      OleDbDataReader myReader = null;
 
       try
       { 
@@ -206,8 +208,8 @@ namespace privitix
 
         SQLCommands sqlc= new SQLCommands();   
         mySql = sqlc.CloseCashByDate(dtClose);        
-        OleDbCommand myCmd = new OleDbCommand(mySql, GlobalVars.DataBase.Connection);
-        OleDbDataReader myReader = myCmd.ExecuteReader();
+        myCmd = new OleDbCommand(mySql, GlobalVars.DataBase.Connection);
+        myReader = myCmd.ExecuteReader();
         decimal totalAmo = 0;
         string lastUser = "";
         while (myReader.Read())
@@ -286,14 +288,21 @@ namespace privitix
 
         }
         myCmd.Dispose();
-        // If anything before here throws, the reader and command are left open and the message box
-        // is the only result; the page is still printed with whatever was drawn.
+        // If anything before here throws, the message box is shown and the reader and command are
+        // closed below; the page is still printed with whatever was drawn.
         myReader.Close();
         #endregion
       }
       catch (Exception er)
       {
         MessageBox.Show(er.Message, Privitix.Languages.Resources.Error_Message + "prntCash_PrintPage");
+      }
+      finally
+      {
+        if (myReader != null)
+          myReader.Close();
+        if (myCmd != null)
+          myCmd.Dispose();
       }
     }
 
