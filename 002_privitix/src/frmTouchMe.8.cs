@@ -136,10 +136,10 @@ namespace privitix
                         {
                             //the user closed the WebBrowser manually
                             paymentStateKnown = true;
-                            // If the window was closed without the cancel button, the loop ends
-                            // and the payment continues down the success path without any state
-                            // being received. Only the cancel button raises the abort.
-                            if (!frm.CancelButtonClicked) break;
+                            // If the window was closed without the cancel button, the state is
+                            // queried once, and only a received payment continues down the
+                            // success path. Every other case raises the abort.
+                            if (!frm.CancelButtonClicked && CardControl.GetPaymentState().PaymentResult().State == "Received") break;
                             frm.Dispose();
 
                             throw new Exception("Zahlung abgebrochen");

@@ -557,7 +557,7 @@ namespace privitix.classes.interop
         /// <summary>
         /// CoinwayPay: die Zahlung läuft im Web-Fenster; alle 2 Sekunden wird der Zustand
         /// abgefragt. Nur "Received" ist Erfolg; Abbruch, Timeout und Limits werfen. Wird das
-        /// Fenster ohne Abbruch-Button geschlossen, gilt die Zahlung als erfolgt.
+        /// Fenster ohne Abbruch-Button geschlossen, wird der Zustand noch einmal abgefragt.
         /// </summary>
         private async Task WaitForCoinwayPayAsync(ucCardsAndKeys CardControl)
         {
@@ -574,7 +574,7 @@ namespace privitix.classes.interop
                 {
                     if (frm.IsDisposed || frm.CancelButtonClicked)
                     {
-                        if (!frm.CancelButtonClicked) return;
+                        if (!frm.CancelButtonClicked && CardControl.GetPaymentState().PaymentResult().State == "Received") return;
                         throw new Exception("Zahlung abgebrochen");
                     }
                     await Task.Delay(2000);
