@@ -218,7 +218,7 @@ namespace privitix
                     // Split keeps empty fields, so the indexes here are fixed positions.
                     // getNextValue, by contrast, collapses runs of separators.
                     string[] stra = strLine.Split(Convert.ToChar(C_SEP));
-                    if (stra.Length > 3)
+                    if (stra.Length > 4)
                     {
                         m_products[m_productcount, 3] = Convert.ToInt32(stra[3]);
                         m_products[m_productcount, 4] = Convert.ToInt32(stra[4]);
