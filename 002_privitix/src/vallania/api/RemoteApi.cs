@@ -285,6 +285,8 @@ namespace vallania.api
         /// </summary>
         public async void Sign()
         {
+            try
+            {
             FiskalTrust fiskalTrust = new FiskalTrust();
             InvoiceSignature signature = null;
             if (Convert.ToInt32(GlobalVars.DataBase.ExecuteScalar(GlobalVars.SQLCommand.InvoiceIsSigned(Number), DataBase.DatabaseType.LocaleDatabase)) <= 0)
@@ -358,6 +360,11 @@ namespace vallania.api
                     // The response is not checked, so a failed upload goes unnoticed here.
                     await httpClient.PostAsync("", content);
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex, "Invoice.Sign", true);
             }
         }
     }
@@ -450,7 +457,10 @@ namespace vallania.api
             this.GrossTotal = Convert.ToDecimal(Data["spprice"]);
             this.Tax = Convert.ToDecimal(Data["Tax"]);
             this.GrossListPrice = Convert.ToDecimal(Data["GrossListPrice"]);
-            this.NetListPrice = Convert.ToDecimal(Data["NetListPrice"]);
+            if (!Convert.IsDBNull(Data["NetListPrice"]))
+            {
+                this.NetListPrice = Convert.ToDecimal(Data["NetListPrice"]);
+            }
         }
     }
 
