@@ -142,9 +142,9 @@ namespace vallania.classes.cloudbed
          var str = await response.Content.ReadAsStringAsync();
          var roomRequest = JsonConvert.DeserializeObject<CloudbedGetReservationResponse>(str);
 
-         // Unlike GetCloudbedReservations, success is not checked, so a failed reply can set
-         // Reservations to null.
-         if (roomRequest != null)
+         // As in GetCloudbedReservations, a failed reply keeps the old Reservations and
+         // NextRefresh.
+         if (roomRequest != null && roomRequest.success)
          {
             Reservations = roomRequest.data;
             // Waits three times the normal interval before the next refresh, e.g. 15 minutes.
