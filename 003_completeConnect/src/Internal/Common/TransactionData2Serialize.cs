@@ -31,6 +31,7 @@ namespace completeConnect.Internal.Common
             // Assigned before the flag copy below, so the TransactionData setter has a
             // ConnectionData target to receive it.
             this.TerminalConnectionData = baseObj.TerminalConnectionData;
+            this.CloseConnection2TerminalWhenTransactionEnds = baseObj.CloseConnection2TerminalWhenTransactionEnds;
             this.PrintType = baseObj.PrintType;
             this.CardReadingControl = baseObj.CardReadingControl;
             this.ProprietaryCardReadingControl = baseObj.ProprietaryCardReadingControl;
