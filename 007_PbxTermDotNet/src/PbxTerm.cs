@@ -13,7 +13,7 @@ namespace PbxTermDotNet
 	    internal const string DllName = "pbx_term.dll";
 		
 		[DllImport(DllName, CallingConvention = CallingConvention.Cdecl, EntryPoint = "pbx_lastError", CharSet = CharSet.Ansi)]
-		static extern String PbxLastError();
+		static extern IntPtr PbxLastError();
 
 		[DllImport(DllName, CallingConvention = CallingConvention.Cdecl, EntryPoint = "pbx_enumerate")]
 		static extern int PbxEnumerate([Out][MarshalAs(UnmanagedType.LPArray)] Byte[] output);
@@ -41,7 +41,7 @@ namespace PbxTermDotNet
 
 		public static String LastError()
 		{
-			return PbxLastError();
+			return Marshal.PtrToStringAnsi(PbxLastError());
 		}
 
 		public static List<string> Enumerate()
