@@ -164,8 +164,14 @@ namespace PbxTermDotNet {
             bool again = true;
             bool ok = false;
             Message m;
+            // Silence is waited out until the payment timeout given to the terminal has passed.
+            DateTime end = DateTime.Now.AddSeconds(timeout);
             while(again) {
-                RecieveMessage(out m);
+                var recvResult = RecieveMessage(out m);
+                if(recvResult == PbxErrorCode.PBX_ERRNO_TIMEOUT && DateTime.Now < end)
+                    continue;
+                if(recvResult != PbxErrorCode.PBX_SUCCESS)
+                    return recvResult;
                 Log("Read: {0}", m);
 
                 // A bad CRC here only sends a NAK and keeps waiting, with no retry limit, unlike
@@ -253,7 +259,8 @@ namespace PbxTermDotNet {
             // are handled, all others map to an unknown error.
             if(m.commandId == 99) { // normally errors are within payload, if not its a weird error
                 int error = 0;
-                int.TryParse(m.payload.Substring(0, 3), out error);
+                if(m.payload.Length >= 3)
+                    int.TryParse(m.payload.Substring(0, 3), out error);
 
                 Log("Error: {0}", m.payload);
 
@@ -401,7 +408,7 @@ namespace PbxTermDotNet {
             message.crcCalculated = Crc16Ccit(data, (ushort)(data.Length - 3));
             message.payload = Encoding.ASCII.GetString(bufBodyMaxExpected, 0, toRead - 3);
 
-            if(message.commandId == 99) {
+            if(message.commandId == 99 && message.payload.Length >= 3) {
                 LastTerminalErrorNumber = ExtractInt(message.payload, 0, 3);
             }
 
