@@ -150,9 +150,10 @@ namespace PbxTermDotNet
                 return PbxErrorCode.PBX_SUCCESS;
             }
             Log("Free()");
-            // pbxTerm is not cleared here, so IsPbxTermAvailable stays true until the next Init
-            // replaces it.
+            // pbxTerm is cleared after the call, so IsPbxTermAvailable stays false until the next
+            // Init.
             var result = (PbxErrorCode)PbxTermFree(pbxTerm.Pointer);
+            pbxTerm = null;
             LogErrors(result);
             Log("Free-Result: {0}", result);
             return result;
