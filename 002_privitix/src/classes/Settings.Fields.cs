@@ -91,7 +91,7 @@ namespace privitix.classes
         private ushort? m_paymentPepperLanguage;
         private string m_paymentPepperRecieptFormat;
 
-        // used in Settings.2.cs
+        // used in Settings.Payment.cs
         private uint? m_paymentPepperCashRegisterNumber;
         private ushort? m_paymentPepperTerminalType;
         private string m_paymentHeader;
@@ -172,7 +172,7 @@ namespace privitix.classes
         private int? m_maxLockTime;
         private bool? m_allowTableCustomerSharing;
 
-        // used in Settings.3.cs
+        // used in Settings.CustomersAndTables.cs
         private int? m_customersperrow;
         private int? m_customerspercolumn;
         private int? m_maxcustomerbuttons;
@@ -256,7 +256,7 @@ namespace privitix.classes
         private int? m_printBottom;
         private int? m_printerWaitTime;
 
-        // used in Settings.4.cs
+        // used in Settings.Printing.cs
         private int? m_PDFLineSpace;
         private int? m_PDFPrintPaddingTop;
         private int? m_PDFPrintPaddingBottom;
@@ -351,7 +351,7 @@ namespace privitix.classes
         private bool? m_kioskCustomerOnly;
         private int? m_kioskAutoCloseDelayNotEmpty;
 
-        // used in Settings.5.cs
+        // used in Settings.Design.cs
         private Color? m_backcolor;
         private Color? m_gridrowcolor;
         private Color? m_gridalternaterowcolor;
@@ -402,7 +402,7 @@ namespace privitix.classes
         private DateTime? m_lastsettingupdate;
         private DateTime? m_lastfulltransfer;
 
-        // used in Settings.6.cs
+        // used in Settings.TransferAndInfoForm.cs
         private DateTime? m_laststockfulltransfer;
         private DateTime? m_lastsalefulltransfer;
         private DateTime? m_lastdatasend;
@@ -455,7 +455,7 @@ namespace privitix.classes
         private bool? m_opentwice;
         private string m_forceUpdate;
 
-        // used in Settings.7.cs
+        // used in Settings.DayClose.cs
         private bool? m_settingsloaded;
         private bool? m_steplog;
         private bool? m_applicationinsight;
@@ -523,7 +523,7 @@ namespace privitix.classes
         private int? m_ft_ZeroBillIntervall;
         private int? m_dEP7BackupInterval;
 
-        // used in Settings.8.cs
+        // used in Settings.Api.cs
         private bool? m_ft_Restart;
         private bool? m_ft_PrintBold;
         private bool? m_zeroBillOnDayClose;
