@@ -282,9 +282,12 @@ namespace Kassa.Tests
                 Assert.Equal(25.00m, uc.Amount);
                 uc.decrease(700);
                 uc.increase(200);
-
                 Assert.Equal(20.00m, uc.Amount);
                 Assert.Equal("4711 2000", File.ReadAllText(card.File).Trim());
+                uc.writevalue(1000);
+
+                Assert.Equal(10.00m, uc.Amount);
+                Assert.Equal("4711 1000", File.ReadAllText(card.File).Trim());
             }
         }
 
@@ -460,9 +463,12 @@ namespace Kassa.Tests
 
                     Assert.Equal(1250, uc.decrease(1250));
                     Assert.Contains("KAUF EUR 12.50", uc.CustomerReceipt);
+                    string payment = uc.TransactionId;
                     uc.increase(500);
-                    uc.ReferencingInvoiceNumber = uc.TransactionId;
+                    Assert.Contains("STORNO EUR 5.00", uc.CustomerReceipt);
+                    uc.ReferencingInvoiceNumber = payment;
                     uc.increase(1250);
+                    Assert.Matches("STORNO EUR .* TX " + payment + "$", uc.CustomerReceipt);
                     uc.DayClose();
 
                     Assert.Equal("ABSCHLUSS Anzahl 3 Summe EUR 7.50", uc.EndOfDayText);
@@ -647,24 +653,27 @@ namespace Kassa.Tests
             }
         }
 
-        [Fact]
-        public void Nfc_ReaderErrorDeclinesPayment()
+        [Theory]
+        [InlineData("305", "305:Nicht genug Limit")]
+        [InlineData("101", "101:Leser nicht initialisiert")] // the reader is reinitialised, but the payment is not retried
+        public void Nfc_ReaderErrorDeclinesPayment(string error, string message)
         {
             using (var pty = new PtyPair(Path.GetFullPath("COM73")))
             using (var uc = Control("nfc", 73))
             {
                 bool run = true;
-                var reader = new Thread(() => NfcReader(pty, new List<string>(), () => run, payment: "\u000299" + new string('0', 16) + "305\u0003"));
+                var reader = new Thread(() => NfcReader(pty, new List<string>(), () => run, payment: "\u000299" + new string('0', 16) + error + "\u0003"));
                 reader.Start();
                 try
                 {
                     uc.Setting = "115200,N,8,1";
                     uc.WaitMS = 20;
+                    uc.MaxErrorCount = 0;
                     uc.Running = true;
 
                     var ex = Assert.ThrowsAny<Exception>(() => uc.decrease(1250));
 
-                    Assert.Equal("305:Nicht genug Limit", ex.Message);
+                    Assert.Equal(message, ex.Message);
                 }
                 finally
                 {
