@@ -187,8 +187,7 @@ namespace cardsandkeys
 
         public string ReadCard(string curReader)
         {
-            // 0 is SCARD_SCOPE_USER.
-            int dwScope = 0;
+            int dwScope = SCARD_SCOPE_USER;
             long i;
             string s = "";
             // Shared mode lets other applications use the reader at the same time.
@@ -214,15 +213,15 @@ namespace cardsandkeys
             hCard = 0;
             hContext = 0;
             m_resultcode = SCardEstablishContext(dwScope, 0, 0, ref hContext);
-            if (m_resultcode == 0)
+            if (m_resultcode == SCARD_S_SUCCESS)
             {
                 m_resultcode = SCardConnect(hContext, curReader, lShareMode, lProtocol, ref hCard, ref rProtocol);
-                if (m_resultcode == 0)
+                if (m_resultcode == SCARD_S_SUCCESS)
                 {
 
                     m_resultcode = SCardTransmit(hCard, pioSendPci, SendBuff, SendBuff.Length, pioRecvPci, RecvBuff, ref lenOfResp);
 
-                    if (m_resultcode == 0 && lenOfResp >= 2 && RecvBuff[lenOfResp - 2] == 0x90 && RecvBuff[lenOfResp - 1] == 0x00)
+                    if (m_resultcode == SCARD_S_SUCCESS && lenOfResp >= 2 && RecvBuff[lenOfResp - 2] == 0x90 && RecvBuff[lenOfResp - 1] == 0x00)
                     {
                         m_successcount = (m_successcount + 1);
                         // A long is needed because four bytes reach 4294967295, past int.MaxValue.
@@ -252,10 +251,9 @@ namespace cardsandkeys
                         }
 
                         s = dwSerial.ToString();
-                        // The 0 passed here is SCARD_LEAVE_CARD. On success both ResultCode and
-                        // ErrorCode end up as the result of SCardReleaseContext, so ErrorCode is 0
-                        // after a clean read and release.
-                        m_resultcode = SCardDisconnect(hCard, 0);
+                        // On success both ResultCode and ErrorCode end up as the result of
+                        // SCardReleaseContext, so ErrorCode is 0 after a clean read and release.
+                        m_resultcode = SCardDisconnect(hCard, SCARD_LEAVE_CARD);
                         m_resultcode = SCardReleaseContext(hContext);
                         m_errorcode = m_resultcode;
                     }
@@ -265,7 +263,7 @@ namespace cardsandkeys
                         // overwritten by the cleanup calls below.
                         m_errorcode = m_resultcode;
                         m_errorcount = (m_errorcount + 1);
-                        m_resultcode = SCardDisconnect(hCard, 0);
+                        m_resultcode = SCardDisconnect(hCard, SCARD_LEAVE_CARD);
                         m_resultcode = SCardReleaseContext(hContext);
                     }
                 }
@@ -288,7 +286,7 @@ namespace cardsandkeys
         public string[] listReaders()
         {
             int pcchReaders;
-            int dwScope = 0;
+            int dwScope = SCARD_SCOPE_USER;
             byte[] mszGroups = new byte[1024];
             byte[] mszReaders = new byte[2048];
             int len = 2048;
@@ -355,7 +353,7 @@ namespace cardsandkeys
             // Each call runs only if the one before returned success, and any failure leaves
             // result empty. A shared-mode connect needs a card on the reader and only T0 is
             // offered, so no card or a T1-only card gives "".
-            if (SCardEstablishContext(0, 0, 0, ref hContext) == SCARD_S_SUCCESS &&
+            if (SCardEstablishContext(SCARD_SCOPE_USER, 0, 0, ref hContext) == SCARD_S_SUCCESS &&
                     SCardConnect(hContext, curReader, lShareMode, dwPreferredProtocols, ref hCard, ref dwActiveProtocol) == SCARD_S_SUCCESS &&
                     SCardGetAttrib(hCard, SCARD_ATTR_VENDOR_IFD_SERIAL_NO, ref pbAttr[pbAttr.GetLowerBound(0)], ref pcbAttrLen) == SCARD_S_SUCCESS)
             {
