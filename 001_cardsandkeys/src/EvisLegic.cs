@@ -431,7 +431,7 @@ namespace cardsandkeys
                     iLastReturn = TXRX_Synchronisieren(ObjReader, ref SoftwareNumber);
                     m++;
                 } while ((iLastReturn != COM_READY) && (m < m_maxerror));
-                ThirdSetTimeout(ObjReader, 3000); // auf 3 Sekunden setzen
+                ThirdSetTimeout(ObjReader, TIMEOUT); // auf 3 Sekunden setzen
                 // Open state depends only on init and port open; a sync that failed every attempt
                 // still marks the reader open.
                 if (bLastReturn)

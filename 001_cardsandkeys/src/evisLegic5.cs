@@ -285,7 +285,7 @@ namespace cardsandkeys {
                 do {
 	                iLastReturn = TXRX_KategorieLesen(ObjReader, ref m_abteilung, ref m_benutzerkategorie, ref m_preiskategorie, ref m_benutzernummer);
 	                i++;
-                } while (iLastReturn != 0 && i < m_maxerror);
+                } while (iLastReturn != COM_READY && i < m_maxerror);
 				// Set even when every try failed, in which case the holder number stays 0 and the
 				// string is "0".
 				m_idnr = m_benutzernummer.ToString();
@@ -295,10 +295,10 @@ namespace cardsandkeys {
                 do {
 	                iLastReturn = TXRX_BetragLesen(ObjReader, ref m_guthaben, ref m_maxguthaben);
 	                i++;
-                } while (iLastReturn != 0 && i < m_maxerror);
+                } while (iLastReturn != COM_READY && i < m_maxerror);
                 // Amount is only taken from the card on a successful read. Convert.ToInt32 throws
                 // OverflowException if the unsigned balance is above int.MaxValue.
-                if (iLastReturn == 0) {
+                if (iLastReturn == COM_READY) {
 					m_amount = Convert.ToInt32(m_guthaben);
 					m_amountread = true;
                 }
@@ -313,8 +313,8 @@ namespace cardsandkeys {
 	                do {
 		                iLastReturn = TXRX_DatWerteUnikatAdvantLesen(ObjReader, ref m_standard, ref m_anzahl, Stamp);
 		                i++;
-	                } while ((iLastReturn != 0 && i < m_maxerror));
-	                if (iLastReturn == 0) {
+	                } while ((iLastReturn != COM_READY && i < m_maxerror));
+	                if (iLastReturn == COM_READY) {
 		                // ReverseSerial keeps the reader's byte order. With three bytes 01 02 03
 		                // the id is "010203"; otherwise the bytes are read from last to first and
 		                // it is "030201".
@@ -353,13 +353,13 @@ namespace cardsandkeys {
                     bLastReturn = ThirdOpenRS232Mode(ObjReader, (byte)m_comport, i, b);
                 }
                 // A short 100 ms timeout keeps the synchronisation retries quick. It is raised to
-                // 3000 ms for normal card operations afterwards.
+                // TIMEOUT (3000 ms) for normal card operations afterwards.
                 ThirdSetTimeout(ObjReader, 100);
                 do {
 					iLastReturn = TXRX_Synchronisieren(ObjReader, ref SoftwareNumber);
 					t++;
-                } while ((iLastReturn != 0 && t < m_maxerror));
-                ThirdSetTimeout(ObjReader, 3000);
+                } while ((iLastReturn != COM_READY && t < m_maxerror));
+                ThirdSetTimeout(ObjReader, TIMEOUT);
 
                 // Open state follows only the init and open calls. A synchronisation that failed
                 // on every try still leaves the reader marked as open.
@@ -391,14 +391,14 @@ namespace cardsandkeys {
 
             int i = 0;
             do {
-                // The change is passed as a negative value to debit. Only a return of 1
-                // (SCHREIBEN_OK) counts as success. Only KEIN_DAT and DAT_FALSCH, which leave the
+                // The change is passed as a negative value to debit. Only a return of
+                // SCHREIBEN_OK counts as success. Only KEIN_DAT and DAT_FALSCH, which leave the
                 // card unwritten, are retried up to MaxError times.
                 iLastReturn = ThirdWriteBetrag(ObjReader, -Amount, m_kennung, ref m_guthaben, ref m_benutzernummer);
                 i++;
             } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
-            if (iLastReturn == 1) {
+            if (iLastReturn == SCHREIBEN_OK) {
                 m_amount = Convert.ToInt32(m_guthaben);
             } else {
                 // Throws after the last failed try. The card balance may or may not have changed,
@@ -429,7 +429,7 @@ namespace cardsandkeys {
                 i++;
             } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
-            if (iLastReturn == 1) {
+            if (iLastReturn == SCHREIBEN_OK) {
                 m_amount = Convert.ToInt32(m_guthaben);
             } else {
                 throw new Exception("Die Aufbuchung konnte nicht duchgeführt werden.");
@@ -476,7 +476,7 @@ namespace cardsandkeys {
                 i++;
             } while ((iLastReturn == KEIN_DAT || iLastReturn == DAT_FALSCH) && i < m_maxerror);
 
-            if (iLastReturn == 1)
+            if (iLastReturn == SCHREIBEN_OK)
             {
                 m_amount = Convert.ToInt32(m_guthaben);
             }
