@@ -342,23 +342,23 @@ namespace cardsandkeys {
 		/// </summary>
 		private void OpenReader() {
             try {
-				string[] s = m_setting.Split(',');
-				UInt32 i = Convert.ToUInt32(s[0]);
-				byte b = Convert.ToByte(s[2] == "7" ? 0 : 1);
-                int t = 0;
+				string[] setting = m_setting.Split(',');
+				UInt32 speed = Convert.ToUInt32(setting[0]);
+				byte dataMode = Convert.ToByte(setting[2] == "7" ? 0 : 1);
+                int tries = 0;
 
                 writeLog("OPEN READER;-;***************************************************************************************");
                 bLastReturn = ThirdInitObj(ref ObjReader);
                 if (bLastReturn) {
-                    bLastReturn = ThirdOpenRS232Mode(ObjReader, (byte)m_comport, i, b);
+                    bLastReturn = ThirdOpenRS232Mode(ObjReader, (byte)m_comport, speed, dataMode);
                 }
                 // A short 100 ms timeout keeps the synchronisation retries quick. It is raised to
                 // TIMEOUT (3000 ms) for normal card operations afterwards.
                 ThirdSetTimeout(ObjReader, 100);
                 do {
 					iLastReturn = TXRX_Synchronisieren(ObjReader, ref SoftwareNumber);
-					t++;
-                } while ((iLastReturn != COM_READY && t < m_maxerror));
+					tries++;
+                } while ((iLastReturn != COM_READY && tries < m_maxerror));
                 ThirdSetTimeout(ObjReader, TIMEOUT);
 
                 // Open state follows only the init and open calls. A synchronisation that failed
