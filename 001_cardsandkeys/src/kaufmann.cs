@@ -253,16 +253,16 @@ namespace cardsandkeys
 
 			if (m_reverseuid)
 			{
-				m_uid  =  m_uid + Convert.ToInt64(m_buid[0]) * 256 * 256 * 256;
-			    m_uid  =  m_uid + Convert.ToInt64(m_buid[1]) * 256 * 256;
-			    m_uid  =  m_uid + Convert.ToInt64(m_buid[2]) * 256;
+				m_uid  =  m_uid + Convert.ToInt64(m_buid[0]) * c256_3;
+			    m_uid  =  m_uid + Convert.ToInt64(m_buid[1]) * c256_2;
+			    m_uid  =  m_uid + Convert.ToInt64(m_buid[2]) * c256;
 			    m_uid  =  m_uid + Convert.ToInt64(m_buid[3]);
 			}
 			else
 			{
-				m_uid  =  m_uid + Convert.ToInt64(m_buid[3]) * 256 * 256 * 256;
-			    m_uid  =  m_uid + Convert.ToInt64(m_buid[2]) * 256 * 256;
-			    m_uid  =  m_uid + Convert.ToInt64(m_buid[1]) * 256;
+				m_uid  =  m_uid + Convert.ToInt64(m_buid[3]) * c256_3;
+			    m_uid  =  m_uid + Convert.ToInt64(m_buid[2]) * c256_2;
+			    m_uid  =  m_uid + Convert.ToInt64(m_buid[1]) * c256;
 			    m_uid  =  m_uid + Convert.ToInt64(m_buid[0]);
 			}
 
@@ -300,7 +300,7 @@ namespace cardsandkeys
 			m_mr1.SetDataByte(wert, 7);
 
 			wert = Amount/c256;
-			Amount -=  wert * (256);
+			Amount -=  wert * (c256);
 			m_mr1.SetDataByte(wert, 6);
 
 			wert = Amount;
