@@ -128,7 +128,7 @@ namespace cardsandkeys
 		#region public methodes
 		public void Init()
 		{
-			lastResult = Class1.EPS42_Init((int)m_comport,m_baudrate,LogPath);
+			lastResult = Class1.EPS42_Init(m_comport,m_baudrate,LogPath);
 			if (lastResult == 0)
 			{
 				m_terminalInit = true;
@@ -191,7 +191,7 @@ namespace cardsandkeys
 
 		public decimal AmountPayed 
 		{
-			get{return (decimal)m_amountpayed;}
+			get{return m_amountpayed;}
 		}
 
 		public int Amount 

@@ -290,7 +290,7 @@ namespace cardsandkeys
 						m_transactionId = m_response.ReceiptNo;
 					}
 
-					CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, (long)Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
+					CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
 					PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
 
 					this.BackupTicket("customer_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt",m_customerReceipt);
@@ -306,7 +306,7 @@ namespace cardsandkeys
 			}
 			catch(Exception ex)
 			{
-				CardPaymentResult _paymentResult = new CardPaymentResult(InvoiceNumber, (long)Amount, InvoiceNumber.ToString(), InvoiceNumber.ToString(), null, null, null, ex.Message, false, false);
+				CardPaymentResult _paymentResult = new CardPaymentResult(InvoiceNumber, Amount, InvoiceNumber.ToString(), InvoiceNumber.ToString(), null, null, null, ex.Message, false, false);
 				PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
 			}
 			try
@@ -342,7 +342,7 @@ namespace cardsandkeys
 					m_lastCustomerReceipt = m_customerReceipt;
 					m_lastMerchantReceipt = m_merchantReceipt;
 
-					CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, (long)Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
+					CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
 					PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
 
 					this.BackupTicket("customer_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt",m_customerReceipt);
@@ -356,7 +356,7 @@ namespace cardsandkeys
 			}
 			catch(Exception ex)
 			{
-				CardPaymentResult _paymentResult = new CardPaymentResult(InvoiceNumber, (long)Amount, InvoiceNumber.ToString(), InvoiceNumber.ToString(), null, null, null, ex.Message, false, false);
+				CardPaymentResult _paymentResult = new CardPaymentResult(InvoiceNumber, Amount, InvoiceNumber.ToString(), InvoiceNumber.ToString(), null, null, null, ex.Message, false, false);
 				PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
 			}
 			try
@@ -392,7 +392,7 @@ namespace cardsandkeys
 				m_lastCustomerReceipt = m_customerReceipt;
 				m_lastMerchantReceipt = m_merchantReceipt;
 
-				CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, (long)Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
+				CardPaymentResult _paymentResult = new CardPaymentResult(m_currentInvoiceNr, Amount, m_currentInvoiceNr.ToString(), m_currentInvoiceNr.ToString(), m_transactionId, m_merchantReceipt, m_customerReceipt, "OK", true, m_signature);
 				PaymentFinished(this, new PaymentFinishedEventArgs(_paymentResult));
 
 				this.BackupTicket("customer_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt",m_customerReceipt);

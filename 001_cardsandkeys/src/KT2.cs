@@ -211,7 +211,7 @@ namespace cardsandkeys
 					m_error = m_r;
 					if (m_error == 0)
 					{
-						m_amount = Convert.ToInt32(val);
+						m_amount = val;
 						m_amountpayed = DecreaseAmount;
 						m_r = kt2_close_interface(ref m_handle);
 						return m_amount;
@@ -253,7 +253,7 @@ namespace cardsandkeys
 					m_error = m_r;
 					if (m_error == 0)
 					{
-						m_amount = Convert.ToInt32(val);
+						m_amount = val;
 						m_r = kt2_close_interface(ref m_handle);
 						return m_amount;
 					}
@@ -297,7 +297,7 @@ namespace cardsandkeys
 					m_error = m_response;
 					if (m_error == 0)
 					{
-						m_amount = Convert.ToInt32(Amount);
+						m_amount = Amount;
 						m_r = kt2_close_interface(ref m_handle);
 						return;
 					}

@@ -29,7 +29,7 @@ namespace cardsandkeys
 		{
 			get
 			{
-				return (short)m_comport;
+				return m_comport;
 			}
 			set
 			{
@@ -41,7 +41,7 @@ namespace cardsandkeys
 		{
 			get
 			{
-				return (short)m_length;
+				return m_length;
 			}
 			set
 			{
@@ -122,7 +122,7 @@ namespace cardsandkeys
 						}
 					}
 				}
-				return m_cardnumber.ToString();
+				return m_cardnumber;
 			}
 			catch (Exception)
 			{

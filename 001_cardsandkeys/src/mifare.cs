@@ -145,7 +145,7 @@ namespace cardsandkeys
 					{
 						m_spCom.Parity = Parity.Space;
 					}
-					m_spCom.DataBits = (int)Convert.ToInt16(setting[2]);
+					m_spCom.DataBits = Convert.ToInt16(setting[2]);
 					if(setting[3] == "0")
 					{
 						m_spCom.StopBits = StopBits.None;
@@ -273,7 +273,7 @@ namespace cardsandkeys
 			// Busy-waits, pumping UI messages, until a reply ends with m_end or until intmaxMS
 			// passes. The reply arrives on the DataReceived event, so it depends on m_curText
 			// being filled there.
-			DateTime dtResumeTime = DateTime.Now.AddMilliseconds((double)intmaxMS);
+			DateTime dtResumeTime = DateTime.Now.AddMilliseconds(intmaxMS);
 			while (dtResumeTime > DateTime.Now && (!m_inputBuff.EndsWith(m_end) || m_curText == "" )) 
 			{
 				System.Windows.Forms.Application.DoEvents();

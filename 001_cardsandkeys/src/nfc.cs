@@ -539,7 +539,7 @@ namespace cardsandkeys
 
             // The wait allows two seconds beyond the payment timeout sent to the reader, so the
             // reader's own timeout normally arrives first.
-            DateTime TimeOut = DateTime.Now.AddSeconds((double)(this.m_timeout + 2));
+            DateTime TimeOut = DateTime.Now.AddSeconds(this.m_timeout + 2);
             // Polls until either the expected reply prefix or the error prefix shows up, or the
             // deadline passes; a reply arriving in pieces is accumulated.
             while ((DateTime.Now <= TimeOut) && ((m_returnmessage.IndexOf(sAnswerPrefix) == -1) && (m_returnmessage.IndexOf(RESPONSE_ERROR) == -1)))
