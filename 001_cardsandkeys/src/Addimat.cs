@@ -259,12 +259,12 @@ namespace cardsandkeys
                 System.IO.FileStream file = new System.IO.FileStream(strFile,
                     System.IO.FileMode.Append, System.IO.FileAccess.Write,
                     System.IO.FileShare.ReadWrite);
-                System.IO.StreamWriter viewer = new System.IO.StreamWriter(file);
+                System.IO.StreamWriter writer = new System.IO.StreamWriter(file);
 
 
-                viewer.WriteLine(LogLine);
-                viewer.Flush();
-                viewer.Close();
+                writer.WriteLine(LogLine);
+                writer.Flush();
+                writer.Close();
                 file.Close();
             }
         }

@@ -265,12 +265,12 @@ namespace cardsandkeys
                 FileStream file = new FileStream(strFile,
                     FileMode.Append, FileAccess.Write,
                     FileShare.ReadWrite);
-                StreamWriter viewer = new StreamWriter(file);
+                StreamWriter writer = new StreamWriter(file);
 
 
-                viewer.WriteLine(LogLine);
-                viewer.Flush();
-                viewer.Close();
+                writer.WriteLine(LogLine);
+                writer.Flush();
+                writer.Close();
                 file.Close();
             }
         }
