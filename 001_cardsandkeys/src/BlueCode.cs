@@ -72,18 +72,18 @@ namespace cardsandkeys
                 // Company is expected as "name;zip;city;street". With fewer than four parts the
                 // previous merchant data stays unchanged. A null value throws, because Split is
                 // called on it.
-                string[] e = m_company.Split(';');
-                if (e.Length >= 4)
+                string[] parts = m_company.Split(';');
+                if (parts.Length >= 4)
                 {
                     m_merchant = new classes.BlueCodeReceipt.Merchant()
                     {
                         Branch = new classes.BlueCodeReceipt.Branch()
                         {
-                            Zip = e[1],
-                            City = e[2],
-                            Street = e[3]
+                            Zip = parts[1],
+                            City = parts[2],
+                            Street = parts[3]
                         },
-                        Name = e[0]
+                        Name = parts[0]
                     };
                 }
             }

@@ -107,18 +107,18 @@ namespace cardsandkeys
 			try
 			{
 				m_cardnumber = "";
-				byte[] a = Reader.ReadLegicCard((byte)m_length);
-				if (a != null)
+				byte[] data = Reader.ReadLegicCard((byte)m_length);
+				if (data != null)
 				{
-					for (int i = 0; i < a.Length & i < Length; i++)
+					for (int i = 0; i < data.Length & i < Length; i++)
 					{
 						if (m_header.Substring(i, 1) == "t")
 						{
-							m_cardnumber = m_cardnumber + Convert.ToChar(a[i]).ToString();
+							m_cardnumber = m_cardnumber + Convert.ToChar(data[i]).ToString();
 						}
 						else
 						{
-							m_cardnumber = m_cardnumber + (a[i]).ToString();
+							m_cardnumber = m_cardnumber + (data[i]).ToString();
 						}
 					}
 				}
