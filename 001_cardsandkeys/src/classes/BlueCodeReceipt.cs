@@ -273,7 +273,7 @@ namespace cardsandkeys.classes
             public Signature Signature { get; set; }
 
             [JsonProperty("taxes")]
-            public List<Taxis> Taxes { get; set; }
+            public List<Tax> Taxes { get; set; }
 
             [JsonProperty("total_amount")]
             public Amount TotalAmount { get; set; }
@@ -376,7 +376,7 @@ namespace cardsandkeys.classes
         /// Entries of the receipt's taxes list; Percentage is a string, so its formatting is
         /// whatever the caller supplies.
         /// </summary>
-        public class Taxis
+        public class Tax
         {
             [JsonProperty("description")]
             public string Description { get; set; }

@@ -453,7 +453,7 @@ namespace privitix.classes.entity
             receipt.TotalAmount = new BlueCodeReceipt.Amount((int)(this.ItemTotal * 100));
             receipt.Items = new List<BlueCodeReceipt.Item>();
             receipt.Payments = new List<BlueCodeReceipt.Payment>();
-            receipt.Taxes = new List<BlueCodeReceipt.Taxis>();
+            receipt.Taxes = new List<BlueCodeReceipt.Tax>();
             receipt.Signature = new BlueCodeReceipt.Signature()
             {
                 QrCodeValue = RKSV,
@@ -485,7 +485,7 @@ namespace privitix.classes.entity
             }
             foreach (Tax tax in this.GetTaxList().GetList())
             {
-                receipt.Taxes.Add(new BlueCodeReceipt.Taxis()
+                receipt.Taxes.Add(new BlueCodeReceipt.Tax()
                 {
                     Description = ((int)tax.TaxValue).ToString(),
                     Percentage = ((int)tax.TaxValue).ToString(),
