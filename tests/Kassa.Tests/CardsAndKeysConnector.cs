@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using completeConnect.Common;
 using completeConnect.Internal.Common;
+using completeConnect.Kassensystem.Windows;
 
 namespace Kassa.Tests
 {
@@ -60,12 +61,12 @@ namespace Kassa.Tests
                             Requests.Add(type);
                         if (type >= (int)TransactionTypeInternal.MaxTransactionTyp)
                         {
-                            Write(stream, 0, Serializer.Serialize(new ConnectActionInfo { Success = true, Message = "OK" }));
+                            Write(stream, completeConnectApi.RESULT, Serializer.Serialize(new ConnectActionInfo { Success = true, Message = "OK" }));
                             continue;
                         }
                         var data = (TransactionData)Serializer.Deserialize(typeof(TransactionData2Serialize), body);
-                        Write(stream, 1, Serializer.Serialize(new IntermediateStatus { Status = 1, Message = "Karte einstecken" }));
-                        Write(stream, 0, Serializer.Serialize(Answer((TransactionType)type, data)));
+                        Write(stream, completeConnectApi.STATUS, Serializer.Serialize(new IntermediateStatus { Status = 1, Message = "Karte einstecken" }));
+                        Write(stream, completeConnectApi.RESULT, Serializer.Serialize(Answer((TransactionType)type, data)));
                     }
                 }
                 catch (Exception)
