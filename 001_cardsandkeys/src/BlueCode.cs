@@ -578,8 +578,6 @@ namespace cardsandkeys
             {
                 using (WebResponse response = webEx.Response)
                 {
-                    HttpWebResponse httpResponse = (HttpWebResponse)response;
-
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
                     {
@@ -710,7 +708,6 @@ namespace cardsandkeys
                 WriteLog("get status failed;" + TransactionNumber + ";;" + Barcode);
                 using (WebResponse response = webEx.Response)
                 {
-                    HttpWebResponse httpResponse = (HttpWebResponse)response;
                     if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
@@ -748,7 +745,6 @@ namespace cardsandkeys
             {
                 using (WebResponse response = webEx.Response)
                 {
-                    HttpWebResponse httpResponse = (HttpWebResponse)response;
                     if (response != null)
                     using (Stream data = response.GetResponseStream())
                     using (var reader = new StreamReader(data))
