@@ -55,8 +55,8 @@ namespace cardsandkeys
                             // FileShare.ReadWrite lets the writing process keep the file open
                             // while it is read.
                             FileStream fs = new FileStream(m_filename, FileMode.Open, FileAccess.Read,FileShare.ReadWrite);
-                            StreamReader sw = new StreamReader(fs);
-                            m_cardnumber = sw.ReadLine();
+                            StreamReader reader = new StreamReader(fs);
+                            m_cardnumber = reader.ReadLine();
                             // Trimming only applies when the line is longer than LengthString;
                             // shorter lines are kept whole. Example: line of 10 chars, start 8,
                             // length 4 takes the last 4 because 8+4 exceeds 10.
@@ -68,7 +68,7 @@ namespace cardsandkeys
                                     else if (m_start + m_length <= m_cardnumber.Length)
                                         m_cardnumber = m_cardnumber.Substring(m_start, m_length);
                                 }
-                            sw.Close();
+                            reader.Close();
                             fs.Close();
                             m_lastread = DateTime.Now;
                         }
