@@ -64,7 +64,6 @@ namespace cardsandkeys
         {
             try
             {
-                int    cnt = spCom.BytesToRead;
                 _buffer += spCom.ReadExisting();
                 
                 // A line counts as complete only when a newline appears after position 0; a buffer

@@ -210,7 +210,6 @@ namespace cardsandkeys
         {
             try
             {
-                int count = spCom.BytesToRead;
                 _buffer += spCom.ReadExisting();
                 if (_buffer.IndexOf(STX) != 0)
                 {

@@ -399,7 +399,6 @@ namespace cardsandkeys
         {
             try
             {
-                var bytesToRead = spCom.BytesToRead;
                 _buffer = _buffer + spCom.ReadExisting();
                 var seperatorPos = _buffer.IndexOf(READ_SEPERATOR);
                 // An empty buffer makes Substring throw. The catch below then clears _idnr.
