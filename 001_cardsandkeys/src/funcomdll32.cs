@@ -139,7 +139,6 @@ namespace cardsandkeys
             int segment = 1;
             int cardid = 0;
             ty_header_array header;
-            header.Data = new int[MAX_HEADER_LEN];
             // Uses the array parsed by HeaderData; it holds zeros until that has been called.
             header.Data = m_headerdata;
 
@@ -237,7 +236,6 @@ namespace cardsandkeys
             int iInputState = 0;
             int itriggerstate = 0;
             ty_header_array header;
-            header.Data = new int[MAX_HEADER_LEN];
             header.Data = m_headerdata;
             OpenPort(fDataStr, ref iporthandle);
             // Opens, signals the device for 500 ms and closes; return codes are not checked.
