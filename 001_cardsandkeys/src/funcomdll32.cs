@@ -251,7 +251,7 @@ namespace cardsandkeys
         private void CreateIDNR(string strID)
         {
             int index;
-            string[] strSplit2 = new string[7];
+            string[] strSplit2 = new string[MAX_HEADER_LEN];
 
             for (int i = 0; i <= MAX_HEADER_LEN - 1; i++)
             {
