@@ -188,7 +188,7 @@ namespace cardsandkeys
             // result value; success, fail and cancel all carry the same order id.
             string redirectUrl = PAYMENT_REDIRECT_URL.Replace("{ref}", orderId);
 
-            string result = JsonConvert.SerializeObject(new CoinwayPayPayment
+            string requestBody = JsonConvert.SerializeObject(new CoinwayPayPayment
             {
                 WalletId = WalletId,
                 Amount = (decimal)Amount / 100,
@@ -204,7 +204,7 @@ namespace cardsandkeys
             });
             using (var streamWriter = new StreamWriter(request.GetRequestStream()))
             {
-                streamWriter.Write(result);
+                streamWriter.Write(requestBody);
             }
 
             // Error status codes surface here as WebException before the response body is read, so
