@@ -756,7 +756,7 @@ namespace cardsandkeys
         }
 
 
-        HttpWebRequest CreateWebRequest(string Action, int Amount, string InvoiceNumber)
+        HttpWebRequest CreateWebRequest(string Action, int Amount, string TransactionReference)
         {
             var requestvalues = User + ":" + Password;
 
@@ -806,7 +806,7 @@ namespace cardsandkeys
             // Every template goes through all replacements. A template without a given token is
             // left unchanged by it, so one set of Replace calls serves every action.
             text = text.Replace("<BRANCH>", JsonStringContent(Branch));
-            text = text.Replace("<UNIQUE_STRING>", JsonStringContent(InvoiceNumber));
+            text = text.Replace("<UNIQUE_STRING>", JsonStringContent(TransactionReference));
             text = text.Replace("<BARCODE>", JsonStringContent(Barcode));
             // The amount is inserted unquoted as an integer in the smallest currency unit the
             // caller uses.
