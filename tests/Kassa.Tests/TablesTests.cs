@@ -207,10 +207,23 @@ namespace Kassa.Tests
             Assert.Equal(new[] { "K0001" }, Filter("hu")); // not a continuation: the whole list again
             Assert.Equal(new[] { "K0003" }, Filter("", phone: "333"));
             Set("m_cardtype", "manual"); // no card reader: the page shows the customer list
+            Set("m_maxcustomerbuttons", (int?)1); // of the first customer only
             // its end closes the legacy screens' Access connection, which Mono lacks (README): that throws here only
             Record.Exception(() => m_page.Call(w => w.SelectCustomerAsync()));
             Assert.Contains("changeScreen(3);", m_page.Js);
             Assert.StartsWith("setCustomerList(", m_page.Last);
+            Assert.Equal(new[] { "K0003" }, Filter("", phone: "3333")); // typing on searches all customers, not the ones shown
+        }
+
+        [Fact]
+        public void A_customer_with_nothing_open_clicked_in_the_list_opens_the_empty_cart_for_him()
+        {
+            GlobalVars.DataBase.ExecuteNonQuery("DELETE FROM tOpenTables WHERE ID_Contact=22; DELETE FROM tOpens WHERE ID_Contact=22");
+            m_page.Call(w => w.AreaClicked(1)); // the tables screen, whose customer buttons are the customers with open items
+            m_page.Call(w => w.CustomerClicked(22));
+            Assert.Equal(22, GlobalVars.Customer.ID_Person);
+            Assert.Contains("changeScreen(0);", m_page.Js);
+            Assert.Contains(m_page.Js, j => j.StartsWith("renderCart("));
         }
 
         private IEnumerable<string> Filter(string text, string phone = null)
