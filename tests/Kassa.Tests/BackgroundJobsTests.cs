@@ -151,23 +151,29 @@ namespace Kassa.Tests
             }
         }
 
-        [Fact]
-        public void Two_ERP_files_are_imported_onto_their_tables_in_one_tick()
+        [Theory]
+        [InlineData("", 2)]        // both open on their tables
+        [InlineData(";;Bar", 0)]   // the first billed in cash; the second, without a payment, still open on its own table
+        public void Two_ERP_files_are_imported_in_one_tick_onto_their_tables_unless_paid(string firstPayment, int firstTablePieces)
         {
             Clear(1);
             Clear(2);
             var folder = new DirectoryInfo(GlobalVars.Setting.WatchERPDirectory);
             folder.Create();
             var encoding = Encoding.GetEncoding(1252);
-            // PLU;text;total;pieces;order (table)
-            File.WriteAllText(Path.Combine(folder.FullName, "auftrag1.csv"), "201;Wiener Schnitzel vom Schwein;29,80;2;1\r\n", encoding);
-            File.WriteAllText(Path.Combine(folder.FullName, "auftrag2.csv"), "501;Märzen 0,5l;14,40;3;2\r\n", encoding);
+            File.WriteAllText(Path.Combine(folder.FullName, "auftrag1.csv"), "", encoding);
+            File.WriteAllText(Path.Combine(folder.FullName, "auftrag2.csv"), "", encoding);
+            // PLU;text;total;pieces;order (table)[;invoice;payment]; "first" in the order the job reads the folder (the file
+            // system's, not the names')
+            FileInfo[] files = folder.GetFiles();
+            File.WriteAllText(files[0].FullName, "201;Wiener Schnitzel vom Schwein;29,80;2;1" + firstPayment + "\r\n", encoding);
+            File.WriteAllText(files[1].FullName, "501;Märzen 0,5l;14,40;3;2\r\n", encoding);
             try
             {
                 using (new Dialogs())
                     m_page.Call(w => GlobalVars.Billing.GetERPFilesAsync());
 
-                Assert.Equal(2m, Pieces(1));
+                Assert.Equal(firstTablePieces, Pieces(1));
                 Assert.Equal(3m, Pieces(2));
                 Assert.Empty(folder.GetFiles());
                 Assert.Equal(2, new DirectoryInfo(Path.Combine(folder.FullName, "Backup")).GetFiles("*_auftrag?.csv").Length);

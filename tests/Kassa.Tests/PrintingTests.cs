@@ -55,6 +55,16 @@ namespace Kassa.Tests
         }
 
         [Fact]
+        public void A_note_to_an_item_reaches_the_kitchen_beside_the_same_item_without_one()
+        {
+            string[] before = Pdfs("KÜCHE");
+            m_page.Call(w => GlobalVars.Billing.AddMenue(201, 1));
+            m_page.Call(w => GlobalVars.Billing.AddMenue(201, 1, TextEntered: "ohne Zitrone"));
+            Bill(29.80);
+            Assert.Contains("ohne Zitrone", NewPdfText("KÜCHE", before));
+        }
+
+        [Fact]
         public void The_totals_print_the_categories_sold_in_the_chosen_time()
         {
             Sell();
@@ -104,10 +114,16 @@ namespace Kassa.Tests
         {
             m_page.Call(w => w.AddItemToCartById(201, 2, false));
             m_page.Call(w => w.AddItemToCartById(501, 1, false));
+            Bill(34.60);
+        }
+
+        /// <summary>The cart paid in cash and billed, as the page bills it.</summary>
+        private void Bill(double Paid)
+        {
             using (new Dialogs())
             {
                 m_page.Call(w => w.BillingButtonClicked(GlobalVars.ButtonActions.Rechnung));
-                m_page.Call(w => w.AddPaymentToCart(1, 34.60));
+                m_page.Call(w => w.AddPaymentToCart(1, Paid));
                 Assert.True(m_page.Call(w => w.CreateBill()));
             }
         }

@@ -5,9 +5,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using privitix;
 using privitix.classes;
 using Xunit;
 
@@ -121,6 +123,27 @@ namespace Kassa.Tests
             Until(() => Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length > orders, "no order reached the central service");
             string sent = File.ReadAllText(Directory.GetFiles(m_till.Received, "*_SendOrders.xml").OrderBy(f => f, StringComparer.Ordinal).Last());
             Assert.Contains("ID_DeliveryContact&gt;900&lt;", sent);
+            Assert.Contains("ID_Product&gt;" + Meat + "&lt;", sent);
+        }
+
+        [Fact]
+        public void A_goods_order_saved_with_OK_on_the_order_screen_is_sent_to_the_central_service()
+        {
+            int orders = Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length;
+            using (new Dialogs())
+                // as frmTouchMe opens it for a goods order (Show instead of ShowDialog), on the window's thread
+                m_page.Call(w =>
+                {
+                    var f = new frmOrder { OrderCategory = (int)GlobalVars.OrderCategory.GoodsIn };
+                    f.Show();
+                    Application.DoEvents();
+                    // the meat's product button, then OK
+                    var meat = ((touchme.uctouchme)f.Controls.Find("uctmProducts", true).Single()).GetLabel(Meat);
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(meat, new object[] { EventArgs.Empty });
+                    ((Button)f.Controls.Find("btnSaveOrder", true).Single()).PerformClick();
+                });
+            Until(() => Directory.GetFiles(m_till.Received, "*_SendOrders.xml").Length > orders, "no order reached the central service");
+            string sent = File.ReadAllText(Directory.GetFiles(m_till.Received, "*_SendOrders.xml").OrderBy(f => f, StringComparer.Ordinal).Last());
             Assert.Contains("ID_Product&gt;" + Meat + "&lt;", sent);
         }
     }
