@@ -33,7 +33,8 @@ namespace Kassa.Tests
         [Fact]
         public void A_bill_is_signed_chained_to_the_bill_before_and_verifiable_with_the_cashboxs_key()
         {
-            string[] first = Code(Sell(501, 4.80)).Split('_');   // Märzen 4,80 at 20 %
+            long firstNr = Sell(501, 4.80);                      // Märzen 4,80 at 20 %
+            string[] first = Code(firstNr).Split('_');
             long second = Sell(201, 14.90);                      // Wiener Schnitzel 14,90 at 10 %
             string code = Code(second);
             string[] fields = code.Split('_');
@@ -44,6 +45,8 @@ namespace Kassa.Tests
             Assert.Equal(ReceiptNumber(first) + 1, ReceiptNumber(fields));
             Assert.Equal(Chain(string.Join("_", first)), fields[12]);
             Assert.Equal(1490, Turnover(fields) - Turnover(first));
+            Assert.NotNull(RunningTotal(firstNr));                // the till's own running total in the invoice header, too
+            Assert.Equal(RunningTotal(firstNr) + 14.90m, RunningTotal(second));
             Assert.True(Verify(string.Join("_", first)));
             Assert.True(Verify(code));
             Assert.False(Verify(code.Replace("_0,00_14,90_", "_0,00_1,49_")));
@@ -68,12 +71,27 @@ namespace Kassa.Tests
                 Assert.All(receipt.Skip(5).Take(5), a => Assert.Equal("0,00", a));
                 Assert.True(Verify(string.Join("_", receipt)));
             }
-            var queue = JObject.Parse(File.ReadAllText(Directory.GetFiles(m_till.CashboxDir, "queue-*.json").Single()));
+            var queue = Queue();
             Assert.Equal((long)queue["TurnoverCents"], Turnover(startCode));
             Assert.Equal((long)queue["TurnoverCents"], Turnover(zeroCode));
             Assert.Contains("Inbetriebnahme-Beleg", GlobalVars.DataBase.ExecuteScalar("SELECT ftZeroBillData FROM tInvoiceContactSigned WHERE ID_Invoice=" + start));
             Assert.Contains("Nullbeleg", GlobalVars.DataBase.ExecuteScalar("SELECT ftZeroBillData FROM tInvoiceContactSigned WHERE ID_Invoice=" + zero));
             Assert.Equal("12", GlobalVars.DataBase.ExecuteScalar("SELECT ID_InvoiceStatus FROM tInvoiceContact WHERE ID_Invoice=" + zero));
+        }
+
+        [Fact]
+        public void A_bill_in_training_mode_is_signed_once_as_training_and_leaves_the_turnover_as_it_is()
+        {
+            var before = Queue();
+            TillFixture.Set("m_trainingstartdate", (DateTime?)DateTime.Now.AddHours(-1)); // training mode active now
+            TillFixture.Set("m_trainingenddate", (DateTime?)DateTime.Now.AddHours(1));
+            long bill;
+            try { bill = Sell(201, 14.90); }                    // Wiener Schnitzel 14,90 at 10 %
+            finally { GlobalVars.ResetSettings(); }
+            var after = Queue();
+            Assert.Equal("VFJB", Code(bill).Split('_')[10]);     // the training marker in place of the turnover counter
+            Assert.Equal((long)before["TurnoverCents"], (long)after["TurnoverCents"]);
+            Assert.Equal((long)before["ReceiptCounter"] + 1, (long)after["ReceiptCounter"]);
         }
 
         [Fact]
@@ -174,6 +192,16 @@ namespace Kassa.Tests
         /// <summary>The machine-readable code (QR code) stored with the invoice.</summary>
         private static string Code(long invoice) => GlobalVars.DataBase.ExecuteScalar("SELECT RKSVSignature FROM tInvoiceContactSigned WHERE ID_Invoice=" + invoice);
 
+        /// <summary>The running total the invoice header holds, null when it holds none.</summary>
+        private static decimal? RunningTotal(long invoice)
+        {
+            string total = GlobalVars.DataBase.ExecuteScalar("SELECT RunningTotal FROM tInvoiceContact WHERE ID_Invoice=" + invoice);
+            return total == null ? (decimal?)null : Convert.ToDecimal(total);
+        }
+
+        /// <summary>The cashbox's queue as its stand-in keeps it (receipt and turnover counters, AES key).</summary>
+        private JObject Queue() => JObject.Parse(File.ReadAllText(Directory.GetFiles(m_till.CashboxDir, "queue-*.json").Single()));
+
         private static string CheckResult(long invoice) => GlobalVars.DataBase.ExecuteScalar("SELECT FONCheckResultCode FROM tInvoiceContactSigned WHERE ID_Invoice=" + invoice);
 
         // the cashbox's receipt number "ft<counter, hex>#<reference>"
@@ -208,7 +236,7 @@ namespace Kassa.Tests
         /// bytes of SHA-256 of cash register id and receipt number).</summary>
         private long Turnover(string[] code)
         {
-            var queue = JObject.Parse(File.ReadAllText(Directory.GetFiles(m_till.CashboxDir, "queue-*.json").Single()));
+            var queue = Queue();
             byte[] iv, keyStream;
             using (var sha = SHA256.Create())
                 iv = sha.ComputeHash(Encoding.UTF8.GetBytes(code[2] + code[3])).Take(16).ToArray();

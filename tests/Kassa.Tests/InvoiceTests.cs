@@ -46,7 +46,8 @@ namespace Kassa.Tests
             m_page.Call(w => w.GetInvoiceItems(nr));
             Assert.StartsWith("setInvoiceItems(", m_page.Last);
             var items = Newtonsoft.Json.Linq.JArray.Parse(m_page.Last.Substring("setInvoiceItems(".Length, m_page.Last.IndexOf(");renderInvoicePrintItems();") - "setInvoiceItems(".Length));
-            Assert.Equal(new[] { "2 29.80 10", "1 4.80 20" }, items.OrderBy(i => (decimal)i["tax"]).Select(i => $"{(decimal)i["pieces"]:0} {(decimal)i["grossTotal"]:0.00} {(decimal)i["tax"]:0}"));
+            Assert.Equal(new[] { "2 29.80 10 13.55", "1 4.80 20 4.00" }, // with the net price of a piece, to the cent
+                items.OrderBy(i => (decimal)i["tax"]).Select(i => $"{(decimal)i["pieces"]:0} {(decimal)i["grossTotal"]:0.00} {(decimal)i["tax"]:0} {(decimal)i["netPrice"]:0.00}"));
         }
 
         [Theory]
