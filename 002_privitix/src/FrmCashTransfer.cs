@@ -131,7 +131,7 @@ namespace privitix
                 // The receiving member's entry is booked first because its returned id names the
                 // count file and goes with the upload. Both entries carry the same amount and
                 // payment type, with dAmount in different argument positions.
-                int iResult = (int)GlobalVars.SQLCommand.UpdateCashBook(0, DateTime.Today, sNote, 0, dAmount, 0, 0, this.cbToUser.Text, Convert.ToInt32(item.Value));
+                int iResult = GlobalVars.SQLCommand.UpdateCashBook(0, DateTime.Today, sNote, 0, dAmount, 0, 0, this.cbToUser.Text, Convert.ToInt32(item.Value));
 
                 try
                 {

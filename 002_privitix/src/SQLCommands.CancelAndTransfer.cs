@@ -255,8 +255,8 @@ namespace privitix
                 else
                 { strSQL += "," + SQLId(idPerson); }
                 strSQL += "," + SQLId(idTable);
-                strSQL += "," + Utils.SQLNumber(pieces == null? (decimal)cartItem.Pieces: (decimal)pieces);
-                strSQL += "," + Utils.SQLNumber(pieces == null ? (decimal)cartItem.Total : (decimal)pieces * (decimal)cartItem.GrossPrice);
+                strSQL += "," + Utils.SQLNumber(pieces == null? cartItem.Pieces: (decimal)pieces);
+                strSQL += "," + Utils.SQLNumber(pieces == null ? cartItem.Total : (decimal)pieces * cartItem.GrossPrice);
                 if (blnLoss)
                 {
                     strSQL += ",0";

@@ -494,7 +494,7 @@ namespace privitix
                             // pieces gives 4.00 each, booked as -3 × 4.00. A row with zero pieces
                             // throws DivideByZeroException and ends in the outer catch.
                             if (!GlobalVars.Billing.AddMenue(Convert.ToInt32(row["ID_BuffetMenue"]),
-                                                        -(int)Convert.ToInt32(row["Pieces"]),
+                                                        -Convert.ToInt32(row["Pieces"]),
                                                          "ID_BuffetMenue",
                                                          row["SoldType"].ToString(),
                                                          false,
@@ -510,7 +510,7 @@ namespace privitix
                                 // ID_Menue. If both fail, the partly built bill is deleted and
                                 // nothing is booked.
                                 if (!GlobalVars.Billing.AddMenue(Convert.ToInt32(row["ID_Menue"]),
-                                            -(int)Convert.ToInt32(row["Pieces"]),
+                                            -Convert.ToInt32(row["Pieces"]),
                                              "ID_Menue",
                                              row["SoldType"].ToString(),
                                              false,
@@ -583,7 +583,7 @@ namespace privitix
                             }
 
                             if (!GlobalVars.Billing.AddMenue(Convert.ToInt32(row["ID_BuffetMenue"]),
-                                                        (int)Convert.ToInt32(row["Pieces"]),
+                                                        Convert.ToInt32(row["Pieces"]),
                                                         "ID_BuffetMenue",
                                                         row["SoldType"].ToString(),
                                                         false,
@@ -597,7 +597,7 @@ namespace privitix
                                                         p_idUser))
                             {
                                 GlobalVars.Billing.AddMenue(Convert.ToInt32(row["ID_Menue"]),
-                                                        (int)Convert.ToInt32(row["Pieces"]),
+                                                        Convert.ToInt32(row["Pieces"]),
                                                         "ID_Menue",
                                                         row["SoldType"].ToString(),
                                                         false,

@@ -616,7 +616,7 @@ namespace privitix
 		/// </summary>
 		public void SetLabelCaption(string LabelName, string LabelCaption)
 		{
-			System.Windows.Forms.Control myControl = (System.Windows.Forms.Control) this.Controls[LabelName];
+			System.Windows.Forms.Control myControl = this.Controls[LabelName];
 			if(myControl != null)
 			{
 				myControl.Text =  LabelCaption;

@@ -198,7 +198,7 @@ namespace privitix
                 CartItem item = new CartItem();
 
                 item.ID_Sell = e.IDClicked;
-                item.Description = (string)e.CurrentTag;
+                item.Description = e.CurrentTag;
                 SelectedSideDish.Add(item);
 
                 // Reaching the maximum closes the dialog at once. With a maximum of 0 or below,

@@ -186,7 +186,7 @@ namespace privitix
           }
           else
           {
-            posLeft = posLeft + (int)((myPageWidth - img.Width) / 2);
+            posLeft = posLeft + (myPageWidth - img.Width) / 2;
           }
           e.Graphics.DrawImage(img, posLeft, myTopMargin, img.Width / scale, img.Height / scale);
           // The text below the logo starts one header-font line under the scaled image height, so

@@ -153,7 +153,7 @@ namespace privitix.classes
                 {
                     // Characters 8 to 12 are the weight in thousandths, e.g. "00750" gives 0.750.
                     string s = m_barcode.Substring(7, 5);
-                    return ((decimal)Convert.ToDecimal(s) / (decimal)1000.0);
+                    return (Convert.ToDecimal(s) / (decimal)1000.0);
                 }
                 return 0.0M;
             }
@@ -170,7 +170,7 @@ namespace privitix.classes
                 {
                     string s = m_barcode.Substring(7, 5);
                     // Characters 8 to 12 are the price in hundredths, e.g. "01299" gives 12.99.
-                    return ((decimal)Convert.ToDecimal(s) / (decimal)100);
+                    return (Convert.ToDecimal(s) / (decimal)100);
                 }
                 return 0.0M;
             }
@@ -187,7 +187,7 @@ namespace privitix.classes
                 {
                     string s = m_barcode.Substring(7, 5);
                     // Characters 8 to 12 are a whole count, e.g. "00003" gives 3.
-                    return ((decimal)Convert.ToDecimal(s));
+                    return (Convert.ToDecimal(s));
                 }
                 return 0.0M;
             }

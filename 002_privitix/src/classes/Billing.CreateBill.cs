@@ -343,7 +343,7 @@ namespace privitix.classes
                                     // Statements are started afresh so the next invoice does not
                                     // repeat the SQL of this one.
                                     stbSQL = new System.Text.StringBuilder();
-                                    invoiceNr = redirectPosNr > 0 ? NextInvoiceNumberByPosNr(redirectPosNr) : (long)NextInvoiceNumber;
+                                    invoiceNr = redirectPosNr > 0 ? NextInvoiceNumberByPosNr(redirectPosNr) : NextInvoiceNumber;
                                 }
                                 GlobalVars.Billing.Total = CalculateTotal();
                                 GlobalVars.SetLastTableAction();
@@ -534,7 +534,7 @@ namespace privitix.classes
                                     // The reference is the invoice number divided by the maximum
                                     // invoice number, truncated to a whole number. For example,
                                     // 1234567 with a maximum of 100000 gives "12".
-                                    reference = ((long)(invoiceNr / GlobalVars.Setting.MaxInvoiceNumber)).ToString("0");
+                                    reference = (invoiceNr / GlobalVars.Setting.MaxInvoiceNumber).ToString("0");
                                     _ftE131.Reset();
                                     foreach (DataRow artikel in ds.Tables[1].Select("ID_Invoice=" + invoiceNr.ToString()))
                                     {
@@ -602,7 +602,7 @@ namespace privitix.classes
                                     // This uses the same reference rule as in
                                     // SignAllInvoicesNotSigned. For example, 250012 with a maximum
                                     // of 100000 gives "2".
-                                    reference = ((long)(InvoiceNumber / GlobalVars.Setting.MaxInvoiceNumber)).ToString("0");
+                                    reference = (InvoiceNumber / GlobalVars.Setting.MaxInvoiceNumber).ToString("0");
                                     _ftE131.Reset();
                                     foreach (DataRow artikel in ds.Tables[1].Select("ID_Invoice=" + InvoiceNumber.ToString()))
                                     {

@@ -400,7 +400,7 @@ namespace privitix.classes
                 m_printablearea = PrintableArea(e.PageSettings);
                 m_top = GlobalVars.Setting.PrintTop;
                 int x = 0;
-                int left = (int)e.MarginBounds.Left;
+                int left = e.MarginBounds.Left;
 
                 try
                 {
@@ -422,7 +422,7 @@ namespace privitix.classes
                     width = width * 0.5;
                     var QRLeft = left;
                     m_top += GlobalVars.Setting.LineSpace;
-                    e.Graphics.DrawImage(QRImage(GetStringToKnow("QR"), width), (int)QRLeft, (int)m_top, (int)width, (int)width);
+                    e.Graphics.DrawImage(QRImage(GetStringToKnow("QR"), width), QRLeft, (int)m_top, (int)width, (int)width);
                     // m_top is not advanced after the QR, so footer items start at the QR's top
                     // edge unless their own layout moves them.
                     foreach (PrintSettings ps in m_openTablePrintSettings.FindAll(m => m.Section == PrintSettings.PrintSection.Footer).OrderBy(l => l.Line).ThenBy(c => c.Column).ToList())

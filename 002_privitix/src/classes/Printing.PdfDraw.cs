@@ -191,12 +191,12 @@ namespace privitix.classes
                     }
                     else if (printContentType == "<hr/>")
                     {//Draws a line
-                        m_top = m_top + (int)(GlobalVars.Setting.PDFLineSpace / 2);
+                        m_top = m_top + GlobalVars.Setting.PDFLineSpace / 2;
                         position_left = GetLeftPrintPosition(printWidth, printAlign);
                         XPen p = new XPen(XColor.FromArgb(ColorTranslator.FromHtml(foreColor).ToArgb()), (int)fontSize);
                         m_gfx.DrawLine(p, new XPoint(position_left, (int)m_top), new XPoint(position_left + (int)System.Math.Floor(printWidth), (int)m_top));
-                        if (m_maxlineheight < (int)(GlobalVars.Setting.PDFLineSpace / 2) + (int)fontSize)
-                            m_maxlineheight = (int)(GlobalVars.Setting.PDFLineSpace / 2) + (int)fontSize;
+                        if (m_maxlineheight < GlobalVars.Setting.PDFLineSpace / 2 + (int)fontSize)
+                            m_maxlineheight = GlobalVars.Setting.PDFLineSpace / 2 + (int)fontSize;
                     }
                     else if (printContentType == "<qr/>")
                     {

@@ -734,7 +734,7 @@ namespace privitix.classes
                 {
 
 
-                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, (FontStyle)(fontBold == 1 ? FontStyle.Bold : FontStyle.Regular));
+                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, fontBold == 1 ? FontStyle.Bold : FontStyle.Regular);
                     SizeF measure = new SizeF();
                     measure = printDoc.Graphics.MeasureString(printContent, f);
                     xXPos = GetLeftPrintPosition(printWidth, printAlign);
@@ -819,7 +819,7 @@ namespace privitix.classes
                     // An empty content block still reserves the height of one line, measured with
                     // a placeholder character, so blank template rows keep their spacing.
                     printContent = "X";
-                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, (FontStyle)(fontBold == 1 ? FontStyle.Bold : FontStyle.Regular));
+                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, fontBold == 1 ? FontStyle.Bold : FontStyle.Regular);
                     SizeF measure = new SizeF();
                     measure = printDoc.Graphics.MeasureString(printContent, f, (int)printWidth);
 
@@ -831,7 +831,7 @@ namespace privitix.classes
                 else if (printContentType == "<content/>")
                 {
                     printContent = ReplacePrintTags(printContent);
-                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, (FontStyle)(fontBold == 1 ? FontStyle.Bold : FontStyle.Regular));
+                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, fontBold == 1 ? FontStyle.Bold : FontStyle.Regular);
 
                     SizeF measure = new SizeF();
                     measure = printDoc.Graphics.MeasureString(printContent, f, (int)printWidth);
@@ -849,7 +849,7 @@ namespace privitix.classes
                 else if (printContentType == "<td/>")  //this results into a side by side columns on PDF
                 {
                     printContent = ReplacePrintTags(printContent);
-                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, (FontStyle)(fontBold == 1 ? FontStyle.Bold : FontStyle.Regular));
+                    System.Drawing.Font f = new System.Drawing.Font(printFontFamily, (float)fontSize, fontBold == 1 ? FontStyle.Bold : FontStyle.Regular);
                     SizeF measure = new SizeF();
                     measure = printDoc.Graphics.MeasureString(printContent, f, (int)printWidth);
 

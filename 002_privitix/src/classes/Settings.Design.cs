@@ -415,7 +415,7 @@ namespace privitix.classes
                         m_tableButtonDesc = tmpstr;
                     }                    
                 }
-                return (string)m_tableButtonDesc;
+                return m_tableButtonDesc;
             }
         }
         public string OpenTableButtonDesc
@@ -434,7 +434,7 @@ namespace privitix.classes
                         m_openTableButtonDesc = tmpstr;
                     }
                 }
-                return (string)m_openTableButtonDesc;
+                return m_openTableButtonDesc;
             }
         }
         public bool ShowSaleOnOpenTableButton

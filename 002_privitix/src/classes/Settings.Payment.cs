@@ -1134,7 +1134,7 @@ namespace privitix.classes
                 {
                     m_tableOrderUrl = GetSettingFromDatabase("TableOrderUrl");
                 }
-                return (string)m_tableOrderUrl;
+                return m_tableOrderUrl;
             }
         }
 

@@ -50,7 +50,7 @@ namespace privitix.classes
                             else
                                 m_PDFPrintPaddingTop = (int)XUnit.FromMillimeter(Convert.ToInt32(setting));
                         }
-						return (int)m_PDFPrintPaddingTop.Value;
+						return m_PDFPrintPaddingTop.Value;
                     }
                 }
 				public int PDFPrintPaddingBottom
@@ -65,7 +65,7 @@ namespace privitix.classes
                             else
                                 m_PDFPrintPaddingBottom = (int)XUnit.FromMillimeter(Convert.ToInt32(setting));
                         }
-                        return (int)m_PDFPrintPaddingBottom.Value; }
+                        return m_PDFPrintPaddingBottom.Value; }
                 }
 				public int PDFPrintPaddingLeft
 				{
@@ -79,7 +79,7 @@ namespace privitix.classes
                             else
                                 m_PDFPrintPaddingLeft = (int)XUnit.FromMillimeter(Convert.ToInt32(setting));
                         }
-                        return (int)m_PDFPrintPaddingLeft.Value; }
+                        return m_PDFPrintPaddingLeft.Value; }
                 }
 				public int PDFPrintPaddingRight
 				{
@@ -93,7 +93,7 @@ namespace privitix.classes
                             else
                                 m_PDFPrintPaddingRight = (int)XUnit.FromMillimeter(Convert.ToInt32(setting));
                         }
-                        return (int)m_PDFPrintPaddingRight.Value;
+                        return m_PDFPrintPaddingRight.Value;
                     }
 				}
 			#endregion

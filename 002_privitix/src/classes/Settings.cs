@@ -1126,9 +1126,9 @@ namespace privitix.classes
 			{
 				if (!m_startstring.HasValue)
 				{
-					m_startstring = (short)System.Convert.ToInt16(this.GetSettingFromDatabase("StartString", null));
+					m_startstring = System.Convert.ToInt16(this.GetSettingFromDatabase("StartString", null));
 				}
-				return (short)m_startstring.Value;
+				return m_startstring.Value;
 			}
 		}
 		public short LengthString
@@ -1137,9 +1137,9 @@ namespace privitix.classes
 			{
 				if (!m_lengthstring.HasValue)
 				{
-					m_lengthstring = (short)System.Convert.ToInt16(this.GetSettingFromDatabase("LengthString", null));
+					m_lengthstring = System.Convert.ToInt16(this.GetSettingFromDatabase("LengthString", null));
 				}
-				return (short)m_lengthstring.Value;
+				return m_lengthstring.Value;
 			}
 		}
 
@@ -1260,7 +1260,7 @@ namespace privitix.classes
 				{
 					// Case-insensitive, unlike AllowPosExport: "TRUE" and "true" both enable it.
 					// Anything else means false.
-					m_reverseserial = (bool)(this.GetSettingFromDatabase("ReverseSerial", null).ToLower() == "true");
+					m_reverseserial = this.GetSettingFromDatabase("ReverseSerial", null).ToLower() == "true";
 				}
 				return m_reverseserial.Value;
 			}
@@ -1271,7 +1271,7 @@ namespace privitix.classes
 			{
 				if (!m_readserial.HasValue)
 				{
-					m_readserial = (bool)(this.GetSettingFromDatabase("ReadSerial", null).ToLower() == "true");
+					m_readserial = this.GetSettingFromDatabase("ReadSerial", null).ToLower() == "true";
 				}
 				return m_readserial.Value;
 			}

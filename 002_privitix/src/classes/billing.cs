@@ -1064,7 +1064,7 @@ namespace privitix.classes
 
                 decimal nVoucherTotalOut = 0;
                 foreach (Voucher item in _voucherHandOutList)
-                    nVoucherTotalOut += (decimal)item.Value;
+                    nVoucherTotalOut += item.Value;
 
                 return nVoucherTotalOut;
             }
@@ -1079,7 +1079,7 @@ namespace privitix.classes
 
                 decimal nVoucherTotalOut = 0;
                 foreach (Voucher item in _voucherRedeemedList)
-                    nVoucherTotalOut += (decimal)item.Value;
+                    nVoucherTotalOut += item.Value;
 
                 return nVoucherTotalOut;
             }
@@ -1439,7 +1439,7 @@ namespace privitix.classes
                 m_paymenttotal = 0;
                 this.SetVoucherValue();
                 m_total = Math.Round(_cart.ItemTotal, 2);
-                m_paymenttotal = (decimal)_cart.PaymentTotal;
+                m_paymenttotal = _cart.PaymentTotal;
                 // The open amount is total minus support minus payments, rounded to 2 places.
                 // Example: 12.50 total with 10.00 paid leaves 2.50. Overpayment gives a negative
                 // value.

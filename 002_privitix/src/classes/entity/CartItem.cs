@@ -243,8 +243,8 @@ namespace privitix.classes.entity
             AddSupport = 0;
             Support = 0;
             TaxSupport = 0;
-            PrintTo = Convert.IsDBNull(CartItemData["PrintTo"]) ? (string)null : CartItemData["PrintTo"].ToString();
-            DispensingSystemCode = Convert.IsDBNull(CartItemData["DispensingSystemCode"]) ? (string)null : CartItemData["DispensingSystemCode"].ToString();
+            PrintTo = Convert.IsDBNull(CartItemData["PrintTo"]) ? null : CartItemData["PrintTo"].ToString();
+            DispensingSystemCode = Convert.IsDBNull(CartItemData["DispensingSystemCode"]) ? null : CartItemData["DispensingSystemCode"].ToString();
             ProductionInfo = CartItemData["ProductionInfo"].ToString();
 
             Tare = Convert.IsDBNull(CartItemData["Tare"]) ? null : (decimal?)Convert.ToDecimal(CartItemData["Tare"]);
@@ -388,7 +388,7 @@ namespace privitix.classes.entity
 
             // The total is fixed from the price-list price times the ordered pieces and, for
             // weighed articles, the ordered weight.
-            CartItem.SetGrossTotal(product.GrossPrice * TableOrderItem.pieces * (CartItem.EnterWeight ? ((decimal?)TableOrderItem.weight ?? 1) : 1));
+            CartItem.SetGrossTotal(product.GrossPrice * TableOrderItem.pieces * (CartItem.EnterWeight ? (TableOrderItem.weight ?? 1) : 1));
 
             // Orders without a user name are booked under "KUNDE".
             if (String.IsNullOrEmpty(TableOrderItem.userName))

@@ -605,7 +605,7 @@ namespace privitix.classes.interop
                 // open-table button text is rebuilt.
                 if (!GlobalVars.Billing.RunningBill && GlobalVars.Billing.CurrentCart.ItemCount == 0) {
                     await GlobalVars.WebTransfer.GetWebShopRouteAsync();
-                    SetBillingButtonText((int)GlobalVars.BillingButtons.OpenTables, (string)(GlobalVars.ControlSetting.OpenTables + " (" + GlobalVars.Billing.GetOpenTableCount().ToString() + ")" + "\n" + GlobalVars.Billing.OpenTablePieces.ToString("#,##0") + " Stk. " + GlobalVars.Billing.OpenTableSale.ToString("#,##0.00")));
+                    SetBillingButtonText((int)GlobalVars.BillingButtons.OpenTables, GlobalVars.ControlSetting.OpenTables + " (" + GlobalVars.Billing.GetOpenTableCount().ToString() + ")" + "\n" + GlobalVars.Billing.OpenTablePieces.ToString("#,##0") + " Stk. " + GlobalVars.Billing.OpenTableSale.ToString("#,##0.00"));
                 }
             } catch (Exception ex) {
                 Log.LogError(ex, "WebTouchInterop.timTourDownLoad_Elapsed", true);
