@@ -273,7 +273,7 @@ WHERE tBuffetCategory.BuffetHierarchy.GetLevel()= 0) AS BM";
 
 
 
-            string sRet = @"DECLARE @ID_ProductCategory int,@ProductHierarchy hierarchyid,@Level int
+            return @"DECLARE @ID_ProductCategory int,@ProductHierarchy hierarchyid,@Level int
 SET @ID_ProductCategory =" + ID_ProductCategory.ToString() + @"
     SELECT @ProductHierarchy=ProductHierarchy,@Level=ProductHierarchy.GetLevel() FROM tProductCategory WHERE ID_ProductCategory=@ID_ProductCategory   
                      
@@ -287,7 +287,6 @@ SET @ID_ProductCategory =" + ID_ProductCategory.ToString() + @"
 	OR (ProductHierarchy.IsDescendantOf(@ProductHierarchy.GetAncestor(1))=1   AND ProductHierarchy.GetLevel()=@Level    ))
     ) AS BM
 	ORDER BY ProductHierarchy.GetLevel(),ProductHierarchy";
-            return sRet;
         }
 
         public string ProductCategories()

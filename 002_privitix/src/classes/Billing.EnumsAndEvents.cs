@@ -500,13 +500,12 @@ namespace privitix.classes
         {
             try
             {
-                SaleProductInfo info = new SaleProductInfo
+                return new SaleProductInfo
                 {
                     Price = 0m,
                     ProductText = ProductText,
                     Pieces = Pieces
                 };
-                return info;
             }
             catch (Exception ex)
             {

@@ -338,7 +338,7 @@ namespace privitix.classes
             if (POS == null)
                 POS = GlobalVars.Setting.POSNR.ToString();
 
-            ReceiptRequest receiptRequest = new ReceiptRequest()
+            return new ReceiptRequest()
             {
                 ftCashBoxID = CashBoxId,
                 cbTerminalID = GlobalVars.Setting.POSNR.ToString(),
@@ -348,7 +348,6 @@ namespace privitix.classes
                 cbChargeItems = ChargeItemList == null ? new ChargeItem[] { } : ChargeItemList.ToArray(),
                 cbPayItems = PayItemList == null ? new PayItem[] { } : PayItemList.ToArray()
             };
-            return receiptRequest;
         }
         /// <summary>
         /// Does nothing while not connected. Any failure is logged and drops the proxy, so the next

@@ -173,8 +173,7 @@ namespace privitix.classes
         {
             string parameters = "action=" + HttpUtility.UrlEncode("logout") +
                 "&session=" + HttpUtility.UrlEncode(Session);
-            string result = UtfHttpPost(GlobalVars.Setting.NectaUrl + SESSION_URL, UserSettings.Proxy, UserSettings.ProxyUser, UserSettings.ProxyPassword, parameters);
-            return result;
+            return UtfHttpPost(GlobalVars.Setting.NectaUrl + SESSION_URL, UserSettings.Proxy, UserSettings.ProxyUser, UserSettings.ProxyPassword, parameters);
         }
 
         #region Generice interface
@@ -191,8 +190,7 @@ namespace privitix.classes
 
             XmlSerializer sr = new XmlSerializer(typeof(NectaDefinitions));
             string xml = UtfHttpPost(GlobalVars.Setting.NectaUrl + INTERFACES_URL, UserSettings.Proxy, UserSettings.ProxyUser, UserSettings.ProxyPassword, parameters);
-            NectaDefinitions res = (NectaDefinitions)sr.Deserialize(new StringReader(xml));
-            return res;
+            return (NectaDefinitions)sr.Deserialize(new StringReader(xml));
         }
 
         /// <summary>
@@ -216,8 +214,7 @@ namespace privitix.classes
 
                 XmlSerializer sr = new XmlSerializer(typeof(NectaStockList));
                 string xml = UtfHttpPost(GlobalVars.Setting.NectaUrl + INTERFACES_URL, UserSettings.Proxy, UserSettings.ProxyUser, UserSettings.ProxyPassword, parameters);
-                NectaStockList res = (NectaStockList)sr.Deserialize(new StringReader(xml));
-                return res;
+                return (NectaStockList)sr.Deserialize(new StringReader(xml));
             }
             catch (Exception ex)
             {
@@ -242,8 +239,7 @@ namespace privitix.classes
 
                 XmlSerializer sr = new XmlSerializer(typeof(NectaStockCorrection));
                 string xml = UtfHttpPost(GlobalVars.Setting.NectaUrl + INTERFACES_URL, UserSettings.Proxy, UserSettings.ProxyUser, UserSettings.ProxyPassword, parameters);
-                NectaStockCorrection res = (NectaStockCorrection)sr.Deserialize(new StringReader(xml));
-                return res;
+                return (NectaStockCorrection)sr.Deserialize(new StringReader(xml));
             }
             catch (Exception ex)
             {

@@ -499,8 +499,7 @@ namespace privitix.classes
                 qrwriter.Options.Height = (int)Width;
                 qrwriter.Options.Width = (int)Width;
 
-                Bitmap qrimage = qrwriter.Write(QRValueString);
-                return qrimage;
+                return qrwriter.Write(QRValueString);
             }
             catch (Exception ex)
             {
