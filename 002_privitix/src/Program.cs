@@ -171,7 +171,7 @@ namespace privitix
 				return;
 			}
 
-			if (GlobalVars.Setting.DBVersion < 6037)
+			if (GlobalVars.Setting.DBVersion < GlobalVars.CURRENT_MIN_DB_VERSION)
 			{
 				SetStartFormVisibility(false);
 				Utils.ShowMessage(Privitix.Languages.Resources.Error_DatabaseMinVersionRequired);

@@ -19,7 +19,7 @@ namespace privitix
             // 110 pixels of form height are kept out of the customer grid. For example, a height
             // of 800 with 5 per column gives (800 - 110) / 5 = 138. A CustomersPerColumn of 0
             // throws.
-            int CustomerHeight = (GlobalVars.MainFormHeight - 110) / GlobalVars.Setting.CustomersPerColumn;
+            int CustomerHeight = (GlobalVars.MainFormHeight - GlobalVars.FORM_HEIGHT_DIFF) / GlobalVars.Setting.CustomersPerColumn;
             // In web touch mode, a fixed button height replaces the height derived from the form
             // size.
             if (GlobalVars.Setting.UseWebTouch) CustomerHeight = GlobalVars.Setting.MinButtonHeight;

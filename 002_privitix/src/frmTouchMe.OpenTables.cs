@@ -330,7 +330,7 @@ namespace privitix
                                     // indexes still to be visited.
                                     for (int i = GlobalVars.Billing.CurrentCart.Items.Count() - 1; i >= 0; i--)
                                     {
-                                        if (GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == 92 || GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == 95 || GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == 94)
+                                        if (GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == (int)Billing.SoldCategory.StornoVonTisch || GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == (int)Billing.SoldCategory.StornoEinladung || GlobalVars.Billing.CurrentCart.Items[i].SoldCategoryId == (int)Billing.SoldCategory.StornoRabatt)
                                             GlobalVars.Billing.CurrentCart.Items.Remove(GlobalVars.Billing.CurrentCart.Items[i]);
                                     }
                                     GlobalVars.Billing.CurrentSoldCategory = Billing.SoldCategory.Verkauf;

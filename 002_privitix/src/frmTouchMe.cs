@@ -168,11 +168,7 @@ namespace privitix
         private cardsandkeys.ucCardsAndKeys ucCashlessPayment2;
         private touchme.uctouchme uctmFilterButtons;
         private privitix.classes.MobileOrder mobileOrder;
-        /// <summary>
-        /// This starts at -2, the same value as FAVORITE_MENU_CONTROL but written as a literal, so
-        /// keep the two in step.
-        /// </summary>
-        private int DefaultMenuControl = -2;
+        private int DefaultMenuControl = FAVORITE_MENU_CONTROL;
         private cardsandkeys.ucCardsAndKeys _currentPaymentControl;
         private string sCurrent = "";
         private List<string> lstMenuControls = new List<string>();

@@ -1233,7 +1233,7 @@ namespace privitix.classes
 
         public static void NotifyMessage(String Message)
         {
-            NotifyMessage(Message, 0, 3000);
+            NotifyMessage(Message, 0, NOTIFY_TIMEOUT);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace privitix.classes
                     Task.Run(() => GlobalVars.WebTransfer.SendEvent(GlobalVars.Setting.POSNR.ToString() + ": " + Who + " (" + GlobalVars.CURRENT_VERSION + ")", exception.Message, ERRORCATEGORY, DateTime.Now));
                 }
 
-                GlobalVars.NotifyMessage(exception.Message, ERRORCATEGORY, 3000);
+                GlobalVars.NotifyMessage(exception.Message, ERRORCATEGORY, GlobalVars.NOTIFY_TIMEOUT);
             }
             catch
             {
@@ -91,7 +91,7 @@ namespace privitix.classes
                     Task.Run(() => GlobalVars.WebTransfer.SendEvent(GlobalVars.Setting.POSNR.ToString() + ": " + Who + " (" + GlobalVars.CURRENT_VERSION + ")", exceptionMessage, ERRORCATEGORY, DateTime.Now));
                 }
 
-                GlobalVars.NotifyMessage(exceptionMessage, ERRORCATEGORY, 3000);
+                GlobalVars.NotifyMessage(exceptionMessage, ERRORCATEGORY, GlobalVars.NOTIFY_TIMEOUT);
             }
             catch
             {

@@ -71,7 +71,7 @@ namespace privitix.classes.entity
                         // Category 120 lines are the direct correction bookings, as opposed to the
                         // 110 swap lines.
                         StockCartItem stockCartItem = new StockCartItem ( ) {
-                            SoldCategoryId = 120 ,
+                            SoldCategoryId = ( int ) Billing . SoldCategory . Nachbuchen ,
                             ID_Sell = ( int ) _item . CorrectionItemId ,
                             ProductId = _item . ProductId ,
                             ProductAmount = num ,
@@ -180,7 +180,7 @@ namespace privitix.classes.entity
                                 num3 = Math . Max ( iCorrAmount2 , -num2 );
 
                                 StockCartItem stockCartItem3 = new StockCartItem ( ) {
-                                    SoldCategoryId = 110 ,
+                                    SoldCategoryId = ( int ) Billing . SoldCategory . Gegenbuchen ,
                                     ID_Sell = ( int ) _stockItemToCorr . CorrectionItemId ,
                                     ProductId = _stockItemToCorr . ProductId ,
                                     ProductAmount = num3 ,
@@ -190,7 +190,7 @@ namespace privitix.classes.entity
                                 // The opposite sign on the second line makes the pair sum to zero
                                 // across the two products.
                                 StockCartItem stockCartItem2 = new StockCartItem ( ) {
-                                    SoldCategoryId = 110 ,
+                                    SoldCategoryId = ( int ) Billing . SoldCategory . Gegenbuchen ,
                                     ID_Sell = ( int ) _item . CorrectionItemId ,
                                     ProductId = _item . ProductId ,
                                     ProductAmount = -num3 ,

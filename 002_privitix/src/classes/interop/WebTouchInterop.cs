@@ -137,11 +137,11 @@ namespace privitix.classes.interop
 
                         break;
                     }
-                case (GlobalVars.ButtonActions)80:
-                case (GlobalVars.ButtonActions)81:
-                case (GlobalVars.ButtonActions)82:
-                case (GlobalVars.ButtonActions)83:
-                case (GlobalVars.ButtonActions)84:
+                case GlobalVars.ButtonActions.Intern:
+                case GlobalVars.ButtonActions.Bruch:
+                case GlobalVars.ButtonActions.Mitarbeiter:
+                case GlobalVars.ButtonActions.Einladung:
+                case GlobalVars.ButtonActions.Chef:
                 case (GlobalVars.ButtonActions)85:
                 case (GlobalVars.ButtonActions)86:
                 case (GlobalVars.ButtonActions)87:
