@@ -317,8 +317,8 @@ namespace privitix
                 {
                     // Failures of the customer display are swallowed, so a missing display does
                     // not stop the balance from being stored below.
-                    GlobalVars.Display.EpsonDisplay.TransmitLine("Betrag auf Karte".PadLeft(DISPENSING_SYSTEM_IN_RUNNING_LENGTH, ' '));
-                    GlobalVars.Display.EpsonDisplay.TransmitLine(ucCardsAndKeys1.Amount.ToString("#,##0.00").PadLeft(DISPENSING_SYSTEM_IN_RUNNING_LENGTH, ' '));
+                    GlobalVars.Display.EpsonDisplay.TransmitLine("Betrag auf Karte".PadLeft(20, ' '));
+                    GlobalVars.Display.EpsonDisplay.TransmitLine(ucCardsAndKeys1.Amount.ToString("#,##0.00").PadLeft(20, ' '));
                 }
                 catch { }
             }

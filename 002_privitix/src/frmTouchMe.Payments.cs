@@ -501,8 +501,8 @@ namespace privitix
                                 frm.HasPrice = false;
                                 frm.HasPieces = false;
                                 // The number dialog closes by itself once the entered text reaches
-                                // DISPENSING_SYSTEM_IN_RUNNING_LENGTH characters.
-                                frm.AutoCloseOnTextLength = DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+                                // 20 characters.
+                                frm.AutoCloseOnTextLength = 20;
                                 // A negative amount is a refund, so the operator enters the
                                 // earlier transaction number instead of a payment code.
                                 if (pi.Amount < 0m)

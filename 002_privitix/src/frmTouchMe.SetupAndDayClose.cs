@@ -123,7 +123,7 @@ namespace privitix
             // give 1910.
             GlobalVars.MainFormWidth = allScreens[GlobalVars.MonitorIndex].WorkingArea.Width - GlobalVars.Setting.ButtonGap * 2;
             GlobalVars.MainFormHeight = allScreens[GlobalVars.MonitorIndex].WorkingArea.Height - GlobalVars.Setting.ButtonGap * 2 -
-                                        DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+                                        GlobalVars.FORM_TITLE_HEIGHT;
             Location = allScreens[GlobalVars.MonitorIndex].Bounds.Location;
             Left = allScreens[GlobalVars.MonitorIndex].Bounds.Left;
             Top = allScreens[GlobalVars.MonitorIndex].Bounds.Top;

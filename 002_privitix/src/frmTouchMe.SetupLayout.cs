@@ -24,8 +24,7 @@ namespace privitix
             {
                 // The gap is removed on both sides, so nothing touches the screen edge.
                 GlobalVars.MainFormWidth = Width - GlobalVars.Setting.ButtonGap * 2;
-                // The bottom strip is reserved for the dispensing-system running text.
-                GlobalVars.MainFormHeight = Height - GlobalVars.Setting.ButtonGap - DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+                GlobalVars.MainFormHeight = Height - GlobalVars.Setting.ButtonGap - GlobalVars.FORM_TITLE_HEIGHT;
 
                 lblDescr.BackColor = GlobalVars.Setting.BackColor;
 
@@ -611,7 +610,7 @@ namespace privitix
                 {
                     ucButtons.Location = new Point(pnlCat.Left + pnlCat.Width, GlobalVars.MainFormHeight - 250);
                     ucButtons.Size = new Size(
-                        GlobalVars.MainFormWidth - DISPENSING_SYSTEM_IN_RUNNING_LENGTH - (GlobalVars.Setting.LayoutID 
+                        GlobalVars.MainFormWidth - 20 - (GlobalVars.Setting.LayoutID 
                         == (int)LayoutStyle.withTMMenuAndCategoriesTopSellBottomPayment ? 0 :
                         pnlCat.Width) - pnlCustomer.Width,
                         GlobalVars.MainFormHeight - ucButtons.Top - GlobalVars.Setting.ButtonGap);
@@ -627,7 +626,7 @@ namespace privitix
                 {
                     ucButtons.Location = new Point(0, GlobalVars.MainFormHeight - 250);
                     ucButtons.Size = new Size(
-                        GlobalVars.MainFormWidth - DISPENSING_SYSTEM_IN_RUNNING_LENGTH - (GlobalVars.Setting.LayoutID
+                        GlobalVars.MainFormWidth - 20 - (GlobalVars.Setting.LayoutID
                         == (int)LayoutStyle.withTMMenuAndCategoriesTopSellBottomPayment ? 0 :
                         pnlCat.Width) - pnlCustomer.Width,
                         GlobalVars.MainFormHeight - ucButtons.Top - GlobalVars.Setting.ButtonGap);

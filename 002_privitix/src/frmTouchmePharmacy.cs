@@ -278,7 +278,7 @@ namespace privitix
       this.ucCardsAndKeys1.TabIndex = 9;
       this.ucCardsAndKeys1.TerminalIP = "127.0.0.1";
       this.ucCardsAndKeys1.TerminalPort = 0;
-      this.ucCardsAndKeys1.TimeOut = DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+      this.ucCardsAndKeys1.TimeOut = 20;
       this.ucCardsAndKeys1.TransformFrom2637Bit = false;
       this.ucCardsAndKeys1.TransformFrom26Bit = false;
       this.ucCardsAndKeys1.type = cardsandkeys.CardType.magnetcard;
@@ -309,7 +309,7 @@ namespace privitix
       this.lblHeader.Location = new System.Drawing.Point(0, 0);
       this.lblHeader.Name = "lblHeader";
       this.lblHeader.Size = new System.Drawing.Size(392, 48);
-      this.lblHeader.TabIndex = DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+      this.lblHeader.TabIndex = 20;
       this.lblHeader.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
       // 
       // timCED
@@ -943,7 +943,7 @@ namespace privitix
       this.ucCashlessPayment.TabIndex = 50;
       this.ucCashlessPayment.TerminalIP = "127.0.0.1";
       this.ucCashlessPayment.TerminalPort = 0;
-      this.ucCashlessPayment.TimeOut = DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+      this.ucCashlessPayment.TimeOut = 20;
       this.ucCashlessPayment.TransformFrom2637Bit = false;
       this.ucCashlessPayment.TransformFrom26Bit = false;
       this.ucCashlessPayment.type = cardsandkeys.CardType.magnetcard;
@@ -1022,7 +1022,7 @@ namespace privitix
       this.ucCashlessPayment2.TabIndex = 51;
       this.ucCashlessPayment2.TerminalIP = "127.0.0.1";
       this.ucCashlessPayment2.TerminalPort = 0;
-      this.ucCashlessPayment2.TimeOut = DISPENSING_SYSTEM_IN_RUNNING_LENGTH;
+      this.ucCashlessPayment2.TimeOut = 20;
       this.ucCashlessPayment2.TransformFrom2637Bit = false;
       this.ucCashlessPayment2.TransformFrom26Bit = false;
       this.ucCashlessPayment2.type = cardsandkeys.CardType.magnetcard;
