@@ -609,7 +609,7 @@ namespace privitix.forms
             // The usable size is the working area less two button gaps, and the height loses
             // another 20. For example, a 1920×1040 working area with a gap of 5 gives 1910×1010.
             GlobalVars.MainFormWidth = Screen.AllScreens[GlobalVars.MonitorIndex].WorkingArea.Width - GlobalVars.Setting.ButtonGap * 2;
-            GlobalVars.MainFormHeight = Screen.AllScreens[GlobalVars.MonitorIndex].WorkingArea.Height - GlobalVars.Setting.ButtonGap * 2 - 20;
+            GlobalVars.MainFormHeight = Screen.AllScreens[GlobalVars.MonitorIndex].WorkingArea.Height - GlobalVars.Setting.ButtonGap * 2 - GlobalVars.FORM_TITLE_HEIGHT;
             Location = Screen.AllScreens[GlobalVars.MonitorIndex].Bounds.Location;
             this.Left = Screen.AllScreens[GlobalVars.MonitorIndex].Bounds.Left;
             this.Top = Screen.AllScreens[GlobalVars.MonitorIndex].Bounds.Top;
