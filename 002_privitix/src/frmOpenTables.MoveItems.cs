@@ -262,10 +262,10 @@ namespace privitix
                 // Quelldatensatz
                 string sourceRow_SaleCounter = sourceRow["SaleCounter"].ToString(); // wenn Nebengericht existiert, muss dieses verschoben werden
 
-                decimal u = Convert.ToDecimal(sourceRow["GrossPrice"]);
+                decimal unitPrice = Convert.ToDecimal(sourceRow["GrossPrice"]);
                 // This is the value of the moved pieces only, used for the summaries. For example,
                 // GrossPrice 4.50 × 2 pieces = 9.00.
-                decimal sourceRow_Total = u * (decimal)pieces;
+                decimal sourceRow_Total = unitPrice * (decimal)pieces;
                 int sourceRow_cnt = Convert.ToInt32(sourceRow["cnt"]);
 
                 // When the whole count moves, the source row is removed instead of being left with
@@ -318,7 +318,7 @@ namespace privitix
                     foundRows[0]["cnt"] = Convert.ToInt32(foundRows[0]["cnt"]) + pieces;
 
                 // summieren
-                foundRows[0]["total"] = Math.Round((decimal)Convert.ToInt32(foundRows[0]["cnt"]) * u, 2);
+                foundRows[0]["total"] = Math.Round((decimal)Convert.ToInt32(foundRows[0]["cnt"]) * unitPrice, 2);
 
                 // Quelldatensatz reduzieren
                 if (fullPieces)
@@ -328,7 +328,7 @@ namespace privitix
                     // This is a partial move: the source keeps the remainder and a total
                     // recomputed the same way. For example, 5 − 2 = 3 pieces × 4.50 = 13.50.
                     sourceRow["cnt"] = sourceRow_cnt - pieces;
-                    sourceRow["total"] = Math.Round((decimal)(sourceRow_cnt - pieces) * u, 2);
+                    sourceRow["total"] = Math.Round((decimal)(sourceRow_cnt - pieces) * unitPrice, 2);
                 }
                 // This runs after the counts change, so summary rows that dropped to zero
                 // disappear before the grid is redrawn.

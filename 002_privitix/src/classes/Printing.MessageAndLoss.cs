@@ -399,7 +399,7 @@ namespace privitix.classes
             {
                 m_printablearea = PrintableArea(e.PageSettings);
                 m_top = GlobalVars.Setting.PrintTop;
-                int x = 0;
+                int lineNumber = 0;
                 int left = e.MarginBounds.Left;
 
                 try
@@ -414,8 +414,8 @@ namespace privitix.classes
                         DrawOnPrintDocument(e, ps);
                     }
 
-                    x++;
-                    DrawOnPrintDocument(e, "<hr/>", 100d, "left", x, 1, null, 1, 0, "#000000", "#ffffff", "");
+                    lineNumber++;
+                    DrawOnPrintDocument(e, "<hr/>", 100d, "left", lineNumber, 1, null, 1, 0, "#000000", "#ffffff", "");
                     m_top += GlobalVars.Setting.LineSpace;
                     double width = m_printablearea.Width;
                     // The table QR is half the printable width, placed at the left margin.

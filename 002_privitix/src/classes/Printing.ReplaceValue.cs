@@ -838,8 +838,8 @@ namespace privitix.classes
                     case "<ProductSoldCategory/>":
                         if (m_drdetails.Table.Columns.Contains("ID_SoldCategory"))
                         {
-                            var x = (Billing.SoldCategory)Convert.ToInt32(m_drdetails["ID_SoldCategory"]);
-                            tagReplacement = x.ToString();
+                            var soldCategory = (Billing.SoldCategory)Convert.ToInt32(m_drdetails["ID_SoldCategory"]);
+                            tagReplacement = soldCategory.ToString();
                         }
                         else
                         {

@@ -443,31 +443,31 @@ namespace privitix.classes.entity
         {
             if (string.IsNullOrEmpty(SMSShortKey))
             {
-                string a = Description.ToLower();
+                string shortKey = Description.ToLower();
                 if (GlobalVars.Setting.SearchEAN && !string.IsNullOrEmpty(EAN))
                 {
                     // EAN and PLU are appended only when the matching search settings are on, so
                     // the key also matches those numbers.
-                    a += EAN.ToLower();
+                    shortKey += EAN.ToLower();
                 }
                 if (GlobalVars.Setting.SearchPLU)
                 {
-                    a += PLU.ToString();
+                    shortKey += PLU.ToString();
                 }
                 // Umlauts and ß are folded to plain letters first so they get a keypad digit.
-                a = a.Replace("ß", "s").Replace("ä", "a").Replace("ö", "o").Replace("ü", "u");
+                shortKey = shortKey.Replace("ß", "s").Replace("ä", "a").Replace("ö", "o").Replace("ü", "u");
                 // Every run of other characters, such as spaces, becomes a single 1, acting as a
                 // word separator.
-                a = Regex.Replace(a, "[^0-9a-z]+", "1");
-                a = Regex.Replace(a, "[a-c]", "2");
-                a = Regex.Replace(a, "[d-f]", "3");
-                a = Regex.Replace(a, "[g-i]", "4");
-                a = Regex.Replace(a, "[j-l]", "5");
-                a = Regex.Replace(a, "[m-o]", "6");
-                a = Regex.Replace(a, "[p-s]", "7");
-                a = Regex.Replace(a, "[t-v]", "8");
-                a = Regex.Replace(a, "[w-z]", "9");
-                SMSShortKey = a;
+                shortKey = Regex.Replace(shortKey, "[^0-9a-z]+", "1");
+                shortKey = Regex.Replace(shortKey, "[a-c]", "2");
+                shortKey = Regex.Replace(shortKey, "[d-f]", "3");
+                shortKey = Regex.Replace(shortKey, "[g-i]", "4");
+                shortKey = Regex.Replace(shortKey, "[j-l]", "5");
+                shortKey = Regex.Replace(shortKey, "[m-o]", "6");
+                shortKey = Regex.Replace(shortKey, "[p-s]", "7");
+                shortKey = Regex.Replace(shortKey, "[t-v]", "8");
+                shortKey = Regex.Replace(shortKey, "[w-z]", "9");
+                SMSShortKey = shortKey;
             }
         }
     }

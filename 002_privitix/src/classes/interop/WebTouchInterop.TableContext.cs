@@ -124,17 +124,17 @@ namespace privitix.classes.interop
             {
                 var itemList = new List<CartItem>();
                 // Counts rows only so that the status is taken from the first row alone.
-                var b = 0;
+                var rowCount = 0;
                 foreach (DataRow row in TableSummary.Rows)
                 {
                     itemList.Add(new CartItem(row, true));
-                    if (b == 0)
+                    if (rowCount == 0)
                     {
                         // Only the first row sets the booking status, because all rows are assumed
                         // to share one status. With no rows the previous status is kept.
                         _currentTableInfo.BookingStatus = (Billing.BookingStatus)Convert.ToInt32(row["ID_BookingStatus"]);
                     }
-                    b++;
+                    rowCount++;
                 }
 
                 var serializedItems = JsonConvert.SerializeObject(itemList, _jsonSerializerSettings);
