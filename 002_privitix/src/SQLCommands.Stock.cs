@@ -34,7 +34,7 @@ namespace privitix
                         +"INNER JOIN dbo.tProducts ON tProducts.ID_Product=torder.details.value('ID_Product[1]','INT')";
             // Category 100 books a second set of rows against ID_FromStockPlace with negated
             // camount, so the same goods leave the source place as they enter the target place.
-            if (ID_OrderCategory == 100)
+            if (ID_OrderCategory == (int)GlobalVars.OrderCategory.Transfer)
             {
                 // The minimum is read again because the first insert has already used the IDs
                 // below the old one.
