@@ -1,5 +1,5 @@
 // Stands in for FinanzOnline's web services on 127.0.0.1 (SOAP 1.1, document/literal, as the till's generated proxies
-// in 002_privitix/src/FON send them): the session service (login checked against the participants of its data file,
+// in privitix/FON send them): the session service (login checked against the participants of its data file,
 // logout) and the RKSV service rkdb (receipt check of a start or zero receipt, verified with the registered signature
 // creation unit's public key; state of a cash register or signature creation unit; failure and restart of a unit;
 // registration of a cash register or unit).

@@ -1,5 +1,5 @@
 /* Stand-in for the payment terminal's native driver library pbx_term ("pbx_term.dll"), with the entry
- * points that 007_PbxTermDotNet's PbxTerm calls: pbx_freopen_console, pbx_enumerate, pbx_open,
+ * points that PbxTermDotNet's PbxTerm calls: pbx_freopen_console, pbx_enumerate, pbx_open,
  * pbx_sendData, pbx_receiveData, pbx_close.
  * A terminal here is a Unix socket in the folder $PBX_TERM_DIR (default /tmp/pbx_term), named by the
  * terminal's serial number; whoever listens on it plays the terminal and gets the bytes the library sends. */
