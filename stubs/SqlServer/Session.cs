@@ -254,6 +254,9 @@ namespace SqlServerStub
                 case "SELECT":
                     if (IsAssignSelect(t)) { AssignSelect(t); return; }
                     break;
+                case "THROW": // without arguments, in a CATCH block: the error that it caught goes on to the caller
+                    if (t.Count == 1 && LastError != null) throw LastError;
+                    break;
                 case "RAISERROR":
                     {
                         var args = t.Skip(1).SkipWhile(x => x.IsOp("(")).TakeWhile(x => !x.IsOp(",")).ToList();
