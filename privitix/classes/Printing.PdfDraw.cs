@@ -63,7 +63,7 @@ namespace privitix.classes
                     try
                     {
                         string script = printContent.Substring(1, (printContent.IndexOf("?>") - 1));
-                        script = ReplaceScriptTags(script);
+                        script = ReplacePrintTags(script, true);
 
                         if (!Z.Expressions.Eval.Execute<bool>(script))
                             return;
@@ -303,7 +303,9 @@ namespace privitix.classes
             }
         }
 
-        private string ReplacePrintTags(string printContent)
+        /// <summary>Replaces each print tag with its value; in a script (a print condition) the value is escaped as a
+        /// string literal's text.</summary>
+        private string ReplacePrintTags(string printContent, bool inScript = false)
         {
             try
             {
@@ -320,6 +322,8 @@ namespace privitix.classes
                         tagreplacement = ReplaceValue(tagname);
                         if (tagreplacement == null)
                             tagreplacement = "";
+                        if (inScript)
+                            tagreplacement = tagreplacement.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
                         printContent = printContent.Replace(tagname, tagreplacement);
                     }
                     else
@@ -333,24 +337,6 @@ namespace privitix.classes
                 Log.LogError(ex, "Printing.ReplacePrintTags." + printContent, true);
             }
             return "";
-        }
-        private string ReplaceScriptTags(string script)
-        {
-            int p1 = script.IndexOf('<', 0);
-            while (p1 >= 0)
-            {
-                int p2 = script.IndexOf("/>", p1 + 1);
-                int next = p1 + 1;
-                if (p2 > p1)
-                {
-                    string value = (ReplaceValue(script.Substring(p1, p2 - p1 + 2)) ?? "").Replace("\\", "\\\\")
-                        .Replace("\"", "\\\"").Replace("'", "\\'").Replace("\r", "\\r").Replace("\n", "\\n");
-                    script = script.Substring(0, p1) + value + script.Substring(p2 + 2);
-                    next = p1 + value.Length;
-                }
-                p1 = script.IndexOf('<', next);
-            }
-            return script;
         }
         private string ReplaceHTMLPrintTags(string printContent)
         {

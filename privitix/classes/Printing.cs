@@ -684,7 +684,7 @@ namespace privitix.classes
                     {
                         string ifexpr;
                         ifexpr = printContent.Substring(1, printContent.IndexOf("?>") - 1); // -1 bis der Pos ist wo ? steht
-                        ifexpr = ReplaceScriptTags(ifexpr);
+                        ifexpr = ReplacePrintTags(ifexpr, true);
                         bool evalExp = Z.Expressions.Eval.Execute<bool>(ifexpr);
                         // nach dem Evaluieren pruefen was rauskommt
                         if (evalExp == false) return; // expression not equal to true -> don't print this line                                     
