@@ -299,13 +299,12 @@ namespace cardsandkeys
                         m_runningTransaction = true;
                         // Poll until the service leaves PROCESSING, stops sending a status block,
                         // the deadline passes, or a cancel clears m_runningTransaction. The 50 ms
-                        // sleep blocks the calling thread, so the loop runs synchronously between
-                        // polls.
+                        // wait is awaited, so the calling thread is free between polls.
                         while (m_blueCodePaymentResult.Result == PAYMENT_PROCESSING && m_blueCodePaymentResult.Status != null && m_paymentCancelTime > DateTime.Now && m_runningTransaction)
                         {
                             counter++;
                             Display(this, new DisplayEventArgs(TRANSACTION_PROCESSING));
-                            System.Threading.Thread.Sleep(50);
+                            await Task.Delay(50);
                             if (DateTime.Now > nextPoll)
                             {
                                 // GetStatus replaces m_blueCodePaymentResult, so the loop

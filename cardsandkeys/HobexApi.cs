@@ -162,6 +162,10 @@ namespace cardsandkeys
 			{
 				return m_amount;
 			}
+			set
+			{
+				m_amount = value;
+			}
 		}
 
 		public string LogPath

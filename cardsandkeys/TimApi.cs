@@ -539,8 +539,7 @@ namespace cardsandkeys
 
         /// <summary>
         /// Synchronous, unlike the transaction methods. It polls every 50 ms for up to 180 s until
-        /// a balance response or an error arrives. A timeout returns silently, and the result is
-        /// logged as OK even without any end-of-day text.
+        /// a balance response or an error arrives. An error or a timeout throws.
         /// </summary>
         public void DayClose()
         {
@@ -582,6 +581,12 @@ namespace cardsandkeys
                 WriteLog(string.Format("DayClose Failed;" + _timException.Message + ";;"));
                 m_lastTransactionResult = _timException.Message;
                 throw new Exception("Tagesabschluss konnte nicht duchgeführt werden\n" + _timException.Message);
+            }
+
+            if (_balanceResponse == null)
+            {
+                WriteLog(string.Format("DayClose Failed;Timeout;;"));
+                throw new TimeoutException("Tagesabschluss konnte nicht duchgeführt werden\nDas Terminal hat nicht geantwortet");
             }
 
             WriteLog(string.Format("DayClose OK;;;"));

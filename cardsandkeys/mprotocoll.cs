@@ -297,10 +297,11 @@ namespace cardsandkeys
 			mMpr.DoPoll(0xc0,0x23,0x22, out m_cflag, out uid_len, out uid, out retlen);
 			
 			// The lower four flag bits equal to 7 mean a card was detected, and only then is the
-			// UID taken.
+			// UID taken. The card number holds the UID's lower four bytes, so a 7-byte UID is read
+			// too.
 			if ((m_cflag & 15) == 7)
 			{
-				m_cardnumber = Convert.ToUInt32(uid);
+				m_cardnumber = (uint)uid;
 			}
 			return ((m_cflag & 15) == 7);
 		}

@@ -684,6 +684,7 @@ namespace cardsandkeys
                     ReferencingInvoiceNumber = "";
                     if (string.IsNullOrEmpty(reference))
                         return Pay(() => m_hobex.SendCredit(value, InvoiceNr, OriginalTrxDate), value);
+                    m_hobex.Amount = value;
                     return Pay(() => m_hobex.SendReversal(reference, InvoiceNr), value);
                 case CardType.cardcomplete:
                     ReferencingInvoiceNumber = "";

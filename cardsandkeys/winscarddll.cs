@@ -11,10 +11,10 @@ namespace cardsandkeys
     public class winscarddll
     {
         [DllImport("WinSCard.dll")]
-        public static extern int SCardEstablishContext(int dwScope, int pvReserved, int pvReserved2, ref int phContext);
+        public static extern int SCardEstablishContext(int dwScope, IntPtr pvReserved, IntPtr pvReserved2, ref IntPtr phContext);
 
         [DllImport("WinSCard.dll")]
-        public static extern int SCardConnect(int hContext, string szReader, int dwShareMode, int dwPreferredProtocols, ref int hCard, ref int dwActiveProtocol);
+        public static extern int SCardConnect(IntPtr hContext, string szReader, int dwShareMode, int dwPreferredProtocols, ref IntPtr hCard, ref int dwActiveProtocol);
 
         private const int SCARD_SUCCESS = 0;
 
@@ -111,8 +111,8 @@ namespace cardsandkeys
         private const uint SCARD_W_CACHE_ITEM_NOT_FOUND = 0x80100070;
         private const uint SCARD_W_CACHE_ITEM_STALE = 0x80100071;
         private const uint SCARD_W_CACHE_ITEM_TOO_BIG = 0x80100072;
-        private int hContext;
-        private int hCard;
+        private IntPtr hContext;
+        private IntPtr hCard;
         private int m_successcount;
         private int m_errorcount;
         private int m_errorcode;
@@ -120,10 +120,10 @@ namespace cardsandkeys
         private bool m_reverseSerial;
 
         [DllImport("winscard.dll")]
-        private static extern int SCardReleaseContext(int hContext);
+        private static extern int SCardReleaseContext(IntPtr hContext);
 
         [DllImport("winscard.dll")]
-        public static extern int SCardDisconnect(int hCard, int dwDisposition);
+        public static extern int SCardDisconnect(IntPtr hCard, int dwDisposition);
 
 
         /// <summary>
@@ -131,14 +131,14 @@ namespace cardsandkeys
         /// side a pointer to the whole buffer.
         /// </summary>
         [DllImport("winscard.dll", EntryPoint = "SCardListReadersA", CharSet = CharSet.Ansi)]
-        public static extern int SCardListReaders(int hContext, byte mszGroups, ref byte mszReaders, ref int pcchReaders);
+        public static extern int SCardListReaders(IntPtr hContext, byte mszGroups, ref byte mszReaders, ref int pcchReaders);
 
 
         [DllImport("WinSCard.dll")]
-        public static extern int SCardGetAttrib(int hCard, int dwAttrId, ref byte pbAttr, ref int pcbAttrLen);
+        public static extern int SCardGetAttrib(IntPtr hCard, int dwAttrId, ref byte pbAttr, ref int pcbAttrLen);
 
         [DllImport("winscard.dll")]
-        private static extern int SCardTransmit(int hCard, IntPtr pioSendPci, byte[] pbSendBuffer, int cbSendLength, SCARD_IO_REQUEST pioRecvPci, byte[] pbRecvBuffer, ref int pcbRecvLength);
+        private static extern int SCardTransmit(IntPtr hCard, IntPtr pioSendPci, byte[] pbSendBuffer, int cbSendLength, SCARD_IO_REQUEST pioRecvPci, byte[] pbRecvBuffer, ref int pcbRecvLength);
         private byte[] ATR = new byte[64];
 
         public winscarddll()
@@ -210,9 +210,9 @@ namespace cardsandkeys
 
             // Every call resets and reuses the hContext and hCard fields, so calls on one instance
             // must not overlap.
-            hCard = 0;
-            hContext = 0;
-            m_resultcode = SCardEstablishContext(dwScope, 0, 0, ref hContext);
+            hCard = IntPtr.Zero;
+            hContext = IntPtr.Zero;
+            m_resultcode = SCardEstablishContext(dwScope, IntPtr.Zero, IntPtr.Zero, ref hContext);
             if (m_resultcode == SCARD_S_SUCCESS)
             {
                 m_resultcode = SCardConnect(hContext, curReader, lShareMode, lProtocol, ref hCard, ref rProtocol);
@@ -293,11 +293,11 @@ namespace cardsandkeys
             string[] result = new string[100];
             bool listed = false;
 
-            hCard = 0;
-            hContext = 0;
+            hCard = IntPtr.Zero;
+            hContext = IntPtr.Zero;
             mszGroups[0] = 0;
             mszGroups[1] = 0;
-            if (SCardEstablishContext(dwScope, 0, 0, ref hContext) == SCARD_S_SUCCESS)
+            if (SCardEstablishContext(dwScope, IntPtr.Zero, IntPtr.Zero, ref hContext) == SCARD_S_SUCCESS)
             {
                 listed = SCardListReaders(hContext, mszGroups[mszGroups.GetLowerBound(0)], ref mszReaders[mszReaders.GetLowerBound(0)], ref len) == SCARD_S_SUCCESS;
             }
@@ -347,13 +347,13 @@ namespace cardsandkeys
             // wrote.
             int pcbAttrLen = 256;
             string result = "";
-            hCard = 0;
-            hContext = 0;
+            hCard = IntPtr.Zero;
+            hContext = IntPtr.Zero;
 
             // Each call runs only if the one before returned success, and any failure leaves
             // result empty. A shared-mode connect needs a card on the reader and only T0 is
             // offered, so no card or a T1-only card gives "".
-            if (SCardEstablishContext(SCARD_SCOPE_USER, 0, 0, ref hContext) == SCARD_S_SUCCESS &&
+            if (SCardEstablishContext(SCARD_SCOPE_USER, IntPtr.Zero, IntPtr.Zero, ref hContext) == SCARD_S_SUCCESS &&
                     SCardConnect(hContext, curReader, lShareMode, dwPreferredProtocols, ref hCard, ref dwActiveProtocol) == SCARD_S_SUCCESS &&
                     SCardGetAttrib(hCard, SCARD_ATTR_VENDOR_IFD_SERIAL_NO, ref pbAttr[pbAttr.GetLowerBound(0)], ref pcbAttrLen) == SCARD_S_SUCCESS)
             {

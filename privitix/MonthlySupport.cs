@@ -216,7 +216,8 @@ namespace privitix
             // capped. With count 2, Total 12, Max 5 and Abs 3, Total becomes 6, so 6 is returned
             // instead of 10.
             Total = Total - ((double)SupportCount * AbsAmount);
-            if ((double)SupportCount * MaxAmount > Total)
+            // A total below the bill's own share leaves no subsidy: the check below gives 0.
+            if ((double)SupportCount * MaxAmount > Total && Total >= 0)
             {
                 return Total;
             }

@@ -620,8 +620,8 @@ namespace privitix
                 {
                     // currentInfoViewType starts as InfoScreen, the enum's first value, and only
                     // becomes something else in DisplayTip and ShowPaymentProvider. So card amount
-                    // and person are set only while a tip or payment-provider page is current.
-                    if (currentInfoViewType != InfoViewTpye.InfoScreen)
+                    // and person are set only while the info view, which shows them, is current.
+                    if (currentInfoViewType == InfoViewTpye.InfoScreen)
                     {
                         AmountOnCard = GlobalVars.Billing.AvailableAmountOnCard;
                         if (GlobalVars.Customer.Exists)
@@ -1159,6 +1159,7 @@ namespace privitix
                     }
                     else
                     {
+                        currentInfoViewType = InfoViewTpye.InfoScreen;
                         ControlVisibility(true);
                         webInfoScreen.Visible = false;
                     }

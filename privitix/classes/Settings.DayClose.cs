@@ -822,8 +822,8 @@ namespace privitix.classes
             {
                 if (!(m_MBTimeToLiveSendAppClose.HasValue))
                 {
-                    // The setting key and both fallbacks are read as written here.
-                    var sParam = GetSettingFromDatabase("MBTimeToLiveSendDayClose", null);
+                    // Both fallbacks are read as written here.
+                    var sParam = GetSettingFromDatabase("MBTimeToLiveSendAppClose", null);
                     if (sParam == string.Empty)
                     {
                         m_MBTimeToLiveSendAppClose = 240;

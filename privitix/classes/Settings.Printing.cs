@@ -1250,9 +1250,8 @@ namespace privitix.classes
                 if (!m_kioskAutoCloseDelayNotEmpty.HasValue)
                 {
                     int delay;
-                    // Read from the same key as KioskAutoCloseDelay. Only the fallback differs: 60
-                    // instead of 300, and it applies when parsing fails.
-                    if (!int.TryParse(GetSettingFromDatabase("KioskAutoCloseDelay", null), out delay))
+                    // Missing, empty or non-numeric values give 60.
+                    if (!int.TryParse(GetSettingFromDatabase("KioskAutoCloseDelayNotEmpty", null), out delay))
                         delay = 60;
                     m_kioskAutoCloseDelayNotEmpty = delay;
                 }

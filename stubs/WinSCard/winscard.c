@@ -16,18 +16,19 @@
 
 typedef struct { uint32_t protocol; int32_t pci_length; } SCARD_IO_REQUEST;
 
-static int32_t s_context;
-static int32_t s_card;
+/* the handles are pointer-sized (SCARDCONTEXT and SCARDHANDLE), and like the real library's they are addresses */
+static intptr_t s_context;
+static intptr_t s_card;
 static uint8_t s_uid[16];
 static int s_uid_length;
 
-int32_t SCardEstablishContext(int32_t scope, int32_t reserved1, int32_t reserved2, int32_t *context)
+int32_t SCardEstablishContext(int32_t scope, const void *reserved1, const void *reserved2, intptr_t *context)
 {
-    *context = s_context = 0x10;
+    *context = s_context = (intptr_t)&s_context;
     return SCARD_S_SUCCESS;
 }
 
-int32_t SCardReleaseContext(int32_t context)
+int32_t SCardReleaseContext(intptr_t context)
 {
     if (context != s_context || context == 0)
         return SCARD_E_INVALID_HANDLE;
@@ -35,7 +36,7 @@ int32_t SCardReleaseContext(int32_t context)
     return SCARD_S_SUCCESS;
 }
 
-int32_t SCardConnect(int32_t context, const char *reader, int32_t share_mode, int32_t protocols, int32_t *card, int32_t *active_protocol)
+int32_t SCardConnect(intptr_t context, const char *reader, int32_t share_mode, int32_t protocols, intptr_t *card, int32_t *active_protocol)
 {
     char path[512], hex[64] = "";
     const char *dir = getenv("PCSC_DIR");
@@ -54,12 +55,12 @@ int32_t SCardConnect(int32_t context, const char *reader, int32_t share_mode, in
     }
     if (s_uid_length == 0)
         return SCARD_E_NO_SMARTCARD;
-    *card = s_card = 0x20;
+    *card = s_card = (intptr_t)&s_card;
     *active_protocol = protocols & 2 ? 2 : 1;
     return SCARD_S_SUCCESS;
 }
 
-int32_t SCardTransmit(int32_t card, const void *send_pci, const uint8_t *send, int32_t send_length, SCARD_IO_REQUEST *recv_pci, uint8_t *recv, int32_t *recv_length)
+int32_t SCardTransmit(intptr_t card, const void *send_pci, const uint8_t *send, int32_t send_length, SCARD_IO_REQUEST *recv_pci, uint8_t *recv, int32_t *recv_length)
 {
     static const uint8_t get_uid[] = { 0xFF, 0xCA, 0x00, 0x00, 0x00 };
     if (card != s_card || card == 0)
@@ -73,7 +74,7 @@ int32_t SCardTransmit(int32_t card, const void *send_pci, const uint8_t *send, i
     return SCARD_S_SUCCESS;
 }
 
-int32_t SCardDisconnect(int32_t card, int32_t disposition)
+int32_t SCardDisconnect(intptr_t card, int32_t disposition)
 {
     if (card != s_card || card == 0)
         return SCARD_E_INVALID_HANDLE;

@@ -319,10 +319,12 @@ namespace Kassa.Tests
             Directory.Delete(dir, true);
         }
 
-        [Fact]
-        public void MProtocol_ReadsAndChangesBalance()
+        [Theory]
+        [InlineData(0x04030201UL)]
+        [InlineData(0x04A1B2C3D4E5F6UL)] // a 7-byte UID
+        public void MProtocol_ReadsAndChangesBalance(ulong uid)
         {
-            var tag = new MProtocol.Tag { Uid = 0x04030201, CardNumber = 815, Value = 2000, Company = 7 };
+            var tag = new MProtocol.Tag { Uid = uid, CardNumber = 815, Value = 2000, Company = 7 };
             MProtocol.StandIn.Card = tag;
             using (var uc = Control("mprotocol"))
             {
@@ -468,10 +470,11 @@ namespace Kassa.Tests
                     Assert.Contains("STORNO EUR 5.00", uc.CustomerReceipt);
                     uc.ReferencingInvoiceNumber = payment;
                     uc.increase(1250);
-                    Assert.Matches("STORNO EUR .* TX " + payment + "$", uc.CustomerReceipt);
+                    Assert.EndsWith("STORNO EUR 12.50 TX " + payment, uc.CustomerReceipt);
+                    Assert.Equal(1250, uc.PaymentResult.Amount);
                     uc.DayClose();
 
-                    Assert.Equal("ABSCHLUSS Anzahl 3 Summe EUR 7.50", uc.EndOfDayText);
+                    Assert.Equal("ABSCHLUSS Anzahl 3 Summe EUR -5.00", uc.EndOfDayText);
                 }
             }
             finally

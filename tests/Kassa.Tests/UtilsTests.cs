@@ -38,5 +38,14 @@ namespace Kassa.Tests
             catch (System.Security.Cryptography.CryptographicException) { wrong = null; }
             Assert.NotEqual("geheim", wrong);
         }
+
+        [Theory]
+        [InlineData(20, 10)] // the subsidy is capped at two days of 5
+        [InlineData(8, 2)]   // the total less the own share of 2 x 3
+        [InlineData(4, 0)]   // a total below the own share leaves nothing
+        public void Monthly_support_pays_what_is_left_after_the_own_share_up_to_its_cap(double total, double expected)
+        {
+            Assert.Equal(expected, new privitix.MonthlySupport().CalculateSupportAmount(2, total, 5, 3));
+        }
     }
 }

@@ -119,8 +119,8 @@ namespace privitix.classes.entity
 
         /// <summary>
         /// Existence is checked on CategoryImageFolder, where the files are searched.
-        /// Any file starting with the Id matches, so Id 1 also matches "12.png". With several jpg
-        /// or png matches, the last one returned wins.
+        /// A file named by the Id with any extension matches, so Id 1 matches "1.png" but not
+        /// "12.png". With both a jpg and a png, the last one returned wins.
         /// </summary>
         private void SetImageUrl()
         {
@@ -128,7 +128,7 @@ namespace privitix.classes.entity
             {
                 string FilePath = GlobalVars.Setting.CategoryImageFolder;
 
-                string[] files = System.IO.Directory.GetFiles(FilePath, Id + "*", System.IO.SearchOption.TopDirectoryOnly);
+                string[] files = System.IO.Directory.GetFiles(FilePath, Id + ".*", System.IO.SearchOption.TopDirectoryOnly);
 
                 foreach (string file in files)
                 {
